@@ -1,0 +1,28 @@
+using BelneLia.TorroRex.Infrastructure;
+using BelneLia.TorroRex.Localization;
+using BelneLia.TorroRex.UI.Infrastructure;
+using System;
+using System.Windows.Data;
+
+namespace BelneLia.TorroRex.BasicScreens
+{
+    public class CharacterizeToTextTipConverter : IMultiValueConverter
+    {
+        public object Convert(object[] value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // value[1] is the default flag. True or a non-bool gives the standard characterize
+            // text as tooltip. False gives the dedicated tooltip.
+            var isDefault = value[1] as bool?;
+
+            if (isDefault == true || isDefault == null)
+                return VALVARIAShellResource.Shell_ButtonCharacterizeAssay;
+            else
+                return VALVARIAShellResource.Shell_ButtonCharacterizeAssay_Tooltip;
+        }
+
+        public object[] ConvertBack(object value, Type[] targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace BelneLia.TorroRex.BasicScreens
+{
+    public interface IAutoSetup
+    {
+        void AutoSetup(bool isBasicSetup);
+    }
+}

@@ -1,0 +1,85 @@
+using BelneLia.TorroRex.Infrastructure;
+using BelneLia.TorroRex.Utility;
+using BelneLia.TorroRex.UI.Infrastructure;
+using Microsoft.Practices.Unity;
+
+namespace BelneLia.TorroRex.BasicScreens
+{
+    /// <summary>
+    /// Base for assay report step view models. It exposes the wizard's shared template container,
+    /// plus title and guidance text.
+    /// </summary>
+    public class VALVARIAAssayReportBaseViewModel:VALVARIAWizardWorkspaceBaseViewModel
+    {
+        private string _textStepTitle = string.Empty;
+        private string _wizardIntroduction = string.Empty;
+        private IValvariaCase _valvariaCase = null;
+
+        public VALVARIAAssayReportBaseViewModel() { }
+
+        /// <summary>
+        /// Current Template Container
+        /// </summary>
+        public VALVARIAAssayReportContainer TemplateContainer
+        {
+            // Read from Parent on every access. Returns null without a Parent, or when the
+            // parent's data object is not a VALVARIAAssayReportContainer.
+            get
+            {
+                VALVARIAAssayReportContainer _templ = null;
+
+                if (this.Parent != null)
+                {
+                    _templ = this.Parent.GetDataObject() as VALVARIAAssayReportContainer;
+
+                }
+
+                return _templ;
+            }
+        }
+        /// <summary>
+        /// Wizard Step Title
+        /// </summary>
+        public string TextStepTitle
+        {
+            get
+            {
+                return _textStepTitle;
+            }
+            set
+            {
+                _textStepTitle = value;
+                base.OnPropertyChanged("TextStepTitle");
+            }
+        }
+
+        /// <summary>
+        /// Wizard Step Guidance
+        /// </summary>
+        public string WizardIntroduction
+        {
+            get
+            {
+                return _wizardIntroduction;
+            }
+            set
+            {
+                _wizardIntroduction = value;
+                base.OnPropertyChanged("WizardIntroduction");
+            }
+        }
+
+        public IValvariaCase ValvariaCase
+        {
+            // Never creates a case. When no document resolves, it returns the case from the last
+            // successful read, which is null before any.
+            get
+            {
+                IValvariaDocument valvariaDocument = UnityContainer.Resolve<IValvariaDocument>();
+                if (valvariaDocument == null) { return _valvariaCase; }
+                _valvariaCase = valvariaDocument.GetCurrentCase();
+                return _valvariaCase;
+            }
+        }
+    }
+}
