@@ -1,0 +1,10 @@
+namespace VALVARIA.BasicScreens.Tests
+{
+    public class PlaceholderTests
+    {
+        [Fact]
+        public void Runs()
+        {
+        }
+    }
+}
