@@ -4,3 +4,19 @@
 namespace Microsoft.Practices.Unity
 {
 }
+
+namespace Microsoft.Practices.Composite.Logging
+{
+}
+
+namespace Microsoft.Practices.Composite.Presentation.Regions
+{
+}
+
+namespace BelneLia.TorroRex.TabularData
+{
+}
+
+namespace BelneLia.TorroRex.UI.Infrastructure.Authentication
+{
+}

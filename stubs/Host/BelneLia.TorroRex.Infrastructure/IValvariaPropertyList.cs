@@ -1,0 +1,14 @@
+// Stand-in for the host's list of property definitions: the members the module calls.
+namespace BelneLia.TorroRex.Infrastructure
+{
+    /// <summary>
+    /// The property definitions known to the program.
+    /// </summary>
+    public interface IValvariaPropertyList
+    {
+        /// <summary>
+        /// The property of that name, or null.
+        /// </summary>
+        IValvariaProperty Find(string name);
+    }
+}

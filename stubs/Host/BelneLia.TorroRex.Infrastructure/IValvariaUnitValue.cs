@@ -1,0 +1,14 @@
+// Stand-in for the host's unit interface: the members the module calls.
+namespace BelneLia.TorroRex.Infrastructure
+{
+    /// <summary>
+    /// One unit of a dimension.
+    /// </summary>
+    public interface IValvariaUnitValue
+    {
+        /// <summary>
+        /// The unit's name.
+        /// </summary>
+        string Name { get; }
+    }
+}

@@ -1,0 +1,33 @@
+// Stand-in for the host's cut description: a plain holder of what callers set and read.
+namespace BelneLia.TorroRex.Infrastructure
+{
+    /// <summary>
+    /// A plain cut description.
+    /// </summary>
+    public class VALVARIACutDescription : IValvariaCutDescription
+    {
+        private readonly VALVARIATemperature _lowerTemperature = new VALVARIATemperature();
+        private readonly VALVARIATemperature _upperTemperature = new VALVARIATemperature();
+
+        /// <summary>
+        /// The cut's name.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// The cut's lower (initial) temperature.
+        /// </summary>
+        public VALVARIATemperature LowerTemperature
+        {
+            get { return _lowerTemperature; }
+        }
+
+        /// <summary>
+        /// The cut's upper (final) temperature.
+        /// </summary>
+        public VALVARIATemperature UpperTemperature
+        {
+            get { return _upperTemperature; }
+        }
+    }
+}

@@ -1,0 +1,91 @@
+// Stand-in for the host's temperature value. The host's unit system converts between its units;
+// this stand-in does the plainest conversion its callers need: C, F, K and R, the SI unit being K.
+namespace BelneLia.TorroRex.Infrastructure
+{
+    /// <summary>
+    /// A temperature held in kelvin, read and written in other units.
+    /// </summary>
+    public class VALVARIATemperature
+    {
+        /// <summary>
+        /// Whether the temperature holds a value.
+        /// </summary>
+        public enum ValueType
+        {
+            Invalid,
+            Valid
+        }
+
+        private double _valueSI;
+        private ValueType _vType = ValueType.Invalid;
+
+        /// <summary>
+        /// The unit that ValueInCurrentUnits uses; C unless set.
+        /// </summary>
+        public string CurrentUnit { get; set; } = "C";
+
+        /// <summary>
+        /// Invalid until a value is set.
+        /// </summary>
+        public ValueType VType
+        {
+            get { return _vType; }
+        }
+
+        /// <summary>
+        /// The value in kelvin.
+        /// </summary>
+        public double ValueSI
+        {
+            get { return _valueSI; }
+            set
+            {
+                _valueSI = value;
+                _vType = ValueType.Valid;
+            }
+        }
+
+        /// <summary>
+        /// The value in the current unit.
+        /// </summary>
+        public double ValueInCurrentUnits
+        {
+            get { return GetValueInUnits(CurrentUnit); }
+            set { SetValueInUnits(value, CurrentUnit); }
+        }
+
+        /// <summary>
+        /// The value in the given unit.
+        /// </summary>
+        public double GetValueInUnits(string unit)
+        {
+            switch (Normalize(unit))
+            {
+                case "K": return _valueSI;
+                case "F": return _valueSI * 9.0 / 5.0 - 459.67;
+                case "R": return _valueSI * 9.0 / 5.0;
+                default: return _valueSI - 273.15;
+            }
+        }
+
+        /// <summary>
+        /// Sets the value given in the given unit.
+        /// </summary>
+        public void SetValueInUnits(double value, string unit)
+        {
+            switch (Normalize(unit))
+            {
+                case "K": ValueSI = value; break;
+                case "F": ValueSI = (value + 459.67) * 5.0 / 9.0; break;
+                case "R": ValueSI = value * 5.0 / 9.0; break;
+                default: ValueSI = value + 273.15; break;
+            }
+        }
+
+        private static string Normalize(string unit)
+        {
+            string u = (unit ?? string.Empty).ToUpperInvariant().Replace("DEG", string.Empty).Replace("°", string.Empty).Trim();
+            return u.Length == 0 ? "C" : u.Substring(0, 1);
+        }
+    }
+}
