@@ -79,9 +79,14 @@ namespace BelneLia.TorroRex.BasicScreens {
                 else if (objSample == null && iStart != -1) {//the sample cell is empty and the iStart!=-1, meaning end detected
                     // A block ends at the first empty column-1 cell after its header. For example,
                     // a header at row 5 and the first empty cell at row 40 store rows 5..39. After
-                    // the reset, only the first block is keyed by the file's cut number.
+                    // the reset, only the first block is keyed by the file's cut number; a later
+                    // block (or any block when the file name gives no cut) has no cut and is
+                    // skipped with a log line.
                     iEnd = row;
-                    cutNumberWiseRows.Add(cutNumber, new List<int> { iStart, iEnd - 1 });
+                    if (cutNumber != -1)
+                        cutNumberWiseRows.Add(cutNumber, new List<int> { iStart, iEnd - 1 });
+                    else
+                        _logFile.RecordTabIdentification(_xls.ActiveSheetByName, "holds a Sample block at rows " + iStart + " to " + (iEnd - 1) + " with no cut number. This block has been skipped.");
                     cutNumber = -1; iStart = -1; iEnd = -1; //reset
                 }
                 // Validity is checked on every row, including row 1. A sheet whose first row does

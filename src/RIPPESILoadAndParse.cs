@@ -140,7 +140,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // The mode is found anywhere in the upper-cased path, folders included, and is tested
             // in this order. A path containing both POS and NEG is read as POS, and APPI files use
             // the HCOONOH4 mapping. An unrecognised path returns after only the two log records.
-            _logFile.RecordGCFIToFCutRange(cutStr);
+            _logFile.RecordESICutRange(cutStr);
             //Identify file type
             if (filePath.ToUpperInvariant().Contains("HCOONH4"))
                 _esiType = ESIType.HCOONOH4;

@@ -191,7 +191,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // 12007 ESI pos-MS PosIon.xlsx
             // 12006 ESI neg-MS NegIon.xlsx
             int cutNumber = 0;
-            _logFile.RecordGCFIToFCutRange(gcFiToFCutName);
+            _logFile.RecordESICutRange(gcFiToFCutName);
             // Matching runs over the whole upper-cased path, folders included, and the first match
             // wins. A path containing both "POS" and "NEG" is read as positive mode. "HCOONH4" and
             // "APPI" select the same type.

@@ -161,7 +161,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // skips the whole import.
             string _tankNumber = GetCutName(filePath);
             int idx = 0;
-            _logFile.RecordGCFIToFCutRange(_tankNumber);
+            _logFile.RecordESICutRange(_tankNumber);
             #endregion
 
             #region identify the type of ESI
@@ -410,10 +410,10 @@ namespace BelneLia.TorroRex.BasicScreens
                             object colSomeValue = _xls.GetCellValue(r, 4);
                             object colOneValue = _xls.GetCellValue(r, 5);
                             #region identify concantenated segments for each tank
-                            // Grid header row: column 4 contains "DBE" and column 5 contains
-                            // "sum%", both case-sensitive. Unlike properties sheets, it may be on
-                            // any row.
-                            if (colSomeValue != null && colOneValue != null && colSomeValue.ToString().Contains("DBE") && colOneValue.ToString().Contains("sum%"))
+                            // Grid header row: column 4 contains "DBE" (case-sensitive) and
+                            // column 5 contains "sum%" in any case, as the parser choice accepts.
+                            // Unlike properties sheets, it may be on any row.
+                            if (colSomeValue != null && colOneValue != null && colSomeValue.ToString().Contains("DBE") && colOneValue.ToString().ToUpperInvariant().Contains("SUM%"))
                             {
                                 foundc = true;
                                 _RowStart = r;

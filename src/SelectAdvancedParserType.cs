@@ -170,17 +170,17 @@ namespace BelneLia.TorroRex.BasicScreens
             else if (SACUPNotationSheet)
                 parserType = ParserType.SA_FT_ICR_StandardFormat;
             else if (riggedHCOSSheet)
-                parserType = ParserType.RENVEREX_FT_ICR;               //  RIGGED FT-ICR Advanced file;
+                parserType = ParserType.RIPP_FT_ICR;               //  RIGGED FT-ICR Advanced file;
             else if (CUPHCOSSheet)
                 parserType = ParserType.CUP_FT_ICR;                //  CUP FT-ICR Advanced file;
             else if (CUPSatArSheet)
-                parserType = ParserType.RENVEREX_GC_ToF_Sat_Arom;      //  RIGGED GC-ToF Advanced Sat/Arom file; 
+                parserType = ParserType.RIPP_GC_ToF_Sat_Arom;      //  RIGGED GC-ToF Advanced Sat/Arom file; 
             else if (GCMSCalibrationSheet)
                 parserType = ParserType.CUP_GC_ToF;                //  CUP GC-ToF file;
             else if (NoiseSheet)
-                parserType = ParserType.RENVEREX_GC_ToF;  //  RIGGED GC-ToF file;
-            else if (RIGGEDCalibrationSheet)
                 parserType = ParserType.NOISEData_GC_ToF;          //  Noise Data GC-ToF file;
+            else if (RIGGEDCalibrationSheet)
+                parserType = ParserType.RIPP_GC_ToF;  //  RIGGED GC-ToF file;
             else
                 parserType = ParserType.Unidentified;
         }

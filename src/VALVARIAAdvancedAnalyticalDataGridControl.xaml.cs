@@ -33,6 +33,7 @@ namespace BelneLia.TorroRex.BasicScreens
             this.MainGrid.AlternatingRowBackground = new SolidColorBrush(Colors.White);
             this.MainGrid.IsVerticalScrollDeferred = true;
             this.MainGrid.IsHorizontalScrollDeferred = true;
+            this.MainGrid.GridCellValidation += MainGrid_GridCellValidation;
         }
         #endregion
 
@@ -196,7 +197,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 foreach (var item in this.MainGrid.DataSource.Columns)
                 {
-                    if (String.Equals(item.Header, "IBP") && String.Equals(item.Header, "FBP"))
+                    if (String.Equals(item.Header, "IBP") || String.Equals(item.Header, "FBP"))
                         continue;
                     else
                         if (item.DefaultDataType == DataRow.StringType)

@@ -487,7 +487,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (table[cutDesc, propertyInstance] != null)
                 {
                     at = table[cutDesc, propertyInstance];
-                    iv = at.ValueInCurrentUnits;
+                    iv = string.IsNullOrEmpty(propertyInstance.Property.UnitDimensionName) ? 0.0 : at.GetValueInUnits(unitTable.FindDimension(propertyInstance.Property.UnitDimensionName).FindValue(propInfo.PropertyUnit));
                     sv = at.ValueSI;
                 }
                 else
@@ -496,8 +496,8 @@ namespace BelneLia.TorroRex.BasicScreens
                     iv = 0.0;
                     sv = 0.0;
                 }
-                // With a dimension, the existing value is read in the instance's current units and
-                // the sum is written in PropertyUnit. Without one, both are in SI.
+                // With a dimension, the existing value is read and the sum written in PropertyUnit.
+                // Without one, both are in SI.
                 if (!string.IsNullOrEmpty(propertyInstance.Property.UnitDimensionName))
                 {
                     IValvariaUnitValue compUnit = unitTable.FindDimension(propertyInstance.Property.UnitDimensionName).FindValue(propInfo.PropertyUnit);

@@ -247,7 +247,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 propertyUnit = _valvariaCase.CurrentUnits.GetUnitValueForDimension(ins.UnitDimensionName).Name;
             }
             // Row offset: property r goes to row r + 2, below the two temperature rows.
-            if (ins.Parameter != null && ins.Property.UnitDimensionName != null)
+            if (ins.Parameter != null && ins.Property.ParameterUnitDimensionName != null)
             {
                 propertyInstanceValue = ins.Parameter.ValueInCurrentUnits.ToString("F2");
                 propertyInstanceUnit = _valvariaCase.CurrentUnits.GetUnitValueForDimension(ins.Property.ParameterUnitDimensionName).Name;

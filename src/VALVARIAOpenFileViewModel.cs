@@ -65,7 +65,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// Gets/sets the event aggregator.
         /// </summary>
         /// <value>The event aggregator.</value>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public IEventAggregator EventAggregator
         {
             get { return _eventAggregator; }
@@ -690,9 +690,9 @@ namespace BelneLia.TorroRex.BasicScreens
                 var searchItem = cm.CurrentCase.Assays.FirstOrDefault(a => string.Equals(a.Name, assayname));
                 if (searchItem != null)
                 {
-                    // Suffixes accumulate on the running name, so a case holding "Foo" and "Foo 1"
-                    // yields "Foo 1 2". Description.Name keeps the unsuffixed sheet name.
-                    assayname = assayname + " " + count.ToString();
+                    // The suffix goes on the sheet name, so a case holding "Foo" and "Foo 1" yields
+                    // "Foo 2". Description.Name keeps the unsuffixed sheet name.
+                    assayname = terminalName + " " + count.ToString();
                     count++;
                     continue;
                 }
@@ -720,6 +720,7 @@ namespace BelneLia.TorroRex.BasicScreens
             List<IValvariaUnitValue> curUnitValues = new List<IValvariaUnitValue>();
             // Up to three yield curves sit in columns B to D. Row 10 holds the property name and
             // row 12 its Percent unit. An existing instance is reused; otherwise one is created.
+            // An empty column keeps its place (null) so entry k stays column B + k.
             for (int i = 0; i < 3; i++)
             {
                 string propertyName = xls.GetCellValue(10,2+i) as string;
@@ -727,6 +728,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 //Gets Property  
                 if(string.IsNullOrEmpty(propertyName))
                 {
+                    curInstance.Add(null);
+                    curUnitValues.Add(null);
                     continue;
                 }
                 var foundPropertyList = table.Properties.PropertyInstancesForProperty(propertyName);
@@ -776,7 +779,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     for (int k = 0; k < 3; k++)
                     {
                         double? tempvalue2 = xls.GetCellValue(startRow + j, 2+k) as double?;
-                        if (tempvalue2.HasValue)
+                        if (tempvalue2.HasValue && curInstance[k] != null)
                         {
                             double fvalue = tempvalue2.Value;
                             var value = GetValue(table, cut, curInstance[k]);

@@ -20,3 +20,43 @@ namespace BelneLia.TorroRex.TabularData
 namespace BelneLia.TorroRex.UI.Infrastructure.Authentication
 {
 }
+
+namespace BelneLia.TorroRex.BasicScreens.Viewmodel.Delegate
+{
+}
+
+namespace BelneLia.TorroRex.Applications
+{
+}
+
+namespace BelneLia.TorroRex.Object
+{
+}
+
+namespace BelneLia.TorroRex.UI.Proxies
+{
+}
+
+namespace BelneLia.TorroRex.UI.Services
+{
+}
+
+namespace BelneLia.TorroRex.UI.Utilities
+{
+}
+
+namespace BelneLia.TorroRex.GridControls.View
+{
+}
+
+namespace Infragistics.Windows.DataPresenter
+{
+}
+
+namespace Infragistics.Windows.DataPresenter.Events
+{
+}
+
+namespace BelneLia.TorroRex.Utility.ValvariaBelneLiaFormat
+{
+}

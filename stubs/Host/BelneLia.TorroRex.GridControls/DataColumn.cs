@@ -1,4 +1,5 @@
 // Stand-in for the host grid's column: a dependency object that tells bindings of its changes.
+using System;
 using System.ComponentModel;
 using System.Windows;
 
@@ -18,6 +19,31 @@ namespace BelneLia.TorroRex.GridControls
         /// The column's tag, such as a VALVARIADataTag.
         /// </summary>
         public object Tag { get; set; }
+
+        /// <summary>
+        /// The column's header, such as its title text.
+        /// </summary>
+        public object Header { get; set; }
+
+        /// <summary>
+        /// The template that shows the header.
+        /// </summary>
+        public DataTemplate HeaderContentTemplate { get; set; }
+
+        /// <summary>
+        /// The data type of the column's cells, such as DataRow.StringType.
+        /// </summary>
+        public Type DefaultDataType { get; set; }
+
+        /// <summary>
+        /// Whether the column's cells refuse edits.
+        /// </summary>
+        public bool IsReadOnly { get; set; }
+
+        /// <summary>
+        /// The column's position on screen, counted from 0.
+        /// </summary>
+        public int DisplayIndex { get; set; }
 
         /// <summary>
         /// Raises PropertyChanged for the named property.

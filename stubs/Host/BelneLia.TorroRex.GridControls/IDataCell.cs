@@ -5,7 +5,7 @@ using System.Windows.Media;
 namespace BelneLia.TorroRex.GridControls
 {
     /// <summary>
-    /// A grid cell's appearance.
+    /// A grid cell: its place, value and appearance.
     /// </summary>
     public interface IDataCell
     {
@@ -23,5 +23,20 @@ namespace BelneLia.TorroRex.GridControls
         /// The cell's font weight.
         /// </summary>
         FontWeight FontWeight { get; set; }
+
+        /// <summary>
+        /// The row holding the cell.
+        /// </summary>
+        DataRow Row { get; }
+
+        /// <summary>
+        /// The column holding the cell.
+        /// </summary>
+        DataColumn Column { get; }
+
+        /// <summary>
+        /// The cell's value.
+        /// </summary>
+        object Value { get; set; }
     }
 }

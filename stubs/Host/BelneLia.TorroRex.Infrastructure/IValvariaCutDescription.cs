@@ -20,5 +20,10 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The cut's upper (final) temperature.
         /// </summary>
         VALVARIATemperature UpperTemperature { get; }
+
+        /// <summary>
+        /// The pure component the cut stands for, if any.
+        /// </summary>
+        string ComponentName { get; set; }
     }
 }

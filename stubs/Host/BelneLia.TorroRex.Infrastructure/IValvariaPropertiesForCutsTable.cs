@@ -11,12 +11,28 @@ namespace BelneLia.TorroRex.Infrastructure
         /// <summary>
         /// The cuts of the table, in order.
         /// </summary>
-        IList<IValvariaCutDescription> Cuts { get; }
+        IValvariaCutDescriptionList Cuts { get; }
 
         /// <summary>
         /// The property instances of the table, in order.
         /// </summary>
-        IList<IValvariaPropertyInstance> Properties { get; }
+        IValvariaPropertyInstanceList Properties { get; }
+
+        /// <summary>
+        /// The value of a cut and property instance, null when not set.
+        /// </summary>
+        IValvariaPropertyValue this[IValvariaCutDescription cut, IValvariaPropertyInstance property] { get; }
+
+        /// <summary>
+        /// Creates the (empty) value of a cut and property instance, adding either to the table
+        /// when it lacks them, and returns it.
+        /// </summary>
+        IValvariaPropertyValue CreateAt(IValvariaCutDescription cut, IValvariaPropertyInstance property);
+
+        /// <summary>
+        /// The values of one property instance, a pair per cut; a value not set is null.
+        /// </summary>
+        IEnumerable<KeyValuePair<IValvariaCutDescription, IValvariaPropertyValue>> ValuesForProperty(IValvariaPropertyInstance property);
 
         /// <summary>
         /// The values of one cut, a pair per property instance; a value not set is null.

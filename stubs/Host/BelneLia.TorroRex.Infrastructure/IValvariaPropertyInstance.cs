@@ -10,5 +10,35 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The property definition.
         /// </summary>
         IValvariaProperty Property { get; }
+
+        /// <summary>
+        /// The instance's parameter, such as the percent of a distillation point or a component.
+        /// </summary>
+        IValvariaPropertyValue Parameter { get; }
+
+        /// <summary>
+        /// The unit the parameter is given in.
+        /// </summary>
+        IValvariaUnitValue ParameterUnitValue { get; set; }
+
+        /// <summary>
+        /// The method, such as a curve type.
+        /// </summary>
+        string Method { get; set; }
+
+        /// <summary>
+        /// The unit the values are given in.
+        /// </summary>
+        IValvariaUnitValue UnitValue { get; set; }
+
+        /// <summary>
+        /// The dimension of the values, or null.
+        /// </summary>
+        IValvariaUnitDimension UnitDimension { get; }
+
+        /// <summary>
+        /// The name of the dimension of the values, or null.
+        /// </summary>
+        string UnitDimensionName { get; }
     }
 }

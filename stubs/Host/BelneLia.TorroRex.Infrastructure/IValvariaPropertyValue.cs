@@ -10,5 +10,50 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The value in the property's current unit.
         /// </summary>
         double ValueInCurrentUnits { get; set; }
+
+        /// <summary>
+        /// The value in the dimension's SI unit.
+        /// </summary>
+        double ValueSI { get; set; }
+
+        /// <summary>
+        /// Whether the value is set (Real) or empty.
+        /// </summary>
+        ValvariaValueType VType { get; set; }
+
+        /// <summary>
+        /// The value in the given unit.
+        /// </summary>
+        double GetValueInUnits(IValvariaUnitValue unit);
+
+        /// <summary>
+        /// Sets the value given in the given unit.
+        /// </summary>
+        void SetValueInUnits(double value, IValvariaUnitValue unit);
+
+        /// <summary>
+        /// The value as an integer, for integer parameters.
+        /// </summary>
+        int IntegerValue { get; set; }
+
+        /// <summary>
+        /// The value as text, for string parameters.
+        /// </summary>
+        string StringValue { get; set; }
+
+        /// <summary>
+        /// The value as a boolean, for boolean parameters.
+        /// </summary>
+        bool BooleanValue { get; set; }
+
+        /// <summary>
+        /// The value as a date, for date parameters.
+        /// </summary>
+        System.DateTime DateTimeValue { get; set; }
+
+        /// <summary>
+        /// Whether the value holds data.
+        /// </summary>
+        ValvariaValueState State { get; set; }
     }
 }

@@ -12,5 +12,15 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The units of the dimension, in order.
         /// </summary>
         IEnumerable<IValvariaUnitValue> Values { get; }
+
+        /// <summary>
+        /// The dimension's name, such as Temperature.
+        /// </summary>
+        string Name { get; }
+
+        /// <summary>
+        /// The unit of that name, or null.
+        /// </summary>
+        IValvariaUnitValue FindValue(string name);
     }
 }

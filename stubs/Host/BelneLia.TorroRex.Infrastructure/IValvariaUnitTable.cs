@@ -10,5 +10,10 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The dimension of that name, or null.
         /// </summary>
         IValvariaUnitDimension FindDimension(string name);
+
+        /// <summary>
+        /// The set of SI units, one per dimension.
+        /// </summary>
+        IValvariaUnitSet SISet { get; }
     }
 }

@@ -29,5 +29,10 @@ namespace BelneLia.TorroRex.Infrastructure
         {
             get { return _upperTemperature; }
         }
+
+        /// <summary>
+        /// The pure component the cut stands for, if any.
+        /// </summary>
+        public string ComponentName { get; set; }
     }
 }

@@ -9,14 +9,14 @@ namespace BelneLia.TorroRex.Infrastructure
     /// </summary>
     public class VALVARIAPropertiesForCutsTable : IValvariaPropertiesForCutsTable
     {
-        private readonly List<IValvariaCutDescription> _cuts = new List<IValvariaCutDescription>();
-        private readonly List<IValvariaPropertyInstance> _properties = new List<IValvariaPropertyInstance>();
+        private readonly VALVARIACutDescriptionList _cuts = new VALVARIACutDescriptionList();
+        private readonly VALVARIAPropertyInstanceList _properties = new VALVARIAPropertyInstanceList();
         private readonly Dictionary<IValvariaCutDescription, Dictionary<IValvariaPropertyInstance, IValvariaPropertyValue>> _values = new Dictionary<IValvariaCutDescription, Dictionary<IValvariaPropertyInstance, IValvariaPropertyValue>>();
 
         /// <summary>
         /// The cuts of the table, in order.
         /// </summary>
-        public IList<IValvariaCutDescription> Cuts
+        public IValvariaCutDescriptionList Cuts
         {
             get { return _cuts; }
         }
@@ -24,7 +24,7 @@ namespace BelneLia.TorroRex.Infrastructure
         /// <summary>
         /// The property instances of the table, in order.
         /// </summary>
-        public IList<IValvariaPropertyInstance> Properties
+        public IValvariaPropertyInstanceList Properties
         {
             get { return _properties; }
         }
@@ -46,14 +46,8 @@ namespace BelneLia.TorroRex.Infrastructure
             }
             set
             {
-                if (!_cuts.Contains(cut))
-                {
-                    _cuts.Add(cut);
-                }
-                if (!_properties.Contains(property))
-                {
-                    _properties.Add(property);
-                }
+                _cuts.Add(cut);
+                _properties.Add(property);
                 Dictionary<IValvariaPropertyInstance, IValvariaPropertyValue> row;
                 if (!_values.TryGetValue(cut, out row))
                 {
@@ -70,9 +64,33 @@ namespace BelneLia.TorroRex.Infrastructure
         public IEnumerable<KeyValuePair<IValvariaPropertyInstance, IValvariaPropertyValue>> ValuesForCut(IValvariaCutDescription cut)
         {
             List<KeyValuePair<IValvariaPropertyInstance, IValvariaPropertyValue>> result = new List<KeyValuePair<IValvariaPropertyInstance, IValvariaPropertyValue>>();
-            foreach (IValvariaPropertyInstance property in _properties)
+            foreach (IValvariaPropertyInstance property in _properties.PropertyInstances)
             {
                 result.Add(new KeyValuePair<IValvariaPropertyInstance, IValvariaPropertyValue>(property, this[cut, property]));
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Creates the (empty) value of a cut and property instance, adding either to the table
+        /// when it lacks them, and returns it.
+        /// </summary>
+        public IValvariaPropertyValue CreateAt(IValvariaCutDescription cut, IValvariaPropertyInstance property)
+        {
+            VALVARIAPropertyValue value = new VALVARIAPropertyValue();
+            this[cut, property] = value;
+            return value;
+        }
+
+        /// <summary>
+        /// The values of one property instance, a pair per cut; a value not set is null.
+        /// </summary>
+        public IEnumerable<KeyValuePair<IValvariaCutDescription, IValvariaPropertyValue>> ValuesForProperty(IValvariaPropertyInstance property)
+        {
+            List<KeyValuePair<IValvariaCutDescription, IValvariaPropertyValue>> result = new List<KeyValuePair<IValvariaCutDescription, IValvariaPropertyValue>>();
+            foreach (IValvariaCutDescription cut in _cuts.Cuts)
+            {
+                result.Add(new KeyValuePair<IValvariaCutDescription, IValvariaPropertyValue>(cut, this[cut, property]));
             }
             return result;
         }

@@ -82,6 +82,22 @@ namespace BelneLia.TorroRex.Infrastructure
             }
         }
 
+        /// <summary>
+        /// The value in the given unit, taken by its name.
+        /// </summary>
+        public double GetValueInUnits(IValvariaUnitValue unit)
+        {
+            return GetValueInUnits(unit == null ? null : unit.Name);
+        }
+
+        /// <summary>
+        /// Sets the value given in the given unit, taken by its name.
+        /// </summary>
+        public void SetValueInUnits(double value, IValvariaUnitValue unit)
+        {
+            SetValueInUnits(value, unit == null ? null : unit.Name);
+        }
+
         private static string Normalize(string unit)
         {
             string u = (unit ?? string.Empty).ToUpperInvariant().Replace("DEG", string.Empty).Replace("°", string.Empty).Trim();

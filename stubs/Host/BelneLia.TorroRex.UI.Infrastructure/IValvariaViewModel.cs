@@ -15,5 +15,15 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// Whether the named command can run with these arguments.
         /// </summary>
         bool CanRunCommand(string commandname, object args);
+
+        /// <summary>
+        /// Builds the data its view shows.
+        /// </summary>
+        void BuildData();
+
+        /// <summary>
+        /// Rebuilds the view models of its children, such as the case tree's assays.
+        /// </summary>
+        void UpdateChildren();
     }
 }

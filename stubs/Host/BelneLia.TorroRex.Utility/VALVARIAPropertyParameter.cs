@@ -15,5 +15,30 @@ namespace BelneLia.TorroRex.Utility
         /// The unit the value is shown in.
         /// </summary>
         public string UnitValue { get; set; }
+
+        /// <summary>
+        /// The name of the dimension of the property's values.
+        /// </summary>
+        public string DimensionName { get; set; }
+
+        /// <summary>
+        /// The name of the dimension of the property's parameter.
+        /// </summary>
+        public string ParameterUnit { get; set; }
+
+        /// <summary>
+        /// The unit the parameter value is given in.
+        /// </summary>
+        public string ParameterUnitValue { get; set; }
+
+        /// <summary>
+        /// The parameter's number, or null without one.
+        /// </summary>
+        public double? ParameterValue { get; set; }
+
+        /// <summary>
+        /// The parameter as an object, such as a component's name.
+        /// </summary>
+        public object ParameterObjectValue { get; set; }
     }
 }

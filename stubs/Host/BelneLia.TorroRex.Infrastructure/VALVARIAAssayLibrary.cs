@@ -1,0 +1,117 @@
+// Stand-in for the host's assay library. The host keeps a library in its file; this stand-in keeps
+// it in memory: its assays by name, in order, its privilege, and whether it is read-only and
+// closed.
+using System;
+using System.Collections.Generic;
+
+namespace BelneLia.TorroRex.Infrastructure
+{
+    /// <summary>
+    /// A plain assay library held in memory.
+    /// </summary>
+    public class VALVARIAAssayLibrary : IValvariaAssayLibrary
+    {
+        private readonly List<string> _names = new List<string>();
+        private readonly List<IValvariaAssay> _assays = new List<IValvariaAssay>();
+
+        /// <summary>
+        /// Creates an empty library for the file at the path.
+        /// </summary>
+        public VALVARIAAssayLibrary(string path)
+        {
+            Path = path;
+        }
+
+        /// <summary>
+        /// The library's file.
+        /// </summary>
+        public string Path { get; private set; }
+
+        /// <summary>
+        /// The names of the library's assays, in the order they were added.
+        /// </summary>
+        public IList<string> AssayNames
+        {
+            get { return _names.AsReadOnly(); }
+        }
+
+        /// <summary>
+        /// The library's assay of that name, or null.
+        /// </summary>
+        public IValvariaAssay this[string name]
+        {
+            get
+            {
+                int index = IndexOf(name);
+                return index < 0 ? null : _assays[index];
+            }
+        }
+
+        /// <summary>
+        /// The privilege information set through the library manager, or null.
+        /// </summary>
+        public string Privilege { get; set; }
+
+        /// <summary>
+        /// Whether MakeReadOnly was called.
+        /// </summary>
+        public bool IsReadOnly { get; private set; }
+
+        /// <summary>
+        /// Whether CloseOutLibrary was called.
+        /// </summary>
+        public bool IsClosed { get; private set; }
+
+        /// <summary>
+        /// Whether the library holds an assay of that name (case-insensitive).
+        /// </summary>
+        public bool ContainsAssayName(string name)
+        {
+            return IndexOf(name) >= 0;
+        }
+
+        /// <summary>
+        /// Adds the assay to the library under its name.
+        /// </summary>
+        public void AddToLibrary(IValvariaAssay assay)
+        {
+            _names.Add(assay.Name);
+            _assays.Add(assay);
+        }
+
+        /// <summary>
+        /// Renames the library's (last added) assay of the first name to the second, unless the
+        /// library holds the second name already (names stay unique); the assay object keeps its
+        /// own name.
+        /// </summary>
+        public void RenameAssayInLibrary(string oldName, string newName)
+        {
+            int index = _names.FindLastIndex(n => string.Equals(n, oldName, StringComparison.OrdinalIgnoreCase));
+            if (index >= 0 && !ContainsAssayName(newName))
+            {
+                _names[index] = newName;
+            }
+        }
+
+        /// <summary>
+        /// Makes the library read-only.
+        /// </summary>
+        public void MakeReadOnly()
+        {
+            IsReadOnly = true;
+        }
+
+        /// <summary>
+        /// Finishes the library and closes it.
+        /// </summary>
+        public void CloseOutLibrary()
+        {
+            IsClosed = true;
+        }
+
+        private int IndexOf(string name)
+        {
+            return _names.FindIndex(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+}
