@@ -29,14 +29,6 @@ namespace BelneLia.TorroRex.BasicScreens
             get { return _messages.AsReadOnly(); }
         }
 
-        /// <summary>
-        /// The whole log, one recorded line per text line.
-        /// </summary>
-        public string Text
-        {
-            get { return string.Join(System.Environment.NewLine, _messages); }
-        }
-
         #endregion
 
         #region Record methods

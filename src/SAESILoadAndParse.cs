@@ -336,13 +336,14 @@ namespace BelneLia.TorroRex.BasicScreens
                             object valAtRowColA = _xls.GetCellValue(rowIndex, 3);
                             object valAtThirdRow = _xls.GetCellValue(rowIndex, 8);
 
-                            // A header row has "DBE" in column 3 and "C#" in column 8. Data rows
+                            // A header row has "DBE" in column 3 and "C#" in column 8, in any case,
+                            // as the parser choice accepts. Data rows
                             // below it hold the DBE in column 3 and intensity percentages from
                             // column 9 on, each column headed by its carbon number in the header
                             // row.
                             if (valAtRowColA != null && valAtThirdRow != null &&
-                                valAtRowColA.ToString().Contains("DBE") &&
-                                valAtThirdRow.ToString().Contains("C#"))
+                                valAtRowColA.ToString().ToUpperInvariant().Contains("DBE") &&
+                                valAtThirdRow.ToString().ToUpperInvariant().Contains("C#"))
                             {
                                 is_wt_pc_found = true;
 

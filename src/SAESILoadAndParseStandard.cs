@@ -410,10 +410,10 @@ namespace BelneLia.TorroRex.BasicScreens
                             object colSomeValue = _xls.GetCellValue(r, 4);
                             object colOneValue = _xls.GetCellValue(r, 5);
                             #region identify concantenated segments for each tank
-                            // Grid header row: column 4 contains "DBE" (case-sensitive) and
-                            // column 5 contains "sum%" in any case, as the parser choice accepts.
-                            // Unlike properties sheets, it may be on any row.
-                            if (colSomeValue != null && colOneValue != null && colSomeValue.ToString().Contains("DBE") && colOneValue.ToString().ToUpperInvariant().Contains("SUM%"))
+                            // Grid header row: column 4 contains "DBE" and column 5 contains
+                            // "sum%", both in any case, as the parser choice accepts. Unlike
+                            // properties sheets, it may be on any row.
+                            if (colSomeValue != null && colOneValue != null && colSomeValue.ToString().ToUpperInvariant().Contains("DBE") && colOneValue.ToString().ToUpperInvariant().Contains("SUM%"))
                             {
                                 foundc = true;
                                 _RowStart = r;

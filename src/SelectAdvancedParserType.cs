@@ -75,7 +75,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     riggedHCOSSheet = true;
                 }
-                // RENVEREX_FT_ICR/CUP_FT_ICR Sat/Arom class sheet detect
+                // RIPP_FT_ICR/CUP_FT_ICR Sat/Arom class sheet detect
                 if (_xls.ActiveSheetByName.ToUpperInvariant().Contains("SATURATE")
                         | _xls.ActiveSheetByName.ToUpperInvariant().Contains("AROMATIC")
                         | _xls.ActiveSheetByName.ToUpperInvariant().Contains("AROM")
@@ -87,7 +87,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     CUPSatArSheet = true;
                 }
-                // RENVEREX_FT_ICR/CUP_FT_ICR HCSNO format sheet detect
+                // RIPP_FT_ICR/CUP_FT_ICR HCSNO format sheet detect
                 if (_xls.ActiveSheetByName.ToUpperInvariant().Contains("HC")
                 |_xls.ActiveSheetByName.ToUpperInvariant().Equals("O")
                 | _xls.ActiveSheetByName.ToUpperInvariant().Equals("O2")
@@ -147,14 +147,14 @@ namespace BelneLia.TorroRex.BasicScreens
                     // row.
                     object hvalue = _xls.GetCellValue(row, 3);
                     object hvalue2 = _xls.GetCellValue(row, 8);
-                    // RENVEREX_FT_ICR/CUP_FT_ICR Sat/Arom format detect
+                    // RIPP_FT_ICR/CUP_FT_ICR Sat/Arom format detect
                     if (hvalue != null && hvalue != null && hvalue.ToString().ToUpperInvariant().Contains("DBE") && hvalue2 != null && hvalue2.ToString().ToUpperInvariant().Contains("C#"))
                     {
                         SARIGGEDNotationSheet = true;
                         // Break ends only this sheet's row scan; later sheets are still checked.
                         break;
                     }
-                    // RENVEREX_FT_ICR/CUP_FT_ICR HCSNO format detect
+                    // RIPP_FT_ICR/CUP_FT_ICR HCSNO format detect
                     hvalue = _xls.GetCellValue(row, 4);
                     hvalue2 = _xls.GetCellValue(row, 5);
                     if (hvalue != null && hvalue != null && hvalue.ToString().ToUpperInvariant().Contains("DBE") && hvalue2 != null && hvalue2.ToString().ToUpperInvariant().Contains("SUM%"))

@@ -42,7 +42,6 @@ namespace BelneLia.TorroRex.BasicScreens
         private AFAMCRUPropertyMap _propertyMap = new AFAMCRUPropertyMap();
         private AFAMCRUComponentMap _componentMap = new AFAMCRUComponentMap();
         private VALVARIAImportAssayStatus _status = new VALVARIAImportAssayStatus();
-        private List<VALVARIACruMappingInfo> _mappingInfos = new List<VALVARIACruMappingInfo>();
         private string _assayName = string.Empty;
         private IValvariaUnitTable _unitTable = null;
         private IValvariaComponentList _componentList = null;
@@ -89,7 +88,6 @@ namespace BelneLia.TorroRex.BasicScreens
         public void BuildAssayFromCru(IValvariaCase valvariaCase, IValvariaAssay assay, VALVARIACruData cruData)
         {
             this._status = new VALVARIAImportAssayStatus();
-            this._mappingInfos = new List<VALVARIACruMappingInfo>();
             this._distillateCuts.Clear();
             this._residueCuts.Clear();
             this._inputInstances.Clear();
@@ -117,7 +115,6 @@ namespace BelneLia.TorroRex.BasicScreens
                 foreach (VALVARIACruProperty property in datum.Properties)
                 {
                     VALVARIACruMappingInfo info = this.CreateMappingInfo(datum.ValueType, property);
-                    this._mappingInfos.Add(info);
                     if (info.MappingType == VALVARIACruMappingType.Excluded)
                     {
                         continue;
@@ -257,6 +254,9 @@ namespace BelneLia.TorroRex.BasicScreens
             return info;
         }
 
+        /// <summary>
+        /// The section of the import status that a datum's messages go to.
+        /// </summary>
         private VALVARIAImportAssayElementStatusBase GetStatusSection(VALVARIACruDatumType datumType)
         {
             switch (datumType)
@@ -368,6 +368,9 @@ namespace BelneLia.TorroRex.BasicScreens
             return cut;
         }
 
+        /// <summary>
+        /// A cut's key from its X value and unit ("180|C"), null when X is not a number.
+        /// </summary>
         private static string GetCutKey(VALVARIACruPropertyValue x)
         {
             if (x == null || x.ValueType != VALVARIACruPropertyValueType.Double || x.Value == null)
@@ -510,6 +513,9 @@ namespace BelneLia.TorroRex.BasicScreens
             return text.ToString();
         }
 
+        /// <summary>
+        /// Appends a section's overall result and its messages other than the successful ones.
+        /// </summary>
         private static void AppendSection(StringBuilder text, string title, VALVARIAImportAssayElementStatusBase section)
         {
             VALVARIAImportMessageList[] lists = new VALVARIAImportMessageList[] { section.CutMessageList, section.PropertyMessageList, section.ValueMessageList };

@@ -506,6 +506,13 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     BelneLiaInputSummaryTable = input.GetDataTable();
 
+                    // Only the properties that the program knows and may take from a file stay.
+                    foreach (DataRow row in BelneLiaInputSummaryTable.Select())
+                    {
+                        if (!CanPropertyAddToInputSummary(row[0] as string))
+                            BelneLiaInputSummaryTable.Rows.Remove(row);
+                    }
+
                     // The table is named after the assay name in B1.
                     BelneLiaInputSummaryTable.TableName = assayValue;
                     BelneLiaInputSummaryTable.ExtendedProperties.Add(LoadingSystems, loggingSystems);

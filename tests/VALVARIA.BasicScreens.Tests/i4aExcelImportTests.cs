@@ -59,34 +59,36 @@ namespace VALVARIA.BasicScreens.Tests
             ws.Cell(15, 1).Value = "Distillate DMM Penetration";
             ws.Cell(15, 2).Value = "dmm";
             ws.Cell(15, 3).Value = "45";
+            ws.Cell(16, 1).Value = "Moon Dust";
+            ws.Cell(16, 3).Value = 1.0;
 
-            ws.Cell(17, 1).Value = "Pure Components";
-            ws.Cell(17, 2).Value = "Property";
-            ws.Cell(17, 3).Value = "Unit";
-            ws.Cell(17, 4).Value = "Whole crude";
-            ws.Cell(18, 1).Value = "C1";
-            ws.Cell(18, 2).Value = "MassComposition";
-            ws.Cell(18, 3).Value = "%";
-            ws.Cell(18, 4).Value = 0.5;
-            ws.Cell(19, 1).Value = "Unobtainium";
+            ws.Cell(18, 1).Value = "Pure Components";
+            ws.Cell(18, 2).Value = "Property";
+            ws.Cell(18, 3).Value = "Unit";
+            ws.Cell(18, 4).Value = "Whole crude";
+            ws.Cell(19, 1).Value = "C1";
             ws.Cell(19, 2).Value = "MassComposition";
             ws.Cell(19, 3).Value = "%";
-            ws.Cell(19, 4).Value = 1.0;
+            ws.Cell(19, 4).Value = 0.5;
+            ws.Cell(20, 1).Value = "Unobtainium";
+            ws.Cell(20, 2).Value = "MassComposition";
+            ws.Cell(20, 3).Value = "%";
+            ws.Cell(20, 4).Value = 1.0;
 
-            ws.Cell(21, 1).Value = "Distillation";
-            ws.Cell(22, 1).Value = "Curve Type";
-            ws.Cell(22, 2).Value = "TBP";
-            ws.Cell(23, 1).Value = "Basis";
-            ws.Cell(23, 2).Value = "Mass";
-            ws.Cell(24, 1).Value = "Temperature Units";
-            ws.Cell(24, 2).Value = "C";
-            ws.Cell(25, 1).Value = "Percent";
-            ws.Cell(25, 2).Value = "Temperature";
-            ws.Cell(26, 1).Value = 10;
-            ws.Cell(26, 2).Value = 150;
-            ws.Cell(27, 1).Value = 50;
-            ws.Cell(27, 2).Value = 350;
-            ws.Cell(28, 1).Value = 90;
+            ws.Cell(22, 1).Value = "Distillation";
+            ws.Cell(23, 1).Value = "Curve Type";
+            ws.Cell(23, 2).Value = "TBP";
+            ws.Cell(24, 1).Value = "Basis";
+            ws.Cell(24, 2).Value = "Mass";
+            ws.Cell(25, 1).Value = "Temperature Units";
+            ws.Cell(25, 2).Value = "C";
+            ws.Cell(26, 1).Value = "Percent";
+            ws.Cell(26, 2).Value = "Temperature";
+            ws.Cell(27, 1).Value = 10;
+            ws.Cell(27, 2).Value = 150;
+            ws.Cell(28, 1).Value = 50;
+            ws.Cell(28, 2).Value = 350;
+            ws.Cell(29, 1).Value = 90;
         }
 
         /// <summary>
@@ -103,9 +105,19 @@ namespace VALVARIA.BasicScreens.Tests
             }
         }
 
-        private static UnityContainer MakeContainer(VALVARIACase valvariaCase)
+        /// <summary>
+        /// The properties the program knows: the summary's, but not "Moon Dust".
+        /// </summary>
+        private static UnityContainer ReaderContainer()
         {
             UnityContainer container = new UnityContainer();
+            container.RegisterInstance<IValvariaPropertyList>(new VALVARIAPropertyList(new VALVARIAProperty("API Gravity"), new VALVARIAProperty("Distillate DMM Penetration")));
+            return container;
+        }
+
+        private static UnityContainer MakeContainer(VALVARIACase valvariaCase)
+        {
+            UnityContainer container = ReaderContainer();
             container.RegisterInstance<IValvariaUnitTable>(new VALVARIAUnitTable(
                 new VALVARIAUnitDimension("Temperature", new VALVARIAUnitValue("K"), new VALVARIAUnitValue("C", 1.0, 273.15))));
             container.RegisterInstance<IValvariaComponentList>(new VALVARIAComponentList(new VALVARIAComponent("Methane", "C1")));
@@ -126,7 +138,7 @@ namespace VALVARIA.BasicScreens.Tests
         public void ImportReadsTheChosenSheetsSectionsAndLogsTheSheetThatFailsItsLabels()
         {
             WriteWorkbook();
-            IValvariaGetAssaysFromExcel reader = new VALVARIAGetAssaysFromExcel(new UnityContainer());
+            IValvariaGetAssaysFromExcel reader = new VALVARIAGetAssaysFromExcel(ReaderContainer());
             VALVARIADownloadLog log = new VALVARIADownloadLog();
 
             Dictionary<int, List<DataTable>> result = reader.GetAssaysFromExcel(_path, new List<string> { "Crude A", "Crude B" }, log);
@@ -141,6 +153,7 @@ namespace VALVARIA.BasicScreens.Tests
             Assert.Equal("Norway", summary.ExtendedProperties["Country"]);
             Assert.Equal(new object[] { "API Gravity", string.Empty, 32.5 }, summary.Rows[0].ItemArray);
             Assert.Equal(new object[] { "Distillate DMM Penetration", "mm", 4.5 }, summary.Rows[1].ItemArray);
+            Assert.Equal(2, summary.Rows.Count);
 
             DataTable pure = tables[1];
             Assert.Equal("Whole crude", pure.Columns[3].Caption);
@@ -169,12 +182,12 @@ namespace VALVARIA.BasicScreens.Tests
                 wb.AddWorksheet("Cover");
                 IXLWorksheet ws = wb.AddWorksheet("Bare");
                 WriteAssaySheet(ws, "Bare", false, true);
-                ws.Cell(17, 4).Clear();
-                ws.Cell(23, 1).Value = "Basis?";
+                ws.Cell(18, 4).Clear();
+                ws.Cell(24, 1).Value = "Basis?";
                 WriteAssaySheet(wb.AddWorksheet("Empty"), "Empty", false, false);
                 wb.SaveAs(_path);
             }
-            IValvariaGetAssaysFromExcel reader = new VALVARIAGetAssaysFromExcel(new UnityContainer());
+            IValvariaGetAssaysFromExcel reader = new VALVARIAGetAssaysFromExcel(ReaderContainer());
             VALVARIADownloadLog log = new VALVARIADownloadLog();
 
             Dictionary<int, List<DataTable>> result = reader.GetAssaysFromExcel(_path, new List<string> { "Bare", "Empty" }, log);
@@ -198,7 +211,7 @@ namespace VALVARIA.BasicScreens.Tests
         public void BuildingAnAssaySetsItsDescriptionInputComponentsAndDistillation()
         {
             WriteWorkbook();
-            IValvariaGetAssaysFromExcel reader = new VALVARIAGetAssaysFromExcel(new UnityContainer());
+            IValvariaGetAssaysFromExcel reader = new VALVARIAGetAssaysFromExcel(ReaderContainer());
             VALVARIADownloadLog log = new VALVARIADownloadLog();
             Dictionary<int, List<DataTable>> tables = reader.GetAssaysFromExcel(_path, new List<string> { "Crude A" }, log);
             VALVARIACase valvariaCase = MakeCase();

@@ -15,15 +15,34 @@ namespace BelneLia.TorroRex.GridControls
         /// </summary>
         public event PropertyChangedEventHandler PropertyChanged;
 
+        private object _tag;
+        private object _header;
+
         /// <summary>
         /// The column's tag, such as a VALVARIADataTag.
         /// </summary>
-        public object Tag { get; set; }
+        public object Tag
+        {
+            get { return _tag; }
+            set
+            {
+                _tag = value;
+                OnPropertyChanged("Tag");
+            }
+        }
 
         /// <summary>
         /// The column's header, such as its title text.
         /// </summary>
-        public object Header { get; set; }
+        public object Header
+        {
+            get { return _header; }
+            set
+            {
+                _header = value;
+                OnPropertyChanged("Header");
+            }
+        }
 
         /// <summary>
         /// The template that shows the header.

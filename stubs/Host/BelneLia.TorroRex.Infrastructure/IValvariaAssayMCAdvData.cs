@@ -28,7 +28,7 @@ namespace BelneLia.TorroRex.Infrastructure
         /// NOISE GC-ToF grids by class name, each [carbon number, DBE]; null while the cut has
         /// none.
         /// </summary>
-        Dictionary<string, double[,]> NOISEToFVolData { get; set; }
+        Dictionary<string, double[,]> NOISEToFVolData { get; }
 
         /// <summary>
         /// GC-FI-ToF grids by class name, each [carbon number, DBE].

@@ -30,9 +30,9 @@ namespace BelneLia.TorroRex.Infrastructure
         public string DataType { get; set; }
 
         /// <summary>
-        /// NOISE GC-ToF grids by class name; null while the cut has none.
+        /// NOISE GC-ToF grids by class name; null, as no import of the module writes them.
         /// </summary>
-        public Dictionary<string, double[,]> NOISEToFVolData { get; set; }
+        public Dictionary<string, double[,]> NOISEToFVolData { get; }
 
         /// <summary>
         /// GC-FI-ToF grids by class name.

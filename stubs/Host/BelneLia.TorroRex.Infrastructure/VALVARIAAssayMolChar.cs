@@ -12,7 +12,7 @@ namespace BelneLia.TorroRex.Infrastructure
         /// <summary>
         /// The cut numbers an advanced data file can name: one or two digits, 0 to 99.
         /// </summary>
-        public const int CutNumberCount = 100;
+        private const int CutNumberCount = 100;
 
         private readonly List<IValvariaAssayMCAdvData> _listMCAdvData = new List<IValvariaAssayMCAdvData>();
 

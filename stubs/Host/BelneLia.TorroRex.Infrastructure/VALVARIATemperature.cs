@@ -1,5 +1,7 @@
 // Stand-in for the host's temperature value. The host's unit system converts between its units;
 // this stand-in does the plainest conversion its callers need: C, F, K and R, the SI unit being K.
+using System;
+
 namespace BelneLia.TorroRex.Infrastructure
 {
     /// <summary>
@@ -59,6 +61,10 @@ namespace BelneLia.TorroRex.Infrastructure
         /// </summary>
         public double GetValueInUnits(string unit)
         {
+            if (IsMarker(_valueSI))
+            {
+                return _valueSI;
+            }
             switch (Normalize(unit))
             {
                 case "K": return _valueSI;
@@ -73,6 +79,11 @@ namespace BelneLia.TorroRex.Infrastructure
         /// </summary>
         public void SetValueInUnits(double value, string unit)
         {
+            if (IsMarker(value))
+            {
+                ValueSI = value;
+                return;
+            }
             switch (Normalize(unit))
             {
                 case "K": ValueSI = value; break;
@@ -96,6 +107,14 @@ namespace BelneLia.TorroRex.Infrastructure
         public void SetValueInUnits(double value, IValvariaUnitValue unit)
         {
             SetValueInUnits(value, unit == null ? null : unit.Name);
+        }
+
+        /// <summary>
+        /// The IBP and FBP markers (plus or minus 1e30) stand for no temperature: no unit changes them.
+        /// </summary>
+        private static bool IsMarker(double value)
+        {
+            return Math.Abs(value) >= 1.0e30;
         }
 
         private static string Normalize(string unit)

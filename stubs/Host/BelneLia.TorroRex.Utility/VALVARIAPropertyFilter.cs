@@ -12,9 +12,9 @@ namespace BelneLia.TorroRex.Utility
         private static readonly Dictionary<VALVARIAPropertyDisplaySource, HashSet<string>> _excluded = new Dictionary<VALVARIAPropertyDisplaySource, HashSet<string>>();
 
         /// <summary>
-        /// The names of the properties the place leaves out, filled by the host.
+        /// The names of the properties the place leaves out; the host fills them, none here.
         /// </summary>
-        public static ISet<string> ExcludedProperties(VALVARIAPropertyDisplaySource source)
+        private static ISet<string> ExcludedProperties(VALVARIAPropertyDisplaySource source)
         {
             HashSet<string> names;
             if (!_excluded.TryGetValue(source, out names))

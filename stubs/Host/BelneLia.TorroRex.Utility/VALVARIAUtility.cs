@@ -36,8 +36,8 @@ namespace BelneLia.TorroRex.Utility
         }
 
         /// <summary>
-        /// Turns a property's output format (such as "0.00" or "F2") into a cell mask with that
-        /// many decimals ("{double:-n.2}"); an empty format gives null.
+        /// Turns a property's output format (such as "0.00" or "F2") into a cell mask, a .NET
+        /// format with that many decimals ("F2"); an empty format gives null.
         /// </summary>
         public static string ConvertFormat(string outputFormat)
         {
@@ -55,7 +55,7 @@ namespace BelneLia.TorroRex.Utility
             {
                 int.TryParse(outputFormat.Substring(1), out decimals);
             }
-            return "{double:-n." + decimals + "}";
+            return "F" + decimals;
         }
 
         /// <summary>
