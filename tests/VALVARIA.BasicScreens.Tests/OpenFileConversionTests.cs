@@ -17,11 +17,11 @@ namespace VALVARIA.BasicScreens.Tests
     /// ValidationRule, and the convert command opens a save dialog, so the test makes the view
     /// model without its constructor and calls Parser with the library's path.
     /// </summary>
-    public class i4cOpenFileConversionTests : IDisposable
+    public class OpenFileConversionTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "i4c-" + Guid.NewGuid().ToString("N"));
 
-        public i4cOpenFileConversionTests()
+        public OpenFileConversionTests()
         {
             Directory.CreateDirectory(_folder);
         }

@@ -8,7 +8,7 @@ using BelneLia.TorroRex.UI.Infrastructure;
 
 namespace VALVARIA.BasicScreens.Tests
 {
-    public class i4cDisplayBuiltCaseTests
+    public class DisplayBuiltCaseTests
     {
         private static VALVARIAUnitTable Units()
         {

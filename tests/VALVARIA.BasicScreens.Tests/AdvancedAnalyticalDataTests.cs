@@ -7,11 +7,11 @@ using ClosedXML.Excel;
 
 namespace VALVARIA.BasicScreens.Tests
 {
-    public class i3AdvancedAnalyticalDataTests : IDisposable
+    public class AdvancedAnalyticalDataTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "i3" + Guid.NewGuid().ToString("N"));
 
-        public i3AdvancedAnalyticalDataTests()
+        public AdvancedAnalyticalDataTests()
         {
             Directory.CreateDirectory(_dir);
         }

@@ -9,7 +9,7 @@ using Microsoft.Practices.Composite.Events;
 
 namespace VALVARIA.BasicScreens.Tests
 {
-    public class i4bCruImportTests : IDisposable
+    public class CruImportTests : IDisposable
     {
         private readonly string _path = Path.Combine(Path.GetTempPath(), "i4b-" + Guid.NewGuid().ToString("N") + ".cru");
 

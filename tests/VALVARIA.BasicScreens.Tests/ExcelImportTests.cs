@@ -12,7 +12,7 @@ using Microsoft.Practices.Composite.Events;
 
 namespace VALVARIA.BasicScreens.Tests
 {
-    public class i4aExcelImportTests : IDisposable
+    public class ExcelImportTests : IDisposable
     {
         private static readonly string[] Labels = new string[]
         {
