@@ -258,7 +258,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         /// <summary>
         /// A cut temperature as the grid shows it: the value in the column's unit, or the column's
-        /// name while the temperature is not set.
+        /// name while the temperature is not set, and "IBP" or "FBP" for the IBP and FBP markers.
         /// </summary>
         private string TemperatureText(VALVARIATemperature temperature, string propertyName)
         {
@@ -266,7 +266,8 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 return propertyName;
             }
-            return temperature.GetValueInUnits(_cutUnits[propertyName]).ToString("0.##", CultureInfo.CurrentCulture);
+            double value = temperature.GetValueInUnits(_cutUnits[propertyName]);
+            return value == VALVARIAPreDefineValue.IBP ? "IBP" : value == VALVARIAPreDefineValue.FBP ? "FBP" : value.ToString("0.##", CultureInfo.CurrentCulture);
         }
 
         /// <summary>

@@ -274,16 +274,17 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
-        public void TheTableHasARowPerCutWithItsRangeAndImportedFile()
+        public void TheTableHasARowPerCutWithItsRangeMarkersAndImportedFile()
         {
             VALVARIAAssay assay = new VALVARIAAssay("A");
             IValvariaCutDescription naphtha = assay.Characterization.Cuts.CreateCut();
             naphtha.Name = "Naphtha";
             naphtha.UpperTemperature.SetValueInUnits(180, "C");
+            naphtha.LowerTemperature.ValueSI = BelneLia.TorroRex.UI.Infrastructure.VALVARIAPreDefineValue.IBP;
             IValvariaCutDescription kero = assay.Characterization.Cuts.CreateCut();
             kero.Name = "Kero";
             kero.LowerTemperature.SetValueInUnits(180, "C");
-            kero.UpperTemperature.SetValueInUnits(250, "C");
+            kero.UpperTemperature.ValueSI = BelneLia.TorroRex.UI.Infrastructure.VALVARIAPreDefineValue.FBP;
             VALVARIAAdvancedAnalyticalDataViewModel viewModel = ViewModelFor(assay);
             viewModel.ImportFiles(new[] { Workbook("GC Sample2.xlsx", null, ("GC", new[] { Row("Sample 2"), Row("Z", 2), Row("C#"), Row(10, 40) })) });
 
@@ -291,6 +292,7 @@ namespace VALVARIA.BasicScreens.Tests
 
             Assert.Equal(2, viewModel.Records.Count);
             Assert.Equal(new object[] { "1", "Naphtha", "IBP", "180", null, null }, viewModel.Records[0].DataColumns.ToArray());
+            Assert.Equal(new object[] { "180", "FBP" }, new[] { viewModel.Records[1][2], viewModel.Records[1][3] });
             Assert.Equal("GC-FI-ToF", viewModel.Records[1][5]);
             Assert.EndsWith("GC Sample2", (string)viewModel.Records[1][4]);
         }
