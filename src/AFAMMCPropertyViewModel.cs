@@ -266,7 +266,7 @@ namespace BelneLia.TorroRex.BasicScreens
             BindingDataColumn bindingCol1 = new BindingDataColumn(@"[" + _propclassindex.ToString() + "]");
             bindingCol1.Header = VALVARIABasicScreensResource.PropertyClassHeader;
             bindingCol1.DefaultDataType = BelneLia.TorroRex.GridControls.DataRow.StringType;
-            bindingCol1.Width = 160;
+            bindingCol1.Width = columnWidth;
             bindingCol1.Tag = "Class";
             bindingCol1.BindingMode = System.Windows.Data.BindingMode.TwoWay;
             bindingCol1.CanSorting = true;
@@ -280,7 +280,7 @@ namespace BelneLia.TorroRex.BasicScreens
             BindingDataColumn bindingCol2 = new BindingDataColumn(@"[" + _propnameindex.ToString() + "]");
             bindingCol2.Header = VALVARIABasicScreensResource.MolecularPropertyHeader;
             bindingCol2.DefaultDataType = BelneLia.TorroRex.GridControls.DataRow.StringType;
-            bindingCol2.Width = 200;
+            bindingCol2.Width = columnWidth;
             bindingCol2.Tag = "Prop";
             bindingCol2.BindingMode = System.Windows.Data.BindingMode.TwoWay;
             bindingCol2.CanSorting = true;
@@ -301,7 +301,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
             //Clear Data Source
             RawData.Clear();
-            IValvariaUnitTable unitTable = _container.Resolve<IValvariaUnitTable>();
+            IValvariaUnitTable unitTable = UnityContainer.Resolve<IValvariaUnitTable>();
 
             int checkcount = 0, uncheckcount = 0;
             foreach (String mt in MCPropNames)
@@ -404,7 +404,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         /// <param name="commandname">The commandname.</param>
         /// <param name="args">The args.</param>
-        public override void RunCommand(String commandname, Object args)
+        public override void RunCommand(String commandname, object args)
         {
             switch (commandname)
             {

@@ -81,7 +81,7 @@ namespace BelneLia.TorroRex.BasicScreens {
             get { return _DisplayID; }
             set {
                 _DisplayID = value;
-                OnPropertyChanged("DisplayIndex");
+                OnPropertyChanged("DisplayID");
             }
         }
 

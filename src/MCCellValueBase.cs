@@ -305,7 +305,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 // The comparison happens before normalising, so setting FEMPTY over a stored 0.0
                 // still raises AvgCN.
-                if (!Object.Equals(_avgCN, value))
+                if (!object.Equals(_avgCN, value))
                 {
                     _avgCN = value;
                     if (_avgCN == VALVARIAPreDefineValue.FEMPTY)
@@ -326,7 +326,7 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             set
             {
-                if (!Object.Equals(_avgCBP, value))
+                if (!object.Equals(_avgCBP, value))
                 {
                     _avgCBP = value;
                     if (_avgCBP == VALVARIAPreDefineValue.FEMPTY)
@@ -346,7 +346,7 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             set
             {
-                if (!Object.Equals(_avgDensity, value))
+                if (!object.Equals(_avgDensity, value))
                 {
                     _avgDensity = value;
                     if (_avgDensity == VALVARIAPreDefineValue.FEMPTY)

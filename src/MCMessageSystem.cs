@@ -60,7 +60,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 case "Basic Nitrogen molecules":
                     if (className.Equals("Basic Nitrogen [N1]"))
                     {
-                        guideMessage += GetNeutralNitrogenMessage(assay);
+                        guideMessage += GetBasicNitrogenMessage(assay);
                     }
                     break;
                 case "Oxygen molecules":
@@ -386,7 +386,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 guideMessage += string.Format(VALVARIABasicScreensResource.MessageMCCheckOneProperty, "MercaptanSulfurByWt", "\n");
 
                 var datapoints = AFAMMCDataPointsAndRegresseParameterCheck.GetMercaptaneSulfurPropertyDataPoints(assay);
-                var parameters = AFAMMCDataPointsAndRegresseParameterCheck.GetMercaptaneSulfurPropertyDataPoints(assay);
+                var parameters = AFAMMCDataPointsAndRegresseParameterCheck.GetRegressedMercaptaneSulfurParametersNumber(assay);
                 if (datapoints >= parameters)
                 {
                     var param = assay.MolChar.ListClassWeight.FindAll(p => p.MCParamName.Equals("Mercaptans [S1]") && p.MCToBeRegressed);

@@ -29,6 +29,7 @@ namespace BelneLia.TorroRex.BasicScreens {
         /// </summary>
         public  MCParamBaseCellValue(IValvariaAssayMCParamBase paraBase) {
             ParaBase = paraBase;
+            _SegmentsCollection.CollectionChanged += SegmentsCollection_CollectionChanged;
             if (ParaBase != null) {
                 originalMCParamValue = paraBase.MCParamValue;
                 originalMCParamStatus = paraBase.MCParamStatus;
@@ -183,6 +184,16 @@ namespace BelneLia.TorroRex.BasicScreens {
         }
 
         /// <summary>
+        /// The regression flag's icon (on, off, or none while the flag is unknown); the summary
+        /// and viscosity grids show it beside the value.
+        /// </summary>
+        public object RegressImage {
+            get {
+                return RegressImageHelper.GetRegressImageSourceByBool(MCToBeRegressed);
+            }
+        }
+
+        /// <summary>
         /// Fills the segment list and the three averages from the assay. It returns with nothing
         /// changed if the assay or its MolChar is null.
         /// </summary>
@@ -197,8 +208,14 @@ namespace BelneLia.TorroRex.BasicScreens {
                     seg.PropertyChanged -= seg_PropertyChanged;
                 }
                 SegmentsCollection.Clear();
+                SegmentsCollection.CollectionChanged += SegmentsCollection_CollectionChanged;
             }
             if (assay.MolChar.ListMolDistribution != null) {
+                // A rebuild replaces the segments: the old ones are detached and cleared first.
+                foreach (MCMolDistCellValue seg in SegmentsCollection) {
+                    seg.PropertyChanged -= seg_PropertyChanged;
+                }
+                SegmentsCollection.Clear();
                 assay.MolChar.ListMolDistribution.ToList().ForEach(md => {
                     MCMolDistCellValue value = new MCMolDistCellValue(md);
                     value.PropertyChanged += seg_PropertyChanged;

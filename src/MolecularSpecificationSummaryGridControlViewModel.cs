@@ -245,7 +245,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     // The header row reuses the first class's item, but its MCParamName is
                     // overwritten with the group name, and it gets no InitializeExtraProperties.
                     RawData.Add(new MolecularSpecificationSummaryParamBaseCellValueWrapper(item) { MCParamName = tipTag });
-                    MCParamBaseCellValue vm = new MCParamBaseCellValue(item);
+                    MCParamBaseCellValue vm = new MCClassWeightCellValue(item);
                     vm.InitializeExtraProperties(Assay);
                     RawData.Add(vm);
                 }
@@ -253,7 +253,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     if (string.Equals(tipTag, tipTagRowValue))
                     {
-                        MCParamBaseCellValue vm = new MCParamBaseCellValue(item);
+                        MCParamBaseCellValue vm = new MCClassWeightCellValue(item);
                         vm.InitializeExtraProperties(Assay);
                         RawData.Add(vm);
 
@@ -261,7 +261,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     else
                     {
                         RawData.Add(new MolecularSpecificationSummaryParamBaseCellValueWrapper(item) { MCParamName = tipTag });
-                        MCParamBaseCellValue vm = new MCParamBaseCellValue(item);
+                        MCParamBaseCellValue vm = new MCClassWeightCellValue(item);
                         vm.InitializeExtraProperties(Assay);
                         RawData.Add(vm);
                     }

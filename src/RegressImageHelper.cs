@@ -20,13 +20,13 @@ namespace BelneLia.TorroRex.BasicScreens
 				if (IsRegress == true)
 				{
 					if (StatusComplete == null)
-						StatusComplete = Localization.ImageResources.RegressionOn; 
+						StatusComplete = ImageResources.RegressionOn; 
 					return StatusComplete;
 				}
                 else
 				{
 					if (EnableDataRegression == null)
-						EnableDataRegression = Localization.ImageResources.RegressionOff;
+						EnableDataRegression = ImageResources.RegressionOff;
 					return EnableDataRegression;
 				}
 			}

@@ -282,12 +282,12 @@ namespace BelneLia.TorroRex.BasicScreens
             bConvert = double.TryParse(StrInput, out RegStd);
             if (!bConvert)
             {
-                MessageBox.Show(VALVARIABasicScreensResource.Msg_MCInvalidIterationNumber, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                MessageBox.Show(VALVARIABasicScreensResource.Msg_MCInvalidStdDevValue, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return false;
             }
             if (RegStd > 100 || RegStd <= 0.0)
             {
-                MessageBox.Show(VALVARIABasicScreensResource.Msg_MCIterationNumberOutOfRange, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                MessageBox.Show(VALVARIABasicScreensResource.Msg_MCStdDevValueOutOfRange, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return false;
             }
             return true;
@@ -574,7 +574,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
 			foreach(int rowIndex in readOnlyAabledProperty.Keys)
 			{
-				dataTable.Rows[rowIndex][0].IsReadOnly=false;
+				dataTable.Rows[rowIndex][0].IsReadOnly=true;
 				dataTable.Rows[rowIndex][0].Tooltip = VALVARIABasicScreensResource.TooltipPropertyHasNoDataPoint;
 			}
 

@@ -59,7 +59,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (resIDViewModel != null)
                     resIDViewModel.RebuildDataTableEvent += OnDataTableRebuild;
             }
-            else if (oldValue != null)
+            if (oldValue != null)
             {
                 ResidualAndSummaryGridControlViewModel resIDViewModel1 = oldValue as ResidualAndSummaryGridControlViewModel;
                 if (resIDViewModel1 != null)

@@ -175,7 +175,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
             if (ColumnWidthSetting != null && ColumnWidthSetting.ContainsKey(0))
             {
-                controlWidth = ColumnWidthSetting[0];
+                columnwidth = ColumnWidthSetting[0];
             }
             // This tag is shared by both label columns. Only the HeaderColumnSpan of 2
             // distinguishes the first.
@@ -195,9 +195,9 @@ namespace BelneLia.TorroRex.BasicScreens
                 };
             columns.Add(bindingColumn);
 
-            if (ColumnWidthSetting != null && ColumnWidthSetting.ContainsKey(0))
+            if (ColumnWidthSetting != null && ColumnWidthSetting.ContainsKey(1))
             {
-                controlWidth = ColumnWidthSetting[0];
+                controlWidth = ColumnWidthSetting[1];
             }
             bindingColumn = new BindingDataColumn("[1]")
             {

@@ -121,7 +121,6 @@ namespace BelneLia.TorroRex.BasicScreens
                 IValvariaCalculateAssay valvariaCalculateAssayObj = UnityContainer.Resolve<IValvariaCalculateAssay>();
                 // Keeps only the part after the last backslash, e.g. "C:\data\heavy.prof" gives
                 // "heavy.prof". ProfileNameConverter then drops the extension for display.
-                ProfileName = dlg.FileName.Substring(dlg.FileName.LastIndexOf("\\") + 1);
                 if (valvariaCalculateAssayObj.SetSelectedMolecularProfile(Assay, dlg.FileName, false))
                 {
                     ProfileName = dlg.FileName.Substring(dlg.FileName.LastIndexOf("\\") + 1);

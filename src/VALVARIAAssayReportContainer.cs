@@ -811,7 +811,7 @@ namespace BelneLia.TorroRex.BasicScreens
             catch (Exception)
             {
                 res = false;
-                MessageBox.Show(string.Format(VALVARIABasicScreensResource.Message_InvalidFormatOfAssayReportFile, fileName),
+                MessageBox.Show(string.Format(VALVARIABasicScreensResource.Message_InvalidFormatOfAssayReportFile, fileName, string.Empty),
                     VALVARIAShellResource.Shell_MainWndTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
 
                 templateContainer = new VALVARIAAssayReportContainer();
@@ -844,9 +844,9 @@ namespace BelneLia.TorroRex.BasicScreens
         public void FillNewTemplateContainer(IValvariaCase ValvariaCase, VALVARIAAssayReportContainer container)
         {
             container.CutInfo.Add(new CutItem() { CutName = "Whole Crude", BuildIn = true, FVT = "FBP", IVT = "IBP", Type = " " });
-            if (string.IsNullOrEmpty(CutTemperatureUnit))
+            if (string.IsNullOrEmpty(container.CutTemperatureUnit))
             {
-                CutTemperatureUnit = ValvariaCase.CurrentUnits.GetUnitValueForDimension("Temperature").Name;
+                container.CutTemperatureUnit = ValvariaCase.CurrentUnits.GetUnitValueForDimension("Temperature").Name;
             }
 
             if (container.PureComponent.Count == 0)

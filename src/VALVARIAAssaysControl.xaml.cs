@@ -307,7 +307,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <summary>
         /// Both UI elements are collapsed and the grid is left untouched unless the parent is a
         /// case view model with a case data object. The second element is collapsed when the region
-        /// filter is "All Regions".
+        /// filter is the entry for all regions.
         /// </summary>
         private bool UpdateAssaySummaryData(VALVARIAAssaysViewModel input)
         {
@@ -325,7 +325,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 return false;
             }
 
-            input.SetUIElementsVisibility(Visibility.Visible, input.RegionFilterItem.Equals("All Regions")
+            input.SetUIElementsVisibility(Visibility.Visible, input.RegionFilterItem.Equals(VALVARIAShellResource.TextAllRegions)
                 ? Visibility.Collapsed
                 : Visibility.Visible);
 
@@ -533,15 +533,17 @@ namespace BelneLia.TorroRex.BasicScreens
         private int _SelectedColumnIndex = -1;
 
         /// <summary>
-        /// The grid's own chooser, freeze and unfreeze items are removed on every opening, whatever
+        /// The grid's own chooser, freeze and unfreeze items are replaced on every opening, whatever
         /// was clicked. Cell and row-header menus get Copy and Delete at the top. Column-header and
         /// other menus get property items, but only for columns at or past the frozen ones.
         /// </summary>
         private void MainGrid_DefaultContextMenuOpening(object sender, DefaultContextMenuEventArgs e)
         {
-            RemoveCmdInDefaultContextMenuItem(e,GridControl.DisplayColumnChooserCommand);
-            RemoveCmdInDefaultContextMenuItem(e,GridControl.FreezeColumnCommand);
-            RemoveCmdInDefaultContextMenuItem(e,GridControl.UnfreezeColumnCommand);
+            // The grid's own chooser, freeze and unfreeze items are swapped for this control's
+            // wrappers, which also keep the view model's column layout in step.
+            ReplaceCmdInDefaultContextMenuItem(e, GridControl.DisplayColumnChooserCommand, this.DisplayColumnChooserCommand);
+            ReplaceCmdInDefaultContextMenuItem(e, GridControl.FreezeColumnCommand, this.FreezeColumnCommand);
+            ReplaceCmdInDefaultContextMenuItem(e, GridControl.UnfreezeColumnCommand, this.UnfreezeColumnCommand);
 
             if (e.SourceColumnHeader != null)
             {
@@ -1156,9 +1158,12 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             Dictionary<string, bool> selectedAssays = GetSelectedAssaysDicForCSV();
             // An empty dictionary means the case has no characterized assays, so nothing is
-            // exported.
+            // exported and the warning is shown.
             if (selectedAssays.Count == 0)
+            {
+                MessageBox.Show(VALVARIABasicScreensResource.MsgWarningOfExportAssaysToCSV, VALVARIAShellResource.Shell_ProductName);
                 return;
+            }
 
             VALVARIAUtility.ExportAssaysToCSVFiles(selectedAssays, UnityContainer, EventAggregator);
         }
@@ -1219,7 +1224,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         /// <summary>
         /// The result is true whenever the case has any characterized assay, whatever is selected.
-        /// Otherwise the warning is shown on this check itself.
+        /// The warning for a case without one is shown when the command runs, not on this check.
         /// </summary>
         private bool CanExecuteExportPropertyTableToCSVCommand(object args)
         {
@@ -1250,7 +1255,6 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             else
             {
-                MessageBox.Show(VALVARIABasicScreensResource.MsgWarningOfExportAssaysToCSV, VALVARIAShellResource.Shell_ProductName);
                 return false;
             }
         }

@@ -53,6 +53,7 @@ namespace BelneLia.TorroRex.BasicScreens
         public override void InitializeScreen(IUnityContainer container, ScreenSubject screenSubjectOpaque, ScreenState screenState)
         {
             base.InitializeScreen(container, screenSubjectOpaque, screenState);
+            InitializeCommands();
 
             // The subject must be a VALVARIAScreenSubject. The null check below is outside the
             // try, so a missing view model reaches the caller instead of the message box.
@@ -82,7 +83,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 IValvariaOptions options = UnityContainer.Resolve<IValvariaOptions>();
                 // The fluid package panel and the export item are shown only in Addin and
                 // StandAlone run modes.
-                if (options.RunMode == VALVARIARunMode.Addin || options.RunMode == VALVARIARunMode.StandAlone)
+                if (options.RunMode == VALVARIARunMode.Addin || options.RunMode == VALVARIARunMode.Standalone)
                 {
                     ctrl.HideFPPanel(false);
                     ctrl.AddExportInpItem();
@@ -111,6 +112,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 EventAggregator.GetEvent<VALVARIAGlobalUnitSetChangedEvent>().Subscribe(OnHandleGlobalUnitSetChangedEvent);
                 EventAggregator.GetEvent<VALVARIAAssaySummaryChangeEvent>().Subscribe(OnHandleAssaySummaryChangedEvent);
                 EventAggregator.GetEvent<VALVARIAPropertyDetailChangedEvent>().Subscribe(OnPropertyDetailChanged);
+                EventAggregator.GetEvent<AFAMHYSYSFluidPackageEvent>().Subscribe(OnHandleHYSYSFluidPackageChangedEvent);
 
                 SetContextRibbon();
 
@@ -198,6 +200,7 @@ namespace BelneLia.TorroRex.BasicScreens
             EventAggregator.GetEvent<VALVARIAGlobalUnitSetChangedEvent>().Unsubscribe(OnHandleGlobalUnitSetChangedEvent);
             EventAggregator.GetEvent<VALVARIAAssaySummaryChangeEvent>().Unsubscribe(OnHandleAssaySummaryChangedEvent);
             EventAggregator.GetEvent<VALVARIAPropertyDetailChangedEvent>().Unsubscribe(OnPropertyDetailChanged);
+            EventAggregator.GetEvent<AFAMHYSYSFluidPackageEvent>().Unsubscribe(OnHandleHYSYSFluidPackageChangedEvent);
 
             base.OnClosing(args);
             if (ViewModel != null)

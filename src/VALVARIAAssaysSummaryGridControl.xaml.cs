@@ -50,7 +50,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     DataColumn dataCol = col.Header as DataColumn;
                     // Hidden columns and description columns are never copied, whatever the
                     // selection.
-                    if (dataCol.Visibility == Visibility.Collapsed || (dataCol.Tag as VALVARIADataTag).DataType == VALVARIADataColumnType.DESCRIPTION )
+                    if (dataCol.Visibility == Visibility.Collapsed || (dataCol.Tag as VALVARIADataTag).DataType == VALVARIADataColumnType.AssayDescription )
                         continue;
                     string unitName = string.Empty;
                     if(dataCol.Tag is VALVARIADataTag && (dataCol.Tag as VALVARIADataTag).CustomizedObject is VALVARIACutPropertyVM
@@ -208,11 +208,11 @@ namespace BelneLia.TorroRex.BasicScreens
                 foreach(DataColumn column in viewModel.Table.Columns)
                 {
                     VALVARIADataTag tag = column.Tag as VALVARIADataTag;
-                    if(tag.DataType == VALVARIADataColumnType.DESCRIPTION)
+                    if(tag.DataType == VALVARIADataColumnType.AssayDescription)
                     {
                         column.HeaderContentTemplate = this.FindResource("AddPropertyOrDescriptionTemplete") as DataTemplate;
                     }
-                    else if(tag.DataType == VALVARIADataColumnType.CUTPROPERTY)
+                    else if(tag.DataType == VALVARIADataColumnType.CutProperty)
                     {
                         bool isHasSetTemplete = false;
                         for(int i = 0; i < viewModel.AddedCutProperty.Count; i ++)
@@ -299,6 +299,8 @@ namespace BelneLia.TorroRex.BasicScreens
                         {
                             VALVARIACommandGeneralResult result1 = new VALVARIACommandGeneralResult();
                             result1.Parameter = propVM.CompNameSelectItem;
+                            // The command looks the name up only when Result is already set.
+                            result1.Result = string.Empty;
                             // The command writes the component's display name into result1.Result.
                             // That value is compared with the parameter stored on the existing
                             // cut.

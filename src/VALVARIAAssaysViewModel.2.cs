@@ -507,7 +507,7 @@ namespace BelneLia.TorroRex.BasicScreens
 			foreach (DataColumn column in table.Columns)
 			{
 				XmlElement columnElement = doc.CreateElement("Column");
-				columnElement.SetAttribute("Header", column.Header);
+				columnElement.SetAttribute("Header", column.Header as string);
 				columnElement.SetAttribute("Type", column.DefaultDataType.ToString());
 				element.AppendChild(columnElement);
 
@@ -518,8 +518,8 @@ namespace BelneLia.TorroRex.BasicScreens
 				{
 					// Empty temperatures are written as an empty string. Others are converted to
 					// the cut's own temperature unit.
-					string valueUp = (tag.CutDescription.UpperTemperature.VType == IValvariaVariableValueType.Empty) ? string.Empty : tag.CutDescription.UpperTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
-					string valueDown = (tag.CutDescription.LowerTemperature.VType == IValvariaVariableValueType.Empty) ? string.Empty : tag.CutDescription.LowerTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
+					string valueUp = (tag.CutDescription.UpperTemperature.VType == VALVARIATemperature.ValueType.Invalid) ? string.Empty : tag.CutDescription.UpperTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
+					string valueDown = (tag.CutDescription.LowerTemperature.VType == VALVARIATemperature.ValueType.Invalid) ? string.Empty : tag.CutDescription.LowerTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
 
 					XmlElement tagNode = doc.CreateElement("Tag");
 

@@ -90,9 +90,11 @@ namespace BelneLia.TorroRex.BasicScreens
             newColumn.IsVisible = true;
             newColumn.IsFrozen = field.IsFrozen;
             VALVARIADataTag tag = field.Tag as VALVARIADataTag;
-            // A field with no VALVARIADataTag is not added to model.Columns.
+            // A field with no VALVARIADataTag is not added to model.Columns, and its cell is
+            // dropped from every row like a blank column's.
             if (tag == null)
             {
+               blankIndexs.Add(index - 1);
                continue;
             }
             VALVARIACutPropertyVM vm = tag.CustomizedObject as VALVARIACutPropertyVM;

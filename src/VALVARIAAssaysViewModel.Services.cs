@@ -169,7 +169,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 File.Delete(filepath);
             }
 
-            VALVARIAProgressWindowHelp.RefreshProgress(LocalizationCp.MessageCharacterizeFinish, i);
+            VALVARIAProgressWindowHelp.RefreshProgress(LocalizationCp.MessageCharacterizeFinish, progress);
             VALVARIAProgressWindowHelp.CloseProgressWindow();
         }
 
@@ -211,7 +211,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     // Blend assays are never exported, and in regression mode neither are assays
                     // whose fluid package is invalid.
-                    if (assay.AssayType == ValvariaAssayType.BlendAssay)
+                    if (assay.AssayType == ValvariaAssayType.Blend)
                     {
                         continue;
                     }
@@ -340,7 +340,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 File.Delete(tempfile);
             }
 
-            VALVARIAProgressWindowHelp.RefreshProgress(LocalizationCp.MessageCharacterizeFinish, i);
+            VALVARIAProgressWindowHelp.RefreshProgress(LocalizationCp.MessageCharacterizeFinish, progress);
             VALVARIAProgressWindowHelp.CloseProgressWindow();
         }
 
@@ -453,7 +453,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 File.Delete(filepath);
             }
 
-            VALVARIAProgressWindowHelp.RefreshProgress(LocalizationCp.MessageCharacterizeFinish, i);
+            VALVARIAProgressWindowHelp.RefreshProgress(LocalizationCp.MessageCharacterizeFinish, progress);
             VALVARIAProgressWindowHelp.CloseProgressWindow();
         }
 
@@ -512,7 +512,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 // Skip blends, assays the view model refuses CharacterMatchCut for, and molecular
                 // characterizations whose input is incomplete.
-                if (assay == null || assay.AssayType == ValvariaAssayType.BlendAssay || !assayViewModel.CanRunCommand("CharacterMatchCut", assayViewModel) || (assay.MolecularCharacterization && !assay.MolChar.InputComplete))
+                if (assay == null || assay.AssayType == ValvariaAssayType.Blend || !assayViewModel.CanRunCommand("CharacterMatchCut", assayViewModel) || (assay.MolecularCharacterization && !assay.MolChar.InputComplete))
                 {
                     i++;
                     continue;

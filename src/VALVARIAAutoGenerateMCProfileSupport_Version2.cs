@@ -357,7 +357,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         {
                             if (WholeCrudeValue.ValueInCurrentUnits < LightCrudeValue.ValueInCurrentUnits)
                             {
-                                _option.AddMessageToProfileGenerateLogFile("Bulk value of StdLiquidDensity is questionable because it is less than that of the heaviest cut " + heavyCut.Name);
+                                _option.AddMessageToProfileGenerateLogFile("Bulk value of StdLiquidDensity is questionable because it is less than that of the lightest cut " + lightCut.Name);
                                 CheckAPIDataSucceed = false;
                             }
                         }
@@ -368,7 +368,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         {
                             if (WholeCrudeValue.ValueInCurrentUnits < HeavyCrudeValue.ValueInCurrentUnits)
                             {
-                                _option.AddMessageToProfileGenerateLogFile("Bulk value of StdLiquidDensity is questionable because it is less than that of the lightest cut " + lightCut.Name);
+                                _option.AddMessageToProfileGenerateLogFile("Bulk value of StdLiquidDensity is questionable because it is less than that of the heaviest cut " + heavyCut.Name);
                                 CheckAPIDataSucceed = false;
                             }
                         }
@@ -399,6 +399,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     if (PropertyCellValue != null && PropertyCellValue.VType == ValvariaValueType.Value)
                     {
                         lightCut = PropertyCellValue.ValueInCurrentUnits;
+                        lightCutIdx = cIdx;
                         break;
                     }
                 }

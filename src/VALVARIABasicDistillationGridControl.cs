@@ -104,7 +104,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                     var unit = viewModel.GetLUTempUnit();
                     double value = 0.0;
-                    if (tag.CutDescription.LowerTemperature.VType != VectorValueType.Empty)
+                    if (tag.CutDescription.LowerTemperature.VType != VALVARIATemperature.ValueType.Invalid)
                     {
                         value = tag.CutDescription.LowerTemperature.GetValueInUnits(unit);
                         // An empty bound appends nothing, which leaves the field blank while the
@@ -113,7 +113,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     else
                         strArray[1].Append(string.Empty);
-                    if (tag.CutDescription.UpperTemperature.VType != VectorValueType.Empty)
+                    if (tag.CutDescription.UpperTemperature.VType != VALVARIATemperature.ValueType.Invalid)
                     {
                         value = tag.CutDescription.UpperTemperature.GetValueInUnits(unit);
                         strArray[2].Append(VALVARIAUtility.ConvertSpecialValueToString(value));

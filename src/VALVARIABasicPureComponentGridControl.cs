@@ -82,7 +82,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
 
                 VALVARIADataTag tg = clm.Tag as VALVARIADataTag;
-                if (tg != null && tg.DataType == VALVARIADataColumnType.PureComponentGrouped)
+                if (tg != null && tg.DataType == VALVARIADataColumnType.PropertyNormal)
                 {
                     IValvariaUnitValue pureUnitValue = this.GetLUTempUnit();
                     stbs[0].Append(string.Empty);
@@ -98,7 +98,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
 
                 }
-                else if (tg != null && tg.DataType == VALVARIADataColumnType.PureDefinition)
+                else if (tg != null && tg.DataType == VALVARIADataColumnType.PropertyTemperature)
                 {
                     // The tab goes before a column only once the temperature line has content, so
                     // the first column gets no leading tab.
@@ -114,9 +114,9 @@ namespace BelneLia.TorroRex.BasicScreens
                     // the header line.
                     IValvariaUnitValue lUTempUnit = view.GetLUTempUnit();
                     double v = 0d;
-                    // A temperature whose VType is SpecialValues_start is written as an empty
+                    // A temperature that is not set is written as an empty
                     // field instead of a number.
-                    if (tg.CutDescription.LowerTemperature.VType != Infrastructure.ValvariaSpecialValueType.SpecialValues_start)
+                    if (tg.CutDescription.LowerTemperature.VType != Infrastructure.VALVARIATemperature.ValueType.Invalid)
                     {
                         v = tg.CutDescription.LowerTemperature.GetValueInUnits(lUTempUnit);
                         stbs[1].Append(Utility.VALVARIAUtility.ConvertSpecialValueToString(v));
@@ -124,7 +124,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     else
                         stbs[1].Append(string.Empty);
 
-                    if (tg.CutDescription.UpperTemperature.VType != Infrastructure.ValvariaSpecialValueType.SpecialValues_start)
+                    if (tg.CutDescription.UpperTemperature.VType != Infrastructure.VALVARIATemperature.ValueType.Invalid)
                     {
                         v = tg.CutDescription.UpperTemperature.GetValueInUnits(lUTempUnit);
                         stbs[2].Append(Utility.VALVARIAUtility.ConvertSpecialValueToString(v));
@@ -187,7 +187,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         continue;
 
                     GridControls.IDataCell cell = row[clm];
-                    if (Utility.VALVARIAGridCellHelp.IsCellType(cell, VALVARIADataColumnType.PureComponentGrouped))
+                    if (Utility.VALVARIAGridCellHelp.IsCellType(cell, VALVARIADataColumnType.PropertyNormal))
                     {
                         VALVARIADataTag tg = Utility.VALVARIAGridCellHelp.GetTagFromRow(cell);
                         if (tg != null)
@@ -353,19 +353,19 @@ namespace BelneLia.TorroRex.BasicScreens
 
         public virtual void MainGrid_CellPasting(object sender, GridControls.CellPastingEventArgs e)
         {
-            if (!(Utility.VALVARIAGridCellHelp.IsCellType(e.Cell, VALVARIADataColumnType.PureComponentGrouped) || !Utility.VALVARIAGridCellHelp.IsCellType(e.Cell, VALVARIADataColumnType.Candidate))
+            if (!(Utility.VALVARIAGridCellHelp.IsCellType(e.Cell, VALVARIADataColumnType.PropertyNormal) || !Utility.VALVARIAGridCellHelp.IsCellType(e.Cell, VALVARIADataColumnType.Candidate))
                 || e.Cell.IsReadOnly)
                 e.Result = false;
             else
             {
                 // Returns without setting e.Result, leaving the grid's own default for definition
                 // cells.
-                if (Utility.VALVARIAGridCellHelp.IsCellType(e.Cell, VALVARIADataColumnType.PureDefinition))
+                if (Utility.VALVARIAGridCellHelp.IsCellType(e.Cell, VALVARIADataColumnType.PropertyTemperature))
                 {
                     return;
                 }
 
-                if (Utility.VALVARIAGridCellHelp.IsCellType(e.Cell, VALVARIADataColumnType.PureComponentGrouped))
+                if (Utility.VALVARIAGridCellHelp.IsCellType(e.Cell, VALVARIADataColumnType.PropertyNormal))
                 {
 
                     if (System.Windows.Clipboard.ContainsData("ClipboardGridCellData"))
@@ -452,7 +452,7 @@ namespace BelneLia.TorroRex.BasicScreens
             if (!e.Cell.ValueType.Equals(GridControls.DataRow.DoubleType))
             {
                 VALVARIADataTag tag = rd.Tag as VALVARIADataTag;
-                if (Utility.VALVARIAGridCellHelp.IsCellType(e.Cell, VALVARIADataColumnType.PureComponentGrouped))
+                if (Utility.VALVARIAGridCellHelp.IsCellType(e.Cell, VALVARIADataColumnType.PropertyNormal))
                 {
                     Infrastructure.IValvariaUnitSet unitSet = (this.ViewModel as VALVARIABasicPureComponentViewModel).GetCurrentUnitSet();
                     bool isDuplicate = model.IsDuplicateProperty(tag, rd);

@@ -696,14 +696,14 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 VALVARIADataTag tag = col.Tag as VALVARIADataTag;
                 if (tag == null) continue;
-                else if (tag.DataType == VALVARIADataColumnType.Cut)
+                else if (tag.DataType == VALVARIADataColumnType.PropertyTemperature)
                 {
                     if (tag.CutDescription != null)
                     {
                         // Values use each cut's own TemperatureUnit. A VType of None gives an
                         // empty DataValue.
-                        var upper = tag.CutDescription.UpperTemperature.VType == ValvariaValueType.None ? string.Empty : tag.CutDescription.UpperTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
-                        var lower = tag.CutDescription.LowerTemperature.VType == ValvariaValueType.None ? string.Empty : tag.CutDescription.LowerTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
+                        var upper = tag.CutDescription.UpperTemperature.VType == VALVARIATemperature.ValueType.Invalid ? string.Empty : tag.CutDescription.UpperTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
+                        var lower = tag.CutDescription.LowerTemperature.VType == VALVARIATemperature.ValueType.Invalid ? string.Empty : tag.CutDescription.LowerTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
 
                         var elenode = xd.CreateElement("Tag");
                         var ele1 = xd.CreateElement("TagData");
@@ -717,7 +717,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         elecol.AppendChild(elenode);
                     }
                 }
-                else if (tag.DataType == VALVARIADataColumnType.None)
+                else if (tag.DataType == VALVARIADataColumnType.PropertyNormal)
                 {
                     // Readers should go by DataName, because the None tag writes Lower before
                     // Upper while cut tags write Upper first.
@@ -792,11 +792,11 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 colmodel.Tag = new Tag();
                 colmodel.Tag.Name = "ColTag";
-                if (tag.DataType == VALVARIADataColumnType.Empty)
+                if (tag.DataType == VALVARIADataColumnType.AddNewPropertyColumn)
                 {
                     colmodel.Tag.TagDatas.Add(new TagData() { DataName = "Cut", DataValue = tag.DataType.ToString(), Name = "Cut" });
                 }
-                else if (tag.DataType == VALVARIADataColumnType.Cut)
+                else if (tag.DataType == VALVARIADataColumnType.PropertyTemperature)
                 {
                     if (tag.CutDescription != null)
                     {
@@ -806,8 +806,8 @@ namespace BelneLia.TorroRex.BasicScreens
                         IValvariaUnitValue unit = tempunit == null ? Case.CurrentUnits.GetUnitValueForDimension("Temperature") : tempunit;
                         // A bound whose VType is None is exported as an empty string rather than a
                         // number.
-                        var upper = tag.CutDescription.UpperTemperature.VType == ValvariaValueType.None ? string.Empty : tag.CutDescription.UpperTemperature.GetValueInUnits(unit).ToString();
-                        var lower = tag.CutDescription.LowerTemperature.VType == ValvariaValueType.None ? string.Empty : tag.CutDescription.LowerTemperature.GetValueInUnits(unit).ToString();
+                        var upper = tag.CutDescription.UpperTemperature.VType == VALVARIATemperature.ValueType.Invalid ? string.Empty : tag.CutDescription.UpperTemperature.GetValueInUnits(unit).ToString();
+                        var lower = tag.CutDescription.LowerTemperature.VType == VALVARIATemperature.ValueType.Invalid ? string.Empty : tag.CutDescription.LowerTemperature.GetValueInUnits(unit).ToString();
 
                         JsonObject tagdatas = new JsonObject(new KeyValuePair<string, JsonValue>("Name", new JsonPrimitive("Tag")));
 
@@ -831,7 +831,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         colmodel.Tag.TagDatas.Add(new TagData() { DataName = "Cut", DataValue = tagdatas.ToString(), Name = "Cut" });
                     }
                 }
-                else if (tag.DataType == VALVARIADataColumnType.None)
+                else if (tag.DataType == VALVARIADataColumnType.PropertyNormal)
                 {
                     string upperdes = "Final Temperature";
                     string lowerdes = "Initial Temperature";
@@ -926,10 +926,10 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 VALVARIADataTag tag = col.Tag as VALVARIADataTag;
                 if (tag == null) continue;
-                if (tag.DataType == VALVARIADataColumnType.Cut && tag.CutDescription != null)
+                if (tag.DataType == VALVARIADataColumnType.PropertyTemperature && tag.CutDescription != null)
                 {
-                    var upper = tag.CutDescription.UpperTemperature.VType == ValvariaValueType.None ? string.Empty : tag.CutDescription.UpperTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
-                    var lower = tag.CutDescription.LowerTemperature.VType == ValvariaValueType.None ? string.Empty : tag.CutDescription.LowerTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
+                    var upper = tag.CutDescription.UpperTemperature.VType == VALVARIATemperature.ValueType.Invalid ? string.Empty : tag.CutDescription.UpperTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
+                    var lower = tag.CutDescription.LowerTemperature.VType == VALVARIATemperature.ValueType.Invalid ? string.Empty : tag.CutDescription.LowerTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
 
                     JsonObject tagdatas = new JsonObject(new KeyValuePair<string, JsonValue>("Name", new JsonPrimitive("Tag")));
 
@@ -949,7 +949,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                     colj.Add("Tag", tagdatas);
                 }
-                else if (tag.DataType == VALVARIADataColumnType.None)
+                else if (tag.DataType == VALVARIADataColumnType.PropertyNormal)
                 {
                     colj.Add("field", new JsonPrimitive(VALVARIADataColumnType.None.ToString()));
                     // Replaces the IsKey false written above, marking the None column as the key.

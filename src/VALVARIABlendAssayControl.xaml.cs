@@ -66,6 +66,7 @@ namespace BelneLia.TorroRex.BasicScreens
             this.AddAssayCommand = new DelegateCommand<object>(ExecuteAddAssayCommand, CanExecuteAddAssayCommand);
             this.RemoveAssayCommand = new DelegateCommand<object>(ExecuteRemoveAssayCommand, CanExecuteRemoveAssayCommand);
             this.RemovePropertyCommand = new DelegateCommand<object>(ExecutRemovePropertyCommand, CanExecuteRemovePropertyCommand);
+            this.CopyCommand = new DelegateCommand<object>(ExecuteCopyCommand, CanExecuteCopyCommand);
         }
 
         public VALVARIABlendAssayViewModel ViewModel
@@ -295,7 +296,7 @@ namespace BelneLia.TorroRex.BasicScreens
             if(document == null) return;
             IValvariaCase valvariaCase = VALVARIAUtility.GetParentCase(this.ViewModel);
             if (valvariaCase == null) return;
-            // Collects the assays offered in the dialog: In_Use assays not already on the grid
+            // Collects the assays offered in the dialog: characterized assays not already on the grid
             // (exact name match). Composite assays flagged by CheckCrossReference are also left
             // out.
             List<Guid> selectedGuidList = new List<Guid>();
@@ -303,7 +304,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
             foreach (IValvariaAssay valvariaAssay in valvariaCase.Assays)
             {
-                if (valvariaAssay != null && valvariaAssay.Description.Status == ValvariaAssayStatus.In_Use)
+                if (valvariaAssay != null && valvariaAssay.Description.Status == ValvariaAssayStatus.ValvariaAssayCharacterized)
                 {
                     Boolean flag = true; //need to add into selectedGuidList
                     // exclude all the assays on average info grid
@@ -325,10 +326,10 @@ namespace BelneLia.TorroRex.BasicScreens
                     if (flag) selectedGuidList.Add(((IValvariaObject)valvariaAssay).uuid);
                 }
             }
-            _BlendSelectAssayVM = new VALVARIABlendSelectAssayVM(valvariaCase, false, selectedGuidList);
+            _BlendSelectAssayVM = new VALVARIABlendSelectAssayVM(valvariaCase, false, selectedGuidList, _container.Resolve<Microsoft.Practices.Composite.Events.IEventAggregator>());
             VALVARIABlendSelectAssayDialog selectAssayDialog = new VALVARIABlendSelectAssayDialog(_BlendSelectAssayVM);
             selectAssayDialog.ShowDialog(); 
-            // On OK, the blend list is rebuilt in the case's assay order and holds only In_Use
+            // On OK, the blend list is rebuilt in the case's assay order and holds only characterized
             // assays. It combines assays already on the grid with the newly picked ones. Example:
             // case order B, A, grid holds A, B picked → [B, A].
             if(selectAssayDialog.IsButtonOKClicked)
@@ -336,7 +337,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 List<string> names_new = new List<string>();
                 foreach(IValvariaAssay valvariaAssay in valvariaCase.Assays)
                 {
-                    if (valvariaAssay != null && valvariaAssay.Description.Status == ValvariaAssayStatus.In_Use)
+                    if (valvariaAssay != null && valvariaAssay.Description.Status == ValvariaAssayStatus.ValvariaAssayCharacterized)
                     {
                         Boolean flag = false;
                         foreach (string str in names)
@@ -392,6 +393,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // from it.
             this.ViewModel.UpdateNormalizeFraction(); // update the normalize fraction column
             this.ViewModel.UpdateNormalizeFractionSummary(); // update the info grid summary value
+            UpdateBlendBtn.IsEnabled = true; // the fractions now sum to one
         }
 
         private void txtBox_KeyDown(object sender, KeyEventArgs e)

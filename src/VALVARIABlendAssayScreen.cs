@@ -39,7 +39,7 @@ namespace BelneLia.TorroRex.BasicScreens
             VALVARIAScreenSubject subject = screenSubjectOpaque as VALVARIAScreenSubject;
             // The header is set before the cast below, so it shows the name even when the view
             // model is not a blend assay view model.
-            Header = subject.ViewModel.Name + " " + VALVARIABasicScreensResource.TextSummary;
+            Header = subject.ViewModel.Name + " - " + VALVARIABasicScreensResource.TextSummary;
 
             ViewModel = subject.ViewModel as VALVARIABlendAssayViewModel;
 
@@ -69,7 +69,8 @@ namespace BelneLia.TorroRex.BasicScreens
 
         protected override void OnClosed(EventArgs args)
         {
-            ViewModel.ScreenOpened = false;
+            if (ViewModel != null)
+                ViewModel.ScreenOpened = false;
             base.OnClosed(args);
         }
 

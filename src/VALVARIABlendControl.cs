@@ -18,7 +18,7 @@ using DataRow = BelneLia.TorroRex.GridControls.DataRow;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.GridControls.EventArgs;
-using BelneLia.TorroRex.Utilities;
+using BelneLia.TorroRex.Utility;
 
 
 using BelneLia.TorroRex.Localization;
@@ -46,7 +46,7 @@ namespace BelneLia.TorroRex.BasicScreens
       _ScreenViewModel = VM;
       _container = container;
 
-      // Starts with nothing ticked. It lists only the fast-track assays whose ids are in the
+      // Starts with nothing ticked. It lists only the characterized assays whose ids are in the
       // screen's AssayGuidListInput. Add Assay replaces this view model each time it opens the
       // dialog.
       _BlendSelectAssayVM = new VALVARIABlendSelectAssayVM(_ScreenViewModel.Case, false, _ScreenViewModel.AssayGuidListInput);
@@ -86,12 +86,12 @@ namespace BelneLia.TorroRex.BasicScreens
     /// Add assay to blend command
     /// </summary>
     public ICommand AddAssayCommand { get; private set; }
-    private void ExecuteAddAssayCommand(Object args)
+    private void ExecuteAddAssayCommand(object args)
     {
       // The command parameter is passed as the sender, and the event args are null.
       this.AddAssayButton_Click(args, null);
     }
-    private bool CanExecuteAddAssayCommand(Object args)
+    private bool CanExecuteAddAssayCommand(object args)
     {
       return true;
     }
@@ -100,13 +100,13 @@ namespace BelneLia.TorroRex.BasicScreens
     /// Remove selected assays from blend command
     /// </summary>
     public ICommand RemoveAssayCommand { get; private set; }
-    private void ExecuteRemoveAssayCommand(Object args)
+    private void ExecuteRemoveAssayCommand(object args)
     {
       // Remove, selection, normalise and create use the ViewModel dependency property. That need
       // not be the same object as the VM passed to the constructor, which Add Assay uses.
       this.ViewModel.RemoveAssayFromBlend();
     }
-    private bool CanExecuteRemoveAssayCommand(Object args)
+    private bool CanExecuteRemoveAssayCommand(object args)
     {
       return true;
     }
@@ -223,10 +223,10 @@ namespace BelneLia.TorroRex.BasicScreens
       {
         if (assay == null)
           continue;
-        if (assay.Description.Status != ValvariaAssayStatus.AAFastTrack)
+        if (assay.Description.Status != ValvariaAssayStatus.ValvariaAssayCharacterized)
           continue;
         // True when the assay is not yet in the blend, so it may be offered. Example: the case has
-        // fast-track A, B and C and the blend holds A, so the dialog offers B and C.
+        // characterized A, B and C and the blend holds A, so the dialog offers B and C.
         bool isAssayAdded = true;
         foreach (IValvariaAssay AssayInBlend in AssaysInBlend)
         {
@@ -237,7 +237,7 @@ namespace BelneLia.TorroRex.BasicScreens
           allAssayGuidInCase.Add(assay.uuid);
       }
 
-      // Every fast-track assay is already in the blend, or the case has none, so there is nothing
+      // Every characterized assay is already in the blend, or the case has none, so there is nothing
       // to offer.
       if (allAssayGuidInCase.Count == 0)
       {
@@ -246,7 +246,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
       else
       {
-        _BlendSelectAssayVM = new VALVARIABlendSelectAssayVM(valvariaCase, false, allAssayGuidInCase);
+        _BlendSelectAssayVM = new VALVARIABlendSelectAssayVM(valvariaCase, false, allAssayGuidInCase, _container.Resolve<IEventAggregator>());
         VALVARIABlendSelectAssayDialog SelectAssayDialog = new VALVARIABlendSelectAssayDialog(_BlendSelectAssayVM);
 
         SelectAssayDialog.ShowDialog();
@@ -258,7 +258,7 @@ namespace BelneLia.TorroRex.BasicScreens
           {
             if (assay == null)
               continue;
-            if (assay.Description.Status != ValvariaAssayStatus.AAFastTrack)
+            if (assay.Description.Status != ValvariaAssayStatus.ValvariaAssayCharacterized)
               continue;
             // The new list is the assays already in the blend plus those ticked in the dialog, in
             // case order. Example: blend A plus ticked C gives [A, C].
@@ -317,6 +317,8 @@ namespace BelneLia.TorroRex.BasicScreens
       // refresh afterwards.
       this.ViewModel.UpdateNormalizeFraction();
       this.ViewModel.UpdateNormalizeFractionSummary();
+      // The fractions now sum to one, so Create is enabled again as in the constructor.
+      CreateAssayBtn.IsEnabled = this.ViewModel.BlendName != null && System.Math.Abs(this.ViewModel.SumFraction - 1.0) < 1e-6;
     }
     #endregion Event Handling
   }

@@ -30,14 +30,17 @@ namespace BelneLia.TorroRex.BasicScreens
 
     #region Construction
     /// <summary>
-    /// When SelectAllByDefault is true, every fast-track assay is listed and ticked. When false,
-    /// only fast-track assays in DefaultList are listed, unticked. A null DefaultList gives an
-    /// empty list.
+    /// When SelectAllByDefault is true, every characterized assay is listed and ticked. When
+    /// false, only characterized assays in DefaultList are listed, unticked. A null DefaultList
+    /// gives an empty list. Given an event aggregator, the list follows recharacterizations.
     /// </summary>
-    public VALVARIABlendSelectAssayVM(IValvariaCase Case, bool SelectAllByDefault, IList<Guid> DefaultList)
+    public VALVARIABlendSelectAssayVM(IValvariaCase Case, bool SelectAllByDefault, IList<Guid> DefaultList, IEventAggregator eventAggregator = null)
     {
       _IValvariaCase = Case;
       this.InitializeCurrentAssayList(SelectAllByDefault, DefaultList);
+      _EventAggregator = eventAggregator;
+      if (_EventAggregator != null)
+        _EventAggregator.GetEvent<VALVARIAAssayChangeEvent>().Subscribe(this.VALVARIAAssayChangeEventHandler);
     }
     #endregion Construction
 
@@ -97,10 +100,10 @@ namespace BelneLia.TorroRex.BasicScreens
         //get the data source of assays
         foreach (IValvariaAssay assay in _IValvariaCase.Assays)
         {
-          if(assay.Description.Status == ValvariaAssayStatus.AAFastTrack)
+          if(assay.Description.Status == ValvariaAssayStatus.ValvariaAssayCharacterized)
           {
             BlendSelectAssay blendAssay = new BlendSelectAssay(assay.Name, true, assay.uuid);
-            if (!CurrentAssayList.Contains(blendAssay))
+            if (!CurrentAssayList.Exists(a => a.uuid == blendAssay.uuid))
             CurrentAssayList.Add(blendAssay);
           }
         }
@@ -109,12 +112,12 @@ namespace BelneLia.TorroRex.BasicScreens
       {
         foreach (IValvariaAssay assay in _IValvariaCase.Assays)
         {
-         if(assay.Description.Status == ValvariaAssayStatus.AAFastTrack)
+         if(assay.Description.Status == ValvariaAssayStatus.ValvariaAssayCharacterized)
           {
             BlendSelectAssay blendAssay = new BlendSelectAssay(assay.Name, false, assay.uuid);
             if (DefaultList != null && DefaultList.Contains(assay.uuid))
             {
-              if (!CurrentAssayList.Contains(blendAssay))
+              if (!CurrentAssayList.Exists(a => a.uuid == blendAssay.uuid))
                 CurrentAssayList.Add(blendAssay);
             }
           }
@@ -162,10 +165,10 @@ namespace BelneLia.TorroRex.BasicScreens
       CurrentAssayList.Clear();
       foreach (IValvariaAssay assay in _IValvariaCase.Assays)
       {
-        if (assay.Description.Status == ValvariaAssayStatus.AAFastTrack)
+        if (assay.Description.Status == ValvariaAssayStatus.ValvariaAssayCharacterized)
         {
           BlendSelectAssay blendAssay = new BlendSelectAssay(assay.Name, false, assay.uuid);
-          if (!CurrentAssayList.Contains(blendAssay)) 
+          if (!CurrentAssayList.Exists(a => a.uuid == blendAssay.uuid)) 
           CurrentAssayList.Add(blendAssay);
         }
       }

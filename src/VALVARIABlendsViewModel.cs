@@ -367,7 +367,7 @@ namespace BelneLia.TorroRex.BasicScreens
             List<Guid> list = new List<Guid>();
             foreach(IValvariaAssay assay in this.Case.Assays)
             {
-                if (assay != null && assay.Description.Status == ValvariaAssayStatus.valvariaAssayCharacterized)
+                if (assay != null && assay.Description.Status == ValvariaAssayStatus.ValvariaAssayCharacterized)
                 {
                     list.Add(assay.uuid);
                 }
@@ -449,6 +449,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // Building the summary reads SumFraction, which also refreshes CanCreate.
             this.BuildDataSummary();
             this.FormatGrid();
+            this.AddComboBoxForAssaySelection();
             FillAssayGuidListInput();
 
             // Raised only after both tables and the formatting are done, so listeners see the
@@ -544,13 +545,14 @@ namespace BelneLia.TorroRex.BasicScreens
             // count in SumFraction.
             foreach (IValvariaAssay asset in this.BlendSourceAssays.Keys)
             {
-                if (asset.Description.Status != ValvariaAssayStatus.valvariaAssayCharacterized)
+                if (asset.Description.Status != ValvariaAssayStatus.ValvariaAssayCharacterized)
                 {
                     continue;
                 }
 
                 VALVARIADataRecord record = new VALVARIADataRecord();
                 record.DataColumns.Add(asset.Name);                
+                record.Tag = asset;
                 // Only the active basis column holds the fraction. The other is null.
                 if (this.BlendBasisIsWeight)
                 {
@@ -669,16 +671,16 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 else if (column.Header.Equals(VALVARIABasicScreensResource.TextWeightFraction))
                 {
-                    // These set read-only on the whole column. FormatGrid later sets the read-only
-                    // flag of each fraction cell.
-                    if (this.BlendBasisIsWeight)
+                    // These set read-only on the whole column of the inactive basis, as FormatGrid
+                    // does for each fraction cell.
+                    if (!this.BlendBasisIsWeight)
                     {
                         column.IsReadOnly = true;
                     }
                 }
                 else if (column.Header.Equals(VALVARIABasicScreensResource.TextVolumeFraction))
                 {
-                    if (!this.BlendBasisIsWeight)
+                    if (this.BlendBasisIsWeight)
                     {
                         column.IsReadOnly = true;
                     }
@@ -851,7 +853,7 @@ namespace BelneLia.TorroRex.BasicScreens
             List<string> AvailableAssays = new List<string>();
             foreach (IValvariaAssay assay in this.Case.Assays)
             {
-                if (assay.Description.Status != ValvariaAssayStatus.valvariaAssayCharacterized)
+                if (assay.Description.Status != ValvariaAssayStatus.ValvariaAssayCharacterized)
                 {
                     continue;
                 }
@@ -949,7 +951,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         continue;
                     }
 
-                    if(assay!=null && assay.Description.Status != ValvariaAssayStatus.valvariaAssayCharacterized)
+                    if(assay!=null && assay.Description.Status != ValvariaAssayStatus.ValvariaAssayCharacterized)
                     {
                         continue;
                     }
@@ -1318,7 +1320,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // zero-fraction one is skipped below anyway.
             foreach (IValvariaAssay assay in this.BlendSourceAssays.Keys)
             {
-                if (assay.Description.Status != ValvariaAssayStatus.valvariaAssayCharacterized && this.BlendSourceAssays[assay] > 0)
+                if (assay.Description.Status != ValvariaAssayStatus.ValvariaAssayCharacterized && this.BlendSourceAssays[assay] > 0)
                 {
                     string Message = string.Format(BelneLia.TorroRex.Localization.VALVARIAShellResource.Message_SourceAssayMustBeRecharacterized, assay.Name);
                     VALVARIAMessageService.HandleMessageWithVALVARIAStyle(Message,
@@ -1327,6 +1329,18 @@ namespace BelneLia.TorroRex.BasicScreens
                     MessageBufferService.InsertMessage(this.DataId, Message);
                     return Guid.Empty;
                 }
+            }
+
+            // The fractions must sum to one (CanCreate, set by SumFraction), as the Create button
+            // requires on screen.
+            double sum = this.SumFraction;
+            if (!this.CanCreate)
+            {
+                string Message = string.Format(VALVARIABasicScreensResource.Message_BlendFractionSumNotOne, sum);
+                VALVARIAMessageService.HandleMessageWithVALVARIAStyle(Message,
+                    VALVARIAMessageBoxWindowButton.OK, VALVARIAMessageBoxWindowImage.Error);
+                MessageBufferService.InsertMessage(this.DataId, Message);
+                return Guid.Empty;
             }
 
             IValvariaBlend blend = this.Case.CreateBlend();
@@ -1465,7 +1479,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // The row is matched to an assay by its displayed name. Only characterized assays are
             // taken.
             IValvariaAssay assay = this.Case.FindAssay(record[0].ToString());
-            if (assay == null || assay.Description.Status != ValvariaAssayStatus.valvariaAssayCharacterized)
+            if (assay == null || assay.Description.Status != ValvariaAssayStatus.ValvariaAssayCharacterized)
             {
                 return null;
             }
@@ -1532,6 +1546,12 @@ namespace BelneLia.TorroRex.BasicScreens
                 Acidity = GetWholeCutPropertyValueByRecut(assay, "TotalAcidNumber", ref PropertyInstancesForWholeCrude);
             }
 
+            // The new source starts at 0 in the active basis column; the properties follow in
+            // columns 3 to 7.
+            this.BlendSourceAssays.Add(assay, 0);
+            record.Tag = assay;
+            record.DataColumns.Add(this.BlendBasisIsWeight ? (object)0.0 : null);
+            record.DataColumns.Add(this.BlendBasisIsWeight ? null : (object)0.0);
             record.DataColumns.Add(Density);
             record.DataColumns.Add(Sulfur);
             record.DataColumns.Add(Viscosity);
@@ -1550,6 +1570,7 @@ namespace BelneLia.TorroRex.BasicScreens
             collection.Add(row);
 
             this.FormatGrid();
+            this.AddComboBoxForAssaySelection();
 
             return row;
         }
@@ -2066,10 +2087,13 @@ namespace BelneLia.TorroRex.BasicScreens
                 return;
             }
 
-            // The position in the BlendSourceAssays keys is used as the grid row index. This holds
-            // only while grid row i shows the i-th source. BuildBindingData keeps that true as
-            // long as no source was skipped as uncharacterized.
-            int index = this._BlendSourceAssays.Keys.ToList<IValvariaAssay>().IndexOf(assay);
+            // The grid row is the record tagged with the assay; sources skipped as
+            // uncharacterized have no row.
+            int index = this.RawData.DataRecords.IndexOf(this.RawData.DataRecords.FirstOrDefault(r => r.Tag == assay));
+            if (index < 0)
+            {
+                return;
+            }
 
             // The handler is detached while the name is written back, so the write is not taken as
             // a fraction edit. It is attached again afterwards.
@@ -2092,7 +2116,11 @@ namespace BelneLia.TorroRex.BasicScreens
                 return;
             }
 
-            int index = this._BlendSourceAssays.Keys.ToList<IValvariaAssay>().IndexOf(assay);
+            int index = this.RawData.DataRecords.IndexOf(this.RawData.DataRecords.FirstOrDefault(r => r.Tag == assay));
+            if (index < 0)
+            {
+                return;
+            }
 
             // The handler is detached so clearing the cells does not reach the fraction logic. The
             // cleared values stay blank until the next full rebuild.
@@ -2110,6 +2138,9 @@ namespace BelneLia.TorroRex.BasicScreens
 
             this.RawData.DataRecords[index][6] = null;            
             this.Table.Rows[index][6].Value = null;
+
+            this.RawData.DataRecords[index][7] = null;
+            this.Table.Rows[index][7].Value = null;
 
             this.RawData.PropertyChanged += new PropertyChangedEventHandler(this.RawData_PropertyChanged);
         }
@@ -2145,7 +2176,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     IValvariaAssay delAssay = this.FindAssayInBlendSource(ePropid);
                     if (null == delAssay)
                     {
-                        return;
+                        continue;
                     }
 
                     MessageBoxResult result = MessageBox.Show(

@@ -267,10 +267,9 @@ namespace BelneLia.TorroRex.BasicScreens
 
                     if (!string.IsNullOrEmpty(path))
                     {
-                        // int.TryParse writes 0 when it fails, so an unparsable path leaves
-                        // columnIndex at 0 rather than -1, and the header items below are then not
-                        // offered.
-                        int.TryParse(path, out columnIndex);
+                        // An unparsable path keeps columnIndex at -1, so the display index
+                        // taken above stays the fallback.
+                        if (!int.TryParse(path, out columnIndex)) columnIndex = -1;
                     }
 
                     if (columnIndex != -1)
@@ -473,7 +472,7 @@ namespace BelneLia.TorroRex.BasicScreens
             dlg.Title = VALVARIAShellResource.Shell_ProductName;
             dlg.SetContent(dialog);
             dlg.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            dlg.SetButtonCation(ButtonDefinition.OK, Localization.VALVARIABasicScreensResource.btnOk, dialog.OKCommand);
+            dlg.SetButtonCation(ButtonDefinition.OK, VALVARIABasicScreensResource.btnOk, dialog.OKCommand);
 
             dlg.SetHelpId("561");
             var res = dlg.ShowDialog();

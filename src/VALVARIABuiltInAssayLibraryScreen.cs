@@ -22,9 +22,10 @@ namespace BelneLia.TorroRex.BasicScreens
 	{
 		public static string FactoryKey => "VALVARIA.BuiltInAssayLibraryScreenFactory";
 
-		public override void InitializeScreen(Microsoft.Practices.Unity.IUnityContainer container, ScreenSubject screenSubjectOpaque, ScreenState screenState)
+		public override void InitializeScreen(IUnityContainer container, ScreenSubject screenSubjectOpaque, ScreenState screenState)
 		{
 			base.InitializeScreen(container, screenSubjectOpaque, screenState);
+			InitializeCommands();
 			var screenSubject = screenSubjectOpaque as VALVARIAScreenSubject;
 			// The group key from the base initialization is kept unless the subject supplies a
 			// non-empty one.
@@ -91,7 +92,7 @@ namespace BelneLia.TorroRex.BasicScreens
 		public override void VALVARIAScreen_Unloaded(object sender, System.Windows.RoutedEventArgs e)
 		{
 			// Loaded sets this again if the screen is shown again.
-			ScreenType = VALVARIAScreenType.NotSpecified;
+			ScreenType = VALVARIAScreenType.None;
 		}
 
 		public static readonly DependencyProperty ExportVisibleProperty = DependencyProperty.Register("ExportVisible",typeof(bool),typeof(VALVARIABuiltInAssayLibraryScreen),new UIPropertyMetadata(true));

@@ -120,7 +120,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         /// <summary>
         /// A hypothetical assay gets the back-blending or plain assay view model depending on
-        /// IsBackBlend. A Blend assay gets the blend view model.
+        /// IsBackBlend. A Blend assay gets the blend view model, any other the plain one.
         /// </summary>
         private IValvariaViewModel CreateAssayViewModel(IValvariaAssay assay, IValvariaViewModel parent)
         {
@@ -135,6 +135,9 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             else if (assay.AssayType == ValvariaAssayType.Blend)
                 assayModel = _container.Resolve<IValvariaViewModel>("VALVARIABlendAssayViewModel");
+            // Every other kind of assay gets the plain assay view model.
+            if (assayModel == null)
+                assayModel = _container.Resolve<IValvariaViewModel>("VALVARIAAssayViewModel");
 
             assayModel.Name = assay.Name;
             assayModel.IsLoaded = false;
@@ -277,13 +280,19 @@ namespace BelneLia.TorroRex.BasicScreens
         private void InitializeCommand()
         {
             var testcmd = new KeyValuePair<string, ICommand>("Test", new DelegateCommand<object>(ExecuteCaseCommand, CanExecuteCaseCommand));
+            RenameCommand = new DelegateCommand<object>(ExecuteRenameCommand, CanExecuteRenameCommand);
         }
 
-        private void ExecuteCaseCommand(Object args)
+        /// <summary>
+        /// Renames the case node through the rename dialog.
+        /// </summary>
+        public ICommand RenameCommand { get; private set; }
+
+        private void ExecuteCaseCommand(object args)
         {
         }
 
-        private Boolean CanExecuteCaseCommand(Object args)
+        private Boolean CanExecuteCaseCommand(object args)
         {
             return true;
         }

@@ -2373,7 +2373,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <summary>
         /// Register Event handler through event aggrator
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public IEventAggregator EventAggregator
         {
             get 
@@ -2817,16 +2817,16 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 bool bExisted = false;
                 // Cuts with an unknown temperature are ignored on both sides.
-                if(cutraw.LowerTemperature.VType == ValvariaValueType.vaf_UNKNOWN ||
-                    cutraw.UpperTemperature.VType == ValvariaValueType.vaf_UNKNOWN)
+                if(cutraw.LowerTemperature.VType == VALVARIATemperature.ValueType.Invalid ||
+                    cutraw.UpperTemperature.VType == VALVARIATemperature.ValueType.Invalid)
                 {
                     continue;
                 }
 
                 foreach(IValvariaCutDescription cutddis in Assay.DistillationData.Cuts.Cuts)
                 {
-                    if(cutddis.LowerTemperature.VType == ValvariaValueType.vaf_UNKNOWN ||
-                    cutddis.UpperTemperature.VType == ValvariaValueType.vaf_UNKNOWN)
+                    if(cutddis.LowerTemperature.VType == VALVARIATemperature.ValueType.Invalid ||
+                    cutddis.UpperTemperature.VType == VALVARIATemperature.ValueType.Invalid)
                     {
                         continue;
                     }

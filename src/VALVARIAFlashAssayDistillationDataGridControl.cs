@@ -407,7 +407,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // by its value in current units, and any other item by its text. Data is rebuilt after
             // each removal so the grid follows the view model. An empty list or an argument of
             // another type removes nothing.
-            List<Object> lstSrc = args as List<Object>;
+            List<object> lstSrc = args as List<object>;
             if (lstSrc != null && lstSrc.Count > 0)
             {
                 foreach (var item in lstSrc)

@@ -139,9 +139,8 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             double yield;
             bool bVolume = false;
-            // The text is parsed before the percent sign is stripped, so "50%" counts as
-            // non-numeric, and only an ADD key can be removed with it.
-            if (Double.TryParse(sYield, out yield))
+            // The percent sign is stripped before the text is parsed, so "50%" counts as 50.
+            if (Double.TryParse(sYield == null ? null : sYield.Replace("%", ""), out yield))
                 bVolume = false;
             else
                 bVolume = true;
@@ -151,7 +150,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 sYield = sYield.Replace("%", "");
             }
 
-            double key = 0;
+            double key = yield;
 
             // Keys starting with "ADD" are only dropped from the dictionary. The distillation
             // table and CanRunRecharacterize stay unchanged on this path.
@@ -181,8 +180,8 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     if (!string.IsNullOrEmpty(findkey))
                     {
-                        // If no stored yield matches, key stays 0, and the loops below remove
-                        // every mass and volume instance whose parameter lies within 0.0001 of 0.
+                        // If no stored yield matches, key stays the given yield, so the loops
+                        // below remove only the instances at that yield.
                         key = _AddedDistYieldDic[findkey];
                         _AddedDistYieldDic.Remove(findkey);
                     }
@@ -535,6 +534,7 @@ namespace BelneLia.TorroRex.BasicScreens
             || Assay.FlashAssay.DistillationTable.Properties.PropertyInstances.Count() == 0)
                 return;
 
+            _backupFlashDistillationTableData.Clear();
             foreach (IValvariaPropertyInstance pi in Assay.FlashAssay.DistillationTable.Properties.PropertyInstances)
             {
                 IValvariaPropertyInstance tmp = Case.CreatePropertyInstance(pi.Property.Name);

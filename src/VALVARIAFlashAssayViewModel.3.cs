@@ -167,9 +167,9 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             JsonArray rowsobj = new JsonArray();
             tableobj.Add("Rows", rowsobj);
-            // Rows are read from BulkPropertyRawData.DataRecords, not from the table passed in.
-            // Only the column list comes from the table argument.
-            foreach (VALVARIADataRecord dr in BulkPropertyRawData.DataRecords)
+            // Rows are read from the records behind the table passed in (the bulk records when it
+            // has none), so the distillation table exports its own rows.
+            foreach (VALVARIADataRecord dr in (table.ItemsSource as IEnumerable<VALVARIADataRecord>) ?? BulkPropertyRawData.DataRecords)
             {
                 JsonObject row = new JsonObject(new KeyValuePair<string, JsonValue>("Name", new JsonPrimitive("Row")));
                 JsonArray colsobj = new JsonArray();
@@ -295,7 +295,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
             // The row number is zero-based and counts every record, including rows without a tag.
             int rowno = 0;
-            foreach (VALVARIADataRecord dr in BulkPropertyRawData.DataRecords)
+            foreach (VALVARIADataRecord dr in DistillationTypeRawData.DataRecords)
             {
                 JsonObject row = new JsonObject(new KeyValuePair<string, JsonValue>("Name", new JsonPrimitive("Row")));
                 JsonArray colsobj = new JsonArray();
@@ -384,7 +384,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     else
                         colrow.RowData.Add(string.Empty);
                 }
-                Infrastructure.Tag rowtag = new BelneLia.TorroRex.UI.Infrastructure.Tag();
+                BelneLia.TorroRex.UI.Infrastructure.Tag rowtag = new BelneLia.TorroRex.UI.Infrastructure.Tag();
                 rowtag.Name = "RowTag";
 
                 var drobj = dr.Tag as VALVARIADataTag;
@@ -468,7 +468,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         colrow.RowData.Add(string.Empty);
                 }
 
-                Infrastructure.Tag rowtag = new BelneLia.TorroRex.UI.Infrastructure.Tag();
+                BelneLia.TorroRex.UI.Infrastructure.Tag rowtag = new BelneLia.TorroRex.UI.Infrastructure.Tag();
                 rowtag.Name = "RowTag";
 
                 var drobj = dr.Tag as VALVARIADataTag;
@@ -500,8 +500,14 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 case "DoFlashAssay":
                     // The backup is taken before re-characterisation, so the stored copy holds the
-                    // flash data as it was before this run.
+                    // flash data as it was before this run. The flash data passed in (the JSON of
+                    // the three tables) are applied first.
                     BackupFlashAssayData();
+                    if (args != null)
+                    {
+                        DoFlash(args);
+                        UpdateChange();
+                    }
                     ReCharacterizeAssayWithFlashData();
                     break;
                 case "ModifyBulkPropertyValue":

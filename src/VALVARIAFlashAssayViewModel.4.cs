@@ -89,6 +89,8 @@ namespace BelneLia.TorroRex.BasicScreens
             tag.PropertyParameter = new VALVARIAPropertyParameter();
             foreach (var prop in json_obj["BulkPropertyTable"]["Rows"])
             {
+                // Each row's tag is read first, so its property is recreated.
+                tag.PropertyParameter.ParseJsonObject(prop.Value["RowTag"] as JsonObject);
                 if (string.IsNullOrEmpty(tag.PropertyParameter.PropertyName))
                     continue;
                 IValvariaPropertyInstance instance = Assay.FlashAssay.BulkTable.Properties.CreatePropertyInstance(tag.PropertyParameter.PropertyName, tag.PropertyParameter.Method);
@@ -112,7 +114,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // Column 2 holds the value. Text that does not parse as a double leaves the
                 // rebuilt cell as it is.
                 JsonValue value = row_data[2];
-                string str_value = value.ToString();
+                string str_value = (string)value;
                 double db_value;
                 if (double.TryParse(str_value, out db_value))
                 {
@@ -128,8 +130,8 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 JsonArray row_data = dist_type.Value["RowData"] as JsonArray;
                 JsonValue value = row_data[1];
-                string str_value = value.ToString();
-                // The type in column 1 is copied as raw JSON text without parsing.
+                string str_value = (string)value;
+                // The type in column 1 is copied as its text, without parsing.
                 DistillationTypeRawData.DataRecords[row_index][1] = str_value;
                 row_index += 1;
             }
@@ -149,7 +151,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 JsonArray row_data = dist.Value["RowData"] as JsonArray;
                 JsonValue value = row_data[0];
-                string str_value = value.ToString();
+                string str_value = (string)value;
                 double db_value;
                 if (double.TryParse(str_value, out db_value))
                 {
@@ -158,7 +160,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // Unlike column 0, column 2 can be cleared: empty text stores null, while other
                 // non-numeric text leaves the cell unchanged.
                 value = row_data[2];
-                str_value = value.ToString();
+                str_value = (string)value;
                 if (double.TryParse(str_value, out db_value))
                 {
                     DistillationRawData.DataRecords[row_index][2] = db_value;

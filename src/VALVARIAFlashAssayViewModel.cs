@@ -225,7 +225,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         // TOL, so committing an unchanged cell leaves the stored value as it is.
                         if (unit != null && Math.Abs(sVal - dataVal.GetValueInUnits(unit)) > VALVARIAPreDefineValue.TOL)
                             dataVal.SetValueInUnits(sVal, unit);
-                        else if (Math.Abs(sVal - dataVal.ValueSI) > VALVARIAPreDefineValue.TOL)
+                        else if (unit == null && Math.Abs(sVal - dataVal.ValueSI) > VALVARIAPreDefineValue.TOL)
                             dataVal.ValueSI = sVal;
                     }
                     else
@@ -247,7 +247,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     // Without an instance unit, the relative value is stored in current units.
                     if (origVal.UnitValue == null && Math.Abs(sVal - dataVal.RelativeValueInCurrentUnits) > VALVARIAPreDefineValue.TOL)
                         dataVal.RelativeValueInCurrentUnits = sVal;
-                    else if (Math.Abs(sVal - dataVal.GetValueInUnits(origVal.UnitValue)) > VALVARIAPreDefineValue.TOL)
+                    else if (origVal.UnitValue != null && Math.Abs(sVal - dataVal.GetValueInUnits(origVal.UnitValue)) > VALVARIAPreDefineValue.TOL)
                         dataVal.RelativeSetValueInUnits(sVal, origVal.UnitValue);
                 }
                 else if (VALVARIAGetValueUtility.getPropertyValueFromsValue(record.DataColumns[index].ToString(), out sVal))
@@ -271,7 +271,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                         if (unit != null && Math.Abs(sVal - dataVal.GetValueInUnits(unit)) > VALVARIAPreDefineValue.TOL)
                             dataVal.SetValueInUnits(sVal, unit);
-                        else if (Math.Abs(sVal - dataVal.ValueSI) > VALVARIAPreDefineValue.TOL)
+                        else if (unit == null && Math.Abs(sVal - dataVal.ValueSI) > VALVARIAPreDefineValue.TOL)
                             dataVal.ValueSI = sVal;
                     }
                     else

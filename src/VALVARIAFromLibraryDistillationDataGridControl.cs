@@ -56,7 +56,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <summary>
         /// Left empty so that no adorning editor opens over a cell.
         /// </summary>
-        public override void MainGrid_RequestAdorningEditor(object sender, UI.Infrastructure.RequestAdorningEditorRoutedEventArgs e)
+        public override void MainGrid_RequestAdorningEditor(object sender, Utility.RequestAdorningEditorRoutedEventArgs e)
         {
         }
 

@@ -449,8 +449,10 @@ namespace BelneLia.TorroRex.BasicScreens
                     VALVARIAProgressWindowHelp.RefreshProgress(assayName);
 
                     //1 Get Assay
+                    // A missing assay is skipped, so the others are still saved and the progress
+                    // window closes.
                     IValvariaAssay asssay = ValvariaCase.FindAssay(assayName);
-                    if (asssay == null) return;
+                    if (asssay == null) continue;
 
                     //2 New excel sheet, name as assay name                    
                     xls.AddSheet();
@@ -1987,7 +1989,7 @@ namespace BelneLia.TorroRex.BasicScreens
             if (!string.Equals(e.CurrentStepVMType, this.Type))
                 return;
             VALVARIAWizardViewModel parVM = this.Parent as VALVARIAWizardViewModel;            
-            if (e.ClickedButton == VALVARIAWizardButton.CANCEL)
+            if (e.ClickedButton == VALVARIAWizardButton.Cancel)
             {
                 if (parVM != null)
                 {

@@ -109,6 +109,7 @@ namespace BelneLia.TorroRex.BasicScreens
             EventAggregator.GetEvent<VALVARIALibraryAssayEnableEditEvent>().Unsubscribe(OnEnableEdit);
 
             EventAggregator.GetEvent<VALVARIAFocusTabEvent>().Unsubscribe(OnFocusTab);
+            EventAggregator.GetEvent<VALVARIAAssayCharacterizationMethodChangedEvent>().Unsubscribe(OnCharacterizationMethodChange);
 
             // Let each section control run its own closing step before the view models are cleared
             // below.
@@ -143,14 +144,15 @@ namespace BelneLia.TorroRex.BasicScreens
                 this.ViewModel.ClearData();
             }
 
-            this.ViewModel = null;
-
             if (this.ViewModel is VALVARIAFromLibraryInputModel && this.ViewModel != null)
             {
                 (this.Content as VALVARIAFromLibraryAssayInputControl).RemoveBindingViewModelFromChild();
             }
             else if (this.ViewModel != null)
                 (this.Content as VALVARIAAssayInputControl).RemoveBindingViewModelFromChild();
+
+            // Cleared only after the controls let go of it.
+            this.ViewModel = null;
         }
 
         /// <summary>
@@ -291,6 +293,7 @@ namespace BelneLia.TorroRex.BasicScreens
             EventAggregator.GetEvent<VALVARIALibraryAssayEnableEditEvent>().Subscribe(OnEnableEdit);
             EventAggregator.GetEvent<VALVARIAPropertyCustomizationEvent>().Subscribe(OnHandlePropertyCustomerizationEvent);
             EventAggregator.GetEvent<VALVARIAFocusTabEvent>().Subscribe(OnFocusTab);
+            EventAggregator.GetEvent<VALVARIAAssayCharacterizationMethodChangedEvent>().Subscribe(OnCharacterizationMethodChange);
             SetContextRibbon();
 
             // The screen itself takes no keyboard focus.

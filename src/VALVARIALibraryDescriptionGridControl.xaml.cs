@@ -24,7 +24,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         #region IAFAMBasicScreen implementations
 
-        public override void InitializeScreen(Microsoft.Practices.Unity.IUnityContainer container, Visualisation.CommonShell.ScreenSubject screenSubjectOpaque, Visualisation.CommonShell.ScreenState screenState)
+        public override void InitializeScreen(IUnityContainer container, Visualisation.CommonShell.ScreenSubject screenSubjectOpaque, Visualisation.CommonShell.ScreenState screenState)
         {
             base.InitializeScreen(container, screenSubjectOpaque, screenState);
 

@@ -154,7 +154,7 @@ namespace BelneLia.TorroRex.BasicScreens
             if (!isMCVM) return;
             if (arg.AllAssayNameList == null) return;
             if (!arg.AllAssayNameList.Contains((ViewModel.Parent.GetDataObject() as IValvariaAssay).uuid)) return;
-            ((this.Content as VALVARIAMolecularCharacterizationControl).FocusOnResidualAndSummaryTab());
+            (this.Content as VALVARIAMolecularCharacterizationControl).FocusOnResidualAndSummaryTab();
         }
         void OnFocusTab(VALVARIAFocusTabEventParameterTabArgs arg)
         {
@@ -169,7 +169,7 @@ namespace BelneLia.TorroRex.BasicScreens
             if (!isMCVM) return;
             if (arg.AllAssayNameList == null) return;
             if (!arg.AllAssayNameList.Contains((ViewModel.Parent.GetDataObject() as IValvariaAssay).uuid)) return;
-            ((this.Content as VALVARIAMolecularCharacterizationControl).FocusOnParametersTab());
+            (this.Content as VALVARIAMolecularCharacterizationControl).FocusOnParametersTab();
         }
         void OnHandleAssayChangedEvent(VALVARIAAssayChangeEventArgs arg)
         {

@@ -123,7 +123,8 @@ namespace BelneLia.TorroRex.BasicScreens
             if (!gridControlCell.IsInEditMode) return;
 
             // Cells of other column types keep e.AdorningEditor as it was.
-            if (VALVARIAGridCellHelp.IsCellType(e.AdornedCell, VALVARIADataColumnType.StringColumn))
+            // The view model tags this column Text.
+            if (VALVARIAGridCellHelp.IsCellType(e.AdornedCell, VALVARIADataColumnType.Text))
             {
                 VALVARIADataTag parameter = VALVARIAGridCellHelp.GetCellDataContext(e.AdornedCell);
                 if (parameter != null)

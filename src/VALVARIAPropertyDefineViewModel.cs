@@ -101,7 +101,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 RebuildDefineCutPropertyMapVM();
             }
-            else if (newArgs.NewValue != newArgs.OldValue)
+            else if (newArgs != null && newArgs.NewValue != newArgs.OldValue)
             {
 
                 // pa is built from the instance still on the tag, before that instance is
@@ -370,7 +370,7 @@ namespace BelneLia.TorroRex.BasicScreens
         private void BuildTable(BindingDataTable table)
         {
             #region Build Properties
-            if (this.TemplateContainer.CutProperties == null && this.TemplateContainer.CutProperties.Count == 0) return;
+            if (this.TemplateContainer.CutProperties == null || this.TemplateContainer.CutProperties.Count == 0) return;
             RawData.Clear();
             foreach (VALVARIAPropertyParameter param in this.TemplateContainer.CutProperties)
             {

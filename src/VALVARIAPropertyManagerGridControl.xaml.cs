@@ -94,6 +94,15 @@ namespace BelneLia.TorroRex.BasicScreens
                 };
                 (EditMethodCommand as DelegateCommand<object>).RaiseCanExecuteChanged();
                 e.DefaultContextMenu.Items.Add(editMethodMenu);
+
+                e.DefaultContextMenu.Items.Add(new MenuItem
+                {
+                    Command = this.AddMethodCommand,
+                    CommandTarget = this,
+                    CommandParameter = propData,
+                    Header = "Add Method",
+                    HorizontalAlignment = HorizontalAlignment.Left
+                });
          
             }
         }
@@ -122,11 +131,11 @@ namespace BelneLia.TorroRex.BasicScreens
             GridControl gridControl = sender as GridControl;
             if (gridControl == null)
                 return;
-            GridControlCell currentCell = gridControl.CurrentCell;
+            IDataCell currentCell = gridControl.CurrentCell;
             if (currentCell == null || currentCell.Column == null)
                 return;
             // Compares against the localized header text, so it follows the current UI language.
-            if (string.IsNullOrEmpty(currentCell.Column.Header) || !currentCell.Column.Header.Equals(VALVARIABasicScreensResource.TextPropertyName))
+            if (string.IsNullOrEmpty(currentCell.Column.Header as string) || !currentCell.Column.Header.Equals(VALVARIABasicScreensResource.TextPropertyName))
                 return;
             if (currentCell.Row == null || currentCell.Row.Tag == null)
                 return;

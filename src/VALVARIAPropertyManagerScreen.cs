@@ -80,7 +80,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 ViewModel = this.ViewModel
             };
 
-            this.BindScreenZoomToScaleTransform();
+            VALVARIAShellHelpers.BindScreenZoomToScaleTransform(this);
 
             // Subscribed only after ViewModel is assigned, because both handlers use it.
             this.EventAggregator.GetEvent<VALVARIAGlobalUnitSetChangedEvent>().Subscribe(this.OnHandleGlobalUnitSetChangedEvent);
@@ -243,7 +243,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
         public override void VALVARIAScreen_Loaded(object sender, RoutedEventArgs e)
         {
-            this.ScreenType = EnumValvariaScreenType.PropertyManagerScreen;
+            this.ScreenType = VALVARIAScreenType.PropertyManagerScreen;
             // Reset on every load, even though the property already defaults to true.
             this.ExportVisible = true;
         }
@@ -256,7 +256,7 @@ namespace BelneLia.TorroRex.BasicScreens
         public override void VALVARIAScreen_Unloaded(object sender, RoutedEventArgs e)
         {
             // Cleared on unload and set again in the Loaded handler.
-            this.ScreenType = EnumValvariaScreenType.Undefined;
+            this.ScreenType = VALVARIAScreenType.None;
         }
     }
 

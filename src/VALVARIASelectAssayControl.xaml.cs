@@ -69,7 +69,7 @@ namespace BelneLia.TorroRex.BasicScreens
             _customizedButtons.Clear();
             var templatebtn = new Button
             {
-                Content = Localization.VALVARIABasicScreensResource.ButtonTextImportTemplate,
+                Content = BelneLia.TorroRex.Localization.VALVARIABasicScreensResource.ButtonTextImportTemplate,
             };
             // The binding source is the view model current at this call, so the button must be
             // rebuilt whenever ViewModel changes.

@@ -252,6 +252,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     // Check IsChecked column
                     int checkedCount = 0;
                     int unCheckedCount = 0;
+                    bool hasNullTick = false;
                     foreach (var dataItem in RawData.DataRecords)
                     {
                         if (dataItem.DataColumns.Count > 0)
@@ -264,6 +265,7 @@ namespace BelneLia.TorroRex.BasicScreens
                                 {
                                     CheckCol.IsChecked = null;
                                 }
+                                hasNullTick = true;
                                 break;
                             }
                             if (dataColumn.Value)
@@ -281,7 +283,11 @@ namespace BelneLia.TorroRex.BasicScreens
                             }
                         }
                     }
-                    if (checkedCount == 0)
+                    // A null tick leaves the header null.
+                    if (hasNullTick)
+                    {
+                    }
+                    else if (checkedCount == 0)
                     {
                         if (CheckCol != null)
                         {

@@ -160,8 +160,8 @@ namespace BelneLia.TorroRex.BasicScreens
         #region Parameter Define
         /// <summary>
         /// Maps each selected cell to its row index by comparing row references against the table
-        /// rows. This yields one entry per selected cell, in selection order, and drops cells whose
-        /// row is not found. DataSource must be a BindingDataTable.
+        /// rows, and gives each row once, in ascending order; cells whose row is not found are
+        /// dropped. DataSource must be a BindingDataTable.
         /// </summary>
         List<int> GetSelectedPropRowsIndexes()
         {
@@ -176,7 +176,8 @@ namespace BelneLia.TorroRex.BasicScreens
                     if (info.Row == table.Rows[i]) { RowsIndexes.Add(i); break; }
                 }
             }
-            return RowsIndexes;
+            // One index per row, ascending, however many of its cells are selected.
+            return RowsIndexes.Distinct().OrderBy(i => i).ToList();
         }
 
         /// <summary>
@@ -196,7 +197,8 @@ namespace BelneLia.TorroRex.BasicScreens
                     if (info.Row == table.Rows[i]) { RowsIndexes.Add(i); break; }
                 }
             }
-            return RowsIndexes;
+            // One index per row, ascending, however many of its cells are selected.
+            return RowsIndexes.Distinct().OrderBy(i => i).ToList();
         }
         #endregion
 

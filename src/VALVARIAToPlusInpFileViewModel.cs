@@ -44,7 +44,9 @@ namespace BelneLia.TorroRex.BasicScreens
                     if (null == exportAssayList || 0 == exportAssayList.Count)
                         return;
                     // Only assays whose status is AED29LIBR are exported. The others are removed
-                    // from the caller's list, and one message covers all of them.
+                    // from a copy, so the caller's selection stays as it was, and one message
+                    // covers all of them.
+                    exportAssayList = new List<IValvariaAssay>(exportAssayList);
                     List<IValvariaAssay> cannotExportAssays = new List<IValvariaAssay>();
                     foreach (IValvariaAssay assay in exportAssayList)
                     {
@@ -156,9 +158,9 @@ namespace BelneLia.TorroRex.BasicScreens
                 ExportInpParameter para = parameter as ExportInpParameter;
                 foreach (IValvariaAssay assay in para._assays)
                 {
-                    // The file name uses the assay name unchanged, with an ".Inp" extension. An
-                    // existing file of that name is overwritten.
-                    string fileName = System.IO.Path.Combine(para._folder, assay.Name + ".Inp");
+                    // "/" becomes "-" in the file name, as in the library export, with an ".Inp"
+                    // extension. An existing file of that name is overwritten.
+                    string fileName = System.IO.Path.Combine(para._folder, assay.Name.Replace("/", "-") + ".Inp");
 
                     //export file
                     try
@@ -297,6 +299,33 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             stringBuilder.AppendLine("");
             List<KeyValuePair<double, double>> gravitycurve = GetGravCurve(assay, cutsTable, propertyKeyValuePairs);
+            // The gravity curve (API against cumulative percent) is written like the distillation
+            // curve, when it has at least four points.
+            if (gravitycurve.Count >= 4)
+            {
+                StringBuilder strBuilderGrav = new StringBuilder();
+                strBuilderGrav.Append("    API-CURVE ");
+                int gravCurveNum = 0;
+                foreach (KeyValuePair<double, double> kvp in gravitycurve)
+                {
+                    gravCurveNum++;
+                    if (gravCurveNum % 3 == 0)
+                    {
+                        strBuilderGrav.Append("        ");
+                    }
+                    strBuilderGrav.Append(kvp.Value.ToString("F5", System.Globalization.CultureInfo.InvariantCulture) + " " + kvp.Key.ToString("F5", System.Globalization.CultureInfo.InvariantCulture));
+                    if (gravCurveNum != gravitycurve.Count)
+                    {
+                        strBuilderGrav.Append(" / ");
+                        if (gravCurveNum % 3 == 2)
+                        {
+                            strBuilderGrav.Append(" &");
+                            strBuilderGrav.AppendLine("");
+                        }
+                    }
+                }
+                stringBuilder.AppendLine(strBuilderGrav.ToString());
+            }
             string viscCurve = GetViscCurves(assay, cutsTable, propertyKeyValuePairs);
             // Viscosity curves come before the other property curves. KinematicViscosity is kept
             // out of GetPropCurves' output and written only here.
@@ -404,7 +433,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // The reference temperature comes from the instance's parameter in Field units and
                 // is written with one decimal.
                 double refTemp = pi.Parameter.GetValueInUnitSet(enduserSet);
-                string refTempStr = refTemp.ToString("F1");
+                string refTempStr = refTemp.ToString("F1", System.Globalization.CultureInfo.InvariantCulture);
                 // A reference temperature with fewer than four usable points writes no KVISC-CURVE
                 // line.
                 if(curveData1.Count>=4)

@@ -165,8 +165,8 @@ namespace BelneLia.TorroRex.BasicScreens
                         cindingPath = cindingPath.Remove(0, 1);
                         cindingPath = cindingPath.Remove(cindingPath.Count() - 1, 1);
                     }
-                    if (!string.IsNullOrEmpty(cindingPath))
-                        int.TryParse(cindingPath, out index);
+                    if (!string.IsNullOrEmpty(cindingPath) && !int.TryParse(cindingPath, out index))
+                        index = -1;
                     if (index != -1)
                         _SelectedColumnIndex = index;
                 }

@@ -27,6 +27,7 @@ namespace BelneLia.TorroRex.BasicScreens
         public override void InitializeScreen(IUnityContainer container, ScreenSubject screenSubjectOpaque, ScreenState screenState)
         {
             base.InitializeScreen(container, screenSubjectOpaque, screenState);
+            InitializeCommands();
             // The subject must be a VALVARIAScreenSubject holding a
             // VALVARIAUserAssayLibraryViewModel; otherwise ViewModel is null and the next lines
             // throw.
@@ -162,14 +163,14 @@ namespace BelneLia.TorroRex.BasicScreens
 
         public override void VALVARIAScreen_Loaded(object sender, RoutedEventArgs e)
         {
-            ScreenType = 1;
+            ScreenType = VALVARIAScreenType.VALVARIAContentControl;
             // Export is hidden on every load, whatever the property's default of true.
             ExportVisible = false;
         }
 
         public override void VALVARIAScreen_Unloaded(object sender, RoutedEventArgs e)
         {
-            ScreenType = 0;
+            ScreenType = VALVARIAScreenType.None;
         }
     }
 }

@@ -327,7 +327,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 for (int j = 0; j < Table.Columns.Count; j++)
                 {
                     BindingDataColumn dataColumn = Table.Columns[j] as BindingDataColumn;
-                    string headerString = dataColumn.Header;
+                    string headerString = dataColumn.Header as string;
                     if (string.Equals(headerString, "c") || string.Equals(headerString, "C"))
                     {
                         dataColumn.Header = "k0";

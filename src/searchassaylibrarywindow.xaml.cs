@@ -272,7 +272,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     // assay uses, so it does not collide with existing assays. The copy is removed
                     // again after comparison.
                     string correctname = GetCorrectAssayName(assayname, currentCase);
-                    Infrastructure.IValvariaAssay assay = library.CopyToCase(assayname, currentCase, correctname);
+                    Infrastructure.IValvariaAssay assay = library.CopyAssayToCase(assayname, currentCase, correctname);
 
                     UI.Vector resultValues = new UI.Vector();
                     // One distance per selected property, in the same order as properties, so

@@ -348,7 +348,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 sendItems.Add(row);
                 GetProfile(row);
             }
-            foreach (DataCellInfo cell in this.ProfileResultGrid.MainGrid.SelectedCells)
+            foreach (IDataCell cell in this.ProfileResultGrid.MainGrid.SelectedCells)
             {
                 BindingDataRow row = cell.Row as BindingDataRow;
                 if (!sendItems.Contains(row))

@@ -15,6 +15,13 @@ namespace BelneLia.TorroRex.BasicScreens
         public TabPartAlgorithm()
         {
             InitializeComponent();
+            // The boxes edit the algorithm view model (the DataContext); the iteration limit is
+            // checked by MaxterationsRule.
+            tb_Tol.SetBinding(TextBox.TextProperty, "RegressTolerance");
+            System.Windows.Data.Binding maxBinding = new System.Windows.Data.Binding("RegressMaxterations");
+            maxBinding.ValidationRules.Add(new MaxterationsRule() { Max = 9999 });
+            tb_Max.SetBinding(TextBox.TextProperty, maxBinding);
+            tb_Sloppy.SetBinding(TextBox.TextProperty, "SloppyValue");
         }
 
         /// <summary>

@@ -29,6 +29,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         void TestFrechetWindow_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
+            InitializeGrid();
         }
 
         [Dependency]

@@ -60,3 +60,215 @@ namespace Infragistics.Windows.DataPresenter.Events
 namespace BelneLia.TorroRex.Utility.ValvariaBelneLiaFormat
 {
 }
+
+namespace BelneLia.TorroRex.Datalayer
+{
+}
+
+namespace BelneLia.TorroRex.AssayCalculator
+{
+}
+
+namespace BelneLia.TorroRex.CommonUI.Themes
+{
+}
+
+namespace AAMGridControls
+{
+}
+
+namespace BelneLia.TorroRex.Properties
+{
+}
+
+namespace BelneLia.Visualisation.CommonImages
+{
+}
+
+namespace BelneLia.Visualisation.CommonShell.Infrastructure.Wpf.MVVM
+{
+}
+
+namespace BelneLia.Visualisation.CommonShell.Resources
+{
+}
+
+namespace BelneLia.Visualisation.CommonShell.ViewModels
+{
+}
+
+namespace BelneLia.TorroRex.Analytics
+{
+}
+
+namespace BelneLia.TorroRex.ServiceLayer
+{
+}
+
+namespace BelneLia.TorroRex.UIExtend
+{
+}
+
+namespace BelneLia.TorroRex.Data
+{
+}
+
+namespace BelneLia.TorroRex.GridControls.RecordExtend
+{
+}
+
+namespace Infragistics.Windows.Editors
+{
+}
+
+namespace Infragistics.Windows.Grids
+{
+}
+
+namespace Infragistics.Controls.Grids
+{
+}
+
+namespace VALVARIA.UI.ViewModels
+{
+}
+
+namespace VALVARIA.Utility
+{
+}
+
+namespace BelneLia.TorroRex.PropertyBlending
+{
+}
+
+namespace BelneLia.TorroRex.BlendModel
+{
+}
+
+namespace BelneLia.TorroRex.BlendModel.BaseUnits
+{
+}
+
+namespace BelneLia.TorroRex.Behavior
+{
+}
+
+namespace BelneLia.TorroRex.Services
+{
+}
+
+namespace BelneLia.TorroRex.Interface
+{
+}
+
+namespace BelneLia.TorroRex.Controller
+{
+}
+
+namespace BelneLia.TorroRex.UI.Infrastructure.Contracts
+{
+}
+
+namespace BelneLia.TorroRex.CommonModule
+{
+}
+
+namespace AAM.GridControls
+{
+}
+
+namespace BelneLia.TorroRex.Microsim
+{
+}
+
+namespace BelneLia.TorroRex.Microsim.Services
+{
+}
+
+namespace BelneLia.TorroRex.DesignPatterns
+{
+}
+
+namespace BelneLia.TorroRex.UI.Infrastructure.LocalCommunication
+{
+}
+
+namespace BelneLia.TorroRex.DistillationCalulator
+{
+}
+
+namespace BelneLia.TorroRex.UI.Ribbon
+{
+}
+
+namespace BelneLia.TorroRex.UI.Infrastructure.Commands
+{
+}
+
+namespace BelneLia.TorroRex.UI.Infrastructure.Extended
+{
+}
+
+namespace BelneLia.TorroRex.GridControls.Interface
+{
+}
+
+namespace BelneLia.TorroRex.Infrastructure.Commands
+{
+}
+
+namespace BelneLia.Visualisation.CommonShell.Infrastructure.Wpf
+{
+}
+
+namespace AAMGridControl.Common
+{
+}
+
+namespace AAMGridControl.Views
+{
+}
+
+namespace BelneLia.Modeling.Unit
+{
+}
+
+namespace Infragistics.Windows.Toolbars
+{
+}
+
+namespace BelneLia.Visualisation.CommonShell.Contracts
+{
+}
+
+namespace Infragistics.Windows.Ribbon.Events
+{
+}
+
+namespace BelneLia.TorroRex.GridControls.Views
+{
+}
+
+namespace BelneLia.TorroRex.UI.Infrastructure.Utility
+{
+}
+
+namespace BelneLia.TorroRex.UI.Infrastructure.Events
+{
+}
+
+namespace BelneLia.TorroRex.GridControls.Events
+{
+}
+
+namespace BelneLia.TorroRex.GridControls.Columns
+{
+}
+
+namespace BelneLia.TorroRex.Helper
+{
+}
+
+namespace BelneLia.TorroRex.BasicScreens.ViewModel
+{
+}

@@ -2,3 +2,4 @@
 using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("http://infragistics.com/Windows", "Infragistics.Windows.Controls")]
+[assembly: XmlnsDefinition("http://infragistics.com/Windows", "Infragistics.Windows.Ribbon")]

@@ -468,6 +468,29 @@ namespace System.Json
         }
 
         /// <summary>
+        /// A value of a type known only at run time, such as a grid column's header: a number or
+        /// boolean is kept as such, anything else as its text (null stays null).
+        /// </summary>
+        public JsonPrimitive(object value)
+        {
+            if (value is bool)
+            {
+                _value = value;
+                _type = JsonType.Boolean;
+            }
+            else if (value is double || value is float || value is int || value is long || value is decimal)
+            {
+                _value = value;
+                _type = JsonType.Number;
+            }
+            else
+            {
+                _value = value == null ? null : value.ToString();
+                _type = JsonType.String;
+            }
+        }
+
+        /// <summary>
         /// The value held.
         /// </summary>
         public object Value

@@ -18,5 +18,28 @@ namespace BelneLia.TorroRex.GridControls.Bindings
         /// The key of the bound field.
         /// </summary>
         public string BindingKey { get; private set; }
+
+        /// <summary>
+        /// The path the column's cells bind to in a record, such as "[3]".
+        /// </summary>
+        public string BindingPath
+        {
+            get { return BindingKey; }
+        }
+
+        /// <summary>
+        /// Whether edits in the column are written back to the item.
+        /// </summary>
+        public System.Windows.Data.BindingMode BindingMode { get; set; }
+
+        /// <summary>
+        /// Whether the user may sort by the column.
+        /// </summary>
+        public bool CanSorting { get; set; }
+
+        /// <summary>
+        /// How the cells' content is aligned.
+        /// </summary>
+        public System.Windows.HorizontalAlignment CellContentHorizontalAlignment { get; set; }
     }
 }

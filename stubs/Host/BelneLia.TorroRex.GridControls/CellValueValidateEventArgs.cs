@@ -20,6 +20,22 @@ namespace BelneLia.TorroRex.GridControls
         public IDataCell Cell { get; private set; }
 
         /// <summary>
+        /// The value being validated, the one the cell is to take; the cell's value unless set.
+        /// </summary>
+        public object Value
+        {
+            get { return _valueSet ? _value : (Cell == null ? null : Cell.Value); }
+            set
+            {
+                _value = value;
+                _valueSet = true;
+            }
+        }
+
+        private object _value;
+        private bool _valueSet;
+
+        /// <summary>
         /// Whether the value is accepted.
         /// </summary>
         public bool Result { get; set; }

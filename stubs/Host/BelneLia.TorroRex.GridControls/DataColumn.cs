@@ -65,6 +65,31 @@ namespace BelneLia.TorroRex.GridControls
         public int DisplayIndex { get; set; }
 
         /// <summary>
+        /// The column's width.
+        /// </summary>
+        public double Width { get; set; }
+
+        /// <summary>
+        /// Whether the whole column is selected.
+        /// </summary>
+        public bool IsColumnSelected { get; set; }
+
+        /// <summary>
+        /// Whether the column is shown.
+        /// </summary>
+        public Visibility Visibility { get; set; }
+
+        /// <summary>
+        /// Whether the column stays at the left while the grid scrolls.
+        /// </summary>
+        public bool IsFrozen { get; set; }
+
+        /// <summary>
+        /// Whether the user may hide the column.
+        /// </summary>
+        public bool CanChangeVisibility { get; set; }
+
+        /// <summary>
         /// Raises PropertyChanged for the named property.
         /// </summary>
         protected void OnPropertyChanged(string propertyName)
@@ -75,5 +100,10 @@ namespace BelneLia.TorroRex.GridControls
                 handler(this, new PropertyChangedEventArgs(propertyName));
             }
         }
+
+        /// <summary>
+        /// How many columns the header spans; 1 unless set.
+        /// </summary>
+        public int HeaderColumnSpan { get; set; } = 1;
     }
 }

@@ -20,7 +20,7 @@ namespace BelneLia.TorroRex.GridControls
             DependencyProperty.Register("DataSource", typeof(DataTable), typeof(GridControl),
                 new PropertyMetadata(null, OnDataSourcePropertyChanged));
 
-        private readonly List<IDataCell> _selectedCells = new List<IDataCell>();
+        private readonly List<DataCellInfo> _selectedCells = new List<DataCellInfo>();
 
         /// <summary>
         /// Raised when the grid is given another table.
@@ -31,6 +31,11 @@ namespace BelneLia.TorroRex.GridControls
         /// Raised to check a value entered in a cell; handlers set the event's Result.
         /// </summary>
         public event System.EventHandler<CellValueValidateEventArgs> GridCellValidation;
+
+        /// <summary>
+        /// Raised for each value pasted into a cell; handlers set the event's Result.
+        /// </summary>
+        public event System.EventHandler<CellPastingEventArgs> CellPasting;
 
         /// <summary>
         /// The table the grid shows.
@@ -69,7 +74,7 @@ namespace BelneLia.TorroRex.GridControls
         /// <summary>
         /// The cells selected, in the order they were selected.
         /// </summary>
-        public IList<IDataCell> SelectedCells
+        public IList<DataCellInfo> SelectedCells
         {
             get { return _selectedCells; }
         }
@@ -82,6 +87,177 @@ namespace BelneLia.TorroRex.GridControls
             {
                 handler(grid, new DataSourceChangedEventArgs());
             }
+        }
+
+        private readonly List<DataRow> _selectedRows = new List<DataRow>();
+        private DataCellInfo _currentCell = new DataCellInfo(null, null);
+
+        /// <summary>
+        /// Raised before the grid's context menu opens; handlers may add items to it.
+        /// </summary>
+        public event System.EventHandler<DefaultContextMenuEventArgs> DefaultContextMenuOpening;
+
+        /// <summary>
+        /// Raised when the selected rows or cells change.
+        /// </summary>
+        public event RoutedEventHandler SelectionChanged;
+
+        /// <summary>
+        /// Raised when a cell enters or leaves edit mode.
+        /// </summary>
+        public event System.EventHandler<GridControlCellEventArgs> CellControlEditModeChanged;
+
+        /// <summary>
+        /// Raised when a cell in edit mode asks for an editor to show over it.
+        /// </summary>
+        public event System.EventHandler<BelneLia.TorroRex.Utility.RequestAdorningEditorRoutedEventArgs> RequestAdorningEditor;
+
+        /// <summary>
+        /// The rows selected, in the order they were selected.
+        /// </summary>
+        public IList<DataRow> SelectedRows
+        {
+            get { return _selectedRows; }
+        }
+
+        private readonly List<DataColumn> _selectedColumns = new List<DataColumn>();
+
+        /// <summary>
+        /// The columns selected as a whole.
+        /// </summary>
+        public IList<DataColumn> SelectedColumns
+        {
+            get { return _selectedColumns; }
+        }
+
+        /// <summary>
+        /// The cell with the focus; a cell without row and data when there is none.
+        /// </summary>
+        public DataCellInfo CurrentCell
+        {
+            get { return _currentCell; }
+            set { _currentCell = value ?? new DataCellInfo(null, null); }
+        }
+
+        /// <summary>
+        /// Whether the last row is shown as the row for adding a new item.
+        /// </summary>
+        public bool ShowLastRowAsNewlyAdded { get; set; }
+
+        /// <summary>
+        /// The rows of the grid's table, in order (none without a table).
+        /// </summary>
+        public IEnumerable<DataRow> BoundRows
+        {
+            get { return DataSource == null ? new List<DataRow>() : DataSource.Rows; }
+        }
+
+        /// <summary>
+        /// Asks the grid to bring a row or cell into view; the stand-in shows every row.
+        /// </summary>
+        public void ScrollIntoView(object item)
+        {
+        }
+
+        /// <summary>
+        /// Whether the filter row under the headers is shown.
+        /// </summary>
+        public Visibility FilterHeaderVisibility { get; set; }
+
+        /// <summary>
+        /// Raised before a cut, so the editor can refuse it.
+        /// </summary>
+        public event System.EventHandler<GridControlCanCutEventArgs> CanCutChecking;
+
+        /// <summary>
+        /// Raised before a paste, so the editor can cancel it.
+        /// </summary>
+        public event System.EventHandler<GridControlPastingEventArgs> DataPasting;
+
+        /// <summary>
+        /// Shows each column's filter cell as FilterHeaderVisibility says; the plain grid has no
+        /// filter cells, so there is nothing to sync.
+        /// </summary>
+        public void SyncColumnsFilterVisibility()
+        {
+        }
+
+        /// <summary>
+        /// The column layout (widths by position) as text, for LoadLayoutSettings.
+        /// </summary>
+        public string SaveLayoutSettings(bool includeWidths)
+        {
+            if (DataSource == null)
+            {
+                return string.Empty;
+            }
+            List<string> widths = new List<string>();
+            foreach (DataColumn column in DataSource.Columns)
+            {
+                widths.Add(column.Width.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            }
+            return string.Join(";", widths);
+        }
+
+        /// <summary>
+        /// Gives the columns the widths of a layout from SaveLayoutSettings.
+        /// </summary>
+        public void LoadLayoutSettings(string layout)
+        {
+            if (DataSource == null || string.IsNullOrEmpty(layout))
+            {
+                return;
+            }
+            string[] widths = layout.Split(';');
+            for (int i = 0; i < widths.Length && i < DataSource.Columns.Count; i++)
+            {
+                double width;
+                if (double.TryParse(widths[i], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out width))
+                {
+                    DataSource.Columns[i].Width = width;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Shows the table's values again.
+        /// </summary>
+        public void RefreshData()
+        {
+            DataTable table = DataSource;
+            SetValue(DataSourceProperty, null);
+            SetValue(DataSourceProperty, table);
+        }
+
+        /// <summary>
+        /// Whether one row or several may be selected.
+        /// </summary>
+        public DataGridSelectionMode SelectionMode { get; set; } = DataGridSelectionMode.Extended;
+
+        /// <summary>
+        /// The height of a row; the grid's rows are all this high.
+        /// </summary>
+        public double RowHeight { get; set; } = 22.0;
+
+        /// <summary>
+        /// The height of the column header.
+        /// </summary>
+        public double ColumnHeaderHeight { get; set; } = 24.0;
+
+        /// <summary>
+        /// The height of a row.
+        /// </summary>
+        public double GetRowHeight()
+        {
+            return RowHeight;
+        }
+
+        /// <summary>
+        /// The height of the column header.
+        /// </summary>
+        public double GetColumnHeaderHeight()
+        {
+            return ColumnHeaderHeight;
         }
     }
 }

@@ -15,5 +15,22 @@ namespace BelneLia.TorroRex.Infrastructure
         /// Makes a new, empty case.
         /// </summary>
         IValvariaCase NewCase();
+    
+        /// <summary>
+        /// Writes the named assays of the case to a case file.
+        /// </summary>
+        void ExportCase(IValvariaCase valvariaCase, string filePath, System.Collections.Generic.List<string> assayNames, bool overwrite, string password);
+
+        /// <summary>
+        /// Takes the values of the named assay of a case file into the case's assay of that name,
+        /// at the index, and returns it; null when the file has no such assay.
+        /// </summary>
+        IValvariaAssay ImportAssayValues(IValvariaCase valvariaCase, string assayName, string filePath, int index);
+
+        /// <summary>
+        /// Adds the named assay of a case file to the case at the index and returns it; null when
+        /// the file has no such assay.
+        /// </summary>
+        IValvariaAssay ImportCaseGuid(IValvariaCase valvariaCase, string assayName, string filePath, int index, bool newId);
     }
 }

@@ -20,5 +20,25 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The component's name as HYSYS shows it.
         /// </summary>
         string HysysDisplayName { get; }
+
+        /// <summary>
+        /// The group the component belongs to, such as "Paraffins".
+        /// </summary>
+        string GroupName { get; }
+
+        /// <summary>
+        /// The component's default maximum boiling point for GC distribution, in SI (K).
+        /// </summary>
+        double MaxBP { get; }
+
+        /// <summary>
+        /// The component's default standard deviation for GC distribution.
+        /// </summary>
+        double StdDeviation { get; }
+
+        /// <summary>
+        /// The component's normal boiling point.
+        /// </summary>
+        VALVARIATemperature BoilingPoint { get; }
     }
 }

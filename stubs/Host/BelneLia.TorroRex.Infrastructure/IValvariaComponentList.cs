@@ -17,5 +17,20 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The component of that (internal) name, or null.
         /// </summary>
         IValvariaComponent FindComponent(string name);
+
+        /// <summary>
+        /// The name of the component shown under <paramref name="displayName"/>, or null.
+        /// </summary>
+        string GetComponentNameByDisplayName(string displayName);
+
+        /// <summary>
+        /// The names of the component groups, each once.
+        /// </summary>
+        IEnumerable<string> Groups { get; }
+
+        /// <summary>
+        /// The names of the components of that group.
+        /// </summary>
+        IEnumerable<string> ComponentNamesByGroup(string groupName);
     }
 }

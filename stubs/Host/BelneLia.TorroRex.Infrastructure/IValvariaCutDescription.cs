@@ -25,5 +25,25 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The pure component the cut stands for, if any.
         /// </summary>
         string ComponentName { get; set; }
+
+        /// <summary>
+        /// The basis of the cut's distillation curve: the engine's name of mass or volume.
+        /// </summary>
+        string LightBasis { get; set; }
+
+        /// <summary>
+        /// The engine's code of the cut's distillation curve type, such as "TBP".
+        /// </summary>
+        string CurveType { get; set; }
+
+        /// <summary>
+        /// The unit the cut's temperatures are shown in; null for the case's unit.
+        /// </summary>
+        IValvariaUnitValue TemperatureUnit { get; set; }
+
+        /// <summary>
+        /// The cut's id.
+        /// </summary>
+        System.Guid uuid { get; }
     }
 }

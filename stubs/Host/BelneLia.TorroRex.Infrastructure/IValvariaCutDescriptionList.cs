@@ -27,5 +27,15 @@ namespace BelneLia.TorroRex.Infrastructure
         /// Adds a new cut, without name or temperatures, at the end and returns it.
         /// </summary>
         IValvariaCutDescription CreateCut();
+
+        /// <summary>
+        /// Removes the cut at that index.
+        /// </summary>
+        void RemoveCutAt(int index);
+
+        /// <summary>
+        /// Removes the cut.
+        /// </summary>
+        void RemoveCut(IValvariaCutDescription cut);
     }
 }

@@ -21,7 +21,7 @@ namespace BelneLia.TorroRex.Infrastructure
         /// <summary>
         /// The value of a cut and property instance, null when not set.
         /// </summary>
-        IValvariaPropertyValue this[IValvariaCutDescription cut, IValvariaPropertyInstance property] { get; }
+        IValvariaPropertyValue this[IValvariaCutDescription cut, IValvariaPropertyInstance property] { get; set; }
 
         /// <summary>
         /// Creates the (empty) value of a cut and property instance, adding either to the table
@@ -38,5 +38,15 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The values of one cut, a pair per property instance; a value not set is null.
         /// </summary>
         IEnumerable<KeyValuePair<IValvariaPropertyInstance, IValvariaPropertyValue>> ValuesForCut(IValvariaCutDescription cut);
+
+        /// <summary>
+        /// Copies every value of the other table into this one, over any value already here.
+        /// </summary>
+        void MergeAndOverwrite(IValvariaPropertiesForCutsTable other);
+
+        /// <summary>
+        /// A new table with the same cuts, instances and values.
+        /// </summary>
+        IValvariaPropertiesForCutsTable CopyTable();
     }
 }

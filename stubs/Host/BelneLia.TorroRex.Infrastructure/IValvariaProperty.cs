@@ -45,5 +45,50 @@ namespace BelneLia.TorroRex.Infrastructure
         /// Whether the property is computed by a formula.
         /// </summary>
         bool IsFormula { get; }
+
+        /// <summary>
+        /// The name of the property group the property belongs to.
+        /// </summary>
+        string GroupName { get; }
+
+        /// <summary>
+        /// The unit the property is shown in unless a unit set says otherwise; null when none.
+        /// </summary>
+        IValvariaUnitValue DefaultUnit { get; }
+
+        /// <summary>
+        /// The class of the property, which filters where it is offered.
+        /// </summary>
+        ValvariaPropertyClass PropertyClass { get; }
+
+        /// <summary>
+        /// The smallest valid value, in the unit callers read the value in.
+        /// </summary>
+        double LowerLimit { get; }
+
+        /// <summary>
+        /// How values above the data range are extrapolated ("None" or empty for not at all).
+        /// </summary>
+        string ExtrapolationAboveRange { get; }
+
+        /// <summary>
+        /// The dimension of the property's values.
+        /// </summary>
+        IValvariaUnitDimension Units { get; }
+
+        /// <summary>
+        /// The dimension of the property's parameter, or null.
+        /// </summary>
+        IValvariaUnitDimension ParameterUnits { get; }
+
+        /// <summary>
+        /// The name of the property's parameter, such as "Temperature"; empty without one.
+        /// </summary>
+        string ParameterName { get; }
+
+        /// <summary>
+        /// The largest valid value, in SI.
+        /// </summary>
+        double UpperLimit { get; }
     }
 }

@@ -9,7 +9,7 @@ namespace BelneLia.TorroRex.Infrastructure
         /// <summary>
         /// The property definition.
         /// </summary>
-        IValvariaProperty Property { get; }
+        IValvariaProperty Property { get; set; }
 
         /// <summary>
         /// The instance's parameter, such as the percent of a distillation point or a component.
@@ -34,11 +34,21 @@ namespace BelneLia.TorroRex.Infrastructure
         /// <summary>
         /// The dimension of the values, or null.
         /// </summary>
-        IValvariaUnitDimension UnitDimension { get; }
+        IValvariaUnitDimension UnitDimension { get; set; }
 
         /// <summary>
         /// The name of the dimension of the values, or null.
         /// </summary>
         string UnitDimensionName { get; }
+
+        /// <summary>
+        /// The instance's text: the property name, with the parameter's text when it has one.
+        /// </summary>
+        string Description { get; }
+
+        /// <summary>
+        /// The instance's id.
+        /// </summary>
+        System.Guid uuid { get; }
     }
 }

@@ -33,5 +33,35 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The instances of the property of that name, in order.
         /// </summary>
         IEnumerable<IValvariaPropertyInstance> PropertyInstancesForProperty(string propertyName);
+
+        /// <summary>
+        /// Removes the instance from the list.
+        /// </summary>
+        void Remove(IValvariaPropertyInstance instance);
+
+        /// <summary>
+        /// Creates an instance of the named property measured with the method, and adds it.
+        /// </summary>
+        IValvariaPropertyInstance CreatePropertyInstance(string propertyName, string method);
+
+        /// <summary>
+        /// Removes the instance at the index.
+        /// </summary>
+        void RemovePropertyInstanceAt(int index);
+
+        /// <summary>
+        /// Removes the instance.
+        /// </summary>
+        void RemovePropertyInstance(IValvariaPropertyInstance instance);
+
+        /// <summary>
+        /// The index of the instance with that uuid, or -1.
+        /// </summary>
+        int PropertyInstanceIndexForUUID(System.Guid uuid);
+
+        /// <summary>
+        /// The index of the instance, or -1.
+        /// </summary>
+        int IndexOf(IValvariaPropertyInstance instance);
     }
 }

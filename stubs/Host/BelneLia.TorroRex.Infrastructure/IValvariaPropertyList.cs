@@ -10,5 +10,15 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The property of that name, or null.
         /// </summary>
         IValvariaProperty Find(string name);
+
+        /// <summary>
+        /// The property definitions by group.
+        /// </summary>
+        IValvariaPropertyGroupList GroupList { get; }
+
+        /// <summary>
+        /// Removes a user (formula) property definition.
+        /// </summary>
+        bool RemoveProperty(IValvariaProperty property);
     }
 }

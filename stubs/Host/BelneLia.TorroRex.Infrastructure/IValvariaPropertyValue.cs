@@ -7,6 +7,16 @@ namespace BelneLia.TorroRex.Infrastructure
     public interface IValvariaPropertyValue
     {
         /// <summary>
+        /// The value as text in the given unit.
+        /// </summary>
+        string GetValueStringInUnits(IValvariaUnitValue unit);
+
+        /// <summary>
+        /// The value in the unit the unit set gives the value's dimension.
+        /// </summary>
+        double GetValueInUnitSet(IValvariaUnitSet unitSet);
+
+        /// <summary>
         /// The value in the property's current unit.
         /// </summary>
         double ValueInCurrentUnits { get; set; }
@@ -55,5 +65,30 @@ namespace BelneLia.TorroRex.Infrastructure
         /// Whether the value holds data.
         /// </summary>
         ValvariaValueState State { get; set; }
+
+        /// <summary>
+        /// The value in the property's default units.
+        /// </summary>
+        double ValueInDefaultUnits { get; set; }
+
+        /// <summary>
+        /// The value in current units as text; empty when there is no value.
+        /// </summary>
+        string ValueInCurrentUnitsString { get; }
+
+        /// <summary>
+        /// How the value relates to its number, for a value given as a bound.
+        /// </summary>
+        ValvariaRelative Relationship { get; set; }
+
+        /// <summary>
+        /// The number of a value given as a bound, in current units.
+        /// </summary>
+        double RelativeValueInCurrentUnits { get; set; }
+
+        /// <summary>
+        /// Sets the number of a value given as a bound, in the given unit.
+        /// </summary>
+        void RelativeSetValueInUnits(double value, IValvariaUnitValue unit);
     }
 }

@@ -15,5 +15,10 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The set of SI units, one per dimension.
         /// </summary>
         IValvariaUnitSet SISet { get; }
+
+        /// <summary>
+        /// The named unit set (such as "Field"), or null.
+        /// </summary>
+        IValvariaUnitSet FindUnitSet(string name);
     }
 }

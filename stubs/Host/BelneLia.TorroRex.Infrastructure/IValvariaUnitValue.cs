@@ -10,5 +10,15 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The unit's name.
         /// </summary>
         string Name { get; }
+
+        /// <summary>
+        /// Converts a number in this unit to SI.
+        /// </summary>
+        double ConvertToSI(double value);
+
+        /// <summary>
+        /// Converts a number in SI to this unit.
+        /// </summary>
+        double ConvertSIToThis(double valueSI);
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the host's assay library. The host keeps a library in its file; this stand-in keeps
 // it in memory: its assays by name, in order, its privilege, and whether it is read-only and
-// closed.
+// closed. It copies an assay into a case or another library as a new assay holding the same
+// description and cut values.
 using System;
 using System.Collections.Generic;
 
@@ -96,6 +97,87 @@ namespace BelneLia.TorroRex.Infrastructure
         /// <summary>
         /// Makes the library read-only.
         /// </summary>
+        public int AssayCount
+        {
+            get { return _names.Count; }
+        }
+
+        /// <summary>
+        /// Copies the library assay into the case: a new case assay of the new name, given the
+        /// library assay's description and cut data (values copied).
+        /// </summary>
+        public IValvariaAssay CopyAssayToCase(string assayName, IValvariaCase targetCase, string newName)
+        {
+            IValvariaAssay source = this[assayName];
+            if (source == null || targetCase == null)
+            {
+                return null;
+            }
+
+            IValvariaAssay copy = targetCase.CreateAssay(newName);
+            CopyContents(source, copy);
+            return copy;
+        }
+
+        /// <summary>
+        /// Adds a copy of the library assay to the target library under the new name.
+        /// </summary>
+        public void CopyAssayToLibrary(string assayName, IValvariaAssayLibrary target, string newName)
+        {
+            IValvariaAssay source = this[assayName];
+            if (source == null || target == null)
+            {
+                return;
+            }
+
+            VALVARIAAssay copy = new VALVARIAAssay(newName);
+            CopyContents(source, copy);
+            target.AddToLibrary(copy);
+        }
+
+        /// <summary>
+        /// Gives the copy the source's description and cut data (values copied).
+        /// </summary>
+        private static void CopyContents(IValvariaAssay source, IValvariaAssay copy)
+        {
+            VALVARIAAssayDescription from = source.Description as VALVARIAAssayDescription;
+            VALVARIAAssayDescription to = copy.Description as VALVARIAAssayDescription;
+            if (from != null && to != null)
+            {
+                foreach (System.Reflection.PropertyInfo info in typeof(VALVARIAAssayDescription).GetProperties())
+                {
+                    if (info.CanRead && info.CanWrite && info.Name != "Name" && info.GetIndexParameters().Length == 0)
+                    {
+                        info.SetValue(to, info.GetValue(from));
+                    }
+                }
+
+                foreach (ValvariaDescriptionItemType item in System.Enum.GetValues(typeof(ValvariaDescriptionItemType)))
+                {
+                    to.SetDescriptionItemText(item, from.GetDescriptionItemText(item));
+                }
+            }
+
+            copy.MicroCuts.MergeAndOverwrite(source.MicroCuts);
+            copy.MergedRawData.MergeAndOverwrite(source.MergedRawData);
+            copy.DistillationData.MergeAndOverwrite(source.DistillationData);
+            copy.ComponentData.MergeAndOverwrite(source.ComponentData);
+            copy.Characterization.MergeAndOverwrite(source.Characterization);
+        }
+
+        /// <summary>
+        /// Removes the assay of that name from the library.
+        /// </summary>
+        public void RemoveFromLibrary(string name)
+        {
+            int index = IndexOf(name);
+            if (index >= 0)
+            {
+                _names.RemoveAt(index);
+                _assays.RemoveAt(index);
+            }
+        }
+
         public void MakeReadOnly()
         {
             IsReadOnly = true;

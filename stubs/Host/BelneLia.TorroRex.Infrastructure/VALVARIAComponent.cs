@@ -29,5 +29,25 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The component's name as HYSYS shows it.
         /// </summary>
         public string HysysDisplayName { get; set; }
+
+        /// <summary>
+        /// The group the component belongs to.
+        /// </summary>
+        public string GroupName { get; set; }
+
+        /// <summary>
+        /// The default maximum boiling point for GC distribution, in SI (K).
+        /// </summary>
+        public double MaxBP { get; set; }
+
+        /// <summary>
+        /// The default standard deviation for GC distribution.
+        /// </summary>
+        public double StdDeviation { get; set; }
+
+        /// <summary>
+        /// The normal boiling point.
+        /// </summary>
+        public VALVARIATemperature BoilingPoint { get; } = new VALVARIATemperature();
     }
 }

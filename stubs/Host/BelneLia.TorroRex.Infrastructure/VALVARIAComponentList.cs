@@ -33,5 +33,56 @@ namespace BelneLia.TorroRex.Infrastructure
         {
             return _components.Find(c => string.Equals(c.Name, name, System.StringComparison.OrdinalIgnoreCase));
         }
+
+        /// <summary>
+        /// The name of the first component whose display name is <paramref name="displayName"/>
+        /// (ignoring case), or null.
+        /// </summary>
+        public string GetComponentNameByDisplayName(string displayName)
+        {
+            foreach (IValvariaComponent component in _components)
+            {
+                if (string.Equals(component.DisplayName, displayName, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    return component.Name;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The names of the component groups, each once, in the order first met.
+        /// </summary>
+        public IEnumerable<string> Groups
+        {
+            get
+            {
+                List<string> groups = new List<string>();
+                foreach (IValvariaComponent component in _components)
+                {
+                    if (!string.IsNullOrEmpty(component.GroupName) && !groups.Contains(component.GroupName))
+                    {
+                        groups.Add(component.GroupName);
+                    }
+                }
+                return groups;
+            }
+        }
+
+        /// <summary>
+        /// The names of the components of that group, in list order.
+        /// </summary>
+        public IEnumerable<string> ComponentNamesByGroup(string groupName)
+        {
+            List<string> names = new List<string>();
+            foreach (IValvariaComponent component in _components)
+            {
+                if (string.Equals(component.GroupName, groupName))
+                {
+                    names.Add(component.Name);
+                }
+            }
+            return names;
+        }
     }
 }

@@ -34,5 +34,25 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The pure component the cut stands for, if any.
         /// </summary>
         public string ComponentName { get; set; }
+
+        /// <summary>
+        /// The basis of the cut's distillation curve.
+        /// </summary>
+        public string LightBasis { get; set; }
+
+        /// <summary>
+        /// The engine's code of the cut's distillation curve type.
+        /// </summary>
+        public string CurveType { get; set; }
+
+        /// <summary>
+        /// The unit the cut's temperatures are shown in.
+        /// </summary>
+        public IValvariaUnitValue TemperatureUnit { get; set; }
+
+        /// <summary>
+        /// The cut's id, new for each cut.
+        /// </summary>
+        public System.Guid uuid { get; } = System.Guid.NewGuid();
     }
 }

@@ -54,5 +54,32 @@ namespace BelneLia.TorroRex.Infrastructure
                 _cuts.Add(cut);
             }
         }
+
+        /// <summary>
+        /// Removes every cut.
+        /// </summary>
+        public void Clear()
+        {
+            _cuts.Clear();
+        }
+
+        /// <summary>
+        /// Removes the cut at that index; an index out of range removes nothing.
+        /// </summary>
+        public void RemoveCutAt(int index)
+        {
+            if (index >= 0 && index < _cuts.Count)
+            {
+                _cuts.RemoveAt(index);
+            }
+        }
+
+        /// <summary>
+        /// Removes the cut.
+        /// </summary>
+        public void RemoveCut(IValvariaCutDescription cut)
+        {
+            _cuts.Remove(cut);
+        }
     }
 }

@@ -94,5 +94,55 @@ namespace BelneLia.TorroRex.Infrastructure
             }
             return result;
         }
+
+        /// <summary>
+        /// Copies every value of the other table (same cut and instance objects, values copied)
+        /// into this one, over any value already here.
+        /// </summary>
+        public void MergeAndOverwrite(IValvariaPropertiesForCutsTable other)
+        {
+            foreach (IValvariaCutDescription cut in other.Cuts.Cuts)
+            {
+                foreach (IValvariaPropertyInstance property in other.Properties.PropertyInstances)
+                {
+                    IValvariaPropertyValue source = other[cut, property];
+                    if (source == null)
+                    {
+                        continue;
+                    }
+                    IValvariaPropertyValue target = CreateAt(cut, property);
+                    target.ValueSI = source.ValueSI;
+                    target.VType = source.VType;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Removes every cut, property instance and value.
+        /// </summary>
+        public void Clear()
+        {
+            _cuts.Clear();
+            _properties.Clear();
+            _values.Clear();
+        }
+
+        /// <summary>
+        /// A new table with the same cuts and instances, each value copied.
+        /// </summary>
+        public IValvariaPropertiesForCutsTable CopyTable()
+        {
+            VALVARIAPropertiesForCutsTable copy = new VALVARIAPropertiesForCutsTable();
+            foreach (IValvariaCutDescription cut in _cuts.Cuts)
+            {
+                copy._cuts.Add(cut);
+            }
+            foreach (IValvariaPropertyInstance property in _properties.PropertyInstances)
+            {
+                copy._properties.Add(property);
+            }
+            copy.MergeAndOverwrite(this);
+            return copy;
+        }
     }
 }

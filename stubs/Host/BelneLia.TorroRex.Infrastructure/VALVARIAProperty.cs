@@ -56,5 +56,53 @@ namespace BelneLia.TorroRex.Infrastructure
         /// Whether the property is computed by a formula.
         /// </summary>
         public bool IsFormula { get; set; }
+
+        /// <summary>
+        /// The name of the property group the property belongs to.
+        /// </summary>
+        public string GroupName { get; set; }
+
+        /// <summary>
+        /// The unit the property is shown in unless a unit set says otherwise; null when none.
+        /// </summary>
+        public IValvariaUnitValue DefaultUnit { get; set; }
+
+        /// <summary>
+        /// The class of the property.
+        /// </summary>
+        public ValvariaPropertyClass PropertyClass { get; set; }
+
+        /// <summary>
+        /// The smallest valid value; no limit by default.
+        /// </summary>
+        public double LowerLimit { get; set; } = double.MinValue;
+
+        /// <summary>
+        /// How values above the data range are extrapolated.
+        /// </summary>
+        public string ExtrapolationAboveRange { get; set; }
+
+        /// <summary>
+        /// The dimension of the property's values (UnitDimension).
+        /// </summary>
+        public IValvariaUnitDimension Units
+        {
+            get { return UnitDimension; }
+        }
+
+        /// <summary>
+        /// The dimension of the property's parameter, or null.
+        /// </summary>
+        public IValvariaUnitDimension ParameterUnits { get; set; }
+
+        /// <summary>
+        /// The name of the property's parameter; empty without one.
+        /// </summary>
+        public string ParameterName { get; set; }
+
+        /// <summary>
+        /// The largest valid value; no limit by default.
+        /// </summary>
+        public double UpperLimit { get; set; } = double.MaxValue;
     }
 }

@@ -26,7 +26,14 @@ namespace BelneLia.TorroRex.Infrastructure
         /// </summary>
         public IValvariaPropertyValue Parameter
         {
-            get { return _parameter; }
+            get
+            {
+                if (_parameter.DimensionName == null && Property != null)
+                {
+                    _parameter.DimensionName = Property.ParameterUnitDimensionName;
+                }
+                return _parameter;
+            }
         }
 
         /// <summary>
@@ -49,8 +56,19 @@ namespace BelneLia.TorroRex.Infrastructure
         /// </summary>
         public IValvariaUnitDimension UnitDimension
         {
-            get { return Property == null ? null : Property.UnitDimension; }
+            get { return _unitDimensionSet ? _unitDimension : (Property == null ? null : Property.UnitDimension); }
+            set
+            {
+                _unitDimension = value;
+                _unitDimensionSet = true;
+            }
         }
+
+        /// <summary>
+        /// The instance's own dimension once set (null clears it); the property's shows until then.
+        /// </summary>
+        private IValvariaUnitDimension _unitDimension;
+        private bool _unitDimensionSet;
 
         /// <summary>
         /// The property's dimension name.
@@ -59,5 +77,22 @@ namespace BelneLia.TorroRex.Infrastructure
         {
             get { return Property == null ? null : Property.UnitDimensionName; }
         }
+
+        /// <summary>
+        /// The property name, with the parameter's text (a component) in brackets when it has one.
+        /// </summary>
+        public string Description
+        {
+            get
+            {
+                string name = Property == null ? string.Empty : Property.Name;
+                return string.IsNullOrEmpty(_parameter.StringValue) ? name : name + " (" + _parameter.StringValue + ")";
+            }
+        }
+
+        /// <summary>
+        /// The instance's id, new for each instance.
+        /// </summary>
+        public System.Guid uuid { get; } = System.Guid.NewGuid();
     }
 }

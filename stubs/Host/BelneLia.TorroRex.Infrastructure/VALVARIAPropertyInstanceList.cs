@@ -64,5 +64,64 @@ namespace BelneLia.TorroRex.Infrastructure
                 _instances.Add(instance);
             }
         }
+
+        /// <summary>
+        /// Removes every property instance.
+        /// </summary>
+        public void Clear()
+        {
+            _instances.Clear();
+        }
+
+        /// <summary>
+        /// Removes the instance from the list.
+        /// </summary>
+        public void Remove(IValvariaPropertyInstance instance)
+        {
+            _instances.Remove(instance);
+        }
+
+        /// <summary>
+        /// Creates an instance of the named property with the method (a bare definition, as
+        /// CreatePropertyInstance(string)), and adds it.
+        /// </summary>
+        public IValvariaPropertyInstance CreatePropertyInstance(string propertyName, string method)
+        {
+            IValvariaPropertyInstance instance = CreatePropertyInstance(propertyName);
+            instance.Method = method;
+            return instance;
+        }
+
+        /// <summary>
+        /// Removes the instance at the index.
+        /// </summary>
+        public void RemovePropertyInstanceAt(int index)
+        {
+            _instances.RemoveAt(index);
+        }
+
+        /// <summary>
+        /// Removes the instance.
+        /// </summary>
+        public void RemovePropertyInstance(IValvariaPropertyInstance instance)
+        {
+            _instances.Remove(instance);
+        }
+
+        /// <summary>
+        /// The index of the instance with that uuid, or -1.
+        /// </summary>
+        public int PropertyInstanceIndexForUUID(System.Guid uuid)
+        {
+            return _instances.FindIndex(i => i.uuid == uuid);
+        }
+
+        /// <summary>
+        /// The index of the instance, or -1.
+        /// </summary>
+        public int IndexOf(IValvariaPropertyInstance instance)
+        {
+            return _instances.IndexOf(instance);
+        }
     }
 }

@@ -26,5 +26,21 @@ namespace BelneLia.TorroRex.Infrastructure
         {
             return _properties.Find(p => string.Equals(p.Name, name, StringComparison.Ordinal));
         }
+
+        /// <summary>
+        /// The property definitions as one group, "All Properties".
+        /// </summary>
+        public IValvariaPropertyGroupList GroupList
+        {
+            get { return new VALVARIAPropertyGroup("All Properties", _properties); }
+        }
+
+        /// <summary>
+        /// Removes a property definition when it is a user (formula) property.
+        /// </summary>
+        public bool RemoveProperty(IValvariaProperty property)
+        {
+            return property != null && property.IsFormula && _properties.Remove(property);
+        }
     }
 }

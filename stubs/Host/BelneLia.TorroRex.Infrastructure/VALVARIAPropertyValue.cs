@@ -55,7 +55,29 @@ namespace BelneLia.TorroRex.Infrastructure
         public ValvariaValueType VType { get; set; }
 
         /// <summary>
-        /// The value in the given unit.
+        /// The value as text (current culture) in the given unit.
+        /// </summary>
+        public string GetValueStringInUnits(IValvariaUnitValue unit)
+        {
+            return GetValueInUnits(unit).ToString(System.Globalization.CultureInfo.CurrentCulture);
+        }
+
+        /// <summary>
+        /// The dimension of the value, such as "Temperature" for a parameter; null when unknown.
+        /// </summary>
+        public string DimensionName { get; set; }
+
+        /// <summary>
+        /// The value in the unit the set gives its dimension; in SI when the dimension is unknown.
+        /// </summary>
+        public double GetValueInUnitSet(IValvariaUnitSet unitSet)
+        {
+            IValvariaUnitValue unit = unitSet == null || string.IsNullOrEmpty(DimensionName) ? null : unitSet.GetUnitValueForDimension(DimensionName);
+            return GetValueInUnits(unit);
+        }
+
+        /// <summary>
+        /// The value in the given unit (in SI without one).
         /// </summary>
         public double GetValueInUnits(IValvariaUnitValue unit)
         {
@@ -96,5 +118,44 @@ namespace BelneLia.TorroRex.Infrastructure
         /// Whether the value holds data.
         /// </summary>
         public ValvariaValueState State { get; set; }
+
+        /// <summary>
+        /// The value in default units; the stand-in's default units are SI.
+        /// </summary>
+        public double ValueInDefaultUnits
+        {
+            get { return ValueSI; }
+            set { ValueSI = value; }
+        }
+
+        /// <summary>
+        /// The value in current units as text; empty when there is no value.
+        /// </summary>
+        public string ValueInCurrentUnitsString
+        {
+            get { return VType == ValvariaValueType.Empty || VType == ValvariaValueType.ValvariaValueNone ? string.Empty : ValueInCurrentUnits.ToString(); }
+        }
+
+        /// <summary>
+        /// How the value relates to its number.
+        /// </summary>
+        public ValvariaRelative Relationship { get; set; }
+
+        /// <summary>
+        /// The number of a value given as a bound, in current units; setting it sets the value.
+        /// </summary>
+        public double RelativeValueInCurrentUnits
+        {
+            get { return ValueInCurrentUnits; }
+            set { ValueInCurrentUnits = value; }
+        }
+
+        /// <summary>
+        /// Sets the number of a bound given in the given unit; it sets the value.
+        /// </summary>
+        public void RelativeSetValueInUnits(double value, IValvariaUnitValue unit)
+        {
+            SetValueInUnits(value, unit);
+        }
     }
 }

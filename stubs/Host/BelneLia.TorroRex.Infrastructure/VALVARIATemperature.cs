@@ -7,7 +7,7 @@ namespace BelneLia.TorroRex.Infrastructure
     /// <summary>
     /// A temperature held in kelvin, read and written in other units.
     /// </summary>
-    public class VALVARIATemperature
+    public class VALVARIATemperature : IValvariaPropertyValue
     {
         /// <summary>
         /// Whether the temperature holds a value.
@@ -94,7 +94,23 @@ namespace BelneLia.TorroRex.Infrastructure
         }
 
         /// <summary>
-        /// The value in the given unit, taken by its name.
+        /// The value as text (current culture) in the given unit.
+        /// </summary>
+        public string GetValueStringInUnits(IValvariaUnitValue unit)
+        {
+            return GetValueInUnits(unit).ToString(System.Globalization.CultureInfo.CurrentCulture);
+        }
+
+        /// <summary>
+        /// The temperature in the unit the set gives temperatures.
+        /// </summary>
+        public double GetValueInUnitSet(IValvariaUnitSet unitSet)
+        {
+            return GetValueInUnits(unitSet == null ? null : unitSet.GetUnitValueForDimension("Temperature"));
+        }
+
+        /// <summary>
+        /// The temperature in the given unit, taken by its name.
         /// </summary>
         public double GetValueInUnits(IValvariaUnitValue unit)
         {
@@ -122,5 +138,79 @@ namespace BelneLia.TorroRex.Infrastructure
             string u = (unit ?? string.Empty).ToUpperInvariant().Replace("DEG", string.Empty).Replace("°", string.Empty).Trim();
             return u.Length == 0 ? "C" : u.Substring(0, 1);
         }
+
+        /// <summary>
+        /// The kind of the value as a property value: real when set, empty when not; setting an
+        /// empty kind clears the value's validity.
+        /// </summary>
+        ValvariaValueType IValvariaPropertyValue.VType
+        {
+            get { return _vType == ValueType.Valid ? ValvariaValueType.Real : ValvariaValueType.Empty; }
+            set { _vType = (value == ValvariaValueType.Empty || value == ValvariaValueType.ValvariaValueNone) ? ValueType.Invalid : ValueType.Valid; }
+        }
+
+        /// <summary>
+        /// The temperature in default units, which are SI (K).
+        /// </summary>
+        public double ValueInDefaultUnits
+        {
+            get { return ValueSI; }
+            set { ValueSI = value; }
+        }
+
+        /// <summary>
+        /// The temperature in current units as text; empty when not set.
+        /// </summary>
+        public string ValueInCurrentUnitsString
+        {
+            get { return _vType == ValueType.Valid ? ValueInCurrentUnits.ToString() : string.Empty; }
+        }
+
+        /// <summary>
+        /// How the temperature relates to its number, for a bound.
+        /// </summary>
+        public ValvariaRelative Relationship { get; set; }
+
+        /// <summary>
+        /// The number of a bound, in current units; setting it sets the temperature.
+        /// </summary>
+        public double RelativeValueInCurrentUnits
+        {
+            get { return ValueInCurrentUnits; }
+            set { ValueInCurrentUnits = value; }
+        }
+
+        /// <summary>
+        /// Sets the number of a bound given in the given unit; it sets the value.
+        /// </summary>
+        public void RelativeSetValueInUnits(double value, IValvariaUnitValue unit)
+        {
+            SetValueInUnits(value, unit);
+        }
+
+        /// <summary>
+        /// Not used for a temperature.
+        /// </summary>
+        int IValvariaPropertyValue.IntegerValue { get; set; }
+
+        /// <summary>
+        /// Not used for a temperature.
+        /// </summary>
+        string IValvariaPropertyValue.StringValue { get; set; }
+
+        /// <summary>
+        /// Not used for a temperature.
+        /// </summary>
+        bool IValvariaPropertyValue.BooleanValue { get; set; }
+
+        /// <summary>
+        /// Not used for a temperature.
+        /// </summary>
+        System.DateTime IValvariaPropertyValue.DateTimeValue { get; set; }
+
+        /// <summary>
+        /// The state of the temperature.
+        /// </summary>
+        ValvariaValueState IValvariaPropertyValue.State { get; set; }
     }
 }

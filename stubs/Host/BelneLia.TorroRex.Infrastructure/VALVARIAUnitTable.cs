@@ -45,5 +45,28 @@ namespace BelneLia.TorroRex.Infrastructure
             IValvariaUnitDimension dimension = FindDimension(dimensionName);
             return dimension == null ? null : dimension.Values.FirstOrDefault();
         }
+
+        private readonly Dictionary<string, IValvariaUnitSet> _unitSets = new Dictionary<string, IValvariaUnitSet>();
+
+        /// <summary>
+        /// Makes <paramref name="unitSet"/> findable under <paramref name="name"/>.
+        /// </summary>
+        public void AddUnitSet(string name, IValvariaUnitSet unitSet)
+        {
+            _unitSets[name] = unitSet;
+        }
+
+        /// <summary>
+        /// The unit set added under that name; "SI" gives the table's SI set; null otherwise.
+        /// </summary>
+        public IValvariaUnitSet FindUnitSet(string name)
+        {
+            IValvariaUnitSet unitSet;
+            if (name != null && _unitSets.TryGetValue(name, out unitSet))
+            {
+                return unitSet;
+            }
+            return string.Equals(name, "SI") ? SISet : null;
+        }
     }
 }

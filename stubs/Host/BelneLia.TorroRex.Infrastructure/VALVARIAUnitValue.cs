@@ -47,5 +47,21 @@ namespace BelneLia.TorroRex.Infrastructure
         {
             return (valueSI - Offset) / Factor;
         }
+
+        /// <summary>
+        /// Converts a number in this unit to SI.
+        /// </summary>
+        public double ConvertToSI(double value)
+        {
+            return ToSI(value);
+        }
+
+        /// <summary>
+        /// Converts a number in SI to this unit.
+        /// </summary>
+        public double ConvertSIToThis(double valueSI)
+        {
+            return FromSI(valueSI);
+        }
     }
 }

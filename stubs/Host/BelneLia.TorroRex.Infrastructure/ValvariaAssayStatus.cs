@@ -11,6 +11,44 @@ namespace BelneLia.TorroRex.Infrastructure
         ValvariaAssayCharacterized,
         ValvariaAssayCharacterizationFailed,
         ValvariaAssayCharacterizationRecommended,
-        ValvariaAssayInvalidFluidPackage
+        ValvariaAssayInvalidFluidPackage,
+        /// <summary>Raw input, not yet characterized.</summary>
+        Raw,
+        /// <summary>The molecular profile was evaluated (run without regression).</summary>
+        Evaluated,
+        /// <summary>The molecular profile was regressed.</summary>
+        Regressed,
+        /// <summary>Characterized successfully.</summary>
+        Success,
+        /// <summary>Molecular characterization: not analyzed yet.</summary>
+        NotAnalyzed,
+        /// <summary>Molecular characterization: the input changed since the last run.</summary>
+        InPass,
+        /// <summary>Molecular characterization: the last run passed.</summary>
+        Pass,
+
+        /// <summary>An assay in its normal state, neither being built nor deleted.</summary>
+        Normal,
+
+        /// <summary>An assay taken from an assay library.</summary>
+        Library,
+        TBP,
+        Succeeded,
+        CharacterizationFailed,
+        CharacterizationFailedInValidInput,
+        CharacterizationFailedPlateRestore,
+        /// <summary>Characterized with good results.</summary>
+        Good,
+        /// <summary>The characterization failed.</summary>
+        Bad,
+        /// <summary>Cut input changed since the last characterization.</summary>
+        DirtyCut,
+        /// <summary>Whole-crude input changed since the last characterization.</summary>
+        DirtyWhole,
+
+        None,
+        IsStatusUncharacterized,
+        IsMolecularCharacterizationUnrun,
+        IsRecharacterizationRecommended
     }
 }

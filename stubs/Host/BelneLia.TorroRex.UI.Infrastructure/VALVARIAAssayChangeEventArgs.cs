@@ -34,5 +34,25 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// The id of their case.
         /// </summary>
         public Guid CaseId { get; set; }
+
+        /// <summary>
+        /// Where the input change was made.
+        /// </summary>
+        public VALVARIAAssayInputChangeSource InputChangeSource { get; set; }
+
+        /// <summary>
+        /// The view model that published the change.
+        /// </summary>
+        public object Sender { get; set; }
+    
+        /// <summary>
+        /// The renamed assays' new and old names.
+        /// </summary>
+        public VALVARIAAssayNameItemList NameItemList { get; } = new VALVARIAAssayNameItemList();
+
+        /// <summary>
+        /// Whether a fluid package change only renamed the package.
+        /// </summary>
+        public bool RenameFPOnly { get; set; }
     }
 }

@@ -9,8 +9,46 @@ namespace BelneLia.TorroRex.UI.Infrastructure
     /// <summary>
     /// A screen of the shell: its header is the tab's text, its content the tab's page.
     /// </summary>
-    public class VALVARIABasicScreen : HeaderedContentControl
+    public class VALVARIABasicScreen : HeaderedContentControl, IScreen
     {
+        /// <summary>
+        /// Hooks the screen's Loaded and Unloaded events to its handlers.
+        /// </summary>
+        public VALVARIABasicScreen()
+        {
+            Loaded += (s, e) => VALVARIAScreen_Loaded(s, e);
+            Unloaded += (s, e) => VALVARIAScreen_Unloaded(s, e);
+        }
+
+        /// <summary>
+        /// The key of the navigation group the screen belongs to.
+        /// </summary>
+        public string NavigationGroupKey { get; set; }
+
+        /// <summary>
+        /// The kind of the screen while it is loaded.
+        /// </summary>
+        public VALVARIAScreenType ScreenType { get; set; }
+
+        /// <summary>
+        /// The ribbons shown while the screen is active.
+        /// </summary>
+        public System.Collections.ObjectModel.ObservableCollection<Infragistics.Windows.Ribbon.XamRibbon> ContextualRibbons { get; } = new System.Collections.ObjectModel.ObservableCollection<Infragistics.Windows.Ribbon.XamRibbon>();
+
+        /// <summary>
+        /// Called when the screen is loaded.
+        /// </summary>
+        public virtual void VALVARIAScreen_Loaded(object sender, System.Windows.RoutedEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Called when the screen is unloaded.
+        /// </summary>
+        public virtual void VALVARIAScreen_Unloaded(object sender, System.Windows.RoutedEventArgs e)
+        {
+        }
+
         /// <summary>
         /// The container the screen was initialized with.
         /// </summary>
@@ -28,6 +66,35 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         {
             UnityContainer = container;
             EventAggregator = container.Resolve<IEventAggregator>();
+        }
+
+        /// <summary>
+        /// Called by the shell when the screen's tab is about to close.
+        /// </summary>
+        protected virtual void OnClosing(System.ComponentModel.CancelEventArgs args)
+        {
+        }
+
+        /// <summary>
+        /// Called by the shell when the screen's tab has closed.
+        /// </summary>
+        protected virtual void OnClosed(System.EventArgs args)
+        {
+        }
+
+        /// <summary>
+        /// Shows the screen's context ribbon tab; the stand-in shell has no ribbon.
+        /// </summary>
+        public virtual void SetContextRibbon()
+        {
+        }
+
+        /// <summary>
+        /// The view model the screen shows; the base has none.
+        /// </summary>
+        public virtual IValvariaViewModel GetViewModel()
+        {
+            return null;
         }
     }
 }

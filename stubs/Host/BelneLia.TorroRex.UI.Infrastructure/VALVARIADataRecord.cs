@@ -10,7 +10,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
     /// </summary>
     public class VALVARIADataRecord : INotifyPropertyChanged
     {
-        private readonly List<object> _dataColumns = new List<object>();
+        private VALVARIADataColumnCollection _dataColumns = new VALVARIADataColumnCollection();
 
         /// <summary>
         /// Raised when a value changes, with the property name "[i]" of its index.
@@ -18,11 +18,12 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// The row's values, in column order.
+        /// The row's values, in column order (the host's observable collection of them).
         /// </summary>
-        public List<object> DataColumns
+        public VALVARIADataColumnCollection DataColumns
         {
             get { return _dataColumns; }
+            set { _dataColumns = value ?? new VALVARIADataColumnCollection(); }
         }
 
         /// <summary>
@@ -31,20 +32,38 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         public object Tag { get; set; }
 
         /// <summary>
-        /// The value at that index; setting it raises PropertyChanged with "[index]".
+        /// The value at that index; setting it raises PropertyChanged with "[index]" and the old and new value.
         /// </summary>
         public object this[int index]
         {
             get { return _dataColumns[index]; }
             set
             {
+                object oldValue = _dataColumns[index];
                 _dataColumns[index] = value;
                 PropertyChangedEventHandler handler = PropertyChanged;
                 if (handler != null)
                 {
-                    handler(this, new PropertyChangedEventArgs("[" + index + "]"));
+                    handler(this, new PropertyChangedWithValueEventArgs("[" + index + "]", oldValue, value));
                 }
             }
+        }
+    }
+
+    /// <summary>
+    /// The values of a record: an observable collection of objects that also gives them as an
+    /// array.
+    /// </summary>
+    public class VALVARIADataColumnCollection : System.Collections.ObjectModel.ObservableCollection<object>
+    {
+        /// <summary>
+        /// The values, in order, as a new array.
+        /// </summary>
+        public object[] ToArray()
+        {
+            object[] values = new object[Count];
+            CopyTo(values, 0);
+            return values;
         }
     }
 }

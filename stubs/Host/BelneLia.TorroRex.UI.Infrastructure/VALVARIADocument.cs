@@ -29,5 +29,89 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         {
             return null;
         }
+
+        private readonly System.Collections.Generic.List<IValvariaViewModel> _assayViewModels = new System.Collections.Generic.List<IValvariaViewModel>();
+
+        /// <summary>
+        /// The container the document resolves the view models of new assay nodes from.
+        /// </summary>
+        public IUnityContainer Container { get; set; }
+
+        /// <summary>
+        /// Resolves the named view model from Container, sets it on the current case's assay of
+        /// that name and keeps it as the assay's node. The host hangs the node into its case tree;
+        /// the stand-in, which has no tree, adds it to the given parent's children when a parent
+        /// is given.
+        /// </summary>
+        public IValvariaViewModel AddEmptyAssay(string assayName, string viewModelName, IValvariaViewModel parent)
+        {
+            IValvariaAssay assay = CurrentCase == null ? null : CurrentCase.FindAssay(assayName);
+            if (assay == null || Container == null)
+            {
+                return null;
+            }
+            IValvariaViewModel viewModel = Container.Resolve<IValvariaViewModel>(viewModelName);
+            viewModel.Name = assayName;
+            viewModel.Parent = parent;
+            viewModel.SetDataObject(assay);
+            if (parent != null)
+            {
+                parent.Children.Add(viewModel);
+            }
+            _assayViewModels.Add(viewModel);
+            return viewModel;
+        }
+
+        /// <summary>
+        /// The kept node of the assay of that id, or null.
+        /// </summary>
+        public IValvariaViewModel GetAssayViewModelByUUID(System.Guid assayId)
+        {
+            foreach (IValvariaViewModel viewModel in _assayViewModels)
+            {
+                IValvariaAssay assay = viewModel.GetDataObject() as IValvariaAssay;
+                if (assay != null && assay.uuid == assayId)
+                {
+                    return viewModel;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Runs a document command. "CreateFluidPackageWhenNoDefaultFP" and
+        /// "CheckFluidPackageWhenAddAssays" answer whether assays can be added to the current case:
+        /// the stand-in case needs no fluid package set up, so the answer is whether a case is open.
+        /// </summary>
+        public void RunCommand(string commandName, object args)
+        {
+            VALVARIACommandGeneralResult result = args as VALVARIACommandGeneralResult;
+            if (result == null)
+            {
+                return;
+            }
+
+            if (commandName == "CreateFluidPackageWhenNoDefaultFP" || commandName == "CheckFluidPackageWhenAddAssays")
+            {
+                result.Result = CurrentCase != null;
+            }
+        }
+
+        /// <summary>
+        /// The stand-in shell has no ribbon.
+        /// </summary>
+        Infragistics.Windows.Ribbon.XamRibbon IValvariaDocument.PropertyManageRibbon
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// Makes a new empty case the current one.
+        /// </summary>
+        public bool CreateNewCase(string caseName)
+        {
+            CurrentCase = new VALVARIACase();
+            return true;
+        }
     }
 }

@@ -16,5 +16,24 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         {
             Trace.WriteLine(message);
         }
+
+        /// <summary>
+        /// Tells the user the message in the host's message box style. The stand-in writes it to
+        /// the trace listeners; with nobody to ask, it answers OK.
+        /// </summary>
+        /// <summary>
+        /// Shows the message with an OK button.
+        /// </summary>
+        public static VALVARIAMessageBoxResult HandleMessageWithVALVARIAStyle(string message)
+        {
+            Trace.WriteLine(message);
+            return new VALVARIAMessageBoxResult(1);
+        }
+
+        public static VALVARIAMessageBoxResult HandleMessageWithVALVARIAStyle(string message, VALVARIAMessageBoxWindowButton button, VALVARIAMessageBoxWindowImage image)
+        {
+            Trace.WriteLine(message);
+            return new VALVARIAMessageBoxResult(1);
+        }
     }
 }

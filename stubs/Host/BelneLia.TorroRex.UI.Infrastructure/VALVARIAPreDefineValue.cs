@@ -26,5 +26,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// The tolerance within which two values (such as temperatures) are taken as equal.
         /// </summary>
         public const double TOL = 1.0e-6;
+
+        /// <summary>
+        /// The width of a grid's data column unless a saved width is given.
+        /// </summary>
+        public const double DataColumnWidth = 100.0;
     }
 }

@@ -29,6 +29,7 @@ namespace BelneLia.TorroRex.Utility
         {
             Content = _mainGrid;
             _mainGrid.DataSourceChanged += MainGrid_DataSourceChanged;
+            _mainGrid.RequestAdorningEditor += MainGrid_RequestAdorningEditor;
         }
 
         /// <summary>
@@ -85,5 +86,152 @@ namespace BelneLia.TorroRex.Utility
                 ViewModel.RunCommand("UpdatePropertyData", new string[] { propertyName, value });
             }
         }
+
+        private readonly System.Collections.Generic.Dictionary<string, IValvariaCompositeControl> _compositeControls =
+            new System.Collections.Generic.Dictionary<string, IValvariaCompositeControl>();
+        private readonly VALVARIAAdorningEditorManager _adorningEditorManager = new VALVARIAAdorningEditorManager();
+
+        /// <summary>
+        /// Shows and hides the editor over the grid's cells.
+        /// </summary>
+        public VALVARIAAdorningEditorManager AdorningEditorManager
+        {
+            get { return _adorningEditorManager; }
+        }
+
+        /// <summary>
+        /// Keeps an editor under a key; its closing calls CompositeControl_HideControl.
+        /// </summary>
+        public void InsertCompositeControl(string key, IValvariaCompositeControl control)
+        {
+            _compositeControls[key] = control;
+            control.HideControl += CompositeControl_HideControl;
+        }
+
+        /// <summary>
+        /// The editor kept under the key, or null.
+        /// </summary>
+        public IValvariaCompositeControl GetCompositeControl(string key)
+        {
+            IValvariaCompositeControl control;
+            return _compositeControls.TryGetValue(key, out control) ? control : null;
+        }
+
+        /// <summary>
+        /// Called when a cell of the grid asks for an editor; the base gives none.
+        /// </summary>
+        public virtual void MainGrid_RequestAdorningEditor(object sender, RequestAdorningEditorRoutedEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Called when an editor closes; the base ends the cell's edit mode, keeping or dropping
+        /// the change.
+        /// </summary>
+        public virtual void CompositeControl_HideControl(object sender, VALVARIAHideControlEventArgs e)
+        {
+            if (e.AdorningCell != null)
+            {
+                e.AdorningCell.EndEditModeIfPossible(e.isCommitChange);
+            }
+        }
+
+        /// <summary>
+        /// The temperature property the editor's column headers use; the base has none.
+        /// </summary>
+        public virtual BelneLia.TorroRex.Infrastructure.IValvariaProperty GetTemperatureProperty()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// The unit of the cut temperatures in the column headers; the base has none.
+        /// </summary>
+        public virtual BelneLia.TorroRex.Infrastructure.IValvariaUnitValue GetLUTempUnit()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// The headers of the selected columns as text for the clipboard: one line of the
+        /// selected columns' headers, separated by tabs.
+        /// </summary>
+        public virtual string GetSelectColumnString()
+        {
+            System.Collections.Generic.List<string> headers = new System.Collections.Generic.List<string>();
+            if (MainGrid.DataSource != null)
+            {
+                foreach (DataColumn column in MainGrid.DataSource.Columns)
+                {
+                    if (column.IsColumnSelected || IsSelectedCellInCol(column))
+                    {
+                        headers.Add(column.Header == null ? string.Empty : column.Header.ToString());
+                    }
+                }
+            }
+            return string.Join("\t", headers) + System.Environment.NewLine;
+        }
+
+        /// <summary>
+        /// Whether a selected cell of the grid lies in the column.
+        /// </summary>
+        public bool IsSelectedCellInCol(DataColumn column)
+        {
+            foreach (IDataCell cell in MainGrid.SelectedCells)
+            {
+                if (cell != null && cell.Column == column)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The width of each column by position, as BackupColumnWidth last read them.
+        /// </summary>
+        public System.Collections.Generic.Dictionary<int, double> ColumnWidthSetting { get; set; }
+
+        /// <summary>
+        /// Reads the grid's column widths into ColumnWidthSetting.
+        /// </summary>
+        public void BackupColumnWidth()
+        {
+            if (ColumnWidthSetting == null)
+            {
+                ColumnWidthSetting = new System.Collections.Generic.Dictionary<int, double>();
+            }
+            if (MainGrid.DataSource == null)
+            {
+                return;
+            }
+            for (int i = 0; i < MainGrid.DataSource.Columns.Count; i++)
+            {
+                ColumnWidthSetting[i] = MainGrid.DataSource.Columns[i].Width;
+            }
+        }
+
+        /// <summary>
+        /// Binds the grid's table to the path, read from this editor (such as "ViewModel.Table").
+        /// </summary>
+        public void SetGridBinding(string path)
+        {
+            System.Windows.Data.BindingOperations.SetBinding(MainGrid, GridControl.DataSourceProperty, new System.Windows.Data.Binding() { Source = this, Path = new PropertyPath(path) });
+        }
+
+        /// <summary>
+        /// The editor's command that adds a column (the add button of column headers binds to it); the editor sets it.
+        /// </summary>
+        public System.Windows.Input.ICommand AddNewColumnCommand { get; set; }
+
+        /// <summary>
+        /// The editor's command that deletes the selected rows; the editor sets it.
+        /// </summary>
+        public System.Windows.Input.ICommand DeleteCommand { get; set; }
+
+        /// <summary>
+        /// The editor's command that removes a property (or row) from the grid; the editor sets it.
+        /// </summary>
+        public System.Windows.Input.ICommand RemovePropertyCommand { get; set; }
     }
 }

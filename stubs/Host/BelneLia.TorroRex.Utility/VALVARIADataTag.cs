@@ -27,5 +27,25 @@ namespace BelneLia.TorroRex.Utility
         /// A caller's own marker, such as "Temperature" or "PureComponent".
         /// </summary>
         public object CustomizedObject { get; set; }
+
+        /// <summary>
+        /// The property instance shown by the row or column.
+        /// </summary>
+        public IValvariaPropertyInstance PropertyInstance { get; set; }
+
+        /// <summary>
+        /// The case the row's property is resolved in.
+        /// </summary>
+        public IValvariaCase Case { get; set; }
+
+        /// <summary>
+        /// The cut shown by the column.
+        /// </summary>
+        public IValvariaCutDescription CutDescription { get; set; }
+
+        /// <summary>
+        /// Where the value shown comes from.
+        /// </summary>
+        public VALVARIAGridDataSource Source { get; set; }
     }
 }

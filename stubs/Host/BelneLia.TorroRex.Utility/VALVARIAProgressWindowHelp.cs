@@ -1,7 +1,8 @@
 // Stand-in for the host's progress window. The host runs the work on a thread behind a modal
 // progress window and runs the closing callback on the window's thread when the work closes it;
 // this stand-in shows no window: ShowProgressWindow waits for the work thread, then runs the
-// callback the work left, on the calling thread.
+// callback the work left, on the calling thread. The stop button's cancellation source is kept for
+// the work to check; StopWork cancels it.
 using System;
 using System.Threading;
 using System.Windows;
@@ -15,6 +16,7 @@ namespace BelneLia.TorroRex.Utility
     {
         private static Thread _workThread;
         private static Action _closeCallback;
+        private static CancellationTokenSource _stopSource = new CancellationTokenSource();
 
         /// <summary>
         /// Prepares the helper for a window owned by the given window (or the main window).
@@ -23,6 +25,48 @@ namespace BelneLia.TorroRex.Utility
         {
             _workThread = null;
             _closeCallback = null;
+            _stopSource = new CancellationTokenSource();
+        }
+
+        /// <summary>
+        /// Starts the work, given its argument, on a thread of its own (as the host's
+        /// ParameterizedThreadStart, which method groups and lambdas convert to).
+        /// </summary>
+        public static void StartWorkThread(ParameterizedThreadStart work, object argument)
+        {
+            StartWorkThread(() => work(argument));
+        }
+
+        /// <summary>
+        /// Shows or hides the window's stop button (the stand-in has no window; StopWork stands
+        /// for the button).
+        /// </summary>
+        public static void ShowStopButton(bool show)
+        {
+        }
+
+        /// <summary>
+        /// The source the stop button cancels; the work checks it.
+        /// </summary>
+        public static CancellationTokenSource GetStopSource()
+        {
+            return _stopSource;
+        }
+
+        /// <summary>
+        /// What the stop button does: asks the work to stop.
+        /// </summary>
+        public static void StopWork()
+        {
+            _stopSource.Cancel();
+        }
+
+        /// <summary>
+        /// Shows the progress message and moves the bar to the given step.
+        /// </summary>
+        public static void RefreshProgress(string message, int step)
+        {
+            RefreshProgress(message);
         }
 
         /// <summary>

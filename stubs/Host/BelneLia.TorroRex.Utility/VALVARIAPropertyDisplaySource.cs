@@ -6,6 +6,16 @@ namespace BelneLia.TorroRex.Utility
     /// </summary>
     public enum VALVARIAPropertyDisplaySource
     {
-        PropertyTableImportedFile
+        PropertyTableImportedFile,
+
+        /// <summary>The cut properties offered in the assay report template.</summary>
+        AdvTmplPropertySpec,
+
+        /// <summary>The GC properties offered for components.</summary>
+        SpSpPropertyCharacter,
+
+        /// <summary>The bulk properties offered in the flash assay.</summary>
+        FlashAssaySource,
+        AssaySummaryRead
     }
 }

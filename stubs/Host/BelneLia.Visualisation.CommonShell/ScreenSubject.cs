@@ -7,5 +7,9 @@ namespace BelneLia.Visualisation.CommonShell
     /// </summary>
     public class ScreenSubject
     {
+        /// <summary>
+        /// The key of the navigation group the screen is shown in, or null.
+        /// </summary>
+        public string NavigationGroupKey { get; set; }
     }
 }

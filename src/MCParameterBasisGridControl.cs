@@ -1,0 +1,23 @@
+using System.Windows;
+using System.Windows.Data;
+using BelneLia.TorroRex.GridControls;
+using BelneLia.TorroRex.Utility;
+
+namespace BelneLia.TorroRex.BasicScreens
+{
+    /// <summary>
+    /// The base of the molecular characterization parameter grids (class weights, viscosity): a
+    /// composite editor whose grid shows its view model's Table.
+    /// </summary>
+    public class MCParameterBasisGridControl : VALVARIACompositeEditorControl
+    {
+        /// <summary>
+        /// Binds the grid to ViewModel.Table, so that every rebuilt table is shown.
+        /// </summary>
+        public MCParameterBasisGridControl()
+        {
+            BindingOperations.SetBinding(MainGrid, GridControl.DataSourceProperty, new Binding() { Source = this, Path = new PropertyPath("ViewModel.Table") });
+            MainGrid.AllowRecordFiltering = false;
+        }
+    }
+}

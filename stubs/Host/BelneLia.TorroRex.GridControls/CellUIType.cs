@@ -1,0 +1,29 @@
+// Stand-in for the host grid's kinds of cell editor.
+namespace BelneLia.TorroRex.GridControls
+{
+    /// <summary>
+    /// How a cell edits its value.
+    /// </summary>
+    public enum CellUIType
+    {
+        /// <summary>
+        /// A text box.
+        /// </summary>
+        TextBox,
+
+        /// <summary>
+        /// A combo box offering the cell's ItemsSource.
+        /// </summary>
+        ComboBox,
+
+        /// <summary>
+        /// A label that cannot be edited.
+        /// </summary>
+        Label,
+
+        /// <summary>
+        /// A check box.
+        /// </summary>
+        CheckBox
+    }
+}
