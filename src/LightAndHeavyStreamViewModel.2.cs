@@ -421,7 +421,7 @@ namespace BelneLia.TorroRex.BasicScreens
              * changed.
              */
             string uicurvetype = Table.Rows[currentRowIndex][currentColumnIndex].ValueAsString;
-            cutDescription.CurveType = uicurvetype;
+            cutDescription.CurveType = CurveType.DisplayTextToCurveType(uicurvetype);
 
             //get the Basis from the Basis row
             string riduibasis = Table.Rows[_basisTypeRowOffset][currentColumnIndex].ValueAsString;
@@ -510,7 +510,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 foreach (IValvariaPropertyInstance prop in proplist)
                 {
                     if (prop.Parameter.ValueInCurrentUnitsString.CompareTo(row[0].ToString().Replace("%", "").Trim()) == 0 &&
-                                                  prop.Method.CompareTo(uicurvetype) == 0)
+                                                  prop.Method.CompareTo(CurveType.DisplayTextToCurveType(uicurvetype)) == 0)
                     {
                         propinst = prop;
                         break;
@@ -526,7 +526,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     {
                         propinst = HeavyStreamTable.Properties.CreatePropertyInstance("Distillation Vol @ X Pct");
                     }
-                    propinst.Method = uicurvetype;
+                    propinst.Method = CurveType.DisplayTextToCurveType(uicurvetype);
                 }
                 propinst.Parameter.ValueInCurrentUnits = i;
                 IValvariaPropertyValue val = HeavyStreamTable.CreateAt(cutDescription, propinst);

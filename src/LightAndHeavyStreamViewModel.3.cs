@@ -17,46 +17,12 @@ using Microsoft.Practices.Unity;
 namespace BelneLia.TorroRex.BasicScreens {
     /// <summary>
     /// View model for the screen that shows light and heavy stream properties per cut. Table
-    /// columns are tagged with VALVARIADataTag to link them to cuts. Both stream tables are null
-    /// unless a derived class supplies them.
+    /// columns are tagged with VALVARIADataTag to link them to cuts. The stream tables, the case,
+    /// the assay, the header row offsets and the property filter are declared in
+    /// LightAndHeavyStreamViewModel.cs.
     /// </summary>
-    public class LightAndHeavyStreamViewModel: VALVARIABasicViewModel, IValvariaPlotData, IItemFilter, INotifyPropertyChanged {
+    public partial class LightAndHeavyStreamViewModel: VALVARIABasicViewModel, IValvariaPlotData, IItemFilter, INotifyPropertyChanged {
         private IEventAggregator _eventAggregator;
-        /// <summary>
-        /// Row indexes in Table of the curve type and basis header rows, read by
-        /// UpdateDistillationData.
-        /// </summary>
-        protected int _curveTypeRowOffset = 0;
-        protected int _basisTypeRowOffset = 0;
-
-        /// <summary>
-        /// Gets or sets the unit table object used for performing unit conversions.
-        /// </summary>
-        public IValvariaUnitTable UnitTable { get; set; }
-
-        /// <summary>
-        /// The table holding the properties for heavy stream
-        /// </summary>
-        public virtual IValvariaPropertiesForCutsTable HeavyStreamTable => null;
-        /// <summary>
-        /// The table holding the properties for light stream
-        /// </summary>
-        public virtual IValvariaPropertiesForCutsTable LightStreamTable => null;
-
-        /// <summary>
-        /// Gets or sets the case object.
-        /// </summary>
-        public IValvariaCase Case { get; set; }
-
-        /// <summary>
-        /// The assay object.
-        /// </summary>
-        public IValvariaAssay Assay => Parent.GetDataObject() as IValvariaAssay;
-
-        /// <summary>
-        /// Gets or sets as a filter to get a list of IValvariaProperty objects to show as data tags,
-        /// </summary>
-        public List<ValvariaPropertyClass> PropFilter { get; set; }
 
         /// <summary>
         /// Gets the display index for cutDescription
@@ -585,8 +551,6 @@ namespace BelneLia.TorroRex.BasicScreens {
         {
             aggregator.GetEvent<VALVARIAGlobalUnitSetChangedEvent>().Subscribe(OnHandleGlobalUnitSetChangedEvent);
         }
-
-        private List<VALVARIADataTag> _SelectedProperties = null;
 
         public void DistillationSyncCut()
         {

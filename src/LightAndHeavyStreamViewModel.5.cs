@@ -202,7 +202,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     IValvariaCutDescription cut = LightStreamTable.Cuts[r - 1];
                     string basis = string.Empty;
-                    // The basis for this cut is read from the first grid row tagged CutBasis. If
+                    // The basis for this cut is read from the component basis row, tagged Basis. If
                     // there is no such row, or its cell is empty, DefaultComponentBasis is used
                     // instead.
                     foreach (DataRow datarow in Table.Rows)
@@ -213,7 +213,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         if ((bindingDataRow = datarow as BindingDataRow) != null &&
                             (datarecord = bindingDataRow.DataItem as VALVARIADataRecord) != null &&
                             (datatag = (datarecord.Tag as VALVARIADataTag)) != null &&
-                            datatag.DataType == VALVARIADataColumnType.CutBasis)
+                            datatag.DataType == VALVARIADataColumnType.Basis)
                         {
                             basis = datarow[r].ValueAsString;
                             break;

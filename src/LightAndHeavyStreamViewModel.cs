@@ -29,22 +29,6 @@ namespace BelneLia.TorroRex.BasicScreens
             }
         }
 
-        #region EventAggregator
-        
-        private IEventAggregator _eventAggregator;
-        public virtual IEventAggregator EventAggregator
-        {
-            get
-            {
-                return _eventAggregator;
-            }
-            set
-            {
-                _eventAggregator = value;
-            }
-        }
-        #endregion
-
 
         // For table's properties, heavy table and light table. The table build by properties as rows and cut node as columns.
         #region header for row properties in table

@@ -11,5 +11,10 @@ namespace BelneLia.TorroRex.GridControls.EventArgs
         /// The cell.
         /// </summary>
         public IDataCell Cell { get; set; }
+
+        /// <summary>
+        /// The control showing the cell.
+        /// </summary>
+        public GridControlCell GridControlCell { get; set; }
     }
 }

@@ -10,5 +10,10 @@ namespace BelneLia.TorroRex.GridControls.EventArgs
         /// Set true to cancel the paste.
         /// </summary>
         public bool Cancel { get; set; }
+
+        /// <summary>
+        /// Whether the handler dealt with the paste.
+        /// </summary>
+        public bool Handled { get; set; }
     }
 }

@@ -105,5 +105,35 @@ namespace BelneLia.TorroRex.GridControls
         /// How many columns the header spans; 1 unless set.
         /// </summary>
         public int HeaderColumnSpan { get; set; } = 1;
+
+        /// <summary>
+        /// The control showing the column's header while the grid shows it.
+        /// </summary>
+        public DataColumnHeaderControl HeaderControl { get; set; }
+
+        /// <summary>
+        /// The control showing the column's header; null while the grid does not show it.
+        /// </summary>
+        public DataColumnHeaderControl GetHeaderControl()
+        {
+            return HeaderControl;
+        }
+
+        /// <summary>
+        /// The controls of that type in the column's header.
+        /// </summary>
+        public System.Collections.Generic.IList<object> GetInnerControlByName(Type type)
+        {
+            System.Collections.Generic.List<object> result = new System.Collections.Generic.List<object>();
+            if (HeaderControl != null)
+            {
+                DependencyObject found = HeaderControl.GetChildByType(type);
+                if (found != null)
+                {
+                    result.Add(found);
+                }
+            }
+            return result;
+        }
     }
 }

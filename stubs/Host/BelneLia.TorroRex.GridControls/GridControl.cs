@@ -259,5 +259,25 @@ namespace BelneLia.TorroRex.GridControls
         {
             return ColumnHeaderHeight;
         }
+
+        /// <summary>
+        /// Raised to ask whether a paste may run.
+        /// </summary>
+        public event System.EventHandler<GridControlCanPasteEventArgs> CanPasteChecking;
+
+        /// <summary>
+        /// Raised when the selection is dragged out of the grid.
+        /// </summary>
+        public event System.EventHandler<GridControlDataDraggingEventArgs> DataDragging;
+
+        /// <summary>
+        /// Raised when the selection is copied.
+        /// </summary>
+        public event System.EventHandler<GridControlCopyEventArgs> DataCopying;
+
+        /// <summary>
+        /// Whether the selection may be dragged out of the grid.
+        /// </summary>
+        public bool IsAllowDrag { get; set; }
     }
 }

@@ -37,6 +37,16 @@ namespace BelneLia.TorroRex.Infrastructure
         string CurveType { get; set; }
 
         /// <summary>
+        /// Which stream of a back blending the cut belongs to, light or heavy.
+        /// </summary>
+        ValvariaStreamType StreamType { get; set; }
+
+        /// <summary>
+        /// The cut's class, as the engine names it.
+        /// </summary>
+        string Class { get; set; }
+
+        /// <summary>
         /// The unit the cut's temperatures are shown in; null for the case's unit.
         /// </summary>
         IValvariaUnitValue TemperatureUnit { get; set; }

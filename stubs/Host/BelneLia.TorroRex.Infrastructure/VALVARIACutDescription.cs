@@ -46,6 +46,16 @@ namespace BelneLia.TorroRex.Infrastructure
         public string CurveType { get; set; }
 
         /// <summary>
+        /// Which stream of a back blending the cut belongs to; heavy unless set.
+        /// </summary>
+        public ValvariaStreamType StreamType { get; set; } = ValvariaStreamType.valvariaStreamType_Heavy;
+
+        /// <summary>
+        /// The cut's class, as the engine names it.
+        /// </summary>
+        public string Class { get; set; }
+
+        /// <summary>
         /// The unit the cut's temperatures are shown in.
         /// </summary>
         public IValvariaUnitValue TemperatureUnit { get; set; }

@@ -26,5 +26,11 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         {
             e.CanExecute = true;
         }
+
+        /// <summary>
+        /// The help topic id of an element, as an attached property (a string).
+        /// </summary>
+        public static readonly System.Windows.DependencyProperty HelpIdProperty =
+            System.Windows.DependencyProperty.RegisterAttached("HelpId", typeof(string), typeof(VALVARIAHelpProvider), new System.Windows.PropertyMetadata(null));
     }
 }

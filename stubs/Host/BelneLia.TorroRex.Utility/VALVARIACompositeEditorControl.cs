@@ -30,6 +30,7 @@ namespace BelneLia.TorroRex.Utility
             Content = _mainGrid;
             _mainGrid.DataSourceChanged += MainGrid_DataSourceChanged;
             _mainGrid.RequestAdorningEditor += MainGrid_RequestAdorningEditor;
+            _mainGrid.DataCopying += MainGrid_DataCopying;
         }
 
         /// <summary>
@@ -233,5 +234,104 @@ namespace BelneLia.TorroRex.Utility
         /// The editor's command that removes a property (or row) from the grid; the editor sets it.
         /// </summary>
         public System.Windows.Input.ICommand RemovePropertyCommand { get; set; }
+
+        /// <summary>
+        /// The command that removes the chosen cuts (columns); the editor sets it.
+        /// </summary>
+        public System.Windows.Input.ICommand RemoveCutCommand { get; set; }
+
+        /// <summary>
+        /// Answers a request for the column widths of the grid showing the asking view model.
+        /// </summary>
+        public void BackupColumnWidth(VALVARIAGridBackUpColumnWidthEventArgs e)
+        {
+            VALVARIABasicViewModel viewModel = ViewModel as VALVARIABasicViewModel;
+            if (e == null || viewModel == null || !e.VmId.Equals(viewModel.DataId))
+            {
+                return;
+            }
+            BackupColumnWidth();
+            e.ColumnWidths = new System.Collections.Generic.Dictionary<int, double>(ColumnWidthSetting);
+        }
+
+        /// <summary>
+        /// Gives the grid's columns the widths in ColumnWidthSetting.
+        /// </summary>
+        public void RestoreColumnWidth()
+        {
+            if (ColumnWidthSetting == null || MainGrid.DataSource == null)
+            {
+                return;
+            }
+            for (int i = 0; i < MainGrid.DataSource.Columns.Count; i++)
+            {
+                double width;
+                if (ColumnWidthSetting.TryGetValue(i, out width))
+                {
+                    MainGrid.DataSource.Columns[i].Width = width;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Shows the cuts' temperatures in that unit; the base editor shows no cuts.
+        /// </summary>
+        public virtual void UpdateLUTempUnit(BelneLia.TorroRex.Infrastructure.IValvariaUnitValue unit)
+        {
+        }
+
+        /// <summary>
+        /// Shows a cut's new name and temperatures; the base editor shows no cuts.
+        /// </summary>
+        public virtual void UpdateCutData(BelneLia.TorroRex.Infrastructure.IValvariaCutDescription cut)
+        {
+        }
+
+        /// <summary>
+        /// Whether another cut has those temperatures; the base editor shows no cuts.
+        /// </summary>
+        public virtual bool HasDuplicatedCut(VALVARIADataTag tag, string lt, string ut)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Copies the selection: its records go to the data object as "ClipboardGridCellData",
+        /// with the editor's additional data.
+        /// </summary>
+        public virtual void MainGrid_DataCopying(object sender, GridControlCopyEventArgs e)
+        {
+            System.Collections.ObjectModel.ObservableCollection<VALVARIADataRecord> datas = new System.Collections.ObjectModel.ObservableCollection<VALVARIADataRecord>();
+            GetSelectedCellsData(e, datas);
+            if (e.DataObject == null)
+            {
+                e.DataObject = new DataObject();
+            }
+            e.DataObject.SetData("ClipboardGridCellData", new ClipboardGridCellData() { DataRecords = datas });
+            InsertAdditionalData(e.DataObject);
+        }
+
+        /// <summary>
+        /// The values of the selected cells, a record per row that has one.
+        /// </summary>
+        public virtual void GetSelectedCellsData(GridControlCopyEventArgs e, System.Collections.ObjectModel.ObservableCollection<VALVARIADataRecord> datas)
+        {
+            foreach (System.Linq.IGrouping<DataRow, DataCellInfo> row in System.Linq.Enumerable.GroupBy(MainGrid.SelectedCells, c => c.Row))
+            {
+                VALVARIADataRecord record = new VALVARIADataRecord();
+                foreach (DataCellInfo cell in row)
+                {
+                    record.DataColumns.Add(cell.Data == null ? null : cell.Data.Value);
+                }
+                datas.Add(record);
+            }
+        }
+
+        /// <summary>
+        /// Adds the editor's own formats to copied data; the base adds none.
+        /// </summary>
+        public virtual void InsertAdditionalData(IDataObject newdata)
+        {
+        }
     }
 }

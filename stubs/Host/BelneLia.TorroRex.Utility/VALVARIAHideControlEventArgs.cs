@@ -18,5 +18,10 @@ namespace BelneLia.TorroRex.Utility
         /// Whether the editor's change is kept.
         /// </summary>
         public bool isCommitChange { get; set; }
+
+        /// <summary>
+        /// The editor control being hidden when it adorns no cell.
+        /// </summary>
+        public object AdorningControl { get; set; }
     }
 }
