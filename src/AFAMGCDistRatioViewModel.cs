@@ -67,7 +67,7 @@ namespace BelneLia.TorroRex.BasicScreens
             set
             {
                 this._assay = value;
-                this.OnPropertyChanged("RawData");
+                this.OnPropertyChanged("Assay");
             }
         }
 
@@ -175,6 +175,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // example, defaults {A:0.5, B:0.3} with stored {B:0.8, C:0.1} give the rows A 0.5 and
             // B 0.8.
             var gcDistRatioDict = this.Assay.AdvSetting.GetDefaultGCDistRatio();
+            if (gcDistRatioDict == null) return;
 
             foreach (var editName in this.Assay.AdvSetting.GCDistRatio.Keys)
             {
@@ -183,8 +184,6 @@ namespace BelneLia.TorroRex.BasicScreens
                     gcDistRatioDict[editName] = this.Assay.AdvSetting.GCDistRatio[editName];
                 }
             }
-
-            if (gcDistRatioDict == null) return;
 
             foreach (var item in gcDistRatioDict.Keys)
             {

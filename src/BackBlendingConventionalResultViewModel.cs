@@ -292,10 +292,11 @@ namespace BelneLia.TorroRex.BasicScreens
 						if(!VALVARIAUtility.IsCutYieldCompleted(this.UnityContainer, assay))
 						{
 							this.StatusColor = System.Windows.Media.Brushes.Red;
-							// Shows the first error tagged "Error@ ", with the tag removed.
+							// Shows the first error tagged "Error@ ", with the tag removed; without one
+							// the previous message stays.
 							this.StatusMessage =
 								assay.Errors.Where(x => x.StartsWith("Error@ "))
-												  .FirstOrDefault().Replace("Error@ ", "");
+												  .Select(x => x.Replace("Error@ ", "")).FirstOrDefault() ?? this.StatusMessage;
 						}
 						else if (!VALVARIAUtility.IsWithValidFp(this.UnityContainer, assay))
 						{

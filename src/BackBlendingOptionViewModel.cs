@@ -10,7 +10,7 @@ namespace BelneLia.TorroRex.BasicScreens
     /// They are not parsed or range-checked, so any text, including an empty one, is stored exactly
     /// as typed.
     /// </summary>
-    public class BackBlendingOptionViewModel : VALVARIABasicViewModel
+    public class BackBlendingOptionViewModel : VALVARIABasicViewModel, INotifyPropertyChanged
     {
         #region Constructor
         public BackBlendingOptionViewModel(IUnityContainer container,

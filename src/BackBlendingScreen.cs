@@ -21,6 +21,7 @@ namespace BelneLia.TorroRex.BasicScreens
 		public override void InitializeScreen(IUnityContainer container, BelneLia.Visualisation.CommonShell.ScreenSubject screenSubjectOpaque, BelneLia.Visualisation.CommonShell.ScreenState screenState)
 		{
 			base.InitializeScreen(container, screenSubjectOpaque, screenState);
+			InitializeCommands();
 
 			var subject = screenSubjectOpaque as VALVARIAScreenSubject;
 			

@@ -357,7 +357,8 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             else
             {
-                MessageBox.Show(VALVARIABasicScreensResource.MsgWarningOfExportAssaysToCSV, VALVARIAShellResource.Shell_ProductName);
+                // The warning is shown when the export is asked for (Execute), not on each
+                // re-query of the command.
                 return false;
             }
         }
@@ -369,6 +370,11 @@ namespace BelneLia.TorroRex.BasicScreens
             IValvariaAssay assay = this.Parent.GetDataObject() as IValvariaAssay;
             if (assay == null)
                 return;
+            if (assay.Description.Status != ValvariaAssayStatus.Good)
+            {
+                MessageBox.Show(VALVARIABasicScreensResource.MsgWarningOfExportAssaysToCSV, VALVARIAShellResource.Shell_ProductName);
+                return;
+            }
             // The utility takes a name-to-flag map; here it holds just this assay, flagged true.
             Dictionary<string, bool> assayNames = new Dictionary<string, bool>();
             assayNames.Add(assay.Name, true);
@@ -399,7 +405,8 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             else
             {
-                MessageBox.Show(VALVARIABasicScreensResource.MsgWarningOfExportAssaysToCSV, VALVARIAShellResource.Shell_ProductName);
+                // The warning is shown when the export is asked for (Execute), not on each
+                // re-query of the command.
                 return false;
             }
         }
@@ -409,6 +416,11 @@ namespace BelneLia.TorroRex.BasicScreens
             IValvariaAssay assay = this.Parent.GetDataObject() as IValvariaAssay;
             if (assay == null)
                 return;
+            if (assay.Description.Status != ValvariaAssayStatus.Good)
+            {
+                MessageBox.Show(VALVARIABasicScreensResource.MsgWarningOfExportAssaysToCSV, VALVARIAShellResource.Shell_ProductName);
+                return;
+            }
             Dictionary<string, bool> assayNames = new Dictionary<string, bool>();
             assayNames.Add(assay.Name, true);
             VALVARIAUtility.ExportAssaysToPIMSCSVFile(assayNames, this.UnityContainer);
@@ -622,9 +634,10 @@ namespace BelneLia.TorroRex.BasicScreens
                 return;
 
             IValvariaDocument doc = this.UnityContainer.Resolve<IValvariaDocument>();
-            // Characterization is routed through the document with AssayWatcherVM as the argument,
-            // not through this view model's RunCommand.
-            doc.RunCommand("CharacterMatchCut", this.AssayWatcherVM);
+            // Characterization is routed through the document with the active view model (the
+            // assay watcher's in the pop-up, else this one) as the argument, not through this
+            // view model's RunCommand.
+            doc.RunCommand("CharacterMatchCut", this.ActiveScreenViewModel);
 
 
         }

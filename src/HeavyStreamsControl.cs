@@ -1220,8 +1220,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     VALVARIASerializableCut sCut = new VALVARIASerializableCut();
                     sCut.Name = cut.Name;
-                    if (cut.LowerTemperature.VType != VType.Blank) sCut.LT = cut.LowerTemperature.ValueSI;
-                    if (cut.UpperTemperature.VType != VType.Blank) sCut.UT = cut.UpperTemperature.ValueSI;
+                    if (cut.LowerTemperature.VType != VALVARIATemperature.ValueType.Invalid) sCut.LT = cut.LowerTemperature.ValueSI;
+                    if (cut.UpperTemperature.VType != VALVARIATemperature.ValueType.Invalid) sCut.UT = cut.UpperTemperature.ValueSI;
                     st.DistillationCuts.Add(sCut);
                 }
             }

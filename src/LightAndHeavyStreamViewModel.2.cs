@@ -566,10 +566,12 @@ namespace BelneLia.TorroRex.BasicScreens
             if (_AddedDistYieldDic.ContainsKey(dblNewDistYieldVal.ToString()))
                 return;
 
-            // Rows from offset 5 onward line up with the dictionary keys in order, so the entry at
+            // Rows after the distillation header (offset 5 in this grid) line up with the
+            // dictionary keys in order, so the entry at
             // the edited row's position is removed before the rebuild.
-            if (currentRowIndex - 5 >= 0 && currentRowIndex - 5 < _AddedDistYieldDic.Keys.Count)
-                _AddedDistYieldDic.Remove(_AddedDistYieldDic.Keys.ToList()[currentRowIndex - 5]);
+            int firstYieldRow = _distillationRowOffset + 1;
+            if (currentRowIndex - firstYieldRow >= 0 && currentRowIndex - firstYieldRow < _AddedDistYieldDic.Keys.Count)
+                _AddedDistYieldDic.Remove(_AddedDistYieldDic.Keys.ToList()[currentRowIndex - firstYieldRow]);
 
             // The list is rebuilt in ascending order. "ADD" keys are copied unchanged, the entry
             // equal to the old yield is dropped, and the new yield is placed just before the first
@@ -599,6 +601,9 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 newDic.Add(key, _AddedDistYieldDic[key]);
             }
+            // A yield above every remaining value goes last.
+            if (insert && !newDic.ContainsKey(dblNewDistYieldVal.ToString()))
+                newDic.Add(dblNewDistYieldVal.ToString(), dblNewDistYieldVal);
 
             _AddedDistYieldDic.Clear();
             _AddedDistYieldDic = newDic;

@@ -126,7 +126,9 @@ namespace BelneLia.TorroRex.BasicScreens {
                 pi.Parameter.ValueInCurrentUnits = curveTypePercentValue;
             }
 
-            var pv = HeavyStreamTable?[cut, pi];
+            // A point without a value at this cut (a new percent) gets one, so the typed value
+            // lands.
+            var pv = HeavyStreamTable?[cut, pi] ?? HeavyStreamTable?.CreateAt(cut, pi);
             if (pv == null) return;
 
             var doubleValue = VALVARIAPreDefineValue.FEMPTY;
@@ -560,14 +562,14 @@ namespace BelneLia.TorroRex.BasicScreens {
             foreach (var mergedRawDataCut in Assay.MergedRawData.Cuts.Cuts)
             {
                 var sameCut = false;
-                var rawMergedRawDataCutBoundary = mergedRawDataCut.LowerTemperature.VType == ValvariaValueType.valvariaValInValid ||
-                                                      mergedRawDataCut.UpperTemperature.VType == ValvariaValueType.valvariaValInValid;
+                var rawMergedRawDataCutBoundary = mergedRawDataCut.LowerTemperature.VType == VALVARIATemperature.ValueType.Invalid ||
+                                                      mergedRawDataCut.UpperTemperature.VType == VALVARIATemperature.ValueType.Invalid;
                 if(rawMergedRawDataCutBoundary)
                     continue;
                 foreach (var adistillationDataCut in Assay.DistillationData.Cuts.Cuts)
                 {
-                    var distillationDataCutBoundary = adistillationDataCut.LowerTemperature.VType == ValvariaValueType.valvariaValInValid ||
-                                                          adistillationDataCut.UpperTemperature.VType == ValvariaValueType.valvariaValInValid;
+                    var distillationDataCutBoundary = adistillationDataCut.LowerTemperature.VType == VALVARIATemperature.ValueType.Invalid ||
+                                                          adistillationDataCut.UpperTemperature.VType == VALVARIATemperature.ValueType.Invalid;
                     if (distillationDataCutBoundary)
                         continue;
                     if (Math.Abs(mergedRawDataCut.LowerTemperature.ValueSI - adistillationDataCut.LowerTemperature.ValueSI) < VALVARIAPreDefineValue.TOL &&

@@ -42,8 +42,6 @@ namespace BelneLia.TorroRex.BasicScreens
             this.MainGrid.FilterHeaderVisibility = Visibility.Collapsed;
             this.MainGrid.DefaultContextMenuOpening += MainGrid_DefaultContextMenuOpening;
             this.MainGrid.CellControlEditModeChanged += MainGrid_CellControlEditModeChanged;
-            this.CommandBindings.Add(new CommandBinding(ApplicationCommands.Delete,
-                                                         ExecuteDeleteCommand, CanExecuteDeleteCommand));
             // The last row is the entry row for adding a component; see the row-header click
             // handler.
             this.MainGrid.ShowLastRowAsNewlyAdded = true;
@@ -108,7 +106,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         }
                         else
                             if (tag.DataType == VALVARIADataColumnType.Cut)
-                                selectedProp.Append(tag.CutDescription.Name);
+                                selectedCut.Append(tag.CutDescription.Name);
                             else
                                 selectedBlank.Append(string.Empty);
                     }
@@ -646,9 +644,9 @@ namespace BelneLia.TorroRex.BasicScreens
                     cut.Name = c.Name;
                     // An unassigned temperature leaves LT or UT unset. Assigned temperatures are
                     // written in SI.
-                    if (c.LowerTemperature.VType != IValvariaValue.IValvariaValueType.Unassigned)
+                    if (c.LowerTemperature.VType != VALVARIATemperature.ValueType.Invalid)
                         cut.LT = c.LowerTemperature.ValueSI;
-                    if (c.UpperTemperature.VType != IValvariaValue.IValvariaValueType.Unassigned)
+                    if (c.UpperTemperature.VType != VALVARIATemperature.ValueType.Invalid)
                         cut.UT = c.UpperTemperature.ValueSI;
 
                     // "method" holds the last composition description seen for this cut. A cut

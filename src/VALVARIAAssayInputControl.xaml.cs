@@ -172,5 +172,15 @@ namespace BelneLia.TorroRex.BasicScreens
             // Only the summary grid is refreshed.
             InputSummary.OnAddRemoveUserProperty();
         }
+
+        /// <summary>
+        /// Opens the advanced pure-component settings of the shown assay; OK there writes them.
+        /// </summary>
+        private void AdvanceSet_Click(object sender, RoutedEventArgs e)
+        {
+            VALVARIAPureComponentViewModel pure = (ViewModel as VALVARIAInputModel) == null ? null : (ViewModel as VALVARIAInputModel).PureComponent as VALVARIAPureComponentViewModel;
+            if (pure == null || pure.Assay == null) return;
+            new Input.PureAdvance.PureAdvancedSetting(pure.Assay, pure.UnityContainer, pure) { Owner = Window.GetWindow(this) }.ShowDialog();
+        }
     }
 }

@@ -275,7 +275,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// An adorning cell ends editing, committing or discarding according to isCommitChange. A
         /// standalone control only has its adorner rechecked.
         /// </summary>
-        public override void CompositeControl_HideControl(object sender, UI.Infrastructure.VALVARIAHideControlEventArgs e)
+        public override void CompositeControl_HideControl(object sender, VALVARIAHideControlEventArgs e)
         {
             if (e.AdorningCell != null)
             { 

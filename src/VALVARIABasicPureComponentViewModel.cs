@@ -19,7 +19,7 @@ namespace BelneLia.TorroRex.BasicScreens
     /// <summary>
     /// It's base class of the Property and component cut view model like property cut view,component cut view
     /// </summary>
-    public class VALVARIABasicPureComponentViewModel : VALVARIABasicViewModel
+    public class VALVARIABasicPureComponentViewModel : VALVARIABasicViewModel, INotifyPropertyChanged
     {
         #region Private and Protected members
         protected Dictionary<string, List<string>> _addedComponentsDic = new Dictionary<string, List<string>>();
@@ -690,7 +690,7 @@ namespace BelneLia.TorroRex.BasicScreens
             foreach (DataColumn col in table.Columns)
             {
                 var elecol = xd.CreateElement("Column");
-                elecol.SetAttribute("Header", col.Header);
+                elecol.SetAttribute("Header", col.Header as string);
                 elecol.SetAttribute("Type", col.DefaultDataType.ToString());
                 cols.AppendChild(elecol);
 

@@ -368,7 +368,8 @@ namespace BelneLia.TorroRex.BasicScreens
 
 			var cell = gridControlCell.Row[grid.CurrentCell.Column].HostControl;
 
-			if ((e.AdornedCell.Column.Tag as VALVARIADataColumnType?) == VALVARIADataColumnType.Property)
+			VALVARIADataTag columnTag = e.AdornedCell.Column == null ? null : e.AdornedCell.Column.Tag as VALVARIADataTag;
+			if (columnTag != null && columnTag.DataType == VALVARIADataColumnType.Property)
 			{
 				var assay = ViewModel.Parent.GetDataObject() as IValvariaAssay;
 				var property =  GetPropertyParameter(cell); 

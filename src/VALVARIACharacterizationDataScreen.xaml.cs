@@ -75,9 +75,10 @@ namespace BelneLia.TorroRex.BasicScreens
             childControl.ViewModel = ViewModel;
 
             var assay = ViewModel.Parent.GetDataObject() as IValvariaAssay;
-            // The Flash button is enabled only for Flash assays, and the data object must be an
-            // IValvariaAssay here or this line throws.
-            if (assay.AssayType == ValvariaAssayType.Flash)
+            // The Flash button is enabled only for Flash assays not read from a raw CSV (the
+            // control's own rule), and the data object must be an IValvariaAssay here or this
+            // line throws.
+            if (assay.AssayType == ValvariaAssayType.Flash && !assay.IsFromRawCSV())
                 childControl.btnFlashAssay.IsEnabled = true;
             else
                 childControl.btnFlashAssay.IsEnabled = false;
@@ -190,6 +191,9 @@ namespace BelneLia.TorroRex.BasicScreens
 
             (this.Content as VALVARIACharacterizationDataControl).RemoveBindingViewModelFromChild();
             (this.Content as VALVARIACharacterizationDataControl).ViewModel = null;
+
+            // InitializeScreen set the screen open; closing sets it closed again.
+            (ViewModel as VALVARIACharacterizationViewModel).SetScreenOpen(false);
         }
 
         /// <summary>
@@ -241,7 +245,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         private void InitializeCommands()
         {
-            GalleryPlotCommand = new DelegateCommand<Object>(ExecuteGalleryPlotCommand, CanExecuteGalleryPlotCommand);
+            GalleryPlotCommand = new DelegateCommand<object>(ExecuteGalleryPlotCommand, CanExecuteGalleryPlotCommand);
         }
 
         public IValvariaViewModel ViewModel { get; set; }

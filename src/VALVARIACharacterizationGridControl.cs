@@ -1290,7 +1290,7 @@ namespace BelneLia.TorroRex.BasicScreens
             for (int i = 0; i < selectedColumns.Count; i++)
             {
                 DataColumn col = selectedColumns[i];
-                string header = col.Header;
+                string header = col.Header as string;
                 if (columnHeaderTextFunc != null)
                     header = columnHeaderTextFunc(col);
                 // Only the presence of a prefix entry matters here. Headers of prefixed columns

@@ -140,6 +140,12 @@ namespace BelneLia.TorroRex.BasicScreens
 
         public VALVARIAFlashAssayViewModel FlashAssayVm { get; set; }
 
+        /// <summary>
+        /// Builds the output table and handles its edits: without the input (the default) or with
+        /// the input next to each output value ("BuildCurrentTable").
+        /// </summary>
+        public IValvariaShowCharacterizationDataService ResultDisplayService { get; set; }
+
 
         public override bool? IsMolecularMethod
         {
@@ -202,7 +208,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             }
                         }
 
-                        if (assay.MolecularCharacterization)
+                        if (assay.MolecularCharacterization && molecularViewModel != null)
                             molecularViewModel.RunCommand("InitializeChildViewModel", assay);
 
                         if (molecularViewModel != null && molecularViewModel.IsEnable)
@@ -256,7 +262,6 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (Parent == null || Parent.Type.Equals("VALVARIABlendsViewModel")) return false;
                 IValvariaAssay assay = Parent.GetDataObject() as IValvariaAssay;
                 if (assay == null) return false;
-                assay.MCFineTune = true;
                 return assay.MCFineTune;
             }
             set
@@ -1123,6 +1128,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                     PureComponent.RunCommand("SetAssay", args);
                     DistillationData.RunCommand("SetAssay", args);
+                    Validation.RunCommand("SetAssay", args);
 
                     foreach (IValvariaUIContent content in AdditionalContents)
                     {
@@ -1458,9 +1464,9 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             VALVARIADataField field = DataFields[editdata.ColIndex];
             VALVARIADataTag tag = field.Tag as VALVARIADataTag;
-            // Acts only when the edited column is a PropertyGroup column and Tag carries JSON
-            // text.
-            if (tag != null && tag.DataType.Equals(VALVARIADataColumnType.PropertyGroup))
+            // Acts only when the edited column is the property column (General, as the grid base
+            // and the grid control name it) and Tag carries JSON text.
+            if (tag != null && tag.DataType.Equals(VALVARIADataColumnType.General))
             {
                 // property unit change
                 if (!string.IsNullOrEmpty(editdata.Tag))
@@ -1539,10 +1545,12 @@ namespace BelneLia.TorroRex.BasicScreens
                 PureComponent.Clear();
             if (this.DistillationData != null)
                 DistillationData.Clear();
+            if (_Validation != null)
+                _Validation.Clear();
             // Children are cleared, the assay-change subscription is dropped, and each additional
             // content is closed and cleared before base.Clear runs last.
             this.EventAggregator.GetEvent<VALVARIAAssayChangeEvent>().Unsubscribe(OnAssayChanged);
-            RawData.PropertyChanged -= ResultDisplayService.RawData_PropertyChanged;
+            RawData.PropertyChanged -= RawData_PropertyChanged;
 
             foreach (var item in AdditionalContents)
             {

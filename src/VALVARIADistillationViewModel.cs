@@ -802,7 +802,8 @@ namespace BelneLia.TorroRex.BasicScreens
                     if (!curveTypeDic.ContainsKey(i))
                     {
                         curveTypeDic.Add(i, CurveType.CurveTypeToDisplayText(pi.Method));
-                        cut.CurveType = CurveType.DisplayTextToCurveType(pi.Method);
+                        // pi.Method is already the engine's code, so it is stored as it is.
+                        cut.CurveType = pi.Method;
                     }
 
                 }
@@ -843,7 +844,7 @@ namespace BelneLia.TorroRex.BasicScreens
             
             foreach (DataColumn column in Table.Columns)
             {
-                if (string.IsNullOrEmpty(column.Header) && (!(column.DisplayIndex != 9999999 && column.DisplayIndex != 0) || column.DisplayIndex == Table.Columns.Count))
+                if (string.IsNullOrEmpty(column.Header as string) && (!(column.DisplayIndex != 9999999 && column.DisplayIndex != 0) || column.DisplayIndex == Table.Columns.Count))
                 {
                     continue;
                 }
@@ -1856,13 +1857,13 @@ namespace BelneLia.TorroRex.BasicScreens
 
             foreach (VALVARIADataRecord record in addCutsViewModel.RawData.DataRecords)
             {
-                // A row with an empty name or temperature ends the loop. Cuts from earlier rows
-                // stay added.
+                // A row with an empty name or temperature is skipped, and later rows are still
+                // read.
                 if (record.DataColumns[1].ToString() == string.Empty ||
                     record.DataColumns[2].ToString() == string.Empty ||
                     record.DataColumns[3].ToString() == string.Empty)
                 {
-                    return;
+                    continue;
                 }
 
                 bool? isSelected = record.DataColumns[0] as bool?;
@@ -2396,11 +2397,13 @@ namespace BelneLia.TorroRex.BasicScreens
         private void UnregisterEvents(IEventAggregator aggregator)
         {
             aggregator.GetEvent<VALVARIAAssayChangeEvent>().Unsubscribe(OnHandleAssayChangedEvent);
+            aggregator.GetEvent<VALVARIAGlobalUnitSetChangedEvent>().Unsubscribe(OnHandleGlobalUnitSetChangedEvent);
         }
 
         private void RegisterEvents(IEventAggregator aggregator)
         {
             aggregator.GetEvent<VALVARIAAssayChangeEvent>().Subscribe(OnHandleAssayChangedEvent);
+            aggregator.GetEvent<VALVARIAGlobalUnitSetChangedEvent>().Subscribe(OnHandleGlobalUnitSetChangedEvent);
         }
 
         /// <summary>
@@ -2648,9 +2651,9 @@ namespace BelneLia.TorroRex.BasicScreens
                     if ((pi.Parameter == null) || (pi.Parameter.VType == ValvariaValueType.vaf_UNKNOWN))
                         continue;
 
-                    // The row's number is compared with the parameter's SI value within TOL, and
-                    // the curve type must match the cut's.
-                    if (Math.Abs(pi.Parameter.ValueSI - value) >= VALVARIAPreDefineValue.TOL) continue;
+                    // The row's number is compared with the parameter in current units within TOL,
+                    // and the curve type must match the cut's.
+                    if (Math.Abs(pi.Parameter.ValueInCurrentUnits - value) >= VALVARIAPreDefineValue.TOL) continue;
 
                     if (string.Equals(pi.Method, cutdescription.CurveType))
                     {

@@ -110,6 +110,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 // The full file path is passed, not a folder, and a cancelled dialog sends
                 // nothing.
                 ViewModel.RunCommand("SetOutputFolder", dlg.FileName);
+                // The box shows the chosen file; nothing else fills it.
+                FolderName.Text = dlg.FileName;
             }
         }
     }

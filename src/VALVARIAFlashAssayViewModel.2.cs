@@ -218,7 +218,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
 
                 // The ability to recharacterize is checked again after the removal, since fewer
-                // points can fall below the four needed.
+                // points can fall below the four needed. The removal is an edit that Cancel undoes.
+                _DistillationTableChanged = true;
                 CanRunRecharacterize = CanRecharacterizeWithFlashAssay();
             }
         }

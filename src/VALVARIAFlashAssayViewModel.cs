@@ -651,7 +651,9 @@ namespace BelneLia.TorroRex.BasicScreens
             if (recorddelete != null)
                 BulkPropertyRawData.DataRecords.Remove(recorddelete);
 
-            // Removing a property can change whether recharacterization is possible.
+            // Removing a property can change whether recharacterization is possible. The removal
+            // is an edit that Cancel undoes.
+            _BulkTableChanged = true;
             CanRunRecharacterize = CanRecharacterizeWithFlashAssay();
         }
     }

@@ -123,7 +123,7 @@ namespace BelneLia.TorroRex.BasicScreens
             Guid caseId = parentCase == null ? Guid.Empty : parentCase.uuid;
             // Reacts only to unit-set changes of its own case. A view model with no parent case
             // matches only an event whose case id is Guid.Empty.
-            if (!Object.Equals(args.CaseId, caseId)) return;
+            if (!object.Equals(args.CaseId, caseId)) return;
             ViewModel.BuildData();
         }
         private void VALVARIAMolecularCharacterizationScreen_Unloaded(object sender, EventArgs e)

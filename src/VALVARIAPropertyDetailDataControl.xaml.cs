@@ -116,7 +116,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <summary>
         /// Enter is treated like Tab: focus moves on, which fires the LostFocus validation below.
         /// </summary>
-        void txtBox_KeyDown(Object sender, KeyEventArgs e)
+        void txtBox_KeyDown(object sender, KeyEventArgs e)
         {
             TextBox txtBox = sender as TextBox;
             if ( txtBox == null)
@@ -135,7 +135,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// Runs on every key release. It strips spaces and allows OK only while the tag passes the
         /// code check and no other property uses it.
         /// </summary>
-        private void tb_Tag_PreviewKeyUp(Object sender, KeyEventArgs e)
+        private void tb_Tag_PreviewKeyUp(object sender, KeyEventArgs e)
         {
             
             TextBox txtBox = sender as TextBox;
@@ -174,7 +174,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// Empty text skips every check and re-enables OK. Precision must be all digits after
         /// trimming: "3" passes, "3.5" and "-1" do not.
         /// </summary>
-        void txtBox_LostFocus(Object sender, RoutedEventArgs e)
+        void txtBox_LostFocus(object sender, RoutedEventArgs e)
         {
             TextBox txtBox = sender as TextBox;
             if (txtBox == null)

@@ -50,7 +50,7 @@ namespace BelneLia.TorroRex.BasicScreens
             this.Loaded += new RoutedEventHandler(GridControl_Loaded);
             this.MainGrid.GridCellValidation += new EventHandler<CellValueValidateEventArgs> ( this.MainGrid_GridCellValidation);
             this.MainGrid.DefaultContextMenuOpening += new EventHandler<DefaultContextMenuEventArgs>(this.MainGrid_DefaultContextMenuOpening);
-            this.CommandBindings.Add(new CommandBinding(ApplicationCommands.Delete, this.ExecuteDeleteCommand, this.CanExecuteDeleteCommand));
+            // The Delete binding is added once, in InitializeCommand.
 
             this.MainGrid.CellPasting += new EventHandler<CellPastingEventArgs>(MainGrid_CellPasting) ;
             

@@ -263,7 +263,8 @@ namespace BelneLia.TorroRex.BasicScreens
             var apivalue = assay.BulkProperty(densityProperty);
             var unitTable = UnityContainer.Resolve<IValvariaUnitTable>();
             var standardApiValue = VALVARIAUtility.GetUnitValue(unitTable, "Standard Density", "API");
-            string standardDensity = apivalue.GetValueStringInUnits(standardApiValue);
+            // Written in the invariant culture, as every other number of the file.
+            string standardDensity = apivalue.GetValueInUnits(standardApiValue).ToString(System.Globalization.CultureInfo.InvariantCulture);
             stringBuilder.AppendLine(standardDensity);
             // The curve is left out entirely when no yield property was found or the chain gave
             // fewer than four points.

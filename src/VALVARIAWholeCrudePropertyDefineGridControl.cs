@@ -155,7 +155,8 @@ namespace BelneLia.TorroRex.BasicScreens
             GridControl gridControl = sender as GridControl;
             if (gridControl == null)
                 return;
-            IDataCell dataCell = gridControl.CurrentCell;
+            // The current cell is a DataCellInfo, not an IDataCell.
+            DataCellInfo dataCell = gridControl.CurrentCell;
             // Nothing happens without a current row and data, or unless the current cell is
             // already in edit mode.
             if (gridControl.CurrentCell.Row == null || gridControl.CurrentCell.Data == null)

@@ -272,3 +272,55 @@ namespace BelneLia.TorroRex.Helper
 namespace BelneLia.TorroRex.BasicScreens.ViewModel
 {
 }
+
+namespace BelneLia.TorroRex.Utility.AppDialogForm
+{
+}
+
+namespace BelneLia.TorroRex.UI.Infrastructure.Core
+{
+}
+
+namespace BelneLia.TorroRex.GridControls.Internal
+{
+}
+
+namespace BelneLia.TorroRex.Utility.Enumerations
+{
+}
+
+namespace BelneLia.Infrastructure
+{
+}
+
+namespace BelneLia.TorroRex.Infrastructure.Input
+{
+}
+
+namespace BelneLia.TorroRex.Utility.AssayIO
+{
+}
+
+namespace BelneLia.TorroRex.Utility.Constants
+{
+}
+
+namespace BelneLia.TorroRex.Utility.ExtensionMethods
+{
+}
+
+namespace BelneLia.TorroRex.UI.Infrastructure.Layout.StatusBar
+{
+}
+
+namespace BelneLia.TorroRex.Assay
+{
+}
+
+namespace BelneLia.TorroRex.Unit
+{
+}
+
+namespace Infragistics.Controls.Editors
+{
+}

@@ -41,8 +41,10 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
 
         void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            // Setting DialogResult closes a window shown with ShowDialog. Cancel needs no handler
-            // because its button has IsCancel set.
+            // The settings are written to the assay before the window closes. Setting
+            // DialogResult closes a window shown with ShowDialog. Cancel needs no handler because
+            // its button has IsCancel set.
+            this.ViewModel.CommandOnOK.Execute(null);
             this.DialogResult = true;
         }
 

@@ -154,7 +154,7 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
             private set
             {
                 _settingRowDatas = value;
-                NotifyPropertyChanged("MutliRowDatas");
+                NotifyPropertyChanged("SettingRowDatas");
             }
         }
 

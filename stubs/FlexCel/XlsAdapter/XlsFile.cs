@@ -715,7 +715,9 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Writes a header or footer text with its &amp;L/&amp;C/&amp;R sections.
+        /// Writes a header or footer text with its &amp;L/&amp;C/&amp;R sections; the field codes
+        /// &amp;P (page), &amp;N (pages), &amp;D (date), &amp;T (time), &amp;F (file) and &amp;A
+        /// (sheet) become ClosedXML's fields.
         /// </summary>
         private static void SetHeaderFooterText(IXLHeaderFooter headerFooter, string text, XLHFOccurrence occurrence)
         {
@@ -724,24 +726,37 @@ namespace FlexCel.XlsAdapter
                 return;
             }
             IXLHFItem item = headerFooter.Center;
-            int start = 0;
-            for (int i = 0; i < text.Length - 1; i++)
+            System.Text.StringBuilder plain = new System.Text.StringBuilder();
+            for (int i = 0; i < text.Length; i++)
             {
-                char code = text[i + 1];
-                if (text[i] == '&' && (code == 'L' || code == 'C' || code == 'R'))
+                char code = i + 1 < text.Length ? text[i + 1] : '\0';
+                if (text[i] != '&' || "LCRPNDTFA".IndexOf(code) < 0)
                 {
-                    if (i > start)
-                    {
-                        item.AddText(text.Substring(start, i - start), occurrence);
-                    }
-                    item = code == 'L' ? headerFooter.Left : code == 'C' ? headerFooter.Center : headerFooter.Right;
-                    start = i + 2;
-                    i++;
+                    plain.Append(text[i]);
+                    continue;
                 }
+                if (plain.Length > 0)
+                {
+                    item.AddText(plain.ToString(), occurrence);
+                    plain.Clear();
+                }
+                switch (code)
+                {
+                    case 'L': item = headerFooter.Left; break;
+                    case 'C': item = headerFooter.Center; break;
+                    case 'R': item = headerFooter.Right; break;
+                    case 'P': item.AddText(XLHFPredefinedText.PageNumber, occurrence); break;
+                    case 'N': item.AddText(XLHFPredefinedText.NumberOfPages, occurrence); break;
+                    case 'D': item.AddText(XLHFPredefinedText.Date, occurrence); break;
+                    case 'T': item.AddText(XLHFPredefinedText.Time, occurrence); break;
+                    case 'F': item.AddText(XLHFPredefinedText.File, occurrence); break;
+                    default: item.AddText(XLHFPredefinedText.SheetName, occurrence); break;
+                }
+                i++;
             }
-            if (start < text.Length)
+            if (plain.Length > 0)
             {
-                item.AddText(text.Substring(start), occurrence);
+                item.AddText(plain.ToString(), occurrence);
             }
         }
 

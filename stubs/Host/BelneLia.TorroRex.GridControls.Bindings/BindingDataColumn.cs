@@ -30,7 +30,21 @@ namespace BelneLia.TorroRex.GridControls.Bindings
         /// <summary>
         /// Whether edits in the column are written back to the item.
         /// </summary>
-        public System.Windows.Data.BindingMode BindingMode { get; set; }
+        public System.Windows.Data.BindingMode BindingMode
+        {
+            get { return (System.Windows.Data.BindingMode)_bindingMode; }
+            set { _bindingMode = (int)value; }
+        }
+
+        private int _bindingMode;
+
+        /// <summary>
+        /// BindingMode as its number, set without loading WPF.
+        /// </summary>
+        internal int BindingModeNumber
+        {
+            set { _bindingMode = value; }
+        }
 
         /// <summary>
         /// Whether the user may sort by the column.
@@ -40,6 +54,20 @@ namespace BelneLia.TorroRex.GridControls.Bindings
         /// <summary>
         /// How the cells' content is aligned.
         /// </summary>
-        public System.Windows.HorizontalAlignment CellContentHorizontalAlignment { get; set; }
+        public System.Windows.HorizontalAlignment CellContentHorizontalAlignment
+        {
+            get { return (System.Windows.HorizontalAlignment)_cellContentHorizontalAlignment; }
+            set { _cellContentHorizontalAlignment = (int)value; }
+        }
+
+        private int _cellContentHorizontalAlignment;
+
+        /// <summary>
+        /// CellContentHorizontalAlignment as its number, set without loading WPF.
+        /// </summary>
+        internal int CellContentHorizontalAlignmentNumber
+        {
+            set { _cellContentHorizontalAlignment = value; }
+        }
     }
 }

@@ -10,6 +10,11 @@ namespace BelneLia.TorroRex.GridControls.EventArgs
     public class DefaultContextMenuEventArgs : System.EventArgs
     {
         /// <summary>
+        /// The grid whose menu opens.
+        /// </summary>
+        public GridControl GridControl { get; set; }
+
+        /// <summary>
         /// The menu about to open.
         /// </summary>
         public ContextMenu DefaultContextMenu { get; set; }
@@ -28,6 +33,11 @@ namespace BelneLia.TorroRex.GridControls.EventArgs
         /// Whether it opens from a cell.
         /// </summary>
         public bool IsOpenFromGridCell { get; set; }
+
+        /// <summary>
+        /// Whether the menu was opened on the grid's blank area.
+        /// </summary>
+        public bool IsOpenFromBlankArea { get; set; }
 
         /// <summary>
         /// The cell it opens from; null when not from a cell.

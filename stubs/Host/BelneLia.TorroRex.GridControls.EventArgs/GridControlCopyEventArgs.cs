@@ -39,5 +39,33 @@ namespace BelneLia.TorroRex.GridControls.EventArgs
             if (table == null) return new List<DataRow>();
             return table.Rows.Where(r => selectedColumns.Count > 0 || selectedRows.Contains(r) || selectedCells.Any(s => ReferenceEquals(s.Row, r))).ToList();
         }
+
+        /// <summary>
+        /// The text the grid made of the selection, as it would copy it.
+        /// </summary>
+        public string Text { get; set; }
+
+        /// <summary>
+        /// The text the grid made of the selection; empty when it made none.
+        /// </summary>
+        public string GenerateTextToCopy()
+        {
+            return Text ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Whether the copied text starts with the column headers.
+        /// </summary>
+        public bool ResolvedIncludeHeader { get; set; }
+
+        /// <summary>
+        /// Gives a column's header text; null uses the column's header.
+        /// </summary>
+        public System.Func<DataColumn, string> ColumnHeaderTextFunc { get; set; }
+
+        /// <summary>
+        /// Text put before the values of some columns.
+        /// </summary>
+        public Dictionary<DataColumn, string> ColumnPrefixes { get; set; }
     }
 }

@@ -24,6 +24,16 @@ namespace BelneLia.TorroRex.GridControls
         /// <summary>
         /// A check box.
         /// </summary>
-        CheckBox
+        CheckBox,
+
+        /// <summary>
+        /// A drop-down list of choices.
+        /// </summary>
+        Combo,
+
+        /// <summary>
+        /// Text shown at all times, also while the cell is edited.
+        /// </summary>
+        AlwaysDisplayText
     }
 }

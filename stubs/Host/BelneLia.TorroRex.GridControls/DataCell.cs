@@ -17,6 +17,10 @@ namespace BelneLia.TorroRex.GridControls
         private object _value;
         private Type _valueType;
 
+        // The font's style and weight, boxed, so that a cell loads without WPF.
+        private object _fontStyle;
+        private object _fontWeight;
+
         /// <summary>
         /// A cell of that row and column; with a getter and setter its value lives in the bound item.
         /// </summary>
@@ -31,7 +35,11 @@ namespace BelneLia.TorroRex.GridControls
         /// <summary>
         /// The cell's font style.
         /// </summary>
-        public FontStyle FontStyle { get; set; }
+        public FontStyle FontStyle
+        {
+            get { return _fontStyle == null ? FontStyles.Normal : (FontStyle)_fontStyle; }
+            set { _fontStyle = value; }
+        }
 
         /// <summary>
         /// The cell's text colour.
@@ -41,7 +49,11 @@ namespace BelneLia.TorroRex.GridControls
         /// <summary>
         /// The cell's font weight.
         /// </summary>
-        public FontWeight FontWeight { get; set; }
+        public FontWeight FontWeight
+        {
+            get { return _fontWeight == null ? FontWeights.Normal : (FontWeight)_fontWeight; }
+            set { _fontWeight = value; }
+        }
 
         /// <summary>
         /// The cell's background.

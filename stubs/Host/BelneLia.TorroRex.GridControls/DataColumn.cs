@@ -77,7 +77,13 @@ namespace BelneLia.TorroRex.GridControls
         /// <summary>
         /// Whether the column is shown.
         /// </summary>
-        public Visibility Visibility { get; set; }
+        public Visibility Visibility
+        {
+            get { return (Visibility)_visibility; }
+            set { _visibility = (int)value; }
+        }
+
+        private int _visibility;
 
         /// <summary>
         /// Whether the column stays at the left while the grid scrolls.

@@ -87,5 +87,13 @@ namespace BelneLia.TorroRex.GridControls
         /// The row's background.
         /// </summary>
         public System.Windows.Media.Brush Background { get; set; }
+
+        /// <summary>
+        /// The row's position in its table, or -1 when it is in none.
+        /// </summary>
+        public int RowIndex
+        {
+            get { return DataTable == null ? -1 : DataTable.Rows.IndexOf(this); }
+        }
     }
 }

@@ -82,6 +82,15 @@ namespace BelneLia.TorroRex.GridControls
         private static void OnDataSourcePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             GridControl grid = (GridControl)d;
+            grid._dataGrid.Columns.Clear();
+            DataTable table = e.NewValue as DataTable;
+            if (table != null)
+            {
+                foreach (DataColumn column in table.Columns)
+                {
+                    grid._dataGrid.Columns.Add(new DataGridTextColumn { Header = column });
+                }
+            }
             System.EventHandler<DataSourceChangedEventArgs> handler = grid.DataSourceChanged;
             if (handler != null)
             {
@@ -162,7 +171,17 @@ namespace BelneLia.TorroRex.GridControls
         /// <summary>
         /// Whether the filter row under the headers is shown.
         /// </summary>
-        public Visibility FilterHeaderVisibility { get; set; }
+        public Visibility FilterHeaderVisibility
+        {
+            get { return (Visibility)GetValue(FilterHeaderVisibilityProperty); }
+            set { SetValue(FilterHeaderVisibilityProperty, value); }
+        }
+
+        /// <summary>
+        /// Whether the filter row under the headers is shown; bindable.
+        /// </summary>
+        public static readonly DependencyProperty FilterHeaderVisibilityProperty =
+            DependencyProperty.Register("FilterHeaderVisibility", typeof(Visibility), typeof(GridControl), new PropertyMetadata(Visibility.Collapsed));
 
         /// <summary>
         /// Raised before a cut, so the editor can refuse it.
@@ -173,6 +192,11 @@ namespace BelneLia.TorroRex.GridControls
         /// Raised before a paste, so the editor can cancel it.
         /// </summary>
         public event System.EventHandler<GridControlPastingEventArgs> DataPasting;
+
+        /// <summary>
+        /// Raised after a paste, with the range of cells it filled.
+        /// </summary>
+        public event System.EventHandler<GridControlPasteCompletedEventArgs> DataPasteCompleted;
 
         /// <summary>
         /// Shows each column's filter cell as FilterHeaderVisibility says; the plain grid has no
@@ -279,5 +303,65 @@ namespace BelneLia.TorroRex.GridControls
         /// Whether the selection may be dragged out of the grid.
         /// </summary>
         public bool IsAllowDrag { get; set; }
+    
+        /// <summary>
+        /// The inner data grid; its columns carry the table's columns as headers, in order.
+        /// </summary>
+        public readonly DataGrid _dataGrid = new DataGrid();
+
+        /// <summary>
+        /// The grid's sort: the column sorted by and the direction.
+        /// </summary>
+        public GridSortingInfo SortingInfo { get; } = new GridSortingInfo();
+
+        /// <summary>
+        /// Raised when the user dropped a dragged column at its new place.
+        /// </summary>
+        public event System.EventHandler<ColumnDragCompletedEventArgs> ColumnDragCompleted;
+
+        /// <summary>
+        /// Shows the column chooser; the plain grid has none, so only the column settings count.
+        /// </summary>
+        public static readonly System.Windows.Input.RoutedUICommand DisplayColumnChooserCommand =
+            new System.Windows.Input.RoutedUICommand("Column Chooser", "DisplayColumnChooser", typeof(GridControl));
+
+        /// <summary>
+        /// Freezes the column given as parameter at the left.
+        /// </summary>
+        public static readonly System.Windows.Input.RoutedUICommand FreezeColumnCommand =
+            new System.Windows.Input.RoutedUICommand("Freeze", "FreezeColumn", typeof(GridControl));
+
+        /// <summary>
+        /// Unfreezes the column given as parameter.
+        /// </summary>
+        public static readonly System.Windows.Input.RoutedUICommand UnfreezeColumnCommand =
+            new System.Windows.Input.RoutedUICommand("Unfreeze", "UnfreezeColumn", typeof(GridControl));
+
+        static GridControl()
+        {
+            System.Windows.Input.CommandManager.RegisterClassCommandBinding(typeof(GridControl), new System.Windows.Input.CommandBinding(DisplayColumnChooserCommand, (s, e) => { }, (s, e) => e.CanExecute = ((GridControl)s).DataSource != null));
+            System.Windows.Input.CommandManager.RegisterClassCommandBinding(typeof(GridControl), new System.Windows.Input.CommandBinding(FreezeColumnCommand, (s, e) => SetFrozen(e.Parameter as DataColumn, true), (s, e) => e.CanExecute = e.Parameter is DataColumn && !((DataColumn)e.Parameter).IsFrozen));
+            System.Windows.Input.CommandManager.RegisterClassCommandBinding(typeof(GridControl), new System.Windows.Input.CommandBinding(UnfreezeColumnCommand, (s, e) => SetFrozen(e.Parameter as DataColumn, false), (s, e) => e.CanExecute = e.Parameter is DataColumn && ((DataColumn)e.Parameter).IsFrozen));
+        }
+
+        private static void SetFrozen(DataColumn column, bool frozen)
+        {
+            if (column != null)
+            {
+                column.IsFrozen = frozen;
+            }
+        }
+
+        /// <summary>
+        /// Tells the handlers that a dragged column was dropped.
+        /// </summary>
+        protected void RaiseColumnDragCompleted(DataColumn column)
+        {
+            System.EventHandler<ColumnDragCompletedEventArgs> handler = ColumnDragCompleted;
+            if (handler != null)
+            {
+                handler(this, new ColumnDragCompletedEventArgs { Column = column });
+            }
+        }
     }
 }

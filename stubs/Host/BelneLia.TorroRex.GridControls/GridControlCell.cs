@@ -59,5 +59,13 @@ namespace BelneLia.TorroRex.GridControls
         {
             get { return Cell == null ? null : Cell.ItemsSource; }
         }
+
+        /// <summary>
+        /// The column of the cell shown, or null.
+        /// </summary>
+        public DataColumn Column
+        {
+            get { return Cell == null ? null : Cell.Column; }
+        }
     }
 }

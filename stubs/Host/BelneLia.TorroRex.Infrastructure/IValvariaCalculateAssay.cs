@@ -36,5 +36,10 @@ namespace BelneLia.TorroRex.Infrastructure
         /// distillation points).
         /// </summary>
         void FlashAssay(IValvariaAssay assay);
+
+        /// <summary>
+        /// Looks up the molecular profile that fits the assay and loads it.
+        /// </summary>
+        void FindProfforAssay(IValvariaAssay assay);
     }
 }

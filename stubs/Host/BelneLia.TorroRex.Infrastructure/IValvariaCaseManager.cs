@@ -22,6 +22,11 @@ namespace BelneLia.TorroRex.Infrastructure
         void ExportCase(IValvariaCase valvariaCase, string filePath, System.Collections.Generic.List<string> assayNames, bool overwrite, string password);
 
         /// <summary>
+        /// Exports the named assays of the case into a case file, replacing a file of that name.
+        /// </summary>
+        void ExportCase(IValvariaCase valvariaCase, string filePath, System.Collections.Generic.List<string> assayNames, string password);
+
+        /// <summary>
         /// Takes the values of the named assay of a case file into the case's assay of that name,
         /// at the index, and returns it; null when the file has no such assay.
         /// </summary>

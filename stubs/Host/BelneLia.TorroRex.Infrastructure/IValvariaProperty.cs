@@ -90,5 +90,11 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The largest valid value, in SI.
         /// </summary>
         double UpperLimit { get; }
+
+        /// <summary>
+        /// The estimation method the property is worked out by (such as a viscosity correlation),
+        /// or empty when it has none.
+        /// </summary>
+        string EstimationMethod { get; }
     }
 }

@@ -20,5 +20,10 @@ namespace BelneLia.TorroRex.Infrastructure
         /// Removes a user (formula) property definition.
         /// </summary>
         bool RemoveProperty(IValvariaProperty property);
+
+        /// <summary>
+        /// Every property of the program.
+        /// </summary>
+        System.Collections.Generic.IEnumerable<IValvariaProperty> Properties { get; }
     }
 }

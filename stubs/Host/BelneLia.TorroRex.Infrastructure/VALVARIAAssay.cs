@@ -166,7 +166,8 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The host recuts its characterization curves into the table's cuts. The stand-in copies,
         /// for each of the table's cuts and property instances, the value of the same property at
         /// a cut of Characterization with the same bounds; a cut from IBP to FBP (the whole crude)
-        /// without one takes the assay's whole crude value (Description.DetailBulkValue).
+        /// without one takes the assay's whole crude value (Description.DetailBulkValue, then
+        /// BulkProperty, then for a distillation point the percent off at its temperature).
         /// </summary>
         public void ReCut(IValvariaPropertiesForCutsTable table)
         {
@@ -187,6 +188,12 @@ namespace BelneLia.TorroRex.Infrastructure
                                 break;
                             }
                         }
+                        // Then the whole-crude values the assay holds (compositions by component),
+                        // and the distillation points worked out from the cut yields.
+                        if (source == null)
+                        {
+                            source = BulkProperty(instance) ?? DistillationAt(instance);
+                        }
                     }
                     if (source != null)
                     {
@@ -194,6 +201,44 @@ namespace BelneLia.TorroRex.Infrastructure
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// For "Distillation Mass @ Temp" and "Distillation Vol @ Temp": the percent of the crude
+        /// (by CutYieldByWt or CutYieldByVol of the characterization's cuts) boiling below the
+        /// instance's parameter temperature, a cut straddling it counted in proportion; null for
+        /// other properties or without yields.
+        /// </summary>
+        private IValvariaPropertyValue DistillationAt(IValvariaPropertyInstance instance)
+        {
+            string yieldName = instance.Property.Name == "Distillation Mass @ Temp" ? "CutYieldByWt"
+                : instance.Property.Name == "Distillation Vol @ Temp" ? "CutYieldByVol" : null;
+            IValvariaPropertyInstance yield = yieldName == null ? null : System.Linq.Enumerable.FirstOrDefault(_characterization.Properties.PropertyInstancesForProperty(yieldName));
+            if (yield == null)
+            {
+                return null;
+            }
+            double temperature = instance.Parameter.ValueSI;
+            double percent = 0;
+            foreach (IValvariaCutDescription cut in _characterization.Cuts.Cuts)
+            {
+                IValvariaPropertyValue value = _characterization[cut, yield];
+                double lower = cut.LowerTemperature.ValueSI;
+                double upper = cut.UpperTemperature.ValueSI;
+                if (value == null || BelneLia.TorroRex.Utility.VALVARIAUtility.IsWholeCrudeCut(cut))
+                {
+                    continue;
+                }
+                if (upper <= temperature)
+                {
+                    percent += value.ValueSI;
+                }
+                else if (lower < temperature && lower > UI.Infrastructure.VALVARIAPreDefineValue.IBP && upper < UI.Infrastructure.VALVARIAPreDefineValue.FBP)
+                {
+                    percent += value.ValueSI * (temperature - lower) / (upper - lower);
+                }
+            }
+            return new VALVARIAPropertyValue(percent);
         }
 
         private IValvariaPropertyValue FindCharacterizationValue(IValvariaCutDescription cut, string propertyName)

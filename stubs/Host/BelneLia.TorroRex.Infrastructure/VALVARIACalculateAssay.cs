@@ -227,5 +227,17 @@ namespace BelneLia.TorroRex.Infrastructure
         {
             return cut.LowerTemperature.ValueSI < -MarkerLimit && cut.UpperTemperature.ValueSI > MarkerLimit;
         }
+
+        /// <summary>
+        /// The host matches the assay against its library of profiles; the stand-in knows one
+        /// built-in profile, "Default", and loads it.
+        /// </summary>
+        public void FindProfforAssay(IValvariaAssay assay)
+        {
+            if (assay != null)
+            {
+                SetSelectedMolecularProfile(assay, "Default", true);
+            }
+        }
     }
 }

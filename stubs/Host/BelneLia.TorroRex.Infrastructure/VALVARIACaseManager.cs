@@ -26,6 +26,15 @@ namespace BelneLia.TorroRex.Infrastructure
         /// Writes the names of the exported assays to the file, one a line, and keeps the assays
         /// for the import: the stand-in's case files hold the assays in memory.
         /// </summary>
+        public void ExportCase(IValvariaCase valvariaCase, string filePath, System.Collections.Generic.List<string> assayNames, string password)
+        {
+            ExportCase(valvariaCase, filePath, assayNames, true, password);
+        }
+
+        /// <summary>
+        /// Writes the names of the exported assays to the file, one a line (unless the file is
+        /// there and not to be overwritten), keeping the assays for the import.
+        /// </summary>
         public void ExportCase(IValvariaCase valvariaCase, string filePath, System.Collections.Generic.List<string> assayNames, bool overwrite, string password)
         {
             if (!overwrite && System.IO.File.Exists(filePath))

@@ -12,6 +12,28 @@ namespace BelneLia.TorroRex.Infrastructure
         public VALVARIAProperty(string name)
         {
             Name = name;
+            // The host's property list defines each property's parameter; the stand-in knows the
+            // parameters of the properties the module creates by name: a temperature for the
+            // distillation points, a percent distilled for the distillation curves, a
+            // component's name for the compositions.
+            switch (name)
+            {
+                case "Distillation Mass @ Temp":
+                case "Distillation Vol @ Temp":
+                    ParameterType = ValvariaValueType.Real;
+                    ParameterUnitDimensionName = "Temperature";
+                    break;
+                case "Distillation Mass @ X Pct":
+                case "Distillation Vol @ X Pct":
+                    ParameterType = ValvariaValueType.Real;
+                    ParameterUnitDimensionName = "Percent";
+                    break;
+                case "MassComposition":
+                case "VolumeComposition":
+                case "MoleComposition":
+                    ParameterType = ValvariaValueType.String;
+                    break;
+            }
         }
 
         /// <summary>
@@ -104,5 +126,10 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The largest valid value; no limit by default.
         /// </summary>
         public double UpperLimit { get; set; } = double.MaxValue;
+
+        /// <summary>
+        /// The estimation method the property is worked out by, or empty.
+        /// </summary>
+        public string EstimationMethod { get; set; }
     }
 }

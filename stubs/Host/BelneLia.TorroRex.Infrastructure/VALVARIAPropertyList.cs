@@ -42,5 +42,13 @@ namespace BelneLia.TorroRex.Infrastructure
         {
             return property != null && property.IsFormula && _properties.Remove(property);
         }
+
+        /// <summary>
+        /// Every property of the program.
+        /// </summary>
+        public IEnumerable<IValvariaProperty> Properties
+        {
+            get { return _properties; }
+        }
     }
 }

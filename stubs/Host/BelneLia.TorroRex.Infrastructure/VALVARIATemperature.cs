@@ -213,4 +213,17 @@ namespace BelneLia.TorroRex.Infrastructure
         /// </summary>
         ValvariaValueState IValvariaPropertyValue.State { get; set; }
     }
+
+    /// <summary>
+    /// The host's names of the states a temperature value is in, as the grids compare a cut's
+    /// bounds with them (kept here: a file VALVARIAValueType.cs would clash with
+    /// ValvariaValueType.cs on a case-blind file system). NOT_SPECIFIED is Invalid (no value set).
+    /// </summary>
+    public static class VALVARIAValueType
+    {
+        /// <summary>
+        /// The temperature holds no value.
+        /// </summary>
+        public const VALVARIATemperature.ValueType NOT_SPECIFIED = VALVARIATemperature.ValueType.Invalid;
+    }
 }

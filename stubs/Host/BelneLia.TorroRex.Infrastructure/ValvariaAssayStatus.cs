@@ -49,6 +49,19 @@ namespace BelneLia.TorroRex.Infrastructure
         None,
         IsStatusUncharacterized,
         IsMolecularCharacterizationUnrun,
-        IsRecharacterizationRecommended
+        IsRecharacterizationRecommended,
+
+        // Other files of the module name the same statuses otherwise; each name stands for the
+        // status it is read as.
+        /// <summary>Characterized with good results (the result screen's name).</summary>
+        Understand = Good,
+        /// <summary>Characterized with good results (the stream grid's name).</summary>
+        valvariaAssayStatus_Prediction = Good,
+        /// <summary>The characterization failed (the result screen's name).</summary>
+        RegressFailed = Bad,
+        /// <summary>Cut input changed since the last characterization (the result screen's name).</summary>
+        CalculateNotYet = DirtyCut,
+        /// <summary>Whole-crude input changed since the last characterization (the result screen's name).</summary>
+        CalculateFailed = DirtyWhole
     }
 }

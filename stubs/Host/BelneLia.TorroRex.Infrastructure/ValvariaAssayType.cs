@@ -13,6 +13,18 @@ namespace BelneLia.TorroRex.Infrastructure
         MixedAssay,
         BackBlend,
         /// <summary>An assay given cut by cut, without whole-crude input.</summary>
-        Cutwise
+        Cutwise,
+
+        /// <summary>A crude oil assay, characterized from its whole-crude input.</summary>
+        CrudeOil,
+
+        /// <summary>An intermediate (refinery stream) assay.</summary>
+        Intermediate,
+
+        /// <summary>An assay interpolated from others.</summary>
+        Interconvert,
+        RawAssay,
+        Flash,
+        Feed
     }
 }

@@ -53,6 +53,18 @@ namespace BelneLia.TorroRex.Infrastructure
 
         /// <summary>No value exists.</summary>
         ValvariaValueType_NotExist = ValvariaValueNone,
-        Float = Real
+        Float = Real,
+
+        /// <summary>A value marked invalid: shown as an empty cell.</summary>
+        valvariaValInValid = Invalid,
+
+        /// <summary>An estimated value, not measured.</summary>
+        Estimated = 101,
+
+        /// <summary>A value not given yet (a new point of a curve).</summary>
+        Missing = 102,
+
+        /// <summary>A value set aside: its point is not used.</summary>
+        Void = 103
     }
 }

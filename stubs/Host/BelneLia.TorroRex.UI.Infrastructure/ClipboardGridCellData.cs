@@ -14,5 +14,15 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// The copied rows' values.
         /// </summary>
         public ObservableCollection<VALVARIADataRecord> DataRecords { get; set; } = new ObservableCollection<VALVARIADataRecord>();
+
+        /// <summary>
+        /// The copied text as the grid made it.
+        /// </summary>
+        public string Content { get; set; }
+
+        /// <summary>
+        /// The header lines put before the copied rows.
+        /// </summary>
+        public string Header { get; set; }
     }
 }

@@ -36,5 +36,11 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// Whether dialogs show on the task bar.
         /// </summary>
         bool IsShowDialogOnTaskBar { get; set; }
+
+        /// <summary>
+        /// When the molecular node may characterize: 1 always, 0 for assays not taken from a
+        /// library (or open for input editing), otherwise as the molecular node decides.
+        /// </summary>
+        int MolecularMethodNodeFlag { get; set; }
     }
 }

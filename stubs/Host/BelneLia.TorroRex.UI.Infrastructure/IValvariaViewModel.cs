@@ -82,6 +82,11 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         void Clear();
 
         /// <summary>
+        /// Drops the data built for the view when its screen closes.
+        /// </summary>
+        void ClearData();
+
+        /// <summary>
         /// Whether the view model's data was loaded for its node.
         /// </summary>
         bool IsLoaded { get; set; }
@@ -90,5 +95,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// The view model's data as text for the given setting.
         /// </summary>
         string GetDataString(object datasetting);
+
+        /// <summary>
+        /// Whether the view model's navigation node is enabled.
+        /// </summary>
+        bool IsEnable { get; }
     }
 }

@@ -55,9 +55,32 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         public IUnityContainer UnityContainer { get; set; }
 
         /// <summary>
-        /// The event aggregator of that container.
+        /// The event aggregator of that container; a new one is announced to
+        /// OnEventAggregatorChanged.
         /// </summary>
-        public IEventAggregator EventAggregator { get; set; }
+        public IEventAggregator EventAggregator
+        {
+            get { return _eventAggregator; }
+            set
+            {
+                if (!object.ReferenceEquals(_eventAggregator, value))
+                {
+                    IEventAggregator oldValue = _eventAggregator;
+                    _eventAggregator = value;
+                    OnEventAggregatorChanged(oldValue, value);
+                }
+            }
+        }
+
+        private IEventAggregator _eventAggregator;
+
+        /// <summary>
+        /// Called when the screen's event aggregator changes, so the screen can move its
+        /// subscriptions; the base has none.
+        /// </summary>
+        protected virtual void OnEventAggregatorChanged(IEventAggregator oldValue, IEventAggregator newValue)
+        {
+        }
 
         /// <summary>
         /// Sets up the screen for its subject; keeps the container and its event aggregator.
@@ -73,19 +96,56 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// </summary>
         protected virtual void OnClosing(System.ComponentModel.CancelEventArgs args)
         {
+            System.ComponentModel.CancelEventHandler handler = Closing;
+            if (handler != null)
+            {
+                handler(this, args);
+            }
         }
+
+        /// <summary>
+        /// Raised when the screen's tab is about to close.
+        /// </summary>
+        public event System.ComponentModel.CancelEventHandler Closing;
+
+        /// <summary>
+        /// Raised when the screen's tab has closed.
+        /// </summary>
+        public event System.EventHandler Closed;
 
         /// <summary>
         /// Called by the shell when the screen's tab has closed.
         /// </summary>
         protected virtual void OnClosed(System.EventArgs args)
         {
+            System.EventHandler handler = Closed;
+            if (handler != null)
+            {
+                handler(this, args);
+            }
         }
 
         /// <summary>
         /// Shows the screen's context ribbon tab; the stand-in shell has no ribbon.
         /// </summary>
         public virtual void SetContextRibbon()
+        {
+        }
+
+        /// <summary>
+        /// Whether the shell may dock the screen's tab elsewhere.
+        /// </summary>
+        public bool AllowDocking { get; set; }
+
+        /// <summary>
+        /// Whether the shell may float the screen's tab in a window of its own.
+        /// </summary>
+        public bool AllowFloating { get; set; }
+
+        /// <summary>
+        /// Called when the shell's zoom of the screen changes; the base scales nothing.
+        /// </summary>
+        protected virtual void OnZoomChanged(double oldValue, double newValue)
         {
         }
 

@@ -218,6 +218,14 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         public virtual VALVARIANodeConfig NodeConfig { get; set; }
 
         /// <summary>
+        /// Whether the node offers molecular characterization; the base does.
+        /// </summary>
+        public virtual bool IsMcEnable
+        {
+            get { return true; }
+        }
+
+        /// <summary>
         /// Whether the view model's navigation node is enabled.
         /// </summary>
         public virtual bool IsEnable

@@ -20,7 +20,9 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             Width = field.Width;
             Tag = field.Tag;
             IsColumnSelected = field.IsColumnSelected;
-            BindingMode = field.BindingMode;
+            // Copied as numbers, so that making a column loads no WPF type.
+            BindingModeNumber = field.BindingModeNumber;
+            CellContentHorizontalAlignmentNumber = field.CellContentHorizontalAlignmentNumber;
             IsFrozen = field.IsFrozen;
             CanSorting = field.CanSorting;
             CanChangeVisibility = field.CanChangeVisibility;
@@ -63,5 +65,24 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// The template of the column's cells when not editing.
         /// </summary>
         public System.Windows.Controls.ControlTemplate NormalTemplate { get; set; }
+
+        /// <summary>
+        /// The colour of the column's header text.
+        /// </summary>
+        public System.Windows.Media.Brush FontColor { get; set; }
+
+        /// <summary>
+        /// The weight of the column's header text.
+        /// </summary>
+        public System.Windows.FontWeight FontWeight
+        {
+            get { return _fontWeight == null ? System.Windows.FontWeights.Normal : (System.Windows.FontWeight)_fontWeight; }
+            set { _fontWeight = value; }
+        }
+
+        /// <summary>
+        /// FontWeight, boxed, so that the column loads without WPF.
+        /// </summary>
+        private object _fontWeight;
     }
 }

@@ -10,6 +10,25 @@ namespace BelneLia.TorroRex.UI.Infrastructure
     /// </summary>
     public class VALVARIADataField
     {
+        private int _bindingMode;
+        private int _cellContentHorizontalAlignment;
+
+        /// <summary>
+        /// BindingMode as its number, copied without loading WPF.
+        /// </summary>
+        internal int BindingModeNumber
+        {
+            get { return _bindingMode; }
+        }
+
+        /// <summary>
+        /// CellContentHorizontalAlignment as its number, copied without loading WPF.
+        /// </summary>
+        internal int CellContentHorizontalAlignmentNumber
+        {
+            get { return _cellContentHorizontalAlignment; }
+        }
+
         /// <summary>
         /// A field bound under that path.
         /// </summary>
@@ -51,9 +70,24 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         public bool IsColumnSelected { get; set; }
 
         /// <summary>
-        /// Whether edits are written back to the records.
+        /// Whether edits are written back to the records. Kept as a number, so that the field
+        /// loads without WPF.
         /// </summary>
-        public BindingMode BindingMode { get; set; }
+        public BindingMode BindingMode
+        {
+            get { return (BindingMode)_bindingMode; }
+            set { _bindingMode = (int)value; }
+        }
+
+        /// <summary>
+        /// How the cells' content is aligned. Kept as a number, so that the field loads without
+        /// WPF.
+        /// </summary>
+        public System.Windows.HorizontalAlignment CellContentHorizontalAlignment
+        {
+            get { return (System.Windows.HorizontalAlignment)_cellContentHorizontalAlignment; }
+            set { _cellContentHorizontalAlignment = (int)value; }
+        }
 
         /// <summary>
         /// Whether the column stays at the left while the grid scrolls.

@@ -85,6 +85,26 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// </summary>
         public void RunCommand(string commandName, object args)
         {
+            // The characterize commands run on the view model given, when that view model lets
+            // them (its checks ask for the licence); a refusal is reported.
+            if (commandName == "CharacterMatchCut" || commandName == "CharacterMatchWholeCrude")
+            {
+                IValvariaViewModel viewModel = args as IValvariaViewModel;
+                if (viewModel == null)
+                {
+                    return;
+                }
+                if (viewModel.CanRunCommand(commandName, null))
+                {
+                    viewModel.RunCommand(commandName, null);
+                }
+                else
+                {
+                    VALVARIAMessageService.HandleMessage("The assay cannot be characterized now: " + commandName + " was refused.");
+                }
+                return;
+            }
+
             VALVARIACommandGeneralResult result = args as VALVARIACommandGeneralResult;
             if (result == null)
             {

@@ -132,14 +132,6 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         }
 
         /// <summary>
-        /// Whether molecular characterization can be chosen; the base has no assay.
-        /// </summary>
-        public virtual bool IsMcEnable
-        {
-            get { return false; }
-        }
-
-        /// <summary>
         /// Whether the molecular characterization fine-tunes its profile; the base has no assay.
         /// </summary>
         public virtual bool? IsFineTune
@@ -175,25 +167,9 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             set { }
         }
 
-        /// <summary>
-        /// The view model's identity as saved with the layout; the base gives its Type.
-        /// </summary>
-        public virtual string SID
-        {
-            get { return Type; }
-        }
-
         #endregion
 
         #region Customization
-
-        /// <summary>
-        /// The text of a command's button; the base has none.
-        /// </summary>
-        public virtual string GetCommandString(string commandname)
-        {
-            return string.Empty;
-        }
 
         /// <summary>
         /// Whether the property is left out of the table; the base keeps every property.
@@ -375,7 +351,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// <summary>
         /// Lets go of the table and the records.
         /// </summary>
-        public virtual void ClearData()
+        public override void ClearData()
         {
             Table = null;
             DataFields.Clear();
@@ -385,9 +361,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// <summary>
         /// Lets go of the data and the events.
         /// </summary>
-        public virtual void Clear()
+        public override void Clear()
         {
             ClearData();
+            base.Clear();
             if (_subscribedAggregator != null)
             {
                 _subscribedAggregator.GetEvent<VALVARIASingleAssayShowPropertyChangeEvent>().Unsubscribe(OnHandleShowPropertyChangedEvent);
@@ -437,8 +414,14 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             }
 
             int index;
-            if (!int.TryParse(e.PropertyName.Trim('[', ']'), out index) || index <= 0 || index >= DataFields.Count)
+            if (!int.TryParse(e.PropertyName.Trim('[', ']'), out index) || index < 0 || index >= DataFields.Count)
             {
+                return;
+            }
+
+            if (index == 0)
+            {
+                ApplyPropertyParameter(record, table);
                 return;
             }
 
@@ -479,6 +462,66 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         }
 
         /// <summary>
+        /// Applies the parameter set on a record's property cell: on the blank row it adds the
+        /// property to CutsTable (unless IsDuplicateProperty finds it there already), on a
+        /// property row it takes over the chosen unit and parameter; then rebuilds.
+        /// </summary>
+        private void ApplyPropertyParameter(VALVARIADataRecord record, IValvariaPropertiesForCutsTable table)
+        {
+            VALVARIADataTag rowTag = record.Tag as VALVARIADataTag;
+            VALVARIAPropertyParameter parameter = rowTag == null ? null : rowTag.PropertyParameter;
+            if (parameter == null || string.IsNullOrEmpty(parameter.PropertyName))
+            {
+                return;
+            }
+
+            IValvariaPropertyInstance instance = rowTag.PropertyInstance;
+            if (instance == null)
+            {
+                if (IsDuplicateProperty(rowTag))
+                {
+                    return;
+                }
+                instance = string.IsNullOrEmpty(parameter.Method)
+                    ? table.Properties.CreatePropertyInstance(parameter.PropertyName)
+                    : table.Properties.CreatePropertyInstance(parameter.PropertyName, parameter.Method);
+                if (instance == null)
+                {
+                    return;
+                }
+            }
+
+            IValvariaUnitValue unit = FindUnit(parameter.DimensionName, parameter.UnitValue);
+            if (unit != null)
+            {
+                instance.UnitValue = unit;
+            }
+            if (parameter.ParameterValue.HasValue && instance.Parameter != null)
+            {
+                IValvariaUnitValue parameterUnit = FindUnit(parameter.ParameterUnit, parameter.ParameterUnitValue);
+                if (parameterUnit == null)
+                {
+                    instance.Parameter.ValueSI = parameter.ParameterValue.Value;
+                }
+                else
+                {
+                    instance.Parameter.SetValueInUnits(parameter.ParameterValue.Value, parameterUnit);
+                }
+            }
+            RebuildAfterEdit();
+        }
+
+        private IValvariaUnitValue FindUnit(string dimensionName, string unitName)
+        {
+            if (UnitTable == null || string.IsNullOrEmpty(dimensionName) || string.IsNullOrEmpty(unitName))
+            {
+                return null;
+            }
+            IValvariaUnitDimension dimension = UnitTable.FindDimension(dimensionName);
+            return dimension == null ? null : dimension.FindValue(unitName);
+        }
+
+        /// <summary>
         /// Adds a cut of the typed name and bounds to CutsTable and rebuilds.
         /// </summary>
         public void AddCutInRawData(VALVARIACutData cutdata)
@@ -493,8 +536,17 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             IValvariaUnitValue unit = setting.TemperatureUnit;
             IValvariaCutDescription cut = table.Cuts.CreateCut();
             cut.Name = cutdata.CutName;
-            cut.LowerTemperature.ValueSI = setting.GetTemperSIValue(cutdata.LowerTemplerature);
-            cut.UpperTemperature.ValueSI = setting.GetTemperSIValue(cutdata.UpperTemperature);
+            // Bounds not typed yet (or no number) are left unset, to be given in the cut's header.
+            double lower = setting.GetTemperSIValue(cutdata.LowerTemplerature);
+            double upper = setting.GetTemperSIValue(cutdata.UpperTemperature);
+            if (!double.IsNaN(lower))
+            {
+                cut.LowerTemperature.ValueSI = lower;
+            }
+            if (!double.IsNaN(upper))
+            {
+                cut.UpperTemperature.ValueSI = upper;
+            }
             if (unit != null)
             {
                 cut.TemperatureUnit = unit;
@@ -625,7 +677,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// <summary>
         /// The case's current unit set, or null without a case.
         /// </summary>
-        public IValvariaUnitSet GetCurrentUnitSet()
+        public override IValvariaUnitSet GetCurrentUnitSet()
         {
             IValvariaCase aCase = Case;
             return aCase == null ? null : aCase.CurrentUnits;

@@ -23,5 +23,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// The node's text.
         /// </summary>
         public string NodeDisplayText { get; set; }
+
+        /// <summary>
+        /// The node's tooltip.
+        /// </summary>
+        public string ToolTip { get; set; }
     }
 }

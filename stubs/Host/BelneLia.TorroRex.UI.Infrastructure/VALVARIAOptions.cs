@@ -47,5 +47,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// Whether dialogs show on the task bar.
         /// </summary>
         public bool IsShowDialogOnTaskBar { get; set; }
+
+        /// <summary>
+        /// When the molecular node may characterize; 0 (assays not from a library) by default.
+        /// </summary>
+        public int MolecularMethodNodeFlag { get; set; }
     }
 }

@@ -15,13 +15,14 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         private readonly ContentControl _workspace = new ContentControl();
         private readonly StackPanel _buttonBar = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
         private VALVARIAWizardViewModel _viewModel;
+        private bool _isClosing;
 
         /// <summary>
         /// An empty wizard window.
         /// </summary>
         public VALVARIAWizardWindow()
         {
-            DockPanel panel = new DockPanel();
+            DockPanel panel = new DockPanel { Background = SystemColors.WindowBrush };
             DockPanel.SetDock(_buttonBar, Dock.Bottom);
             panel.Children.Add(_buttonBar);
             panel.Children.Add(_workspace);
@@ -59,8 +60,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
 
         private void OnCloseWizard(object sender, VALVARIAWizardButtonGroupClickEventArgs e)
         {
-            if (IsLoaded)
+            // Both the step and the wizard may ask for the same click; the window closes once.
+            if (IsLoaded && !_isClosing)
             {
+                _isClosing = true;
                 Close();
             }
         }

@@ -333,5 +333,25 @@ namespace BelneLia.TorroRex.Utility
         public virtual void InsertAdditionalData(IDataObject newdata)
         {
         }
+
+        /// <summary>
+        /// Takes the editor kept under the key off the grid.
+        /// </summary>
+        public void RemoveCompositeControl(string key)
+        {
+            IValvariaCompositeControl control;
+            if (key != null && _compositeControls.TryGetValue(key, out control))
+            {
+                control.HideControl -= CompositeControl_HideControl;
+                _compositeControls.Remove(key);
+            }
+        }
+
+        /// <summary>
+        /// Called when the screen's zoom changes; the base scales nothing.
+        /// </summary>
+        public virtual void OnZoomChanged(double oldValue, double newValue)
+        {
+        }
     }
 }

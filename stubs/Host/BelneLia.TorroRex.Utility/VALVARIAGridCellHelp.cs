@@ -87,6 +87,23 @@ namespace BelneLia.TorroRex.Utility
         }
 
         /// <summary>
+        /// Whether the cell's row is of that kind: its row record's tag is.
+        /// </summary>
+        public static bool IsCellRowType(IDataCell cell, VALVARIADataColumnType type)
+        {
+            VALVARIADataTag rowTag = GetTagFromRow(cell);
+            return rowTag != null && rowTag.DataType == type;
+        }
+
+        /// <summary>
+        /// Whether the shown cell's row is of that kind.
+        /// </summary>
+        public static bool IsCellRowType(GridControlCell cell, VALVARIADataColumnType type)
+        {
+            return cell != null && IsCellRowType(cell.Cell, type);
+        }
+
+        /// <summary>
         /// Whether the cell is of that kind: its column's tag or its row's tag is of that kind, or
         /// the kind is Frozen and its column is frozen.
         /// </summary>

@@ -81,5 +81,78 @@ namespace BelneLia.TorroRex.Utility
         {
             return _property;
         }
+
+        /// <summary>
+        /// The unit the property's values are shown in; at first the definition's default unit.
+        /// </summary>
+        public string UnitName
+        {
+            get
+            {
+                if (_unitName == null && _property != null && _property.DefaultUnit != null)
+                {
+                    _unitName = _property.DefaultUnit.Name;
+                }
+                return _unitName;
+            }
+            set { _unitName = value; }
+        }
+
+        private string _unitName;
+
+        /// <summary>
+        /// The number of decimals the values are shown with, as typed.
+        /// </summary>
+        public string Precision { get; set; }
+
+        /// <summary>
+        /// The lowest boiling temperature the property applies from, as typed (or IBP).
+        /// </summary>
+        public string MinTemp { get; set; }
+
+        /// <summary>
+        /// The highest boiling temperature the property applies to, as typed (or FBP).
+        /// </summary>
+        public string MaxTemp { get; set; }
+
+        /// <summary>
+        /// Set by the detail editor: the changed units are to be written over the assays' values.
+        /// </summary>
+        public bool OverwriteWithChangedUnits { get; set; }
+
+        /// <summary>
+        /// Set by the detail editor: the change is to reach the assays of the case.
+        /// </summary>
+        public bool UpdateAssays { get; set; }
+
+        /// <summary>
+        /// Set by the detail editor: the property is to be reset to the program's definition.
+        /// </summary>
+        public bool ResetProperty { get; set; }
+
+        /// <summary>
+        /// Whether the unit shown differs from the definition's default unit.
+        /// </summary>
+        public bool UnitsChanged()
+        {
+            string initial = (_property == null || _property.DefaultUnit == null) ? null : _property.DefaultUnit.Name;
+            return _unitName != null && !string.Equals(_unitName, initial);
+        }
+
+        /// <summary>
+        /// Puts back what the editor changed: the tag and unit of the definition, and no typed
+        /// precision or range.
+        /// </summary>
+        public void RestoreInitialData()
+        {
+            if (_property != null)
+            {
+                PIMSTag = _property.PIMSTag;
+                _unitName = _property.DefaultUnit == null ? null : _property.DefaultUnit.Name;
+            }
+            Precision = null;
+            MinTemp = null;
+            MaxTemp = null;
+        }
     }
 }

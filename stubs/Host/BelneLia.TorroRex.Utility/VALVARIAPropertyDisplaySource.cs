@@ -16,6 +16,10 @@ namespace BelneLia.TorroRex.Utility
 
         /// <summary>The bulk properties offered in the flash assay.</summary>
         FlashAssaySource,
-        AssaySummaryRead
+        AssaySummaryRead,
+
+        /// <summary>The properties offered in an assay's input (the back-blend streams).</summary>
+        AssayInputs,
+        CharacterOutputView
     }
 }

@@ -83,5 +83,23 @@ namespace BelneLia.TorroRex.Utility
                 handler(this, new VALVARIAHideControlEventArgs { AdorningCell = AdorningCell, isCommitChange = commitChange });
             }
         }
+
+        /// <summary>
+        /// The contexts the edited table is shown in.
+        /// </summary>
+        public List<BelneLia.TorroRex.UI.Infrastructure.ValvariaDisplayContext> DispContext { get; set; }
+
+        /// <summary>
+        /// The group names the editor offers.
+        /// </summary>
+        public List<string> GroupNameList { get; } = new List<string>();
+
+        /// <summary>
+        /// Forgets the properties offered, so they are read again from AvailableProperties.
+        /// </summary>
+        public void EmptyPropertyList()
+        {
+            GroupNameList.Clear();
+        }
     }
 }

@@ -300,6 +300,29 @@ namespace BelneLia.TorroRex.Utility
         }
 
         /// <summary>
+        /// Whether the text is a PIMS property tag: one to three letters or digits, and exactly
+        /// three when <paramref name="complete"/> is true (typing is done).
+        /// </summary>
+        public static bool isValidPropertyPIMSCode(string code, bool complete)
+        {
+            return isValidCrudePIMSCode(code, complete);
+        }
+
+        /// <summary>
+        /// Whether fewer than <paramref name="maxCount"/> of the properties carry the tag (compared
+        /// without case), so it may be given to one more.
+        /// </summary>
+        public static bool isPIMSPropertyCodeNotUsedByOtherProperty(System.Collections.Generic.IEnumerable<IValvariaProperty> properties, string code, int maxCount)
+        {
+            if (properties == null || string.IsNullOrEmpty(code))
+            {
+                return true;
+            }
+            int count = properties.Count(p => p != null && string.Equals(p.PIMSTag, code, StringComparison.OrdinalIgnoreCase));
+            return count < maxCount;
+        }
+
+        /// <summary>
         /// Whether the cut is the whole crude: from the IBP marker to the FBP marker.
         /// </summary>
         public static bool IsWholeCrudeCut(IValvariaCutDescription cut)
@@ -504,11 +527,12 @@ namespace BelneLia.TorroRex.Utility
 
         /// <summary>
         /// Whether the assay has a valid fluid package. The host checks the assay's HYSYS fluid
-        /// package; the stand-in models none, so every assay has a valid one.
+        /// package; the stand-in takes the package's IsValid flag, and an assay given no package
+        /// counts as having a valid one.
         /// </summary>
         public static bool IsWithValidFp(IUnityContainer container, IValvariaAssay assay)
         {
-            return assay != null;
+            return assay != null && (assay.RefsysFluidPkg == null || assay.RefsysFluidPkg.IsValid);
         }
 
         /// <summary>

@@ -51,6 +51,14 @@ namespace BelneLia.TorroRex.Utility
         }
 
         /// <summary>
+        /// The attribute's value of a node, or an empty string when it is no element or has none.
+        /// </summary>
+        public string GetAttributesValue(XmlNode node, string name)
+        {
+            return GetAttributesValue(node as XmlElement, name);
+        }
+
+        /// <summary>
         /// The element's child nodes of that name.
         /// </summary>
         public List<XmlNode> GetSubNodesByName(XmlNode node, string name)

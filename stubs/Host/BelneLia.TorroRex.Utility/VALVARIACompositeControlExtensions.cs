@@ -1,0 +1,44 @@
+// Stand-in for the host's forms of the editors' and cells' helpers that take a loosely typed
+// argument: the tag given as an object, a cell given as an IDataCell.
+using BelneLia.TorroRex.GridControls;
+
+namespace BelneLia.TorroRex.Utility
+{
+    /// <summary>
+    /// Helpers taking loosely typed arguments.
+    /// </summary>
+    public static class VALVARIACompositeControlExtensions
+    {
+        /// <summary>
+        /// Sets the editor up for the tag; anything that is no VALVARIADataTag resets it.
+        /// </summary>
+        public static void InitializeControl(this IValvariaCompositeControl control, object tag)
+        {
+            control.InitializeControl(tag as VALVARIADataTag);
+        }
+
+        /// <summary>
+        /// Whether the cell is of that kind: its column's tag or its row's record tag is of that
+        /// kind, or the kind is Frozen and its column is frozen.
+        /// </summary>
+        public static bool IsCellType(this IDataCell cell, VALVARIADataColumnType type)
+        {
+            if (cell == null)
+            {
+                return false;
+            }
+            DataColumn column = cell.Column;
+            if (type == VALVARIADataColumnType.Frozen && column != null && column.IsFrozen)
+            {
+                return true;
+            }
+            VALVARIADataTag columnTag = column == null ? null : column.Tag as VALVARIADataTag;
+            if (columnTag != null && columnTag.DataType == type)
+            {
+                return true;
+            }
+            VALVARIADataTag rowTag = VALVARIAGridCellHelp.GetTagFromRow(cell);
+            return rowTag != null && rowTag.DataType == type;
+        }
+    }
+}
