@@ -52,6 +52,12 @@ namespace BelneLia.TorroRex.BasicScreens
 				vm.Parent = this;
 				Children.Add(vm);
 			}
+			{
+				// The heavy stream results, shown on their own tab.
+				var vm = UnityContainer.Resolve<IValvariaViewModel>("HeavyStreamsConventionalResultViewModel");
+				vm.Parent = this;
+				Children.Add(vm);
+			}
 		}
 
 		public override bool IsMcEnable

@@ -54,8 +54,8 @@ namespace BelneLia.TorroRex.BasicScreens
 
         /// <summary>
         /// Children are resolved by their registered names and added in a fixed order: light
-        /// streams, light and heavy stream, then options. Each child gets this as its Parent before
-        /// it is added.
+        /// streams, light and heavy stream, options, then heavy streams. Each child gets this as its
+        /// Parent before it is added.
         /// </summary>
         public BackBlendingViewModel(IUnityContainer container, IEventAggregator eventAggregator)
             : base()
@@ -75,6 +75,11 @@ namespace BelneLia.TorroRex.BasicScreens
             IValvariaViewModel backBlendingVm = UnityContainer.Resolve<IValvariaViewModel>("BackBlendingOptionViewModel");
             backBlendingVm.Parent = this;
             this.Children.Add(backBlendingVm);
+
+            // The heavy streams editor, shown on its own tab.
+            IValvariaViewModel heavyStreamsVm = UnityContainer.Resolve<IValvariaViewModel>("HeavyStreamsViewModel");
+            heavyStreamsVm.Parent = this;
+            this.Children.Add(heavyStreamsVm);
 
             // for subscribing the events
             eventAggregator.GetEvent<VALVARIAAssayChangeEvent>().Subscribe(OnHandleAssayChangedEvent);

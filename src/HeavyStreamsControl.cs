@@ -498,7 +498,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         public void InitializeCommand()
         {
-            RemoveInputPropertyCommnad = new DelegateCommand<object>(ExecutRemoveInputPropertyCommand, CanExecuteInsertPropertyCommand);
+            RemoveInputPropertyCommnad = new DelegateCommand<object>(ExecutRemoveInputPropertyCommand, CanExecuteRemoveInputPropertyCommand);
             AddNewColumnCommand = new DelegateCommand<object>(ExecutAddNewColumnCommand, CanExecuteAddNewColumnCommand);
             RemoveCutCommand = new DelegateCommand<object>(ExecutRemoveCutCommand, CanExecuteRemoveCutCommand);
             InsertPropertyCommand = new DelegateCommand<object>(ExecuteInsertPropertyCommand, CanExecuteInsertPropertyCommand);

@@ -766,6 +766,8 @@ namespace BelneLia.TorroRex.BasicScreens
                         }
                         if (propertyInstance == null)
                         {
+                            // Counted like every other row, so the last-row check stays in step.
+                            rowcount++;
                             continue;
                         }
                         // The matched instance is set to TBP and takes the row's yield value. It
@@ -1033,6 +1035,8 @@ namespace BelneLia.TorroRex.BasicScreens
                             }
                             if (propertyInstance == null)
                             {
+                                // Counted like every other row, so the last-row check stays in step.
+                                rowcount++;
                                 continue;
                             }
                             propertyInstance.Method = CurveType.DisplayTextToCurveType(VALVARIABasicScreensResource.TextTBP);
@@ -1200,7 +1204,8 @@ namespace BelneLia.TorroRex.BasicScreens
                         curPropertyInstance.Method = curveType;
                     }
                     curPropertyInstance.Parameter.ValueInCurrentUnits = value;
-                    IValvariaPropertyValue valuemass = this.DistillationTable[cutDesInCutsTable, curPropertyInstance];
+                    // A new point has no value at the cut yet: it gets one.
+                    IValvariaPropertyValue valuemass = this.DistillationTable[cutDesInCutsTable, curPropertyInstance] ?? this.DistillationTable.CreateAt(cutDesInCutsTable, curPropertyInstance);
                     // A Void entry leaves the cell's shown value as it was; the cell is retagged
                     // either way.
                     if (valuemass.VType != ValvariaValueType.Void)

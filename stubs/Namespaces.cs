@@ -324,3 +324,7 @@ namespace BelneLia.TorroRex.Unit
 namespace Infragistics.Controls.Editors
 {
 }
+
+namespace Infragistics.Windows.DockManager
+{
+}
