@@ -1,0 +1,220 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BelneLia.TorroRex.BasicScreens;
+using BelneLia.TorroRex.Infrastructure;
+using BelneLia.TorroRex.UI.Infrastructure;
+using Microsoft.Practices.Composite.Events;
+
+namespace VALVARIA.BasicScreens.Tests
+{
+    /// <summary>
+    /// The case node's tree and the assays list of a stand-in case: the case's assays as rows,
+    /// copying and deleting them, the region and country filters, the table export, and the
+    /// characterize commands behind the licence check.
+    /// </summary>
+    public class AssaysListTests
+    {
+        /// <summary>
+        /// Stands for the nodes of other areas (the assay and blend nodes): holds its data object.
+        /// </summary>
+        public class NodeViewModel : VALVARIABasicViewModel
+        {
+        }
+
+        private readonly UnityContainer _container = new UnityContainer();
+        private readonly EventAggregator _events = new EventAggregator();
+        private readonly VALVARIACase _case = new VALVARIACase();
+        private readonly List<VALVARIAAssayChangeEventArgs> _changes = new List<VALVARIAAssayChangeEventArgs>();
+        private readonly List<VALVARIAAddNodeEventArgs> _added = new List<VALVARIAAddNodeEventArgs>();
+        private readonly List<VALVARIADeleteNodeEventArgs> _deleted = new List<VALVARIADeleteNodeEventArgs>();
+
+        public AssaysListTests()
+        {
+            _container.RegisterInstance<IEventAggregator>(_events);
+            _container.RegisterInstance<IValvariaOptions>(new VALVARIAOptions { RunMode = VALVARIARunMode.Addin });
+            // Made by a factory: the container would otherwise read the view model's properties,
+            // whose WPF types do not load here.
+            _container.RegisterFactory<IValvariaViewModel>("VALVARIAAssaysViewModel", c => new VALVARIAAssaysViewModel(_container, _events));
+            _container.RegisterType<IValvariaViewModel, NodeViewModel>("VALVARIAAssayViewModel");
+            _container.RegisterType<IValvariaViewModel, NodeViewModel>("VALVARIABlendAssayViewModel");
+            _events.GetEvent<VALVARIAAssayChangeEvent>().Subscribe(_changes.Add);
+            _events.GetEvent<VALVARIAAddNodeEvent>().Subscribe(_added.Add);
+            _events.GetEvent<VALVARIADeleteNodeEvent>().Subscribe(_deleted.Add);
+        }
+
+        private IValvariaAssay Assay(string name, string region, string country, ValvariaAssayType type = ValvariaAssayType.Hypothetical)
+        {
+            IValvariaAssay assay = _case.CreateAssay(name);
+            assay.AssayType = type;
+            assay.Description.Name = name;
+            assay.Description.Region = region;
+            assay.Description.Country = country;
+            return assay;
+        }
+
+        private VALVARIACaseViewModel CaseNode()
+        {
+            VALVARIACaseViewModel caseNode = new VALVARIACaseViewModel(_container, _events);
+            caseNode.SetDataObject(_case);
+            return caseNode;
+        }
+
+        private static VALVARIAAssaysViewModel AssaysNode(VALVARIACaseViewModel caseNode)
+        {
+            return (VALVARIAAssaysViewModel)caseNode.Children.Single(c => c.Type == "VALVARIAAssaysViewModel");
+        }
+
+        [Fact]
+        public void CaseNodeHoldsTheAssaysNodeWithANodePerAssayAndBlend()
+        {
+            Assay("Crude A", "Asia", "China");
+            Assay("Blend 1", "Asia", "China", ValvariaAssayType.Blend);
+            Assay("Composite", "Asia", "Japan", ValvariaAssayType.Composite_Assay);
+
+            VALVARIAAssaysViewModel assays = AssaysNode(CaseNode());
+
+            Assert.Equal(new[] { "Crude A", "Blend 1", "Composite" }, assays.Children.Select(c => c.Name));
+            Assert.All(assays.Children, c => Assert.Same(assays, c.Parent));
+            Assert.Same(_case.Assays[2], assays.Children[2].GetDataObject());
+        }
+
+        [Fact]
+        public void UpdateChildrenAddsNewAssaysAndDropsDeletedOnes()
+        {
+            IValvariaAssay first = Assay("Crude A", "Asia", "China");
+            VALVARIACaseViewModel caseNode = CaseNode();
+            VALVARIAAssaysViewModel assays = AssaysNode(caseNode);
+            _case.RemoveAssay(first);
+            Assay("Crude B", "Europe", "Norway");
+
+            caseNode.UpdateChildren();
+
+            Assert.Equal(new[] { "Crude B" }, assays.Children.Select(c => c.Name));
+            Assert.Equal("Crude B", _added.Single().SubModels.Single().Name);
+            Assert.Same(first, _deleted.Single().SubModels.Single().GetDataObject());
+        }
+
+        [Fact]
+        public void RowsFollowTheRegionAndCountryFilters()
+        {
+            Assay("Crude A", "Asia", "China");
+            Assay("Crude B", "Asia", "Japan");
+            Assay("Crude C", "Europe", "Norway");
+            VALVARIAAssaysViewModel assays = AssaysNode(CaseNode());
+            assays.SetRegionAndCountryInfo();
+
+            Assert.Equal(new[] { "All Regions", "Asia", "Europe" }, assays.Regions);
+            Assert.Equal(new[] { "All Countries", "China", "Japan", "Norway" }, assays._RegionsAndCountries["All Regions"]);
+            assays.CountryFilterItem = "Norway";
+            assays.RegionFilterItem = "Asia";
+            Assert.Equal("All Countries", assays.CountryFilterItem);
+            Assert.Equal(new[] { "All Countries", "China", "Japan" }, assays.Countries);
+            assays.CountryFilterItem = "Japan";
+            assays.RebuildRawData();
+
+            int nameColumn = assays.GetAssayNameCutPropVM().BindColumnIndex;
+            Assert.Equal(new object[] { "Crude B" }, assays.RawData.DataRecords.Select(r => r.DataColumns[nameColumn]));
+        }
+
+        [Fact]
+        public void PropertyColumnShowsTheWholeCrudeValueOfCharacterizedAssaysOnly()
+        {
+            VALVARIAProperty sulfur = new VALVARIAProperty("SulfurByWt");
+            foreach (string name in new[] { "Crude A", "Crude B" })
+            {
+                IValvariaAssay assay = Assay(name, "Asia", "China");
+                ((VALVARIAAssayDescription)assay.Description).SetDetailBulkValue(new VALVARIAPropertyInstance(sulfur), new VALVARIAPropertyValue(1.5));
+            }
+            _case.Assays[0].Description.Status = ValvariaAssayStatus.ValvariaAssayCharacterized;
+            VALVARIAAssaysViewModel assays = AssaysNode(CaseNode());
+            assays.RebuildRawData();
+            VALVARIACutPropertyVM column = new VALVARIACutPropertyVM(null, null, null, false, 0, null);
+            column.CutProperty = new VALVARIACutProperty { Property = new VALVARIAPropertyInstance(sulfur), WholeCrude = true, Description = "Sulfur" };
+            assays.AddedCutProperty.Add(column);
+
+            assays.RebuildRawData();
+
+            Assert.Equal(new object[] { 1.5, null }, assays.RawData.DataRecords.Select(r => r.DataColumns[column.BindColumnIndex]));
+            Assert.Equal("Sulfur", assays.DataFields[column.BindColumnIndex].Header);
+        }
+
+        [Fact]
+        public void TableExportHoldsAColumnPerFieldAndARowPerAssay()
+        {
+            Assay("Crude A", "Asia", "China").Description.PIMSTag = "CRA";
+            Assay("Blend 1", "Asia", "China", ValvariaAssayType.Blend);
+            VALVARIAAssaysViewModel assays = AssaysNode(CaseNode());
+            VALVARIACommandGeneralResult result = new VALVARIACommandGeneralResult();
+
+            assays.RunCommand("ExportTableModel", result);
+
+            TableModel model = (TableModel)result.Result;
+            // The blank column is left out; the hidden id column comes last.
+            Assert.Equal(assays.DataFields.Count, model.Columns.Count);
+            Assert.Equal("AssayName", model.Columns[0].Field);
+            Assert.Equal(model.Columns.Count, model.Rows[0].RowData.Count);
+            Assert.Equal("Crude A", model.Rows[0].RowData[0]);
+            Assert.Equal(assays.Children[0].DataId.ToString(), model.Rows[0].RowData.Last());
+            Assert.Equal(new[] { "False", "True" }, model.Rows.Select(r => r.RowTag.TagDatas.Single(t => t.Name == "IsBlend").DataValue));
+            string json = model.ExportToJsonString();
+            Assert.Contains("\"PimsCode\"", json);
+            Assert.Contains("\"CRA\"", json);
+        }
+
+        [Fact]
+        public void CopyAddsRenamedAssaysAndPublishesThem()
+        {
+            IValvariaAssay source = Assay("Crude A", "Asia", "China");
+            Assay("Crude A - 1", "Asia", "China");
+            VALVARIAAssaysViewModel assays = AssaysNode(CaseNode());
+            assays.SelectedAssays.Add(source);
+
+            assays.CopyAssays();
+
+            IValvariaAssay copy = _case.FindAssay("Crude A - 2");
+            Assert.NotNull(copy);
+            Assert.Equal("Asia", copy.Description.Region);
+            Assert.Contains(assays.Children, c => c.GetDataObject() == copy);
+            VALVARIAAssayChangeEventArgs change = _changes.Single();
+            Assert.Equal(VALVARIAAssayChangedType.AddNewAssays, change.ChangedType);
+            Assert.Equal(new[] { copy.uuid }, change.AssaysID);
+        }
+
+        [Fact]
+        public void DeleteRemovesTheSelectedAssaysAndTheirNodes()
+        {
+            IValvariaAssay gone = Assay("Crude A", "Asia", "China");
+            Assay("Crude B", "Asia", "China");
+            VALVARIAAssaysViewModel assays = AssaysNode(CaseNode());
+            assays.SelectedAssays.Add(gone);
+
+            assays.RemoveSelectedAssays();
+
+            Assert.Null(_case.FindAssay("Crude A"));
+            Assert.Empty(assays.SelectedAssays);
+            Assert.Equal(new[] { "Crude B" }, assays.Children.Select(c => c.Name));
+            VALVARIAAssayChangeEventArgs change = _changes.Single();
+            Assert.Equal(VALVARIAAssayChangedType.DeleteAssays, change.ChangedType);
+            Assert.Equal(new[] { gone.uuid }, change.AssaysID);
+        }
+
+        [Fact]
+        public void CharacterizeCommandsAreRefusedWithoutTheLicence()
+        {
+            IValvariaAssay assay = Assay("Crude A", "Asia", "China");
+            VALVARIAAssaysViewModel assays = AssaysNode(CaseNode());
+            assays.SelectedAssays.Add(assay);
+            int asked = 0;
+            _events.GetEvent<VALVARIACheckLicenseEvent>().Subscribe(e => asked++);
+
+            Assert.False(assays.CanRunCommand("CharacterMatchCut", null));
+            Assert.False(assays.CanRunCommand("CharacterMatchWholeCrude", null));
+            assays.ExecuteCharacterizeAllCommand(null);
+            assays.ExecuteCharacterizeAllAdjustBulkPropertyCommand(null);
+
+            Assert.Equal(4, asked);
+            Assert.Empty(_changes);
+        }
+    }
+}
