@@ -67,6 +67,26 @@ namespace BelneLia.TorroRex.BasicScreens
             SetColumnsTemplate();
         }
 
+        /// <summary>
+        /// Fills the template's distillation cuts (names, and bounds in SI where set) from the
+        /// assay's distillation table. Without that table the list is not touched.
+        /// </summary>
+        public void WriteTemplate(VALVARIASerializableTable st)
+        {
+            VALVARIABasicDistillationViewModel model = ViewModel as VALVARIABasicDistillationViewModel;
+            IValvariaPropertiesForCutsTable table = (model == null) ? null : model.DistillationTable;
+            if (table == null) return;
+            st.DistillationCuts = new List<VALVARIASerializableCut>();
+            foreach (IValvariaCutDescription cut in table.Cuts.Cuts)
+            {
+                VALVARIASerializableCut sCut = new VALVARIASerializableCut();
+                sCut.Name = cut.Name;
+                if (cut.LowerTemperature.VType != VALVARIATemperature.ValueType.Invalid) sCut.LT = cut.LowerTemperature.ValueSI;
+                if (cut.UpperTemperature.VType != VALVARIATemperature.ValueType.Invalid) sCut.UT = cut.UpperTemperature.ValueSI;
+                st.DistillationCuts.Add(sCut);
+            }
+        }
+
         #endregion
 
         #region Commands

@@ -16,7 +16,7 @@ namespace BelneLia.TorroRex.BasicScreens
     /// The input summary grid of an assay's input (VALVARIAInputModel): add a cut, remove cuts or
     /// properties, clear cells, paste and check values.
     /// </summary>
-    public class VALVARIAInputDataGridControl : VALVARIACompositeEditorControl
+    public class VALVARIAInputDataGridControl : VALVARIAInputSummaryControl
     {
         #region Constructor
 
@@ -72,6 +72,47 @@ namespace BelneLia.TorroRex.BasicScreens
             model.ColumnWidthSetting = ColumnWidthSetting;
             model.BuildData();
             RestoreColumnWidth();
+        }
+
+        /// <summary>
+        /// Rebuilds the table in the case's new unit set, keeping the column widths.
+        /// </summary>
+        public void UpdateGlobalUnitSet()
+        {
+            VALVARIAInputModel model = ViewModel as VALVARIAInputModel;
+            if (model == null) return;
+            BackupColumnWidth();
+            model.ColumnWidthSetting = ColumnWidthSetting;
+            model.BuildData();
+            RestoreColumnWidth();
+        }
+
+        /// <summary>
+        /// Fills the template's input cuts (names, and bounds in SI where set) and input
+        /// property names from the assay's "Input" table. Without that table the lists are
+        /// not touched.
+        /// </summary>
+        public void WriteTemplate(VALVARIASerializableTable st)
+        {
+            VALVARIAInputModel model = ViewModel as VALVARIAInputModel;
+            IValvariaPropertiesForCutsTable table = (model == null) ? null : model.ComponentsTable;
+            if (table == null) return;
+            st.InputCuts = new List<VALVARIASerializableCut>();
+            foreach (IValvariaCutDescription cut in table.Cuts.Cuts)
+            {
+                VALVARIASerializableCut sCut = new VALVARIASerializableCut();
+                sCut.Name = cut.Name;
+                if (cut.LowerTemperature.VType != VALVARIATemperature.ValueType.Invalid) sCut.LT = cut.LowerTemperature.ValueSI;
+                if (cut.UpperTemperature.VType != VALVARIATemperature.ValueType.Invalid) sCut.UT = cut.UpperTemperature.ValueSI;
+                st.InputCuts.Add(sCut);
+            }
+            // The names the grid's last row takes, one per row shown.
+            st.InputProperties = new List<string>();
+            foreach (IValvariaPropertyInstance instance in table.Properties.PropertyInstances)
+            {
+                if (instance == null || instance.Property == null) continue;
+                st.InputProperties.Add(instance.Property.Name);
+            }
         }
 
         /// <summary>

@@ -197,6 +197,26 @@ namespace BelneLia.TorroRex.BasicScreens
         #region Screen
 
         /// <summary>
+        /// The input's navigation node: it opens the input summary screen on this view model.
+        /// Built on every read; the setter ignores values.
+        /// </summary>
+        public override VALVARIANodeConfig NodeConfig
+        {
+            get
+            {
+                return new VALVARIANodeConfig()
+                {
+                    MainFactoryKey = VALVARIAScreenFactoryKeys.InputSummaryScreenFactory,
+                    MainSubject = new InputSummaryScreenSubject() { ViewModel = this },
+                    NodeDisplayText = VALVARIABasicScreensResource.TextInput
+                };
+            }
+            set
+            {
+            }
+        }
+
+        /// <summary>
         /// The assay this input belongs to: the parent's data object.
         /// </summary>
         protected IValvariaAssay GetAssay()

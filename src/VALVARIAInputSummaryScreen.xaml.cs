@@ -452,9 +452,9 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <param name="args"></param>
         private void ExecuteFlipGridCommand(object args)
         {
-            // Acts only when the content is a VALVARIAInputSummaryControl. Otherwise the command
-            // does nothing.
-            var userControl = this.Content as VALVARIAInputSummaryControl;
+            // Flips the input summary grid of whichever input control is shown.
+            VALVARIAInputSummaryControl userControl = (this.Content is VALVARIAAssayInputControl) ?
+                (this.Content as VALVARIAAssayInputControl).InputSummary : (this.Content as VALVARIAFromLibraryAssayInputControl)?.InputSummary;
             if (userControl == null)
             {
                 return;

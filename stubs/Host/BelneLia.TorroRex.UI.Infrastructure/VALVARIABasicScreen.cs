@@ -83,10 +83,17 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         }
 
         /// <summary>
-        /// Sets up the screen for its subject; keeps the container and its event aggregator.
+        /// The subject the screen was initialized with; a screen may point it at another view model.
+        /// </summary>
+        public ScreenSubject ScreenSubject { get; set; }
+
+        /// <summary>
+        /// Sets up the screen for its subject; keeps the subject, the container and its event
+        /// aggregator.
         /// </summary>
         public virtual void InitializeScreen(IUnityContainer container, ScreenSubject screenSubjectOpaque, ScreenState screenState)
         {
+            ScreenSubject = screenSubjectOpaque;
             UnityContainer = container;
             EventAggregator = container.Resolve<IEventAggregator>();
         }

@@ -532,13 +532,12 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                 return;
             }
 
-            CutTemperatureSetting setting = new CutTemperatureSetting() { Case = Case, CutsTable = table };
-            IValvariaUnitValue unit = setting.TemperatureUnit;
+            IValvariaUnitValue unit = GetLUTempUnit();
             IValvariaCutDescription cut = table.Cuts.CreateCut();
             cut.Name = cutdata.CutName;
             // Bounds not typed yet (or no number) are left unset, to be given in the cut's header.
-            double lower = setting.GetTemperSIValue(cutdata.LowerTemplerature);
-            double upper = setting.GetTemperSIValue(cutdata.UpperTemperature);
+            double lower = GetTemperatureSI(cutdata.LowerTemplerature, unit);
+            double upper = GetTemperatureSI(cutdata.UpperTemperature, unit);
             if (!double.IsNaN(lower))
             {
                 cut.LowerTemperature.ValueSI = lower;
@@ -647,7 +646,45 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// </summary>
         public IValvariaUnitValue GetLUTempUnit()
         {
-            return new CutTemperatureSetting() { Case = Case, CutsTable = CutsTable }.TemperatureUnit;
+            IValvariaPropertiesForCutsTable table = CutsTable;
+            if (table != null && table.Cuts.Length > 0 && table.Cuts[0].TemperatureUnit != null)
+            {
+                return table.Cuts[0].TemperatureUnit;
+            }
+            IValvariaCase aCase = Case;
+            return (aCase == null || aCase.CurrentUnits == null) ? null : aCase.CurrentUnits.GetUnitValueForDimension("Temperature");
+        }
+
+        /// <summary>
+        /// The SI value of a typed cut bound in the unit: the IBP / FBP markers for those words,
+        /// NaN for text that is no number.
+        /// </summary>
+        private static double GetTemperatureSI(string text, IValvariaUnitValue unit)
+        {
+            string trimmed = (text ?? string.Empty).Trim();
+            if (string.Equals(trimmed, "IBP", StringComparison.OrdinalIgnoreCase))
+            {
+                return VALVARIAPreDefineValue.IBP;
+            }
+            if (string.Equals(trimmed, "FBP", StringComparison.OrdinalIgnoreCase))
+            {
+                return VALVARIAPreDefineValue.FBP;
+            }
+            double value;
+            if (!double.TryParse(trimmed, NumberStyles.Float, CultureInfo.CurrentCulture, out value))
+            {
+                return double.NaN;
+            }
+            VALVARIATemperature temperature = new VALVARIATemperature();
+            if (unit == null)
+            {
+                temperature.ValueSI = value;
+            }
+            else
+            {
+                temperature.SetValueInUnits(value, unit);
+            }
+            return temperature.ValueSI;
         }
 
         /// <summary>

@@ -7,7 +7,6 @@ namespace BelneLia.TorroRex.UI.Infrastructure
     public enum VALVARIARunMode
     {
         Standalone,
-        StandAlone,
         AspenMode,
         ASPENAFAMUPSTREAM,
         Addin,
