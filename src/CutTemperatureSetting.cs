@@ -47,6 +47,11 @@ namespace BelneLia.TorroRex.BasicScreens
         public IValvariaPropertiesForCutsTable CutsTable { get; set; }
 
         /// <summary>
+        /// Whether a name already used in the table is refused.
+        /// </summary>
+        public bool IsCheckDuplicateName { get; set; }
+
+        /// <summary>
         /// The cut's name as typed.
         /// </summary>
         public string CutName { get; set; }
@@ -92,14 +97,19 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
-        /// The form may close when the cut has a name and two readable temperatures, the lower
-        /// below the upper.
+        /// The form may close when the cut has a name (one not in the table, when that is checked)
+        /// and two readable temperatures, the lower below the upper.
         /// </summary>
         public bool CanClose()
         {
             double lower = GetTemperSIValue(LTString);
             double upper = GetTemperSIValue(UTString);
             if (string.IsNullOrEmpty(CutName) || lower == VALVARIAPreDefineValue.FEMPTY || upper == VALVARIAPreDefineValue.FEMPTY || lower >= upper)
+            {
+                VALVARIAMessageService.HandleMessage(string.Format(VALVARIABasicScreensResource.MessageAddCutInvalid, CutName));
+                return false;
+            }
+            if (IsCheckDuplicateName && CutsTable != null && System.Linq.Enumerable.Any(CutsTable.Cuts.Cuts, cut => cut.Name == CutName))
             {
                 VALVARIAMessageService.HandleMessage(string.Format(VALVARIABasicScreensResource.MessageAddCutInvalid, CutName));
                 return false;
