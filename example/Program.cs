@@ -6,6 +6,7 @@ using System.Windows;
 using BelneLia.TorroRex.BasicScreens;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure;
+using BelneLia.TorroRex.Utility;
 using BelneLia.Visualisation.CommonShell;
 using Microsoft.Practices.Composite.Events;
 
@@ -29,6 +30,7 @@ namespace VALVARIA.BasicScreens.Example
             IValvariaDocument document = container.Resolve<IValvariaDocument>();
             IValvariaViewModel caseViewModel = container.Resolve<IValvariaViewModel>("VALVARIACaseViewModel");
             caseViewModel.SetDataObject(document.GetCurrentCase());
+            ((VALVARIADocument)document).CurrentCaseModel = caseViewModel;
             IValvariaViewModel assaysViewModel = caseViewModel.Children.First(child => child.Type == "VALVARIAAssaysViewModel");
 
             IScreenFactoryCatalog catalog = container.Resolve<IScreenFactoryCatalog>();
@@ -63,6 +65,7 @@ namespace VALVARIA.BasicScreens.Example
             container.RegisterType<IValvariaCalculateAssay, VALVARIACalculateAssay>(new ContainerControlledLifetimeManager());
             container.RegisterInstance<IShellApplication>(new ExampleShell());
             container.RegisterType<IValvariaViewModel, VALVARIAWizardViewModel>("VALVARIAWizardViewModel");
+            container.RegisterType<IValvariaViewModel, VALVARIAPropertyFilterViewModel>("VALVARIAPropertyFilterViewModel");
             VALVARIAGlobalObjectAccessor.Instance.UnityContainer = container;
         }
     }

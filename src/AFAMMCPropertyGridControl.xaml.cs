@@ -29,6 +29,13 @@ namespace BelneLia.TorroRex.BasicScreens
         public AFAMMCPropertyGrid()
         {
             SetGridBinding("ViewModel.Table");
+            // The header template of the tick column is the grid's own: the view model is given
+            // before the grid is placed in its window. It ticks the column's IsChecked (three-state).
+            FrameworkElementFactory checkBox = new FrameworkElementFactory(typeof(CheckBox));
+            checkBox.SetValue(CheckBox.IsThreeStateProperty, true);
+            checkBox.SetValue(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Center);
+            checkBox.SetBinding(CheckBox.IsCheckedProperty, new System.Windows.Data.Binding("IsChecked") { Mode = System.Windows.Data.BindingMode.TwoWay });
+            Resources.Add("CheckBoxColumnHeaderTemplate", new DataTemplate() { VisualTree = checkBox });
 
             MainGrid.FilterHeaderVisibility = Visibility.Visible;
 

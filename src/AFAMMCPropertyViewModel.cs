@@ -11,7 +11,7 @@ using Microsoft.Practices.Unity;
 
 namespace BelneLia.TorroRex.BasicScreens
 {
-    public class AFAMMCPropertyViewModel : VALVARIABasicViewModel
+    public class AFAMMCPropertyViewModel : VALVARIABasicViewModel, INotifyPropertyChanged
     {
         private List<string> MCPropNames = new List<string>();
         private Dictionary<String, List<String>> PropGroups = new Dictionary<string, List<string>>();

@@ -460,6 +460,25 @@ namespace BelneLia.TorroRex.BasicScreens
         #region Children
 
         /// <summary>
+        /// The node shows the assay's name and opens the assay screen on this view model.
+        /// </summary>
+        public override VALVARIANodeConfig NodeConfig
+        {
+            get
+            {
+                return new VALVARIANodeConfig()
+                {
+                    MainFactoryKey = VALVARIAScreenFactoryKeys.AssayScreenFactory,
+                    MainSubject = new VALVARIAScreenSubject() { ViewModel = this },
+                    NodeDisplayText = Assay == null ? Name : Assay.Name
+                };
+            }
+            set
+            {
+            }
+        }
+
+        /// <summary>
         /// Adds the input node under the assay node, unless it has one.
         /// </summary>
         public void CreateInputViewModel()
@@ -612,7 +631,8 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
-        /// Runs the characterize commands and the rename to the name in args.
+        /// Runs the characterize commands and the rename to the name in args; "GetInputData"
+        /// answers the characterization node with the input value of a property at a cut.
         /// </summary>
         public override void RunCommand(string commandname, object args)
         {
@@ -632,10 +652,45 @@ namespace BelneLia.TorroRex.BasicScreens
                     RaiseRenameAssayNotification(oldName, Assay.Name);
                 }
             }
+            else if (string.Equals(commandname, "GetInputData") && args is VALVARIACommandComplexResult)
+            {
+                VALVARIACommandComplexResult result = (VALVARIACommandComplexResult)args;
+                double? value = GetInputData(result.Parameters[0] as IValvariaPropertyInstance, result.Parameters[1] as IValvariaCutDescription, result.Parameters[2] as string);
+                if (value.HasValue)
+                {
+                    result.Results.Add(value.Value);
+                }
+            }
             else
             {
                 base.RunCommand(commandname, args);
             }
+        }
+
+        /// <summary>
+        /// The assay's input value of the property at the cut (matched by instance and by cut), in
+        /// SI for "SI" and in current units otherwise, from the merged raw data and then from the
+        /// input screen's "Input" table; null when neither holds a value there.
+        /// </summary>
+        private double? GetInputData(IValvariaPropertyInstance instance, IValvariaCutDescription cut, string unitset)
+        {
+            if (Assay == null)
+            {
+                return null;
+            }
+            IValvariaPropertiesForCutsTable entered;
+            Assay.namedRawDataCuts.TryGetValue("Input", out entered);
+            foreach (IValvariaPropertiesForCutsTable input in new[] { Assay.MergedRawData, entered })
+            {
+                IValvariaPropertyInstance inputInstance = input == null ? null : input.Properties.PropertyInstances.FirstOrDefault(p => ReferenceEquals(p, instance) || VALVARIAUtility.ComparePropertyInstance(p, instance));
+                IValvariaCutDescription inputCut = inputInstance == null ? null : input.Cuts.Cuts.FirstOrDefault(c => VALVARIAUtility.IsSameCut(c, cut));
+                IValvariaPropertyValue value = inputCut == null ? null : input[inputCut, inputInstance];
+                if (value != null && value.VType != ValvariaValueType.None && value.VType != ValvariaValueType.Empty && value.VType != ValvariaValueType.vaf_UNKNOWN)
+                {
+                    return string.Equals(unitset, "SI") ? value.ValueSI : value.ValueInCurrentUnits;
+                }
+            }
+            return null;
         }
 
         /// <summary>

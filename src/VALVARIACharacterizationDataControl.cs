@@ -26,6 +26,8 @@ namespace BelneLia.TorroRex.BasicScreens
 		private VALVARIAUnitControl _unitControl;
 		private readonly PropertyGroupControl _groupControl;
 		private readonly VALVARIAPropertyParameterControl _parameterControl;
+		private readonly VALVARIAPropertyMatchSettingGridControl _propertyMatchSetting = new VALVARIAPropertyMatchSettingGridControl();
+		private readonly TabItem _tiPropertyMatchSetting = new TabItem();
 
 		/// <summary>
 		/// Dependency property for view-model.
@@ -87,6 +89,8 @@ namespace BelneLia.TorroRex.BasicScreens
 				Name = "tiCharacterizationValidation",
 				Content = CharacterizationValidation
 			};
+			_tiPropertyMatchSetting.Header = VALVARIABasicScreensResource.Text_AssayCharacterizatonCtl_PropertyMatch;
+			_tiPropertyMatchSetting.Content = _propertyMatchSetting;
 		}
 
 		/// <summary>
@@ -241,6 +245,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // before that tab is added. It assumes GetDataObject returns an IValvariaAssay.
                 setMessageHead((ViewModel.Parent.GetDataObject() as IValvariaAssay).Errors);
 			    tiAssayCharacterization.Items.Add(tiCharacterizationValidation);
+			    tiAssayCharacterization.Items.Add(_tiPropertyMatchSetting);
 			    var charViewModel = newValue as VALVARIACharacterizationViewModel;
 			    foreach (var uiContent in charViewModel.AdditionalContents)
 			    {
@@ -433,6 +438,7 @@ namespace BelneLia.TorroRex.BasicScreens
             BindingOperations.SetBinding(CharacterizationGCData, VALVARIACompositeEditorControl.ViewModelProperty, new Binding { RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof (VALVARIACharacterizationDataControl), 1), Path = new PropertyPath("ViewModel.PureComponent") });
             BindingOperations.SetBinding(CharacterizationDistillationData, VALVARIACompositeEditorControl.ViewModelProperty, new Binding { RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof (VALVARIACharacterizationDataControl), 1), Path = new PropertyPath("ViewModel.DistillationData") });
             BindingOperations.SetBinding(CharacterizationValidation, VALVARIACompositeEditorControl.ViewModelProperty, new Binding { RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof (VALVARIACharacterizationDataControl), 1), Path = new PropertyPath("ViewModel.Validation") });
+            BindingOperations.SetBinding(_propertyMatchSetting, VALVARIACompositeEditorControl.ViewModelProperty, new Binding { RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof (VALVARIACharacterizationDataControl), 1), Path = new PropertyPath("ViewModel.PropertyMatchSetting") });
 
 		    BindingOperations.SetBinding(txtMessage, TextBlock.TextProperty,  new Binding { RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof (VALVARIACharacterizationDataControl), 1), Path = new PropertyPath("ViewModel.StatusMessage") });
 			BindingOperations.SetBinding(txtMessage, ToolTipProperty, new Binding { RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof (VALVARIACharacterizationDataControl), 1), Path = new PropertyPath("ViewModel.StatusMessage") });
@@ -450,6 +456,7 @@ namespace BelneLia.TorroRex.BasicScreens
 			BindingOperations.ClearBinding(CharacterizationGCData, VALVARIACompositeEditorControl.ViewModelProperty);
 			BindingOperations.ClearBinding(CharacterizationDistillationData, VALVARIACompositeEditorControl.ViewModelProperty);
 			BindingOperations.ClearBinding(CharacterizationValidation, VALVARIACompositeEditorControl.ViewModelProperty);
+			BindingOperations.ClearBinding(_propertyMatchSetting, VALVARIACompositeEditorControl.ViewModelProperty);
 		}
 
 		/// <summary>

@@ -47,6 +47,7 @@ namespace BelneLia.TorroRex.BasicScreens
         private IValvariaViewModel _Validation = null;
         private IValvariaViewModel _pureComponent = null;
         private IValvariaViewModel _DistillationData = null;
+        private IValvariaViewModel _propertyMatchSetting = null;
 
         private List<IValvariaUIContent> _additionalContents = new List<IValvariaUIContent>();
         private string _statusMessage = null;
@@ -776,6 +777,23 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 _DistillationData = value;
                 OnPropertyChanged("DistillationData");
+            }
+        }
+
+        /// <summary>
+        /// The property match settings (Cut, Both or Bulk per property), resolved on first read.
+        /// Its parent is this node, as it reads the assay from Parent.Parent.
+        /// </summary>
+        public IValvariaViewModel PropertyMatchSetting
+        {
+            get
+            {
+                if (_propertyMatchSetting == null)
+                {
+                    _propertyMatchSetting = _container.Resolve<IValvariaViewModel>("VALVARIAPropertyMatchSettingViewModel");
+                    _propertyMatchSetting.Parent = this;
+                }
+                return _propertyMatchSetting;
             }
         }
         #endregion
@@ -1638,11 +1656,12 @@ namespace BelneLia.TorroRex.BasicScreens
                                 if (Characterizedvalue != null && (Math.Abs(inputvalue) > VALVARIAPreDefineValue.TOL && Math.Abs(Characterizedvalue.Value) > VALVARIAPreDefineValue.TOL) )
                                 {
                                    // The difference is taken relative to the characterized value
-                                   // and made absolute, so input above or below it counts the
+                                   // (inputvalue holds the characterized cell, Characterizedvalue
+                                   // the parent's input value) and made absolute, so input above or below it counts the
                                    // same. Example: input 0.95 and characterized 1.00 give 0.05.
                                    // With a 3 percent threshold (warn 0.03) the cell turns yellow;
                                    // with 10 percent (warn 0.10) it does not.
-                                   double delta = Math.Abs((inputvalue - Characterizedvalue.Value) / Characterizedvalue.Value);//change delta to positive                                    
+                                   double delta = Math.Abs((inputvalue - Characterizedvalue.Value) / inputvalue);//change delta to positive                                    
                                     if (delta > warn)
                                     {
                                         row[column].Background = new SolidColorBrush(Colors.Yellow);

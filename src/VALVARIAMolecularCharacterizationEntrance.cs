@@ -24,6 +24,16 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             // A view model must be registered under this name, otherwise Resolve throws.
             var activeVM = _container.Resolve<IValvariaViewModel>("VALVARIAMolecularCharacterizationViewModel");
+            // The screen reads the assay and its title from the view model's parent: the node of
+            // the first assay selected in the current case's assays list. With none, no screen.
+            IValvariaDocument document = _container.Resolve<IValvariaDocument>();
+            IValvariaViewModel caseModel = document.GetCurrentCaseModel();
+            var selected = caseModel == null ? null : _container.Resolve<IValvariaAssaySummary>().GetAllSelectedAssays(caseModel.GetChildByType("VALVARIAAssaysViewModel"));
+            activeVM.Parent = selected == null || selected.Count == 0 ? null : document.GetAssayViewModelByUUID(selected[0].uuid);
+            if (activeVM.Parent == null)
+            {
+                return;
+            }
 
             VALVARIAScreenSubject sbMolecularCharacterizationJ = new VALVARIAScreenSubject() { ViewModel = activeVM };
 

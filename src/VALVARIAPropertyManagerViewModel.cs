@@ -216,11 +216,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 return;
             }
 
-            VALVARIAPropertyDetailDataControl control = new VALVARIAPropertyDetailDataControl(data);
-            GenericWindow window = new GenericWindow();
-            window.Title = VALVARIAShellResource.Shell_ProductName;
-            window.SetContent(control);
-            window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            VALVARIAPropertyDetailDataControl window = new VALVARIAPropertyDetailDataControl(data);
+            window.Owner = Application.Current.MainWindow;
             window.ShowDialog();
             if (data.SaveChange)
             {

@@ -328,3 +328,31 @@ namespace Infragistics.Controls.Editors
 namespace Infragistics.Windows.DockManager
 {
 }
+
+namespace AAM.GridControls.Serialization
+{
+}
+
+namespace BelneLia.TorroRex.UI.ModelControl
+{
+}
+
+namespace BelneLia.TorroRex.UI.ScreensViewModels
+{
+}
+
+namespace BelneLia.TorroRex.Utility.DataFileConvert
+{
+}
+
+namespace BelneLia.TorroRex.VisualData
+{
+}
+
+namespace BelneLia.TorroRex.VisualData.DeltaBase
+{
+}
+
+namespace BelneLia.TorroRex.VisualData.EOS
+{
+}

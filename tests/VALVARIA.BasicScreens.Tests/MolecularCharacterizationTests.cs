@@ -292,10 +292,20 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
-        public void EntranceAsksTheShellToShowTheResolvedMCViewModel()
+        public void EntranceAsksTheShellToShowTheResolvedMCViewModelUnderTheSelectedAssaysNode()
         {
             UnityContainer container = Container();
             container.RegisterType<IValvariaViewModel, VALVARIAMolecularCharacterizationViewModel>("VALVARIAMolecularCharacterizationViewModel");
+            container.RegisterFactory<IValvariaViewModel>("VALVARIAAssaysViewModel", c => new VALVARIAAssaysViewModel(container, container.Resolve<IEventAggregator>()));
+            container.RegisterFactory<IValvariaViewModel>("VALVARIAAssayViewModel", c => new VALVARIABasicViewModel());
+            container.RegisterType<IValvariaAssaySummary, VALVARIAAssaysSummary>();
+            VALVARIACase assayCase = new VALVARIACase();
+            assayCase.Assays.Add(_assay);
+            VALVARIACaseViewModel caseNode = new VALVARIACaseViewModel(container, container.Resolve<IEventAggregator>());
+            caseNode.SetDataObject(assayCase);
+            VALVARIAAssaysViewModel assays = (VALVARIAAssaysViewModel)caseNode.GetChildByType("VALVARIAAssaysViewModel");
+            assays.SelectedAssays.Add(_assay);
+            container.RegisterInstance<IValvariaDocument>(new VALVARIADocument { CurrentCase = assayCase, CurrentCaseModel = caseNode });
             List<BelneLia.Visualisation.CommonShell.ShowScreenEventArgs> shown = new List<BelneLia.Visualisation.CommonShell.ShowScreenEventArgs>();
             IEventAggregator events = container.Resolve<IEventAggregator>();
             events.GetEvent<BelneLia.Visualisation.CommonShell.ShowScreenEvent>().Subscribe(a => shown.Add(a));
@@ -303,7 +313,9 @@ namespace VALVARIA.BasicScreens.Tests
             new VALVARIAMolecularCharacterizationEntrance(container, events).ShowMolecularCharacterizationScreen();
 
             Assert.Equal("VALVARIAMolecularCharacterizationScreen", shown.Single().ScreenFactoryKey);
-            Assert.IsType<VALVARIAMolecularCharacterizationViewModel>(((VALVARIAScreenSubject)shown.Single().ScreenSubject).ViewModel);
+            IValvariaViewModel mc = ((VALVARIAScreenSubject)shown.Single().ScreenSubject).ViewModel;
+            Assert.IsType<VALVARIAMolecularCharacterizationViewModel>(mc);
+            Assert.Same(assays.Children.Single(), mc.Parent);
         }
     }
 }

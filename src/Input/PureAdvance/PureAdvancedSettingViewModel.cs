@@ -24,7 +24,7 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
     /// assay. DataRecords always ends with one blank row for entering a new component name, so
     /// loops over real rows stop at Count - 1.
     /// </summary>
-    internal class PureAdvancedSettingViewModel : VALVARIABasicViewModel, IItemFilter
+    internal class PureAdvancedSettingViewModel : VALVARIABasicViewModel, IItemFilter, INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -1,5 +1,5 @@
-// Stand-in for the host's document: the open document holds the case the user works on. The host
-// also keeps the case's view model (the case tree); this stand-in has none.
+// Stand-in for the host's document: the open document holds the case the user works on and the
+// case's view model (the case tree) when one is given; the host builds that tree itself.
 using BelneLia.TorroRex.Infrastructure;
 
 namespace BelneLia.TorroRex.UI.Infrastructure
@@ -23,11 +23,16 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         }
 
         /// <summary>
-        /// The view model of the current case; none in this stand-in.
+        /// The view model of the current case (the case tree), or null.
+        /// </summary>
+        public IValvariaViewModel CurrentCaseModel { get; set; }
+
+        /// <summary>
+        /// The view model of the current case, or null.
         /// </summary>
         public IValvariaViewModel GetCurrentCaseModel()
         {
-            return null;
+            return CurrentCaseModel;
         }
 
         private readonly System.Collections.Generic.List<IValvariaViewModel> _assayViewModels = new System.Collections.Generic.List<IValvariaViewModel>();
@@ -63,12 +68,23 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         }
 
         /// <summary>
-        /// The kept node of the assay of that id, or null.
+        /// The kept node of the assay of that id, else the case tree's node of it (the nearest to
+        /// the case), or null.
         /// </summary>
         public IValvariaViewModel GetAssayViewModelByUUID(System.Guid assayId)
         {
-            foreach (IValvariaViewModel viewModel in _assayViewModels)
+            System.Collections.Generic.List<IValvariaViewModel> nodes = new System.Collections.Generic.List<IValvariaViewModel>(_assayViewModels);
+            if (CurrentCaseModel != null)
             {
+                nodes.Add(CurrentCaseModel);
+            }
+            for (int i = 0; i < nodes.Count; i++)
+            {
+                IValvariaViewModel viewModel = nodes[i];
+                if (i >= _assayViewModels.Count && viewModel.Children != null)
+                {
+                    nodes.AddRange(viewModel.Children);
+                }
                 IValvariaAssay assay = viewModel.GetDataObject() as IValvariaAssay;
                 if (assay != null && assay.uuid == assayId)
                 {
