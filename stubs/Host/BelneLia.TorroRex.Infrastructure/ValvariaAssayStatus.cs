@@ -32,8 +32,6 @@ namespace BelneLia.TorroRex.Infrastructure
 
         /// <summary>An assay taken from an assay library.</summary>
         Library,
-        TBP,
-        Succeeded,
         CharacterizationFailed,
         CharacterizationFailedInValidInput,
         CharacterizationFailedPlateRestore,
@@ -46,7 +44,6 @@ namespace BelneLia.TorroRex.Infrastructure
         /// <summary>Whole-crude input changed since the last characterization.</summary>
         DirtyWhole,
 
-        None,
         IsStatusUncharacterized,
         IsMolecularCharacterizationUnrun,
         IsRecharacterizationRecommended,
@@ -55,6 +52,10 @@ namespace BelneLia.TorroRex.Infrastructure
         // status it is read as.
         /// <summary>Characterized with good results (the result screen's name).</summary>
         Understand = Good,
+        /// <summary>Characterized (the characterization screen's, the assays list's and the plots' names).</summary>
+        None = ValvariaAssayCharacterized,
+        TBP = ValvariaAssayCharacterized,
+        Succeeded = ValvariaAssayCharacterized,
         /// <summary>Characterized with good results (the stream grid's name).</summary>
         valvariaAssayStatus_Prediction = Good,
         /// <summary>The characterization failed (the result screen's name).</summary>
