@@ -19,11 +19,11 @@ namespace BelneLia.TorroRex.BasicScreens
                     // Every column Tag must be a VALVARIADataTag, or reading DataType throws.
                     // Columns of any other data type keep their current header template.
                     var data = column.Tag as VALVARIADataTag;
-                    if (data.DataType == VALVARIADataColumnType.LastColumn)
+                    if (data.DataType == VALVARIADataColumnType.String)
                         column.HeaderContentTemplate = FindResource("AddNewColumnHeaderTemplate") as DataTemplate;
-                    else if (data.DataType == VALVARIADataColumnType.TemperatureData)
+                    else if (data.DataType == VALVARIADataColumnType.Data)
                         column.HeaderContentTemplate = FindResource("TemperatureDataColumnHeaderTemplate") as DataTemplate;
-                    else if (data.DataType == VALVARIADataColumnType.Temperature)
+                    else if (data.DataType == VALVARIADataColumnType.Curve)
                         column.HeaderContentTemplate = FindResource("TemperatureColumnHeaderTemplate") as DataTemplate;
                 }
             }

@@ -25,8 +25,6 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         protected IValvariaPropertiesForCutsTable _DistillationTable = null;
 
-        private static readonly double[] DefaultYieldList = new double[] { 0.0, 5.0, 10.0, 30.0, 50.0, 70.0, 90.0, 95.0, 100.0 };
-
         /// <summary>
         /// A heavy streams view model, resolved as "HeavyStreamsViewModel".
         /// </summary>
@@ -168,7 +166,7 @@ namespace BelneLia.TorroRex.BasicScreens
             if (iDataCell == null)
                 return;
             double percent;
-            if (iDataCell.Value != null && double.TryParse(iDataCell.Value.ToString(), out percent) && DefaultYieldList.Any(d => Math.Abs(d - percent) <= VALVARIAPreDefineValue.TOL))
+            if (iDataCell.Value != null && double.TryParse(iDataCell.Value.ToString(), out percent) && VALVARIADistillationViewModel.DefaultYieldList.Any(d => Math.Abs(d - percent) <= VALVARIAPreDefineValue.TOL))
                 VALVARIAUtility.SetApplicationDefaultFontStyle(iDataCell);
             else
                 VALVARIAUtility.SetUserModifiableFontStyle(iDataCell);
@@ -230,7 +228,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         protected void AddDefaultYield()
         {
-            foreach (double percent in DefaultYieldList)
+            foreach (double percent in VALVARIADistillationViewModel.DefaultYieldList)
             {
                 if (!FindValueInDistYield(percent))
                     InsertValueInAddedYieldDic(_AddedDistYieldDic, percent);

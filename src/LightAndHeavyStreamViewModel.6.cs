@@ -34,11 +34,6 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private int _blankYieldCount = 0;
 
-        /// <summary>
-        /// The percents shown when the heavy stream holds no distillation point yet.
-        /// </summary>
-        private static readonly double[] DefaultYields = new double[] { 0.0, 5.0, 10.0, 30.0, 50.0, 70.0, 90.0, 95.0, 100.0 };
-
         #endregion
 
         #region Streams
@@ -89,7 +84,8 @@ namespace BelneLia.TorroRex.BasicScreens
             List<IValvariaPropertyInstance> points = GetDistillationInstances();
             if (points.Count == 0 && _AddedDistYieldDic.Count == 0)
             {
-                foreach (double percent in DefaultYields)
+                // The percents the distillation input starts with.
+                foreach (double percent in VALVARIADistillationViewModel.DefaultYieldList)
                     InsertYield(percent);
                 InitializeDefaultDistillationData();
                 return;

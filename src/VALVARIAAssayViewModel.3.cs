@@ -508,11 +508,19 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 return;
             }
-            CreateInputViewModel();
-            if (Assay.IsFromLibrary && !Assay.IsEditInput)
+            // A library assay not opened for editing shows its input read-only: the library input
+            // (whose Type is "VALVARIAInputViewModel" too) takes the editable input's place, once.
+            if (Assay.IsFromLibrary && !Assay.IsEditInput && !Children.Any(c => c is VALVARIAFromLibraryInputModel))
             {
+                IValvariaViewModel editable = Children.FirstOrDefault(c => string.Equals(c.Type, "VALVARIAInputViewModel"));
+                if (editable != null)
+                {
+                    Children.Remove(editable);
+                    editable.Clear();
+                }
                 AddChild("VALVARIAFromLibraryInputModel", "VALVARIAFromLibraryInputModel", VALVARIABasicScreensResource.TextInput);
             }
+            CreateInputViewModel();
             if (Assay.MolecularCharacterization)
             {
                 AddChild("VALVARIAMolecularCharacterizationViewModel", "VALVARIAMolecularCharacterizationViewModel", VALVARIABasicScreensResource.TitleMolecularProfile);

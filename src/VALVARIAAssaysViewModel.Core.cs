@@ -1653,28 +1653,57 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
-        /// Sends the selected characterized assays to the user assay library.
+        /// Asks for a user library that can take assays and sends the selected characterized
+        /// assays to it.
         /// </summary>
         public void SendAssayToLibrary()
         {
-            List<IValvariaAssay> assays = _selectedAssays.Where(a => IsCharacterizedStatus(a.Description.Status) && !a.IsRefSYSSimEnv).ToList();
-            if (assays.Count == 0)
+            if (!_selectedAssays.Any(a => IsCharacterizedStatus(a.Description.Status) && !a.IsRefSYSSimEnv))
             {
                 VALVARIAMessageService.HandleMessage(VALVARIABasicScreensResource.MessageNoCharacterizedAssayToSend);
                 return;
             }
-            // The assays go to the first user library by name.
-            IValvariaAssayLibraryManager libraryManager = UnityContainer.Resolve<IValvariaAssayLibraryManager>();
-            IValvariaAssayLibrary library = libraryManager.UserLibraries.OrderBy(l => l.Key).Select(l => l.Value).FirstOrDefault();
-            if (library == null)
+            List<string> targets = VALVARIALibraryConfiguration.Libraries.Where(l => l.CanChange() && l.IsLoaded && !l.IsFail).Select(l => l.Name).ToList();
+            if (targets.Count == 0)
             {
                 VALVARIAMessageService.HandleMessage(VALVARIABasicScreensResource.MessageNoUserAssayLibrary);
                 return;
+            }
+            SelectLibrary select = new SelectLibrary();
+            select.label1.Content = VALVARIABasicScreensResource.TextSelectLibrary;
+            select.comboBoxLibrary.ItemsSource = targets;
+            select.comboBoxLibrary.SelectedIndex = 0;
+            GenericWindow window = new GenericWindow();
+            window.Title = VALVARIAShellResource.Shell_ProductName;
+            window.SetContent(select);
+            window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            if (window.ShowDialog() == true && select.comboBoxLibrary.SelectedItem != null)
+            {
+                SendAssayToLibrary(select.comboBoxLibrary.SelectedItem.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Sends the selected characterized assays to the named library and tells its screens to
+        /// reload; returns how many were sent.
+        /// </summary>
+        public int SendAssayToLibrary(string libraryName)
+        {
+            List<IValvariaAssay> assays = _selectedAssays.Where(a => IsCharacterizedStatus(a.Description.Status) && !a.IsRefSYSSimEnv).ToList();
+            IValvariaAssayLibrary library = VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(UnityContainer.Resolve<IValvariaAssayLibraryManager>(), libraryName);
+            if (library == null || assays.Count == 0)
+            {
+                return 0;
             }
             foreach (IValvariaAssay assay in assays)
             {
                 library.AddToLibrary(assay);
             }
+            if (EventAggregator != null)
+            {
+                EventAggregator.GetEvent<VALVARIACustomLibraryReloadEvent>().Publish(new VALVARIACustomLibraryReloadEventArgs() { LibraryName = libraryName });
+            }
+            return assays.Count;
         }
 
         #endregion

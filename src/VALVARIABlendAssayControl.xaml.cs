@@ -297,8 +297,8 @@ namespace BelneLia.TorroRex.BasicScreens
             IValvariaCase valvariaCase = VALVARIAUtility.GetParentCase(this.ViewModel);
             if (valvariaCase == null) return;
             // Collects the assays offered in the dialog: characterized assays not already on the grid
-            // (exact name match). Composite assays flagged by CheckCrossReference are also left
-            // out.
+            // (exact name match). Blend assays flagged by CheckCrossReference (this blend itself, or
+            // one built on a source on the grid) are also left out.
             List<Guid> selectedGuidList = new List<Guid>();
             List<string> names = _ScreenViewModel.AssaysListOnInfoGrid.Keys.ToList();
 
@@ -314,7 +314,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             flag = false; // this assay on grid, remove from the selectedGuidList
                     }
                     //further exclude all composite assay with node assay on info grid
-                    if (valvariaAssay.AssayType == ValvariaAssayType.Composite_Assay)
+                    if (valvariaAssay.AssayType == ValvariaAssayType.Blend)
                     {
                         Boolean flag1 = this.ViewModel.CheckCrossReference(valvariaAssay);
                         if (flag1)

@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using BelneLia.TorroRex.GridControls;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
 
@@ -23,6 +24,9 @@ namespace BelneLia.TorroRex.BasicScreens
 
             // Units are chosen in the popup, as in the distillation grid.
             this.InsertCompositeControl("UnitControl", new VALVARIAUnitControl());
+
+            // The property of the blank row is chosen in the property picker.
+            this.InsertCompositeControl("ParameterControl", new VALVARIAPropertyParameterControl() { IsAllowChangeProperty = true });
         }
 
         /// <summary>
@@ -42,6 +46,31 @@ namespace BelneLia.TorroRex.BasicScreens
             VALVARIAUnitControl unitControl = GetCompositeControl("UnitControl") as VALVARIAUnitControl;
             if (unitControl != null)
                 unitControl.GroupList = flashAssayViewModel.GetPropertyGroup();
+        }
+
+        /// <summary>
+        /// The name cell of the blank last row, while edited, offers the property picker over the
+        /// properties the flash view shows; the chosen property fills the row's tag, and the view
+        /// model adds it (BulkTableBlankrow_PropertyChanged). Other cells get no editor.
+        /// </summary>
+        public override void MainGrid_RequestAdorningEditor(object sender, RequestAdorningEditorRoutedEventArgs e)
+        {
+            GridControl grid = sender as GridControl;
+            VALVARIAFlashAssayViewModel flashAssayViewModel = ViewModel as VALVARIAFlashAssayViewModel;
+            if (grid == null || flashAssayViewModel == null || grid.CurrentCell.Data == null)
+                return;
+            GridControlCell hostCell = grid.CurrentCell.Data.HostControl;
+            VALVARIADataTag tag = e.AdornedCell.GetCellDataContext();
+            if (hostCell == null || !hostCell.IsInEditMode || grid.CurrentCell.Column.DisplayIndex != 0
+                || tag == null || tag.DataType != VALVARIADataColumnType.Blank)
+                return;
+
+            VALVARIAPropertyParameterControl picker = GetCompositeControl("ParameterControl") as VALVARIAPropertyParameterControl;
+            picker.CurrentCase = flashAssayViewModel.Case;
+            picker.AvailableProperties = flashAssayViewModel.GetAvailableProperties();
+            picker.AdorningCell = hostCell;
+            picker.InitializeControl(tag);
+            e.AdorningEditor = picker;
         }
     }
 }

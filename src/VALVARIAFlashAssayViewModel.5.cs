@@ -710,6 +710,18 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
+        /// The properties the bulk grid's property picker offers for its blank row, by group:
+        /// those the flash view shows.
+        /// </summary>
+        public Dictionary<IValvariaPropertyGroup, IList<IValvariaProperty>> GetAvailableProperties()
+        {
+            Dictionary<IValvariaPropertyGroup, IList<IValvariaProperty>> available = new Dictionary<IValvariaPropertyGroup, IList<IValvariaProperty>>();
+            foreach (IValvariaPropertyGroup group in GetPropertyGroup())
+                available[group] = group.Properties.Where(p => !IsFilteredPropertyForFlash(p.Name)).ToList();
+            return available;
+        }
+
+        /// <summary>
         /// The flash data as table models, for the export: the bulk values, then the
         /// distillation points with the basis as the model's first row tag.
         /// </summary>

@@ -69,11 +69,11 @@ namespace BelneLia.TorroRex.BasicScreens
                         row[column].IsReadOnly = ((VALVARIAFromLibraryInputModel)ViewModel).isInputReadOnly;
                     }
                     var tag = column.Tag as VALVARIADataTag;
-                    if (tag.DataType == VALVARIADataColumnType.VALVARIADataColumnTypeAddNewColumnButton)
+                    if (tag.DataType == VALVARIADataColumnType.AddNewPropertyColumn)
                         column.HeaderContentTemplate = FindResource("AddNewColumnHeaderTemplate") as System.Windows.DataTemplate;
-                    else if (tag.DataType == VALVARIADataColumnType.VALVARIADataColumnTypeTemperature)
+                    else if (tag.DataType == VALVARIADataColumnType.PropertyTemperature)
                         column.HeaderContentTemplate = FindResource("TemperatureDataColumnHeaderTemplateReadOnly") as System.Windows.DataTemplate;
-                    else if (tag.DataType == VALVARIADataColumnType.VALVARIADataColumnTypeProperty)
+                    else if (tag.DataType == VALVARIADataColumnType.PropertyNormal)
                         column.HeaderContentTemplate = FindResource("TemperatureColumnHeaderTemplate") as System.Windows.DataTemplate;
 
                     column.IsReadOnly = ((VALVARIAFromLibraryInputModel)ViewModel).isInputReadOnly;

@@ -57,11 +57,11 @@ namespace BelneLia.TorroRex.BasicScreens
                     // Every column Tag must be an VALVARIADataTag. Property columns reuse the
                     // temperature header template.
                     var tag = column.Tag as VALVARIADataTag;
-                    if (tag.DataType == VALVARIADataColumnType.VALVARIADataColumnTypeAddNewColumnButton)
+                    if (tag.DataType == VALVARIADataColumnType.AddNewPropertyColumn)
                         column.HeaderContentTemplate = FindResource("AddNewColumnHeaderTemplate") as System.Windows.DataTemplate;
-                    else if (tag.DataType == VALVARIADataColumnType.VALVARIADataColumnTypeTemperature)
+                    else if (tag.DataType == VALVARIADataColumnType.PropertyTemperature)
                         column.HeaderContentTemplate = FindResource("TemperatureDataColumnHeaderTemplateReadOnly") as System.Windows.DataTemplate;
-                    else if (tag.DataType == VALVARIADataColumnType.VALVARIADataColumnTypeProperty)
+                    else if (tag.DataType == VALVARIADataColumnType.PropertyNormal)
                         column.HeaderContentTemplate = FindResource("TemperatureColumnHeaderTemplate") as System.Windows.DataTemplate;
                     // Columns are always read-only, whatever the assay's edit state.
                     column.IsReadOnly = true;

@@ -352,8 +352,8 @@ namespace BelneLia.TorroRex.BasicScreens
             }
 
             // Detach the read-only library control from the view model before it is replaced by
-            // the editable control.
-            if(ViewModel is VALVARIAFromLibraryInputModel && this.ViewModel != null)
+            // the editable control; the deferred edit path of InitializeScreen built none.
+            if(this.Content is VALVARIAFromLibraryAssayInputControl)
             {
                 (this.Content as VALVARIAFromLibraryAssayInputControl).ViewModel = null;
                 (this.Content as VALVARIAFromLibraryAssayInputControl).RemoveBindingViewModelFromChild();
@@ -472,11 +472,17 @@ namespace BelneLia.TorroRex.BasicScreens
         private void ExecuteCommandWriteTemplate(object args)
         {
             // All three sections write into one table, which is saved as a single template file.
+            // Either input control's sections write it: the library ones derive from the editable.
             VALVARIASerializableTable table = new VALVARIASerializableTable();
             var control = this.Content as VALVARIAAssayInputControl;
-            control.InputSummary.WriteTemplate(table);
-            control.PureComponent.WriteTemplate(table);
-            control.DistillationData.WriteTemplate(table);
+            var libControl = this.Content as VALVARIAFromLibraryAssayInputControl;
+            if (control == null && libControl == null)
+            {
+                return;
+            }
+            (control != null ? control.InputSummary : libControl.InputSummary).WriteTemplate(table);
+            (control != null ? control.PureComponent : libControl.PureComponent).WriteTemplate(table);
+            (control != null ? control.DistillationData : libControl.DistillationData).WriteTemplate(table);
             
             DataContractSerializer formatter = new DataContractSerializer(typeof(VALVARIASerializableTable));
             // FileMode.Create replaces any existing template file at this path.

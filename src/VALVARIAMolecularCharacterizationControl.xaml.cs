@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using BelneLia.TorroRex.UI.Infrastructure;
@@ -44,6 +45,26 @@ namespace BelneLia.TorroRex.BasicScreens
         public void FocusOnInputTab()
         {
             MCTabControl.SelectedItem = InputTab;
+        }
+
+        #endregion
+
+        #region Assay similarity
+
+        /// <summary>
+        /// Opens the assay similarity window (Frechet distances between two characterized assays
+        /// of the current case), built by the container so that it gets its view models.
+        /// </summary>
+        private void CompareAssaysButton_Click(object sender, RoutedEventArgs e)
+        {
+            VALVARIABasicViewModel viewModel = DataContext as VALVARIABasicViewModel;
+            if (viewModel == null)
+            {
+                return;
+            }
+            TestFrechetWindow window = viewModel.UnityContainer.Resolve<TestFrechetWindow>();
+            window.Owner = Window.GetWindow(this);
+            window.ShowDialog();
         }
 
         #endregion

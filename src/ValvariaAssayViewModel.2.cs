@@ -278,6 +278,8 @@ namespace BelneLia.TorroRex.BasicScreens
                     characterizationModel.Name = unit;
                 Children.Add(characterizationModel);
             }
+            // The children the assay's kind and status call for (library input, MC, characterization).
+            UpdateChildren();
         }
 
         public override object GetDataObject()

@@ -1,4 +1,4 @@
-// Stand-in: namespaces that the first commit's using lines name and in which no type lives.
+// Stand-in for the namespaces that the first commit's using lines name and in which no type lives.
 // A namespace without types does not cross from one assembly to another, so each compilation
 // that needs them compiles this file.
 namespace Microsoft.Practices.Unity

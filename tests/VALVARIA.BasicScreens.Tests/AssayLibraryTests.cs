@@ -76,6 +76,32 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
+        public void CopyAssaysToLibrary_CopiesUnderFreeNamesAndReloadsTheLibraries()
+        {
+            LibraryConfig targetConfig = new LibraryConfig { Name = "Lib" + Guid.NewGuid().ToString("N"), Folder = _folder, IsLoaded = true };
+            _manager.CreateUserLibrary(_folder, targetConfig.Name);
+            _manager.LoadUserLibrary(_folder, targetConfig.Name);
+            IValvariaAssayLibrary target = _manager.UserLibraries[targetConfig.FilePath];
+            target.AddToLibrary(new VALVARIAAssay("Crude A"));
+            VALVARIALibraryConfiguration.Libraries.Add(targetConfig);
+            try
+            {
+                string reloaded = null;
+                _aggregator.GetEvent<VALVARIACustomLibraryReloadEvent>().Subscribe(a => reloaded = a.LibraryName);
+
+                Assert.Equal(2, NewLibraryViewModel("Crude A", "Crude C").CopyAssaysToLibrary(targetConfig.Name));
+
+                Assert.Equal(new[] { "Crude A", "Crude A (1)", "Crude C" }, target.AssayNames);
+                Assert.Equal("Norway", target["Crude A (1)"].Description.Country);
+                Assert.Equal(targetConfig.Name, reloaded);
+            }
+            finally
+            {
+                VALVARIALibraryConfiguration.Libraries.Remove(targetConfig);
+            }
+        }
+
+        [Fact]
         public void RemoveSelectedAssays_DeletesOnlyTheSelectedFromAChangeableLibrary()
         {
             VALVARIAUserAssayLibraryViewModel vm = NewLibraryViewModel("Crude B");
@@ -130,6 +156,21 @@ namespace VALVARIA.BasicScreens.Tests
             Assert.False(node.IsEnable);
             options.RunMode = VALVARIARunMode.Standalone;
             Assert.True(node.IsEnable);
+        }
+
+        [Fact]
+        public void PropertyManager_RemovesOnlyAUserFormulaProperty()
+        {
+            _container.RegisterInstance<IValvariaPropertyList>(new VALVARIAPropertyList(new VALVARIAProperty("Density"), new VALVARIAProperty("MyIndex") { IsFormula = true }));
+            VALVARIAPropertyManagerViewModel vm = new VALVARIAPropertyManagerViewModel(_container, _aggregator);
+            vm.ReloadPropertyData();
+
+            // RemoveProperty then rebuilds the grid, whose columns are WPF types: one step in.
+            Assert.False(vm.RemovePropertyDefinition(vm.Properties[0]));
+            Assert.True(vm.RemovePropertyDefinition(vm.Properties[1]));
+            vm.ReloadPropertyData();
+
+            Assert.Equal(new[] { "Density" }, vm.Properties.Select(p => p.Name));
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Linq;
 using BelneLia.TorroRex.BasicScreens;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure;
+using BelneLia.TorroRex.Utility;
 using Microsoft.Practices.Composite.Events;
 
 namespace VALVARIA.BasicScreens.Tests
@@ -215,6 +216,35 @@ namespace VALVARIA.BasicScreens.Tests
 
             Assert.Equal(4, asked);
             Assert.Empty(_changes);
+        }
+
+        [Fact]
+        public void SendToLibraryAddsTheCharacterizedSelectedAssaysToTheChosenLibrary()
+        {
+            VALVARIAAssayLibraryManager manager = new VALVARIAAssayLibraryManager();
+            _container.RegisterInstance<IValvariaAssayLibraryManager>(manager);
+            LibraryConfig config = new LibraryConfig { Name = "Lib" + Guid.NewGuid().ToString("N"), Folder = "libs", IsLoaded = true };
+            manager.CreateUserLibrary(config.Folder, config.Name);
+            manager.LoadUserLibrary(config.Folder, config.Name);
+            VALVARIALibraryConfiguration.Libraries.Add(config);
+            try
+            {
+                IValvariaAssay characterized = Assay("Crude A", "Asia", "China");
+                characterized.Description.Status = ValvariaAssayStatus.TBP;
+                VALVARIAAssaysViewModel assays = AssaysNode(CaseNode());
+                assays.SelectedAssays.Add(characterized);
+                assays.SelectedAssays.Add(Assay("Crude B", "Asia", "China"));
+                string reloaded = null;
+                _events.GetEvent<VALVARIACustomLibraryReloadEvent>().Subscribe(e => reloaded = e.LibraryName);
+
+                Assert.Equal(1, assays.SendAssayToLibrary(config.Name));
+                Assert.Equal(new[] { "Crude A" }, manager.UserLibraries[config.FilePath].AssayNames);
+                Assert.Equal(config.Name, reloaded);
+            }
+            finally
+            {
+                VALVARIALibraryConfiguration.Libraries.Remove(config);
+            }
         }
     }
 }

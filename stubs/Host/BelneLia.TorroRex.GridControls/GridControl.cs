@@ -1,5 +1,6 @@
-// Stand-in for the host's grid control: a plain WPF control holding the table it shows, its
-// selection and display settings, and raising the events the module's editors handle.
+// Stand-in for the host's grid control: a plain WPF control holding the table it shows (in an
+// inner WPF DataGrid, its cells' values as read-only text), its selection and display settings,
+// and raising the events the module's editors handle.
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -84,11 +85,13 @@ namespace BelneLia.TorroRex.GridControls
             GridControl grid = (GridControl)d;
             grid._dataGrid.Columns.Clear();
             DataTable table = e.NewValue as DataTable;
+            grid._dataGrid.ItemsSource = table == null ? null : table.Rows;
             if (table != null)
             {
-                foreach (DataColumn column in table.Columns)
+                // Each column shows its cells' values as text, read-only.
+                for (int i = 0; i < table.Columns.Count; i++)
                 {
-                    grid._dataGrid.Columns.Add(new DataGridTextColumn { Header = column });
+                    grid._dataGrid.Columns.Add(new DataGridTextColumn { Header = table.Columns[i], IsReadOnly = true, Binding = new System.Windows.Data.Binding("[" + i + "].Value") });
                 }
             }
             System.EventHandler<DataSourceChangedEventArgs> handler = grid.DataSourceChanged;
@@ -337,6 +340,37 @@ namespace BelneLia.TorroRex.GridControls
         public static readonly System.Windows.Input.RoutedUICommand UnfreezeColumnCommand =
             new System.Windows.Input.RoutedUICommand("Unfreeze", "UnfreezeColumn", typeof(GridControl));
 
+        /// <summary>
+        /// Shows the inner data grid as the control's only child.
+        /// </summary>
+        public GridControl()
+        {
+            _dataGrid.AutoGenerateColumns = false;
+            AddVisualChild(_dataGrid);
+        }
+
+        protected override int VisualChildrenCount
+        {
+            get { return 1; }
+        }
+
+        protected override Visual GetVisualChild(int index)
+        {
+            return _dataGrid;
+        }
+
+        protected override Size MeasureOverride(Size constraint)
+        {
+            _dataGrid.Measure(constraint);
+            return _dataGrid.DesiredSize;
+        }
+
+        protected override Size ArrangeOverride(Size arrangeBounds)
+        {
+            _dataGrid.Arrange(new Rect(arrangeBounds));
+            return arrangeBounds;
+        }
+
         static GridControl()
         {
             System.Windows.Input.CommandManager.RegisterClassCommandBinding(typeof(GridControl), new System.Windows.Input.CommandBinding(DisplayColumnChooserCommand, (s, e) => { }, (s, e) => e.CanExecute = ((GridControl)s).DataSource != null));
@@ -349,18 +383,6 @@ namespace BelneLia.TorroRex.GridControls
             if (column != null)
             {
                 column.IsFrozen = frozen;
-            }
-        }
-
-        /// <summary>
-        /// Tells the handlers that a dragged column was dropped.
-        /// </summary>
-        protected void RaiseColumnDragCompleted(DataColumn column)
-        {
-            System.EventHandler<ColumnDragCompletedEventArgs> handler = ColumnDragCompleted;
-            if (handler != null)
-            {
-                handler(this, new ColumnDragCompletedEventArgs { Column = column });
             }
         }
     }

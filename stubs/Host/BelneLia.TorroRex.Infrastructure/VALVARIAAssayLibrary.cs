@@ -95,7 +95,7 @@ namespace BelneLia.TorroRex.Infrastructure
         }
 
         /// <summary>
-        /// Makes the library read-only.
+        /// The number of assays in the library.
         /// </summary>
         public int AssayCount
         {
@@ -104,7 +104,7 @@ namespace BelneLia.TorroRex.Infrastructure
 
         /// <summary>
         /// Copies the library assay into the case: a new case assay of the new name, given the
-        /// library assay's description and cut data (values copied).
+        /// library assay's description and cut data (values copied), and marked as from a library.
         /// </summary>
         public IValvariaAssay CopyAssayToCase(string assayName, IValvariaCase targetCase, string newName)
         {
@@ -116,6 +116,7 @@ namespace BelneLia.TorroRex.Infrastructure
 
             IValvariaAssay copy = targetCase.CreateAssay(newName);
             CopyContents(source, copy);
+            copy.IsFromLibrary = true;
             return copy;
         }
 
@@ -178,6 +179,9 @@ namespace BelneLia.TorroRex.Infrastructure
             }
         }
 
+        /// <summary>
+        /// Makes the library read-only.
+        /// </summary>
         public void MakeReadOnly()
         {
             IsReadOnly = true;

@@ -18,8 +18,6 @@ namespace BelneLia.TorroRex.Infrastructure
         Evaluated,
         /// <summary>The molecular profile was regressed.</summary>
         Regressed,
-        /// <summary>Characterized successfully.</summary>
-        Success,
         /// <summary>Molecular characterization: not analyzed yet.</summary>
         NotAnalyzed,
         /// <summary>Molecular characterization: the input changed since the last run.</summary>
@@ -56,6 +54,8 @@ namespace BelneLia.TorroRex.Infrastructure
         None = ValvariaAssayCharacterized,
         TBP = ValvariaAssayCharacterized,
         Succeeded = ValvariaAssayCharacterized,
+        /// <summary>Characterized (the assay similarity window's name).</summary>
+        Success = ValvariaAssayCharacterized,
         /// <summary>Characterized with good results (the stream grid's name).</summary>
         valvariaAssayStatus_Prediction = Good,
         /// <summary>The characterization failed (the result screen's name).</summary>

@@ -1,6 +1,7 @@
 // Stand-in for the host's base of view models: holds the object the view model works on and
-// leaves building data and running commands to the view model. Free of WPF types, so that view
-// models deriving from it can be tested without WPF.
+// leaves building data and running commands to the view model, save "NavigatorToSelf", which
+// publishes the navigation event for the node. Free of WPF types, so that view models deriving
+// from it can be tested without WPF.
 namespace BelneLia.TorroRex.UI.Infrastructure
 {
     /// <summary>
@@ -36,10 +37,17 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         }
 
         /// <summary>
-        /// Runs the named command with its arguments; the base knows no command.
+        /// Runs the named command with its arguments; the base knows only "NavigatorToSelf", which
+        /// asks the navigator to select this node (the path holds its DataId).
         /// </summary>
         public virtual void RunCommand(string commandname, object args)
         {
+            if (string.Equals(commandname, "NavigatorToSelf") && EventAggregator != null)
+            {
+                VALVARIANavigatorToEventArgs navigation = new VALVARIANavigatorToEventArgs();
+                navigation.Path.Add(DataId.ToString());
+                EventAggregator.GetEvent<VALVARIANavigatorToEvent>().Publish(navigation);
+            }
         }
 
         /// <summary>

@@ -95,24 +95,6 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         }
 
         /// <summary>
-        /// Goes to <paramref name="step"/> from the navigation pane, when the current step lists it
-        /// among its active steps and it is enabled there. Returns whether it went.
-        /// </summary>
-        public bool GoToStep(VALVARIAWizardStep step)
-        {
-            if (step == null || !step.IsNavPanEnabled)
-            {
-                return false;
-            }
-            if (_currentStep != null && (_currentStep.ActiveSteps == null || !_currentStep.ActiveSteps.Contains(step)))
-            {
-                return false;
-            }
-            CurrentStep = step;
-            return true;
-        }
-
-        /// <summary>
         /// A click on the button bar: every step view model hears it (each acts only when it is the
         /// current step); then Next and Back/Previous move through the steps and Cancel/Close close.
         /// </summary>

@@ -23,22 +23,7 @@ namespace BelneLia.TorroRex.Utility
         /// </summary>
         public static bool IsCellType(this IDataCell cell, VALVARIADataColumnType type)
         {
-            if (cell == null)
-            {
-                return false;
-            }
-            DataColumn column = cell.Column;
-            if (type == VALVARIADataColumnType.Frozen && column != null && column.IsFrozen)
-            {
-                return true;
-            }
-            VALVARIADataTag columnTag = column == null ? null : column.Tag as VALVARIADataTag;
-            if (columnTag != null && columnTag.DataType == type)
-            {
-                return true;
-            }
-            VALVARIADataTag rowTag = VALVARIAGridCellHelp.GetTagFromRow(cell);
-            return rowTag != null && rowTag.DataType == type;
+            return VALVARIAGridCellHelp.IsCellType(cell, type);
         }
     }
 }

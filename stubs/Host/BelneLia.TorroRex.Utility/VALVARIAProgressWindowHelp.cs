@@ -2,7 +2,7 @@
 // progress window and runs the closing callback on the window's thread when the work closes it;
 // this stand-in shows no window: ShowProgressWindow waits for the work thread, then runs the
 // callback the work left, on the calling thread. The stop button's cancellation source is kept for
-// the work to check; StopWork cancels it.
+// the work to check.
 using System;
 using System.Threading;
 using System.Windows;
@@ -38,8 +38,7 @@ namespace BelneLia.TorroRex.Utility
         }
 
         /// <summary>
-        /// Shows or hides the window's stop button (the stand-in has no window; StopWork stands
-        /// for the button).
+        /// Shows or hides the window's stop button (the stand-in has no window, so no button).
         /// </summary>
         public static void ShowStopButton(bool show)
         {
@@ -51,14 +50,6 @@ namespace BelneLia.TorroRex.Utility
         public static CancellationTokenSource GetStopSource()
         {
             return _stopSource;
-        }
-
-        /// <summary>
-        /// What the stop button does: asks the work to stop.
-        /// </summary>
-        public static void StopWork()
-        {
-            _stopSource.Cancel();
         }
 
         /// <summary>

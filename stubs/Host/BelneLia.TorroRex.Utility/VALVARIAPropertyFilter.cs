@@ -1,5 +1,6 @@
 // Stand-in for the host's property filter. The host keeps, per place, the properties not shown
-// there; this stand-in holds those lists in memory, empty until filled.
+// there and, per place, the properties shown; this stand-in leaves none out and shows every
+// property of the program's property list.
 using System.Collections.Generic;
 
 namespace BelneLia.TorroRex.Utility
@@ -33,48 +34,30 @@ namespace BelneLia.TorroRex.Utility
             return ExcludedProperties(source).Contains(propertyName);
         }
 
-        private static readonly Dictionary<VALVARIAPropertyDisplaySource, Dictionary<string, List<string>>> _shown = new Dictionary<VALVARIAPropertyDisplaySource, Dictionary<string, List<string>>>();
-
         /// <summary>
-        /// The properties shown in a place, by group name: a copy the caller may change. Empty
-        /// until the place's lists are filled (AddCorrectProperty).
+        /// The properties shown in a place, by group name: a copy the caller may change. The host
+        /// reads these lists from its configuration; the stand-in has none and shows every
+        /// property of each group of the program's property list in the host's container (none
+        /// while no container or list is there).
         /// </summary>
         public static Dictionary<string, List<string>> GetCorrectProperties(VALVARIAPropertyDisplaySource source)
         {
-            Dictionary<string, List<string>> copy = new Dictionary<string, List<string>>();
-            Dictionary<string, List<string>> shown;
-            if (_shown.TryGetValue(source, out shown))
+            Dictionary<string, List<string>> shown = new Dictionary<string, List<string>>();
+            IUnityContainer container = UI.Infrastructure.VALVARIAGlobalObjectAccessor.Instance.UnityContainer;
+            if (container == null || !container.IsRegistered<Infrastructure.IValvariaPropertyList>())
             {
-                foreach (KeyValuePair<string, List<string>> group in shown)
+                return shown;
+            }
+            foreach (Infrastructure.IValvariaPropertyGroup group in container.Resolve<Infrastructure.IValvariaPropertyList>().GroupList.Groups)
+            {
+                List<string> names = new List<string>();
+                foreach (Infrastructure.IValvariaProperty property in group.Properties)
                 {
-                    copy.Add(group.Key, new List<string>(group.Value));
+                    names.Add(property.Name);
                 }
+                shown[group.Name] = names;
             }
-            return copy;
-        }
-
-        /// <summary>
-        /// Lists a property of a group as shown in a place (the host reads these lists from its
-        /// configuration).
-        /// </summary>
-        public static void AddCorrectProperty(VALVARIAPropertyDisplaySource source, string groupName, string propertyName)
-        {
-            Dictionary<string, List<string>> shown;
-            if (!_shown.TryGetValue(source, out shown))
-            {
-                shown = new Dictionary<string, List<string>>();
-                _shown.Add(source, shown);
-            }
-            List<string> names;
-            if (!shown.TryGetValue(groupName, out names))
-            {
-                names = new List<string>();
-                shown.Add(groupName, names);
-            }
-            if (!names.Contains(propertyName))
-            {
-                names.Add(propertyName);
-            }
+            return shown;
         }
     }
 }
