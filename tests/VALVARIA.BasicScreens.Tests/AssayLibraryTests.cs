@@ -15,6 +15,7 @@ namespace VALVARIA.BasicScreens.Tests
     /// The assay libraries (sending to a case, deleting, shared column options), the library node
     /// and the property match setting, on stand-in libraries and cases.
     /// </summary>
+    [Collection("Library configuration")]
     public class AssayLibraryTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "i14-" + Guid.NewGuid().ToString("N"));

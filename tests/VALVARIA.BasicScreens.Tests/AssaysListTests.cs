@@ -14,6 +14,7 @@ namespace VALVARIA.BasicScreens.Tests
     /// copying and deleting them, the region and country filters, the table export, and the
     /// characterize commands behind the licence check.
     /// </summary>
+    [Collection("Library configuration")]
     public class AssaysListTests
     {
         /// <summary>
