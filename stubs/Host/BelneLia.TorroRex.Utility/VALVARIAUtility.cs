@@ -89,11 +89,17 @@ namespace BelneLia.TorroRex.Utility
         }
 
         /// <summary>
-        /// Shows the assays summary screen. The host's shell navigates there; this stand-in has no
-        /// shell to navigate.
+        /// Shows the assays summary screen: asks the shell to show the assays node of the
+        /// document's case tree, when there is one.
         /// </summary>
         public static void NavigateToAssaysSummary(IUnityContainer container, IEventAggregator eventAggregator)
         {
+            UI.Infrastructure.IValvariaViewModel caseModel = container.IsRegistered<UI.Infrastructure.IValvariaDocument>() ? container.Resolve<UI.Infrastructure.IValvariaDocument>().GetCurrentCaseModel() : null;
+            UI.Infrastructure.IValvariaViewModel assays = caseModel == null ? null : caseModel.Children.FirstOrDefault(child => child.Type == "VALVARIAAssaysViewModel");
+            if (assays != null)
+            {
+                eventAggregator.GetEvent<BelneLia.Visualisation.CommonShell.ShowScreenEvent>().Publish(new BelneLia.Visualisation.CommonShell.ShowScreenEventArgs { ScreenFactoryKey = UI.Infrastructure.VALVARIAScreenFactoryKeys.AssaysScreenFactory, ScreenSubject = new UI.Infrastructure.VALVARIAScreenSubject { ViewModel = assays } });
+            }
         }
 
         /// <summary>
