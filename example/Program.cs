@@ -36,9 +36,10 @@ namespace VALVARIA.BasicScreens.Example
             IScreenFactoryCatalog catalog = container.Resolve<IScreenFactoryCatalog>();
             IScreen screen = catalog.CreateScreen(VALVARIAAssaysScreen.FactoryKey, new VALVARIAScreenSubject { ViewModel = assaysViewModel }, new ScreenState());
 
-            // The shell's part: a screen the module asks for is built from the catalog and shown.
+            // The shell's part, for the program's lifetime (a strong subscription): a screen the module
+            // asks for is built from the catalog and shown.
             container.Resolve<IEventAggregator>().GetEvent<ShowScreenEvent>().Subscribe(args =>
-                new Window { Title = args.ScreenFactoryKey, Width = 1000, Height = 700, Content = catalog.CreateScreen(args.ScreenFactoryKey, args.ScreenSubject, new ScreenState()) }.Show());
+                new Window { Title = args.ScreenFactoryKey, Width = 1000, Height = 700, Content = catalog.CreateScreen(args.ScreenFactoryKey, args.ScreenSubject, new ScreenState()) }.Show(), true);
 
             Window window = new Window { Title = "VALVARIA.BasicScreens", Width = 1000, Height = 700, Content = screen };
             new Application().Run(window);
