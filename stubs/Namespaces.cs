@@ -81,10 +81,6 @@ namespace BelneLia.TorroRex.Properties
 {
 }
 
-namespace BelneLia.Visualisation.CommonImages
-{
-}
-
 namespace BelneLia.Visualisation.CommonShell.Infrastructure.Wpf.MVVM
 {
 }
@@ -253,10 +249,6 @@ namespace BelneLia.TorroRex.UI.Infrastructure.Utility
 {
 }
 
-namespace BelneLia.TorroRex.UI.Infrastructure.Events
-{
-}
-
 namespace BelneLia.TorroRex.GridControls.Events
 {
 }
@@ -278,10 +270,6 @@ namespace BelneLia.TorroRex.Utility.AppDialogForm
 }
 
 namespace BelneLia.TorroRex.UI.Infrastructure.Core
-{
-}
-
-namespace BelneLia.TorroRex.GridControls.Internal
 {
 }
 

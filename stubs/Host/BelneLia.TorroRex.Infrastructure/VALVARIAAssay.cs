@@ -176,9 +176,7 @@ namespace BelneLia.TorroRex.Infrastructure
                 foreach (IValvariaPropertyInstance instance in table.Properties.PropertyInstances)
                 {
                     IValvariaPropertyValue source = FindCharacterizationValue(cut, instance.Property.Name);
-                    if (source == null
-                        && cut.LowerTemperature.ValueSI == UI.Infrastructure.VALVARIAPreDefineValue.IBP
-                        && cut.UpperTemperature.ValueSI == UI.Infrastructure.VALVARIAPreDefineValue.FBP)
+                    if (source == null && BelneLia.TorroRex.Utility.VALVARIAUtility.IsWholeCrudeCut(cut))
                     {
                         foreach (IValvariaPropertyInstance bulk in _description.DetailProperties.PropertyInstancesForProperty(instance.Property.Name))
                         {

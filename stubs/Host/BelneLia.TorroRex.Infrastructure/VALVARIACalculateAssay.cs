@@ -24,8 +24,6 @@ namespace BelneLia.TorroRex.Infrastructure
     /// </summary>
     public class VALVARIACalculateAssay : IValvariaCalculateAssay
     {
-        private const double MarkerLimit = 1.0e29;
-
         /// <summary>
         /// Interpolates linearly through the points, sorted by x; false with fewer than two points.
         /// </summary>
@@ -85,7 +83,7 @@ namespace BelneLia.TorroRex.Infrastructure
                         continue;
                     }
                     List<KeyValuePair<IValvariaCutDescription, IValvariaPropertyValue>> values = input.ValuesForProperty(instance)
-                        .Where(v => v.Value != null && v.Value.VType == ValvariaValueType.Real && !IsWholeCrude(v.Key)).ToList();
+                        .Where(v => v.Value != null && v.Value.VType == ValvariaValueType.Real && !BelneLia.TorroRex.Utility.VALVARIAUtility.IsWholeCrudeCut(v.Key)).ToList();
                     if (values.Count == 0)
                     {
                         continue;
@@ -185,13 +183,13 @@ namespace BelneLia.TorroRex.Infrastructure
         public void FlashAssay(IValvariaAssay assay)
         {
             IValvariaPropertiesForCutsTable target = assay.Characterization;
-            IValvariaCutDescription wholeCrude = target.Cuts.Cuts.FirstOrDefault(IsWholeCrude);
+            IValvariaCutDescription wholeCrude = target.Cuts.Cuts.FirstOrDefault(BelneLia.TorroRex.Utility.VALVARIAUtility.IsWholeCrudeCut);
             if (wholeCrude == null)
             {
                 wholeCrude = target.Cuts.CreateCut();
                 wholeCrude.Name = "Whole Crude";
-                wholeCrude.LowerTemperature.ValueSI = -1.0e30;
-                wholeCrude.UpperTemperature.ValueSI = 1.0e30;
+                wholeCrude.LowerTemperature.ValueSI = UI.Infrastructure.VALVARIAPreDefineValue.IBP;
+                wholeCrude.UpperTemperature.ValueSI = UI.Infrastructure.VALVARIAPreDefineValue.FBP;
             }
             foreach (IValvariaPropertiesForCutsTable flash in new[] { assay.FlashAssay.BulkTable, assay.FlashAssay.DistillationTable })
             {
@@ -221,11 +219,6 @@ namespace BelneLia.TorroRex.Infrastructure
                 }
             }
             assay.Description.Status = ValvariaAssayStatus.ValvariaAssayCharacterized;
-        }
-
-        private static bool IsWholeCrude(IValvariaCutDescription cut)
-        {
-            return cut.LowerTemperature.ValueSI < -MarkerLimit && cut.UpperTemperature.ValueSI > MarkerLimit;
         }
 
         /// <summary>

@@ -130,7 +130,7 @@ namespace BelneLia.TorroRex.Infrastructure
         /// </summary>
         private static bool IsMarker(double value)
         {
-            return Math.Abs(value) >= 1.0e30;
+            return Math.Abs(value) >= UI.Infrastructure.VALVARIAPreDefineValue.FBP;
         }
 
         private static string Normalize(string unit)

@@ -286,7 +286,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                     }
 
                     VALVARIADataRecord record = new VALVARIADataRecord();
-                    VALVARIAPropertyParameter parameter = VALVARIAUtility.GetPropertyParameterFromInstance(instance, units) ?? new VALVARIAPropertyParameter() { PropertyName = instance.Property.Name };
+                    VALVARIAPropertyParameter parameter = VALVARIAUtility.GetPropertyParameterFromInstance(instance, units);
                     parameter.Record = record;
                     string description = VALVARIAUtility.GetDescriptionStringFromParameter(parameter, units);
                     record.DataColumns.Add(string.IsNullOrEmpty(description) ? instance.Property.Name : description);
@@ -442,9 +442,8 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                     value.VType = ValvariaValueType.vaf_UNKNOWN;
                 }
             }
-            else if (cell is double || double.TryParse(Convert.ToString(cell, CultureInfo.CurrentCulture), NumberStyles.Float, CultureInfo.CurrentCulture, out number))
+            else if (TryGetNumber(cell, out number))
             {
-                number = cell is double ? (double)cell : double.Parse(Convert.ToString(cell, CultureInfo.CurrentCulture), NumberStyles.Float, CultureInfo.CurrentCulture);
                 if (value == null)
                 {
                     value = table.CreateAt(columnTag.CutDescription, rowTag.PropertyInstance);
@@ -459,6 +458,20 @@ namespace BelneLia.TorroRex.UI.Infrastructure
 
             IsDirty = true;
             PublishChangeEvent();
+        }
+
+        /// <summary>
+        /// The cell as a number: a double as it is, other values by their text in the current
+        /// culture; false when the text is no number.
+        /// </summary>
+        private static bool TryGetNumber(object cell, out double number)
+        {
+            if (cell is double)
+            {
+                number = (double)cell;
+                return true;
+            }
+            return double.TryParse(Convert.ToString(cell, CultureInfo.CurrentCulture), NumberStyles.Float, CultureInfo.CurrentCulture, out number);
         }
 
         /// <summary>
@@ -651,8 +664,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             {
                 return table.Cuts[0].TemperatureUnit;
             }
-            IValvariaCase aCase = Case;
-            return (aCase == null || aCase.CurrentUnits == null) ? null : aCase.CurrentUnits.GetUnitValueForDimension("Temperature");
+            return VALVARIAUtility.GetCurrentUnitFromCase(Case, "Temperature");
         }
 
         /// <summary>

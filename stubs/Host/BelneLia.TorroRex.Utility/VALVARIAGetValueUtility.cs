@@ -20,8 +20,7 @@ namespace BelneLia.TorroRex.Utility
             {
                 return null;
             }
-            IValvariaUnitValue unit = valvariaCase.CurrentUnits == null || ins.UnitDimensionName == null ? null : valvariaCase.CurrentUnits.GetUnitValueForDimension(ins.UnitDimensionName);
-            return value.GetValueInUnits(unit);
+            return value.GetValueInUnits(VALVARIAUtility.GetCurrentUnitFromCase(valvariaCase, ins.UnitDimensionName));
         }
 
         /// <summary>

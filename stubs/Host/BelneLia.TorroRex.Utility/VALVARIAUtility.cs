@@ -217,6 +217,15 @@ namespace BelneLia.TorroRex.Utility
             {
                 unit = unitSet.GetUnitValueForDimension(instance.UnitDimensionName);
             }
+            return GetFiniteValueInUnit(value, unit);
+        }
+
+        /// <summary>
+        /// The value in <paramref name="unit"/> (in SI without one); null when that is not a
+        /// finite number.
+        /// </summary>
+        private static double? GetFiniteValueInUnit(IValvariaPropertyValue value, IValvariaUnitValue unit)
+        {
             double result = unit == null ? value.ValueSI : value.GetValueInUnits(unit);
             if (double.IsNaN(result) || double.IsInfinity(result))
             {
@@ -279,13 +288,22 @@ namespace BelneLia.TorroRex.Utility
         /// </summary>
         public static IValvariaCase GetParentCase(UI.Infrastructure.IValvariaViewModel viewModel)
         {
+            return GetDataObjectUpTheTree<IValvariaCase>(viewModel);
+        }
+
+        /// <summary>
+        /// The data object of type T of the nearest view model up the tree, starting with the view
+        /// model itself; null when there is none.
+        /// </summary>
+        private static T GetDataObjectUpTheTree<T>(UI.Infrastructure.IValvariaViewModel viewModel) where T : class
+        {
             UI.Infrastructure.IValvariaViewModel current = viewModel;
             while (current != null)
             {
-                IValvariaCase valvariaCase = current.GetDataObject() as IValvariaCase;
-                if (valvariaCase != null)
+                T dataObject = current.GetDataObject() as T;
+                if (dataObject != null)
                 {
-                    return valvariaCase;
+                    return dataObject;
                 }
                 current = current.Parent;
             }
@@ -446,12 +464,7 @@ namespace BelneLia.TorroRex.Utility
             {
                 return null;
             }
-            double result = unit == null ? value.ValueSI : value.GetValueInUnits(unit);
-            if (double.IsNaN(result) || double.IsInfinity(result))
-            {
-                return null;
-            }
-            return result;
+            return GetFiniteValueInUnit(value, unit);
         }
 
         /// <summary>
@@ -638,24 +651,9 @@ namespace BelneLia.TorroRex.Utility
             {
                 return false;
             }
-            System.Collections.Generic.List<GridControls.DataRow> rows = grid.SelectedRows.ToList();
-            if (rows.Count == 0)
-            {
-                rows = grid.SelectedCells.Where(c => c.Row != null).Select(c => c.Row).Distinct().ToList();
-            }
-            if (rows.Count == 0 && e != null && e.SourceCell != null && e.SourceCell.Row != null)
-            {
-                rows.Add(e.SourceCell.Row);
-            }
             System.Collections.Generic.List<object> items = new System.Collections.Generic.List<object>();
-            foreach (GridControls.DataRow row in rows)
+            foreach (UI.Infrastructure.VALVARIADataRecord record in GetChosenRecords(grid, e))
             {
-                GridControls.Bindings.BindingDataRow bound = row as GridControls.Bindings.BindingDataRow;
-                UI.Infrastructure.VALVARIADataRecord record = bound == null ? null : bound.DataItem as UI.Infrastructure.VALVARIADataRecord;
-                if (record == null)
-                {
-                    continue;
-                }
                 VALVARIADataTag tag = record.Tag as VALVARIADataTag;
                 if (tag != null && tag.PropertyInstance != null)
                 {
@@ -727,21 +725,10 @@ namespace BelneLia.TorroRex.Utility
             {
                 return false;
             }
-            System.Collections.Generic.List<GridControls.DataRow> rows = grid.SelectedRows.ToList();
-            if (rows.Count == 0)
-            {
-                rows = grid.SelectedCells.Where(c => c.Row != null).Select(c => c.Row).Distinct().ToList();
-            }
-            if (rows.Count == 0 && e != null && e.SourceCell != null && e.SourceCell.Row != null)
-            {
-                rows.Add(e.SourceCell.Row);
-            }
             System.Collections.Generic.List<object> items = new System.Collections.Generic.List<object>();
-            foreach (GridControls.DataRow row in rows)
+            foreach (UI.Infrastructure.VALVARIADataRecord record in GetChosenRecords(grid, e))
             {
-                GridControls.Bindings.BindingDataRow bound = row as GridControls.Bindings.BindingDataRow;
-                UI.Infrastructure.VALVARIADataRecord record = bound == null ? null : bound.DataItem as UI.Infrastructure.VALVARIADataRecord;
-                VALVARIADataTag tag = record == null ? null : record.Tag as VALVARIADataTag;
+                VALVARIADataTag tag = record.Tag as VALVARIADataTag;
                 if (tag != null && tag.PropertyInstance != null && !items.Contains(tag.PropertyInstance))
                 {
                     items.Add(tag.PropertyInstance);
@@ -753,6 +740,26 @@ namespace BelneLia.TorroRex.Utility
             }
             param = items;
             return true;
+        }
+
+        /// <summary>
+        /// The data records of the rows a "remove row" command works on: the selected rows, else
+        /// the rows of the selected cells, else the row of the cell the menu opened on.
+        /// </summary>
+        private static System.Collections.Generic.IEnumerable<UI.Infrastructure.VALVARIADataRecord> GetChosenRecords(GridControls.GridControl grid, GridControls.EventArgs.DefaultContextMenuEventArgs e)
+        {
+            System.Collections.Generic.List<GridControls.DataRow> rows = grid.SelectedRows.ToList();
+            if (rows.Count == 0)
+            {
+                rows = grid.SelectedCells.Where(c => c.Row != null).Select(c => c.Row).Distinct().ToList();
+            }
+            if (rows.Count == 0 && e != null && e.SourceCell != null && e.SourceCell.Row != null)
+            {
+                rows.Add(e.SourceCell.Row);
+            }
+            return rows.Select(row => row as GridControls.Bindings.BindingDataRow)
+                .Select(bound => bound == null ? null : bound.DataItem as UI.Infrastructure.VALVARIADataRecord)
+                .Where(record => record != null);
         }
 
         /// <summary>
@@ -800,17 +807,7 @@ namespace BelneLia.TorroRex.Utility
         /// </summary>
         public static IValvariaAssay GetCurrentAssay(UI.Infrastructure.IValvariaViewModel viewModel)
         {
-            UI.Infrastructure.IValvariaViewModel current = viewModel;
-            while (current != null)
-            {
-                IValvariaAssay assay = current.GetDataObject() as IValvariaAssay;
-                if (assay != null)
-                {
-                    return assay;
-                }
-                current = current.Parent;
-            }
-            return null;
+            return GetDataObjectUpTheTree<IValvariaAssay>(viewModel);
         }
 
         /// <summary>
