@@ -1068,5 +1068,187 @@ namespace BelneLia.TorroRex.BasicScreens
             }
         }
         #endregion
+
+        #region Cut table grid
+
+        /// <summary>
+        /// Hook for derived screens to lock cells after the table is built; here the temperature
+        /// labels and the add-cut column are locked.
+        /// </summary>
+        public virtual void SetGridReadOnlyProperty()
+        {
+            if (Table == null || Table.Rows.Count < 2) return;
+            Table.Rows[0][0].IsReadOnly = true;
+            Table.Rows[1][0].IsReadOnly = true;
+            foreach (DataRow row in Table.Rows)
+            {
+                row[Table.Columns.Count - 1].IsReadOnly = true;
+            }
+        }
+
+        /// <summary>
+        /// Makes the table over the fields and records, marks the view model clean and locks the
+        /// cells (SetGridReadOnlyProperty).
+        /// </summary>
+        protected void CreateTableFromRawData()
+        {
+            BindingDataTable table = new BindingDataTable(DataFields.Select(f => (BindingDataColumn)new VALVARIADataColumnWithSetting(f)).ToList());
+            table.ItemsSource = RawData.DataRecords;
+            Table = table;
+            IsDirty = false;
+            SetGridReadOnlyProperty();
+        }
+
+        /// <summary>
+        /// Sets the fields: the name column with that header and default width, a column per cut
+        /// and the add-cut column.
+        /// </summary>
+        protected void SetCutFields(string nameHeader, double nameWidth, List<IValvariaCutDescription> cuts)
+        {
+            List<VALVARIADataField> fields = new List<VALVARIADataField>();
+            fields.Add(new VALVARIADataField("[0]")
+            {
+                Header = nameHeader,
+                DefaultDataType = DataRow.StringType,
+                Width = GetColumnWidth(0, nameWidth),
+                Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.PropertyNormal },
+                IsFrozen = true,
+                CanSorting = false
+            });
+            for (int i = 0; i < cuts.Count; i++)
+            {
+                fields.Add(new VALVARIADataField("[" + (i + 1) + "]")
+                {
+                    Header = cuts[i].Name,
+                    DefaultDataType = DataRow.DoubleType,
+                    Width = GetColumnWidth(i + 1, 100),
+                    Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.PropertyTemperature, CutDescription = cuts[i] },
+                    CanSorting = false
+                });
+            }
+            fields.Add(new VALVARIADataField("[" + (cuts.Count + 1) + "]")
+            {
+                Header = VALVARIABasicScreensResource.TextNewCut,
+                DefaultDataType = DataRow.StringType,
+                Width = GetColumnWidth(cuts.Count + 1, 80),
+                Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.AddNewPropertyColumn },
+                IsReadOnly = true,
+                CanSorting = false,
+                CanChangeVisibility = false
+            });
+            DataFields = fields;
+        }
+
+        /// <summary>
+        /// The saved width of that column, else the default.
+        /// </summary>
+        protected double GetColumnWidth(int index, double defaultWidth)
+        {
+            if (ColumnWidthSetting != null && ColumnWidthSetting.ContainsKey(index)) return ColumnWidthSetting[index];
+            return defaultWidth;
+        }
+
+        /// <summary>
+        /// Adds the rows of the cuts' lower and upper temperatures in the cuts' unit.
+        /// </summary>
+        protected void AddTemperatureRows(List<IValvariaCutDescription> cuts)
+        {
+            IValvariaUnitValue unit = GetLUTempUnit();
+            string unitName = (unit == null) ? string.Empty : " (" + unit.Name + ")";
+            RawData.DataRecords.Add(CreateTemperatureRow(cuts, unit, VALVARIABasicScreensResource.TextLTHeader + unitName, true));
+            RawData.DataRecords.Add(CreateTemperatureRow(cuts, unit, VALVARIABasicScreensResource.TextUTHeader + unitName, false));
+        }
+
+        /// <summary>
+        /// A row of the cuts' lower or upper temperatures in that unit; an unset bound is empty.
+        /// </summary>
+        private VALVARIADataRecord CreateTemperatureRow(List<IValvariaCutDescription> cuts, IValvariaUnitValue unit, string label, bool isLower)
+        {
+            VALVARIADataRecord record = new VALVARIADataRecord();
+            record.DataColumns.Add(label);
+            foreach (IValvariaCutDescription cut in cuts)
+            {
+                record.DataColumns.Add(GetTemperatureText(isLower ? cut.LowerTemperature : cut.UpperTemperature, unit));
+            }
+            record.Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.TemperatureEditRow, PropertyParameter = new VALVARIAPropertyParameter() { Record = record } };
+            return record;
+        }
+
+        /// <summary>
+        /// A cut bound as the temperature rows show it in that unit; null when it is not set.
+        /// </summary>
+        protected static string GetTemperatureText(VALVARIATemperature bound, IValvariaUnitValue unit)
+        {
+            return bound.VType == VALVARIATemperature.ValueType.Invalid ? null : VALVARIAUtility.ConvertSpecialValueToString(bound.GetValueInUnits(unit));
+        }
+
+        /// <summary>
+        /// The value of the instance at each cut in current units, added to the record; an unknown
+        /// value is empty.
+        /// </summary>
+        protected static void AddCutValues(VALVARIADataRecord record, IValvariaPropertiesForCutsTable table, List<IValvariaCutDescription> cuts, IValvariaPropertyInstance instance)
+        {
+            foreach (IValvariaCutDescription cut in cuts)
+            {
+                IValvariaPropertyValue value = table[cut, instance];
+                record.DataColumns.Add((value == null || value.VType == ValvariaValueType.vaf_UNKNOWN) ? null : (object)value.ValueInCurrentUnits);
+            }
+        }
+
+        /// <summary>
+        /// The last row, which takes a new property or component.
+        /// </summary>
+        protected static VALVARIADataRecord CreateBlankRecord(int cutCount)
+        {
+            VALVARIADataRecord record = new VALVARIADataRecord();
+            for (int i = 0; i <= cutCount; i++) record.DataColumns.Add(null);
+            record.Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.Empty, PropertyParameter = new VALVARIAPropertyParameter() { Record = record } };
+            return record;
+        }
+
+        /// <summary>
+        /// The grid column showing the cut; -1 when no column shows it.
+        /// </summary>
+        protected int GetCutDisplayIndex(IValvariaCutDescription cut)
+        {
+            if (cut == null) return -1;
+            for (int i = 0; i < DataFields.Count; i++)
+            {
+                VALVARIADataTag tag = DataFields[i].Tag as VALVARIADataTag;
+                if (tag != null && tag.CutDescription != null && tag.CutDescription.uuid.Equals(cut.uuid)) return i;
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// Adds a cut with that name and no temperatures, in the cuts' temperature unit, to the
+        /// table; null without a table or when the table makes no cut.
+        /// </summary>
+        protected IValvariaCutDescription CreateNamedCut(IValvariaPropertiesForCutsTable table, string cutname)
+        {
+            if (table == null) return null;
+            IValvariaCutDescription cut = table.Cuts.CreateCut();
+            if (cut == null) return null;
+            cut.Name = cutname;
+            IValvariaUnitValue unit = GetLUTempUnit();
+            if (unit != null) cut.TemperatureUnit = unit;
+            return cut;
+        }
+
+        /// <summary>
+        /// Publishes that the assay changed on the screen.
+        /// </summary>
+        protected void PublishAssayChanged(IValvariaAssay assay)
+        {
+            if (EventAggregator == null || assay == null) return;
+            IValvariaCase valvariaCase = Case;
+            VALVARIAAssayChangeEventArgs args = new VALVARIAAssayChangeEventArgs(VALVARIAAssayChangedType.VALVARIAAssayModified,
+                new List<Guid>() { assay.uuid }, (valvariaCase == null) ? Guid.Empty : valvariaCase.uuid);
+            args.InputChangeSource = VALVARIAAssayInputChangeSource.VALVARIAAssayChangeSourceScreen;
+            args.Sender = this;
+            EventAggregator.GetEvent<VALVARIAAssayChangeEvent>().Publish(args);
+        }
+
+        #endregion
     }
 }

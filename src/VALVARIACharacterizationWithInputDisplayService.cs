@@ -100,9 +100,8 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             VALVARIADataRecord record = sender as VALVARIADataRecord;
             IValvariaPropertiesForCutsTable table = ViewModel.CutsTable;
-            int index;
-            if (record == null || e == null || table == null || string.IsNullOrEmpty(e.PropertyName)
-                || !int.TryParse(e.PropertyName.Trim('[', ']'), out index) || index < 0 || index >= ViewModel.DataFields.Count)
+            int index = (e == null) ? -1 : VALVARIAUtility.GetDataIndexFromString(e.PropertyName);
+            if (record == null || table == null || index < 0 || index >= ViewModel.DataFields.Count)
             {
                 return;
             }

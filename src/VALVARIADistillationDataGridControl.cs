@@ -76,15 +76,7 @@ namespace BelneLia.TorroRex.BasicScreens
             VALVARIABasicDistillationViewModel model = ViewModel as VALVARIABasicDistillationViewModel;
             IValvariaPropertiesForCutsTable table = (model == null) ? null : model.DistillationTable;
             if (table == null) return;
-            st.DistillationCuts = new List<VALVARIASerializableCut>();
-            foreach (IValvariaCutDescription cut in table.Cuts.Cuts)
-            {
-                VALVARIASerializableCut sCut = new VALVARIASerializableCut();
-                sCut.Name = cut.Name;
-                if (cut.LowerTemperature.VType != VALVARIATemperature.ValueType.Invalid) sCut.LT = cut.LowerTemperature.ValueSI;
-                if (cut.UpperTemperature.VType != VALVARIATemperature.ValueType.Invalid) sCut.UT = cut.UpperTemperature.ValueSI;
-                st.DistillationCuts.Add(sCut);
-            }
+            st.DistillationCuts = VALVARIASerializableCut.FromCuts(table.Cuts.Cuts);
         }
 
         #endregion

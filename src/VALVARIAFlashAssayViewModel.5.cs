@@ -659,11 +659,7 @@ namespace BelneLia.TorroRex.BasicScreens
             IValvariaPropertyInstance inst = FindYieldInstance(merged, propertyName, yield);
             if (inst == null)
                 return null;
-            IValvariaPropertyValue pv = merged[cut, inst];
-            if (pv == null || pv.VType == ValvariaValueType.Empty)
-                return null;
-            IValvariaUnitValue unit = GetShownUnit(inst);
-            return unit != null ? pv.GetValueInUnits(unit) : pv.ValueSI;
+            return GetValueInShownUnit(merged[cut, inst], inst) as double?;
         }
 
         /// <summary>

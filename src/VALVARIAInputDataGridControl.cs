@@ -62,16 +62,11 @@ namespace BelneLia.TorroRex.BasicScreens
 
         /// <summary>
         /// Rebuilds the table after properties were added to or removed from the program,
-        /// keeping the column widths.
+        /// keeping the column widths, as a change of the unit set does.
         /// </summary>
         public void OnAddRemoveUserProperty()
         {
-            VALVARIAInputModel model = ViewModel as VALVARIAInputModel;
-            if (model == null) return;
-            BackupColumnWidth();
-            model.ColumnWidthSetting = ColumnWidthSetting;
-            model.BuildData();
-            RestoreColumnWidth();
+            UpdateGlobalUnitSet();
         }
 
         /// <summary>
@@ -97,15 +92,7 @@ namespace BelneLia.TorroRex.BasicScreens
             VALVARIAInputModel model = ViewModel as VALVARIAInputModel;
             IValvariaPropertiesForCutsTable table = (model == null) ? null : model.ComponentsTable;
             if (table == null) return;
-            st.InputCuts = new List<VALVARIASerializableCut>();
-            foreach (IValvariaCutDescription cut in table.Cuts.Cuts)
-            {
-                VALVARIASerializableCut sCut = new VALVARIASerializableCut();
-                sCut.Name = cut.Name;
-                if (cut.LowerTemperature.VType != VALVARIATemperature.ValueType.Invalid) sCut.LT = cut.LowerTemperature.ValueSI;
-                if (cut.UpperTemperature.VType != VALVARIATemperature.ValueType.Invalid) sCut.UT = cut.UpperTemperature.ValueSI;
-                st.InputCuts.Add(sCut);
-            }
+            st.InputCuts = VALVARIASerializableCut.FromCuts(table.Cuts.Cuts);
             // The names the grid's last row takes, one per row shown.
             st.InputProperties = new List<string>();
             foreach (IValvariaPropertyInstance instance in table.Properties.PropertyInstances)

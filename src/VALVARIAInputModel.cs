@@ -275,19 +275,12 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
-        /// Hook for derived screens to lock cells; here the temperature labels and the add-cut
-        /// column are locked.
+        /// Formats the cells, then locks the temperature labels and the add-cut column.
         /// </summary>
-        public virtual void SetGridReadOnlyProperty()
+        public override void SetGridReadOnlyProperty()
         {
             FormatTableFontStyle(Table);
-            if (Table == null || Table.Rows.Count < 2) return;
-            Table.Rows[0][0].IsReadOnly = true;
-            Table.Rows[1][0].IsReadOnly = true;
-            foreach (DataRow row in Table.Rows)
-            {
-                row[Table.Columns.Count - 1].IsReadOnly = true;
-            }
+            base.SetGridReadOnlyProperty();
         }
 
         /// <summary>
@@ -337,11 +330,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (input != null && assay.MergedRawData != null) input.MergeAndOverwrite(assay.MergedRawData);
             }
             BuildRawData();
-            BindingDataTable table = new BindingDataTable(DataFields.Select(f => (BindingDataColumn)new VALVARIADataColumnWithSetting(f)).ToList());
-            table.ItemsSource = RawData.DataRecords;
-            Table = table;
-            IsDirty = false;
-            SetGridReadOnlyProperty();
+            CreateTableFromRawData();
         }
 
         /// <summary>
@@ -353,44 +342,8 @@ namespace BelneLia.TorroRex.BasicScreens
             RawData.Clear();
             IValvariaPropertiesForCutsTable table = ComponentsTable;
             List<IValvariaCutDescription> cuts = (table == null) ? new List<IValvariaCutDescription>() : table.Cuts.Cuts.ToList();
-            IValvariaUnitValue unit = GetLUTempUnit();
-            string unitName = (unit == null) ? string.Empty : " (" + unit.Name + ")";
-
-            List<VALVARIADataField> fields = new List<VALVARIADataField>();
-            fields.Add(new VALVARIADataField("[0]")
-            {
-                Header = VALVARIABasicScreensResource.TextPropertyName,
-                DefaultDataType = DataRow.StringType,
-                Width = GetColumnWidth(0, 220),
-                Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.PropertyNormal },
-                IsFrozen = true,
-                CanSorting = false
-            });
-            for (int i = 0; i < cuts.Count; i++)
-            {
-                fields.Add(new VALVARIADataField("[" + (i + 1) + "]")
-                {
-                    Header = cuts[i].Name,
-                    DefaultDataType = DataRow.DoubleType,
-                    Width = GetColumnWidth(i + 1, 100),
-                    Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.PropertyTemperature, CutDescription = cuts[i] },
-                    CanSorting = false
-                });
-            }
-            fields.Add(new VALVARIADataField("[" + (cuts.Count + 1) + "]")
-            {
-                Header = VALVARIABasicScreensResource.TextNewCut,
-                DefaultDataType = DataRow.StringType,
-                Width = GetColumnWidth(cuts.Count + 1, 80),
-                Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.AddNewPropertyColumn },
-                IsReadOnly = true,
-                CanSorting = false,
-                CanChangeVisibility = false
-            });
-            DataFields = fields;
-
-            RawData.DataRecords.Add(CreateTemperatureRow(cuts, unit, VALVARIABasicScreensResource.TextLTHeader + unitName, true));
-            RawData.DataRecords.Add(CreateTemperatureRow(cuts, unit, VALVARIABasicScreensResource.TextUTHeader + unitName, false));
+            SetCutFields(VALVARIABasicScreensResource.TextPropertyName, 220, cuts);
+            AddTemperatureRows(cuts);
             if (table != null)
             {
                 IValvariaUnitSet unitSet = GetCurrentUnitSet();
@@ -399,46 +352,14 @@ namespace BelneLia.TorroRex.BasicScreens
                     if (instance == null || instance.Property == null) continue;
                     VALVARIADataRecord record = new VALVARIADataRecord();
                     record.DataColumns.Add(instance.Description);
-                    foreach (IValvariaCutDescription cut in cuts)
-                    {
-                        IValvariaPropertyValue value = table[cut, instance];
-                        record.DataColumns.Add((value == null || value.VType == ValvariaValueType.vaf_UNKNOWN) ? null : (object)value.ValueInCurrentUnits);
-                    }
+                    AddCutValues(record, table, cuts, instance);
                     VALVARIAPropertyParameter parameter = VALVARIAUtility.GetPropertyParameterFromInstance(instance, unitSet) ?? new VALVARIAPropertyParameter();
                     parameter.Record = record;
                     record.Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.PropertyNormal, PropertyInstance = instance, PropertyParameter = parameter };
                     RawData.DataRecords.Add(record);
                 }
             }
-            VALVARIADataRecord blank = new VALVARIADataRecord();
-            for (int i = 0; i <= cuts.Count; i++) blank.DataColumns.Add(null);
-            blank.Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.Empty, PropertyParameter = new VALVARIAPropertyParameter() { Record = blank } };
-            RawData.DataRecords.Add(blank);
-        }
-
-        /// <summary>
-        /// A row of the cuts' lower or upper temperatures in that unit; an unset bound is empty.
-        /// </summary>
-        private VALVARIADataRecord CreateTemperatureRow(List<IValvariaCutDescription> cuts, IValvariaUnitValue unit, string label, bool isLower)
-        {
-            VALVARIADataRecord record = new VALVARIADataRecord();
-            record.DataColumns.Add(label);
-            foreach (IValvariaCutDescription cut in cuts)
-            {
-                VALVARIATemperature bound = isLower ? cut.LowerTemperature : cut.UpperTemperature;
-                record.DataColumns.Add(bound.VType == VALVARIATemperature.ValueType.Invalid ? null : VALVARIAUtility.ConvertSpecialValueToString(bound.GetValueInUnits(unit)));
-            }
-            record.Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.TemperatureEditRow, PropertyParameter = new VALVARIAPropertyParameter() { Record = record } };
-            return record;
-        }
-
-        /// <summary>
-        /// The saved width of that column, else the default.
-        /// </summary>
-        private double GetColumnWidth(int index, double defaultWidth)
-        {
-            if (ColumnWidthSetting != null && ColumnWidthSetting.ContainsKey(index)) return ColumnWidthSetting[index];
-            return defaultWidth;
+            RawData.DataRecords.Add(CreateBlankRecord(cuts.Count));
         }
 
         #endregion
@@ -511,13 +432,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public override void AddNewCut(string cutname)
         {
-            IValvariaPropertiesForCutsTable table = ComponentsTable;
-            if (table == null) return;
-            IValvariaCutDescription cut = table.Cuts.CreateCut();
-            if (cut == null) return;
-            cut.Name = cutname;
-            IValvariaUnitValue unit = GetLUTempUnit();
-            if (unit != null) cut.TemperatureUnit = unit;
+            if (CreateNamedCut(ComponentsTable, cutname) == null) return;
             BuildData();
             PublishAssayChangedEvent();
         }
@@ -527,17 +442,10 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public override void RemoveCut(IValvariaCutDescription cut)
         {
-            if (cut == null) return;
-            for (int i = 0; i < DataFields.Count; i++)
-            {
-                VALVARIADataTag tag = DataFields[i].Tag as VALVARIADataTag;
-                if (tag != null && tag.CutDescription != null && tag.CutDescription.uuid.Equals(cut.uuid))
-                {
-                    RemoveCutFromRawData(i);
-                    PublishAssayChangedEvent();
-                    return;
-                }
-            }
+            int index = GetCutDisplayIndex(cut);
+            if (index < 0) return;
+            RemoveCutFromRawData(index);
+            PublishAssayChangedEvent();
         }
 
         /// <summary>
@@ -579,14 +487,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public void PublishAssayChangedEvent()
         {
-            IValvariaAssay assay = GetAssay();
-            if (EventAggregator == null || assay == null) return;
-            IValvariaCase valvariaCase = Case;
-            VALVARIAAssayChangeEventArgs args = new VALVARIAAssayChangeEventArgs(VALVARIAAssayChangedType.VALVARIAAssayModified,
-                new List<Guid>() { assay.uuid }, (valvariaCase == null) ? Guid.Empty : valvariaCase.uuid);
-            args.InputChangeSource = VALVARIAAssayInputChangeSource.VALVARIAAssayChangeSourceScreen;
-            args.Sender = this;
-            EventAggregator.GetEvent<VALVARIAAssayChangeEvent>().Publish(args);
+            PublishAssayChanged(GetAssay());
         }
 
         #endregion

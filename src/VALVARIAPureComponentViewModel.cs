@@ -102,11 +102,7 @@ namespace BelneLia.TorroRex.BasicScreens
         public override void BuildData()
         {
             BuildRawData();
-            BindingDataTable table = new BindingDataTable(DataFields.Select(f => (BindingDataColumn)new VALVARIADataColumnWithSetting(f)).ToList());
-            table.ItemsSource = RawData.DataRecords;
-            Table = table;
-            IsDirty = false;
-            SetGridReadOnlyProperty();
+            CreateTableFromRawData();
         }
 
         /// <summary>
@@ -117,46 +113,10 @@ namespace BelneLia.TorroRex.BasicScreens
         public void BuildRawData()
         {
             RawData.Clear();
-            List<VALVARIADataField> fields = new List<VALVARIADataField>();
             IValvariaPropertiesForCutsTable table = ComponentsTable;
             List<IValvariaCutDescription> cuts = (table == null) ? new List<IValvariaCutDescription>() : table.Cuts.Cuts.ToList();
-            IValvariaUnitValue unit = GetLUTempUnit();
-            string unitName = (unit == null) ? string.Empty : " (" + unit.Name + ")";
-
-            fields.Add(new VALVARIADataField("[0]")
-            {
-                Header = VALVARIABasicScreensResource.TextComponent,
-                DefaultDataType = DataRow.StringType,
-                Width = GetColumnWidth(0, 180),
-                Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.PropertyNormal },
-                IsFrozen = true,
-                CanSorting = false
-            });
-            for (int i = 0; i < cuts.Count; i++)
-            {
-                fields.Add(new VALVARIADataField("[" + (i + 1) + "]")
-                {
-                    Header = cuts[i].Name,
-                    DefaultDataType = DataRow.DoubleType,
-                    Width = GetColumnWidth(i + 1, 100),
-                    Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.PropertyTemperature, CutDescription = cuts[i] },
-                    CanSorting = false
-                });
-            }
-            fields.Add(new VALVARIADataField("[" + (cuts.Count + 1) + "]")
-            {
-                Header = VALVARIABasicScreensResource.TextNewCut,
-                DefaultDataType = DataRow.StringType,
-                Width = GetColumnWidth(cuts.Count + 1, 80),
-                Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.AddNewPropertyColumn },
-                IsReadOnly = true,
-                CanSorting = false,
-                CanChangeVisibility = false
-            });
-            DataFields = fields;
-
-            RawData.DataRecords.Add(CreateTemperatureRow(cuts, unit, VALVARIABasicScreensResource.TextLTHeader + unitName, true));
-            RawData.DataRecords.Add(CreateTemperatureRow(cuts, unit, VALVARIABasicScreensResource.TextUTHeader + unitName, false));
+            SetCutFields(VALVARIABasicScreensResource.TextComponent, 180, cuts);
+            AddTemperatureRows(cuts);
 
             if (table != null)
             {
@@ -166,11 +126,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     string name = instance.Parameter.StringValue;
                     IValvariaComponent component = ComponentList == null ? null : ComponentList.FindComponent(name);
                     record.DataColumns.Add((component != null && !string.IsNullOrEmpty(component.DisplayName)) ? component.DisplayName : name);
-                    foreach (IValvariaCutDescription cut in cuts)
-                    {
-                        IValvariaPropertyValue value = table[cut, instance];
-                        record.DataColumns.Add((value == null || value.VType == ValvariaValueType.vaf_UNKNOWN) ? null : (object)value.ValueInCurrentUnits);
-                    }
+                    AddCutValues(record, table, cuts, instance);
                     VALVARIAPropertyParameter parameter = VALVARIAUtility.GetPropertyParameterFromInstance(instance, GetCurrentUnitSet()) ?? new VALVARIAPropertyParameter();
                     parameter.PropertyName = name.ToUpperInvariant();
                     parameter.Group = (component == null) ? string.Empty : component.GroupName;
@@ -208,60 +164,6 @@ namespace BelneLia.TorroRex.BasicScreens
         private static bool IsComposition(IValvariaPropertyInstance instance)
         {
             return instance.Description.Contains("MassComposition") || instance.Description.Contains("VolumeComposition") || instance.Description.Contains("MoleComposition");
-        }
-
-        /// <summary>
-        /// A row of the cuts' lower or upper temperatures in that unit; an unset bound is empty.
-        /// </summary>
-        private VALVARIADataRecord CreateTemperatureRow(List<IValvariaCutDescription> cuts, IValvariaUnitValue unit, string label, bool isLower)
-        {
-            VALVARIADataRecord record = new VALVARIADataRecord();
-            record.DataColumns.Add(label);
-            foreach (IValvariaCutDescription cut in cuts)
-            {
-                VALVARIATemperature bound = isLower ? cut.LowerTemperature : cut.UpperTemperature;
-                record.DataColumns.Add(bound.VType == VALVARIATemperature.ValueType.Invalid ? null : VALVARIAUtility.ConvertSpecialValueToString(bound.GetValueInUnits(unit)));
-            }
-            record.Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.TemperatureEditRow, PropertyParameter = new VALVARIAPropertyParameter() };
-            (record.Tag as VALVARIADataTag).PropertyParameter.Record = record;
-            return record;
-        }
-
-        /// <summary>
-        /// The last row, which takes a new component.
-        /// </summary>
-        private VALVARIADataRecord CreateBlankRecord(int cutCount)
-        {
-            VALVARIADataRecord record = new VALVARIADataRecord();
-            for (int i = 0; i <= cutCount; i++) record.DataColumns.Add(null);
-            VALVARIADataTag tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.Empty, PropertyParameter = new VALVARIAPropertyParameter() };
-            tag.PropertyParameter.Record = record;
-            record.Tag = tag;
-            return record;
-        }
-
-        /// <summary>
-        /// The saved width of that column, else the default.
-        /// </summary>
-        private double GetColumnWidth(int index, double defaultWidth)
-        {
-            if (ColumnWidthSetting != null && ColumnWidthSetting.ContainsKey(index)) return ColumnWidthSetting[index];
-            return defaultWidth;
-        }
-
-        /// <summary>
-        /// Hook for derived screens to lock cells after the table is built; here the temperature
-        /// labels and the add-cut column are locked.
-        /// </summary>
-        public virtual void SetGridReadOnlyProperty()
-        {
-            if (Table == null || Table.Rows.Count < 2) return;
-            Table.Rows[0][0].IsReadOnly = true;
-            Table.Rows[1][0].IsReadOnly = true;
-            foreach (DataRow row in Table.Rows)
-            {
-                row[Table.Columns.Count - 1].IsReadOnly = true;
-            }
         }
 
         #endregion
@@ -380,12 +282,8 @@ namespace BelneLia.TorroRex.BasicScreens
         public override void AddNewCut(string cutname)
         {
             IValvariaPropertiesForCutsTable table = ComponentsTable;
-            if (table == null) return;
-            IValvariaCutDescription cut = table.Cuts.CreateCut();
+            IValvariaCutDescription cut = CreateNamedCut(table, cutname);
             if (cut == null) return;
-            cut.Name = cutname;
-            IValvariaUnitValue unit = GetLUTempUnit();
-            if (unit != null) cut.TemperatureUnit = unit;
             foreach (IValvariaPropertyInstance instance in GetCompositionInstances(table))
             {
                 table.CreateAt(cut, instance).VType = ValvariaValueType.vaf_UNKNOWN;
@@ -399,17 +297,10 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public override void RemoveCut(IValvariaCutDescription cut)
         {
-            if (cut == null) return;
-            for (int i = 0; i < DataFields.Count; i++)
-            {
-                VALVARIADataTag tag = DataFields[i].Tag as VALVARIADataTag;
-                if (tag != null && tag.CutDescription != null && tag.CutDescription.uuid.Equals(cut.uuid))
-                {
-                    RemoveCutFromRawData(i);
-                    PublishAssayChangedEvent();
-                    return;
-                }
-            }
+            int index = GetCutDisplayIndex(cut);
+            if (index < 0) return;
+            RemoveCutFromRawData(index);
+            PublishAssayChangedEvent();
         }
 
         /// <summary>
@@ -436,22 +327,17 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public override void UpdateCutData(IValvariaCutDescription cut)
         {
-            if (cut == null) return;
+            int i = GetCutDisplayIndex(cut);
+            if (i < 0) return;
             IValvariaUnitValue unit = GetLUTempUnit();
-            for (int i = 0; i < DataFields.Count; i++)
+            DataFields[i].Header = cut.Name;
+            if (Table != null && Table.Columns.Count > i) Table.Columns[i].Header = cut.Name;
+            if (RawData.DataRecords.Count > 1)
             {
-                VALVARIADataTag tag = DataFields[i].Tag as VALVARIADataTag;
-                if (tag == null || tag.CutDescription == null || !tag.CutDescription.uuid.Equals(cut.uuid)) continue;
-                DataFields[i].Header = cut.Name;
-                if (Table != null && Table.Columns.Count > i) Table.Columns[i].Header = cut.Name;
-                if (RawData.DataRecords.Count > 1)
-                {
-                    RawData.DataRecords[0].DataColumns[i] = cut.LowerTemperature.VType == VALVARIATemperature.ValueType.Invalid ? null : VALVARIAUtility.ConvertSpecialValueToString(cut.LowerTemperature.GetValueInUnits(unit));
-                    RawData.DataRecords[1].DataColumns[i] = cut.UpperTemperature.VType == VALVARIATemperature.ValueType.Invalid ? null : VALVARIAUtility.ConvertSpecialValueToString(cut.UpperTemperature.GetValueInUnits(unit));
-                }
-                PublishAssayChangedEvent();
-                return;
+                RawData.DataRecords[0].DataColumns[i] = GetTemperatureText(cut.LowerTemperature, unit);
+                RawData.DataRecords[1].DataColumns[i] = GetTemperatureText(cut.UpperTemperature, unit);
             }
+            PublishAssayChangedEvent();
         }
 
         #endregion
@@ -545,14 +431,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public void PublishAssayChangedEvent()
         {
-            IValvariaAssay assay = Assay;
-            if (EventAggregator == null || assay == null) return;
-            IValvariaCase valvariaCase = Case;
-            VALVARIAAssayChangeEventArgs args = new VALVARIAAssayChangeEventArgs(VALVARIAAssayChangedType.VALVARIAAssayModified,
-                new List<Guid>() { assay.uuid }, (valvariaCase == null) ? Guid.Empty : valvariaCase.uuid);
-            args.InputChangeSource = VALVARIAAssayInputChangeSource.VALVARIAAssayChangeSourceScreen;
-            args.Sender = this;
-            EventAggregator.GetEvent<VALVARIAAssayChangeEvent>().Publish(args);
+            PublishAssayChanged(Assay);
         }
 
         /// <summary>

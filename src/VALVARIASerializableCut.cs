@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using BelneLia.TorroRex.Infrastructure;
 
 namespace BelneLia.TorroRex.BasicScreens
 {
@@ -25,5 +27,22 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         [DataMember]
         public double UT { get; set; } = double.NaN;
+
+        /// <summary>
+        /// The template cuts of a table's cuts: each cut's name, and its bounds in SI where set.
+        /// </summary>
+        public static List<VALVARIASerializableCut> FromCuts(IEnumerable<IValvariaCutDescription> cuts)
+        {
+            List<VALVARIASerializableCut> result = new List<VALVARIASerializableCut>();
+            foreach (IValvariaCutDescription cut in cuts)
+            {
+                VALVARIASerializableCut sCut = new VALVARIASerializableCut();
+                sCut.Name = cut.Name;
+                if (cut.LowerTemperature.VType != VALVARIATemperature.ValueType.Invalid) sCut.LT = cut.LowerTemperature.ValueSI;
+                if (cut.UpperTemperature.VType != VALVARIATemperature.ValueType.Invalid) sCut.UT = cut.UpperTemperature.ValueSI;
+                result.Add(sCut);
+            }
+            return result;
+        }
     }
 }
