@@ -94,6 +94,14 @@ namespace BelneLia.TorroRex.BasicScreens
             return MCPropertyClass.General;
         }
 
+        /// <summary>
+        /// Whether the class is one of the hydrocarbon classes.
+        /// </summary>
+        public static bool IsHydrocarbonClass(string className)
+        {
+            return _hydrocarbonClasses.Contains(className);
+        }
+
         #endregion
 
         #region Data points
@@ -317,9 +325,9 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private static int GetClassDataPoints(IValvariaAssay assay, string className, out string[] classes)
         {
-            if (_hydrocarbonClasses.Contains(className) || !_propertyClasses.Values.Any(c => c.Contains(className)))
+            if (IsHydrocarbonClass(className) || !_propertyClasses.Values.Any(c => c.Contains(className)))
             {
-                classes = _hydrocarbonClasses.Contains(className) ? _hydrocarbonClasses : new[] { className };
+                classes = IsHydrocarbonClass(className) ? _hydrocarbonClasses : new[] { className };
                 int generalPoints = 0;
                 foreach (string propertyName in assay.MolChar.ListRegData.Keys)
                 {

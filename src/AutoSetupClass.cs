@@ -48,31 +48,19 @@ namespace BelneLia.TorroRex.BasicScreens
                     continue;
                 }
                 MCPropertyClass kind = AFAMMCDataPointsAndRegresseParameterCheck.GetPropertyClass(propName);
-                if (isBasicSetup && (kind != MCPropertyClass.General || IsAdditionalPONAProperty(propName)))
+                if (isBasicSetup && (kind != MCPropertyClass.General || VALVARIAAutoGenerateMCProfileSupport_Version2.IsAdditonPropertyForPONARegress(propName)))
                 {
                     continue;
                 }
-                if (!_assay.MolChar.ListRegData.ContainsKey(propName))
-                {
-                    _assay.MolChar.SetRegressionData(propName, RegressProperty.DefaultStdDevValue(propName));
-                }
+                VALVARIAMcProfileGeneratorHelper.CheckPropertyRegression(_assay, instance);
                 if (kind != MCPropertyClass.General && kind != MCPropertyClass.Viscosity)
                 {
                     traceProperties.Add(instance);
                 }
             }
-            foreach (IValvariaAssayMCParamBase classWeight in _assay.MolChar.ListClassWeight.Where(p => p != null && IsHydrocarbonClass(p.MCParamName)))
+            foreach (IValvariaAssayMCParamBase classWeight in _assay.MolChar.ListClassWeight.Where(p => p != null && AFAMMCDataPointsAndRegresseParameterCheck.IsHydrocarbonClass(p.MCParamName)))
             {
-                if (classWeight.MCToBeRegressed)
-                {
-                    continue;
-                }
-                string detail = string.Empty;
-                string groupName = _assay.MolChar.DicGroupName.ContainsKey(classWeight.MCParamName) ? _assay.MolChar.DicGroupName[classWeight.MCParamName] : null;
-                if (AFAMMCDataPointsAndRegresseParameterCheck.ValidateParametersCanbeRegressedOfMolecularSpecification(_assay, ref detail, groupName, classWeight.MCParamName, false, true))
-                {
-                    classWeight.MCToBeRegressed = true;
-                }
+                VALVARIAMcProfileGeneratorHelper.CheckClassWeightRegression(_assay, classWeight);
             }
             foreach (IValvariaPropertyInstance instance in traceProperties)
             {
@@ -86,36 +74,6 @@ namespace BelneLia.TorroRex.BasicScreens
         private static bool HasData(IValvariaPropertiesForCutsTable table, IValvariaPropertyInstance instance)
         {
             return table.ValuesForProperty(instance).Any(v => v.Value != null && v.Value.VType == ValvariaValueType.Value);
-        }
-
-        /// <summary>
-        /// The hydrocarbon classes.
-        /// </summary>
-        private static bool IsHydrocarbonClass(string className)
-        {
-            return className == "Paraffins [HC]" || className == "Naphthenes [HC]" || className == "Aromatics [HC]";
-        }
-
-        /// <summary>
-        /// The properties the profile generation adds to the PONA regression after the basic setup.
-        /// </summary>
-        private static bool IsAdditionalPONAProperty(string propName)
-        {
-            switch (propName)
-            {
-                case "WaxContent":
-                case "NaphthalenesByVol":
-                case "NaphthalenesByWt":
-                case "nParaffinsByVol":
-                case "nParaffinsByWt":
-                case "isoParaffinsByVol":
-                case "isoParaffinsByWt":
-                case "GrossHeatingValue":
-                case "NetHeatingValue":
-                    return true;
-                default:
-                    return false;
-            }
         }
     }
 }

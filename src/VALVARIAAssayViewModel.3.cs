@@ -483,18 +483,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public void CreateInputViewModel()
         {
-            if (Children.Any(c => string.Equals(c.Type, "VALVARIAInputViewModel")))
-            {
-                return;
-            }
-            IValvariaViewModel input = _container.Resolve<IValvariaViewModel>("ValvariaInputModel");
-            input.Parent = this;
-            input.Name = Assay == null ? VALVARIABasicScreensResource.TextInput : Assay.Name + " - " + VALVARIABasicScreensResource.TextInput;
-            if (Assay != null)
-            {
-                input.RunCommand("SetAssay", Assay);
-            }
-            Children.Add(input);
+            AddChild("VALVARIAInputViewModel", "ValvariaInputModel", VALVARIABasicScreensResource.TextInput);
         }
 
         /// <summary>
@@ -531,6 +520,10 @@ namespace BelneLia.TorroRex.BasicScreens
             }
         }
 
+        /// <summary>
+        /// Adds the child of that Type, resolved by its registration and named after the assay,
+        /// unless the node has one.
+        /// </summary>
         private void AddChild(string type, string registration, string suffix)
         {
             if (Children.Any(c => string.Equals(c.Type, type)))
@@ -539,8 +532,11 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             IValvariaViewModel child = _container.Resolve<IValvariaViewModel>(registration);
             child.Parent = this;
-            child.Name = Assay.Name + " - " + suffix;
-            child.RunCommand("SetAssay", Assay);
+            child.Name = Assay == null ? suffix : Assay.Name + " - " + suffix;
+            if (Assay != null)
+            {
+                child.RunCommand("SetAssay", Assay);
+            }
             Children.Add(child);
         }
 

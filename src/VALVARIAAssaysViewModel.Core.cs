@@ -546,17 +546,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 return;
             }
-            List<Guid> ids = SelectedAssays.Select(a => a.uuid).ToList();
-            // One assay runs on the work thread directly; several run in parallel batches.
-            if (SelectedAssays.Count == 1)
-            {
-                RunWithProgress(CharacterizeAssays);
-            }
-            else
-            {
-                RunWithProgress(CharacterizeAssaysInParallel);
-            }
-            PublishCharacterized(ids);
+            RunOnSelectedAssays(CharacterizeAssays, CharacterizeAssaysInParallel);
         }
 
         /// <summary>
@@ -591,21 +581,23 @@ namespace BelneLia.TorroRex.BasicScreens
             IsRunningRegression = true;
             try
             {
-                List<Guid> ids = SelectedAssays.Select(a => a.uuid).ToList();
-                if (SelectedAssays.Count == 1)
-                {
-                    RunWithProgress(RegressAssays);
-                }
-                else
-                {
-                    RunWithProgress(RegressAssaysInParallel);
-                }
-                PublishCharacterized(ids);
+                RunOnSelectedAssays(RegressAssays, RegressAssaysInParallel);
             }
             finally
             {
                 IsRunningRegression = false;
             }
+        }
+
+        /// <summary>
+        /// Runs the work on the selected assays, one on the work thread directly and several in
+        /// parallel batches, then publishes them as characterized.
+        /// </summary>
+        private void RunOnSelectedAssays(System.Threading.ThreadStart single, System.Threading.ThreadStart parallel)
+        {
+            List<Guid> ids = SelectedAssays.Select(a => a.uuid).ToList();
+            RunWithProgress(SelectedAssays.Count == 1 ? single : parallel);
+            PublishCharacterized(ids);
         }
 
         /// <summary>

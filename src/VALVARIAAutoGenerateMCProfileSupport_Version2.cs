@@ -1136,7 +1136,7 @@ namespace BelneLia.TorroRex.BasicScreens
             else if (lowerTem >= 600 && upTem <= 900) return false;
             else return true;
         }
-        public bool IsAdditonPropertyForPONARegress(string propName)
+        public static bool IsAdditonPropertyForPONARegress(string propName)
         {
             switch (propName)
             {

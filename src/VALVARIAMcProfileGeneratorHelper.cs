@@ -40,17 +40,26 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             foreach (string className in GetInformedClasses(property.Property.Name))
             {
-                IValvariaAssayMCParamBase classWeight = assay.MolChar.ListClassWeight.FirstOrDefault(p => p != null && p.MCParamName == className);
-                if (classWeight == null || classWeight.MCToBeRegressed)
-                {
-                    continue;
-                }
-                string groupName = assay.MolChar.DicGroupName.ContainsKey(className) ? assay.MolChar.DicGroupName[className] : null;
-                string detail = string.Empty;
-                if (AFAMMCDataPointsAndRegresseParameterCheck.ValidateParametersCanbeRegressedOfMolecularSpecification(assay, ref detail, groupName, className, false, true))
-                {
-                    classWeight.MCToBeRegressed = true;
-                }
+                CheckClassWeightRegression(assay, assay.MolChar.ListClassWeight.FirstOrDefault(p => p != null && p.MCParamName == className));
+            }
+        }
+
+        /// <summary>
+        /// Marks the class weight for regression, unless it is marked already or the data points
+        /// of its class allow no more regressed parameters.
+        /// </summary>
+        public static void CheckClassWeightRegression(IValvariaAssay assay, IValvariaAssayMCParamBase classWeight)
+        {
+            if (classWeight == null || classWeight.MCToBeRegressed)
+            {
+                return;
+            }
+            string className = classWeight.MCParamName;
+            string groupName = assay.MolChar.DicGroupName.ContainsKey(className) ? assay.MolChar.DicGroupName[className] : null;
+            string detail = string.Empty;
+            if (AFAMMCDataPointsAndRegresseParameterCheck.ValidateParametersCanbeRegressedOfMolecularSpecification(assay, ref detail, groupName, className, false, true))
+            {
+                classWeight.MCToBeRegressed = true;
             }
         }
 

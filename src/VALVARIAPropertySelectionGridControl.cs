@@ -1,6 +1,3 @@
-using System.Windows;
-using System.Windows.Data;
-using BelneLia.TorroRex.GridControls;
 using BelneLia.TorroRex.Utility;
 
 namespace BelneLia.TorroRex.BasicScreens
@@ -15,7 +12,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public VALVARIAPropertySelectionGridControl()
         {
-            BindingOperations.SetBinding(MainGrid, GridControl.DataSourceProperty, new Binding() { Source = this, Path = new PropertyPath("ViewModel.Table") });
+            SetGridBinding("ViewModel.Table");
             MainGrid.AllowRecordFiltering = false;
         }
     }
