@@ -1,35 +1,23 @@
 using System.Collections.Generic;
-using System.Linq;
 
 namespace BelneLia.TorroRex.BasicScreens
 {
     /// <summary>
     /// The fixed lists the assay report offers: the pure components of the summary block, and the
-    /// general information items (stored in a template by their assay description name, shown by
-    /// their display text).
+    /// general information items (stored in a template and shown by their assay description
+    /// name).
     /// </summary>
     public static class AssayReportResources
     {
         /// <summary>
-        /// The assay description names a template stores, each with the text the wizard shows.
-        /// The names are those the report reads from an assay's description.
+        /// The assay description names a template stores, in the order the wizard lists them; the
+        /// wizard shows each item under its name. The names are those the report reads from an
+        /// assay's description.
         /// </summary>
-        private static readonly List<KeyValuePair<string, string>> _assayDescriptions = new List<KeyValuePair<string, string>>
+        private static readonly List<string> _assayDescriptions = new List<string>
         {
-            new KeyValuePair<string, string>("Name", "Name"),
-            new KeyValuePair<string, string>("Assay ID", "Assay ID"),
-            new KeyValuePair<string, string>("PIMS Code", "PIMS Code"),
-            new KeyValuePair<string, string>("Country", "Country"),
-            new KeyValuePair<string, string>("Region", "Region"),
-            new KeyValuePair<string, string>("Oil Field", "Oil Field"),
-            new KeyValuePair<string, string>("Source Reference", "Source Reference"),
-            new KeyValuePair<string, string>("Lab Name", "Lab Name"),
-            new KeyValuePair<string, string>("Sample ID", "Sample ID"),
-            new KeyValuePair<string, string>("Sample Date", "Sample Date"),
-            new KeyValuePair<string, string>("Assay Date", "Assay Date"),
-            new KeyValuePair<string, string>("Characterized By", "Characterized By"),
-            new KeyValuePair<string, string>("Last Characterized", "Last Characterized"),
-            new KeyValuePair<string, string>("Notes", "Notes")
+            "Name", "Assay ID", "PIMS Code", "Country", "Region", "Oil Field", "Source Reference",
+            "Lab Name", "Sample ID", "Sample Date", "Assay Date", "Characterized By", "Last Characterized", "Notes"
         };
 
         /// <summary>
@@ -46,7 +34,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public static List<string> AssayDescriptionDisplayTextList
         {
-            get { return _assayDescriptions.Select(d => d.Value).ToList(); }
+            get { return new List<string>(_assayDescriptions); }
         }
 
         /// <summary>
@@ -54,14 +42,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public static string AssayDescriptionToDisplayText(string assayDescription)
         {
-            foreach (KeyValuePair<string, string> description in _assayDescriptions)
-            {
-                if (string.Equals(description.Key, assayDescription))
-                {
-                    return description.Value;
-                }
-            }
-            return string.Empty;
+            return _assayDescriptions.Contains(assayDescription) ? assayDescription : string.Empty;
         }
 
         /// <summary>
@@ -69,14 +50,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public static string DisplayTextToAssayDescription(string displayText)
         {
-            foreach (KeyValuePair<string, string> description in _assayDescriptions)
-            {
-                if (string.Equals(description.Value, displayText))
-                {
-                    return description.Key;
-                }
-            }
-            return string.Empty;
+            return _assayDescriptions.Contains(displayText) ? displayText : string.Empty;
         }
     }
 }

@@ -81,5 +81,40 @@ namespace BelneLia.TorroRex.BasicScreens
                 return _valvariaCase;
             }
         }
+
+        /// <summary>
+        /// The text a grid shows for a property parameter in the case's units; the property name
+        /// when it cannot be built.
+        /// </summary>
+        protected string GetPropertyDescription(VALVARIAPropertyParameter param)
+        {
+            try
+            {
+                return VALVARIAUtility.GetDescriptionStringFromParameter(param, ValvariaCase.CurrentUnits);
+            }
+            catch (System.Exception)
+            {
+                return param.PropertyName;
+            }
+        }
+
+        /// <summary>
+        /// Runs the commands, in order, on every step of the wizard (the children of this view
+        /// model's grandparent); nothing without one.
+        /// </summary>
+        protected void RunCommandOnSteps(params string[] commandnames)
+        {
+            if (Parent == null || Parent.Parent == null || Parent.Parent.Children == null)
+            {
+                return;
+            }
+            foreach (IValvariaViewModel viewModel in Parent.Parent.Children)
+            {
+                foreach (string commandname in commandnames)
+                {
+                    viewModel.RunCommand(commandname, null);
+                }
+            }
+        }
     }
 }

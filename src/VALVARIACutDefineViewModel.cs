@@ -370,15 +370,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private void RefreshOtherSteps()
         {
-            if (Parent == null || Parent.Parent == null || Parent.Parent.Children == null)
-            {
-                return;
-            }
-            foreach (IValvariaViewModel viewModel in Parent.Parent.Children)
-            {
-                viewModel.RunCommand("RefreshCutPropertyMap", null);
-                viewModel.RunCommand("RefreshRowNumber", null);
-            }
+            RunCommandOnSteps("RefreshCutPropertyMap", "RefreshRowNumber");
         }
 
         #endregion

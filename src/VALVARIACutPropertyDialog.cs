@@ -16,6 +16,17 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         /// <param name="viewModel">The column's view model.</param>
         public VALVARIACutPropertyDialog(VALVARIACutPropertyVM viewModel)
+            : this(viewModel, true)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the VALVARIACutPropertyDialog class, with or without the
+        /// cut.
+        /// </summary>
+        /// <param name="viewModel">The column's view model.</param>
+        /// <param name="withCut">Whether the cut name and bounds are offered.</param>
+        protected VALVARIACutPropertyDialog(VALVARIACutPropertyVM viewModel, bool withCut)
         {
             this.ViewModel = viewModel;
             this.DataContext = viewModel;
@@ -23,7 +34,7 @@ namespace BelneLia.TorroRex.BasicScreens
             this.SizeToContent = SizeToContent.WidthAndHeight;
             this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
-            StackPanel panel = BuildPropertyPanel(true);
+            StackPanel panel = BuildPropertyPanel(withCut);
             Button save = new Button { Margin = new Thickness(4), HorizontalAlignment = HorizontalAlignment.Right, MinWidth = 75 };
             save.SetBinding(ContentControl.ContentProperty, new Binding("ButtonContent"));
             save.Click += this.Save_Click;

@@ -176,7 +176,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 VALVARIADataRecord record = new VALVARIADataRecord();
                 record.Tag = property;
-                record.DataColumns.Add(GetDescription(property));
+                record.DataColumns.Add(GetPropertyDescription(property));
                 foreach (CutItem cut in TemplateContainer.CutInfo)
                 {
                     record.DataColumns.Add(TemplateContainer.IsRelationSelected(property, cut.CutName));
@@ -266,18 +266,6 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     item.IsSelected = selected;
                 }
-            }
-        }
-
-        private string GetDescription(VALVARIAPropertyParameter property)
-        {
-            try
-            {
-                return VALVARIAUtility.GetDescriptionStringFromParameter(property, ValvariaCase.CurrentUnits);
-            }
-            catch (Exception)
-            {
-                return property.PropertyName;
             }
         }
 

@@ -138,13 +138,12 @@ namespace BelneLia.TorroRex.BasicScreens
         public void WriteCSVFile(string path)
         {
             IValvariaCase valvariaCase = VALVARIACase;
-            Dictionary<string, bool> assayTicks = Parent == null ? null : Parent.GetDataObject() as Dictionary<string, bool>;
             List<IValvariaAssay> assays = new List<IValvariaAssay>();
-            if (valvariaCase != null && assayTicks != null)
+            if (valvariaCase != null)
             {
-                foreach (KeyValuePair<string, bool> tick in assayTicks)
+                foreach (string name in CheckedAssayNames)
                 {
-                    IValvariaAssay assay = tick.Value ? valvariaCase.FindAssay(tick.Key) : null;
+                    IValvariaAssay assay = valvariaCase.FindAssay(name);
                     if (assay != null)
                     {
                         assays.Add(assay);

@@ -8,7 +8,8 @@ using BelneLia.TorroRex.UI.Infrastructure;
 namespace BelneLia.TorroRex.BasicScreens
 {
     /// <summary>
-    /// The planning CSV wizard's Map Components step: a grid of fixed properties and their PIMS tags.
+    /// The planning CSV wizard's Map Fixed Properties step: a grid of fixed properties and their PIMS
+    /// tags.
     /// </summary>
     public partial class VALVARIAMapFixedPropertiesForPIMSControl : UserControl, IValvariaWizardWorkspaceControl
     {

@@ -74,18 +74,6 @@ namespace BelneLia.TorroRex.BasicScreens
         protected abstract string NameHeader { get; }
 
         /// <summary>
-        /// The checked assays of the wizard (raw-CSV assays were dropped before).
-        /// </summary>
-        protected IEnumerable<string> CheckedAssayNames
-        {
-            get
-            {
-                Dictionary<string, bool> assays = Parent == null ? null : Parent.GetDataObject() as Dictionary<string, bool>;
-                return assays == null ? Enumerable.Empty<string>() : assays.Where(a => a.Value).Select(a => a.Key).ToList();
-            }
-        }
-
-        /// <summary>
         /// Lists the offered names with their tags; a name not mapped yet takes itself as tag.
         /// </summary>
         public override void BuildData()

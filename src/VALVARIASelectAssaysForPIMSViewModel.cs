@@ -68,14 +68,6 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
-        /// The wizard's assays and their ticks.
-        /// </summary>
-        private Dictionary<string, bool> Assays
-        {
-            get { return Parent == null ? null : Parent.GetDataObject() as Dictionary<string, bool>; }
-        }
-
-        /// <summary>
         /// Lists the wizard's assays with their ticks.
         /// </summary>
         public override void BuildData()
@@ -88,9 +80,9 @@ namespace BelneLia.TorroRex.BasicScreens
             BindingDataTable table = new BindingDataTable(columns);
             _isBuilding = true;
             RawData.Clear();
-            if (Assays != null)
+            if (WizardAssays != null)
             {
-                foreach (KeyValuePair<string, bool> assay in Assays)
+                foreach (KeyValuePair<string, bool> assay in WizardAssays)
                 {
                     VALVARIADataRecord record = new VALVARIADataRecord();
                     record.DataColumns.Add(assay.Value);
@@ -159,16 +151,16 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private void RawData_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (_isBuilding || e.PropertyName != "[0]" || Assays == null)
+            if (_isBuilding || e.PropertyName != "[0]" || WizardAssays == null)
             {
                 return;
             }
             VALVARIADataRecord record = sender as VALVARIADataRecord;
             string name = record == null ? null : record[1] as string;
             bool? ticked = record == null ? null : record[0] as bool?;
-            if (name != null && Assays.ContainsKey(name))
+            if (name != null && WizardAssays.ContainsKey(name))
             {
-                Assays[name] = ticked.HasValue && ticked.Value;
+                WizardAssays[name] = ticked.HasValue && ticked.Value;
             }
         }
     }

@@ -73,6 +73,30 @@ namespace BelneLia.TorroRex.BasicScreens
     }
 
     /// <summary>
+    /// The wizard's assays and their ticks (the wizard's data object), or null.
+    /// </summary>
+    protected Dictionary<string, bool> WizardAssays
+    {
+      get
+      {
+        return this.Parent == null ? null : this.Parent.GetDataObject() as Dictionary<string, bool>;
+      }
+    }
+
+    /// <summary>
+    /// The names of the wizard's ticked assays, in the wizard's order (raw-CSV assays were dropped
+    /// before).
+    /// </summary>
+    protected IEnumerable<string> CheckedAssayNames
+    {
+      get
+      {
+        Dictionary<string, bool> assays = this.WizardAssays;
+        return assays == null ? Enumerable.Empty<string>() : assays.Where(a => a.Value).Select(a => a.Key).ToList();
+      }
+    }
+
+    /// <summary>
     /// Resolved from the container on every access.
     /// </summary>
     public IValvariaComponentList VALVARIAComplist

@@ -272,30 +272,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 StringBuilder strBuilderDist = new StringBuilder();
                 strBuilderDist.Append("    DIST-CURVE " + distillationCurveType + " ");
-                // Each point is written as percent, then temperature, with invariant-culture F5 so
-                // the decimal separator never follows the user's locale. After points 2, 5, 8 and
-                // so on, " &" continues the line, and points 3, 6, 9 open the next line with an
-                // eight-space indent. The first line therefore holds two points and each later
-                // line three. The " / " separator is left off after the last point.
-                int distCurveNum = 0;
-                foreach (KeyValuePair<double, double> kvp in distCurve)
-                {
-                    distCurveNum++;
-                    if (distCurveNum % 3 == 0)
-                    {
-                        strBuilderDist.Append("        ");
-                    }
-                    strBuilderDist.Append(kvp.Value.ToString("F5",System.Globalization.CultureInfo.InvariantCulture) + " " + kvp.Key.ToString("F5",System.Globalization.CultureInfo.InvariantCulture));
-                    if (distCurveNum != distCurve.Count)
-                    {
-                        strBuilderDist.Append(" / ");
-                        if (distCurveNum % 3 == 2)
-                        {
-                            strBuilderDist.Append(" &");
-                            strBuilderDist.AppendLine("");
-                        }
-                    }
-                }
+                AppendCurvePoints(strBuilderDist, distCurve);
                 stringBuilder.AppendLine(strBuilderDist.ToString());
             }
             stringBuilder.AppendLine("");
@@ -304,28 +281,9 @@ namespace BelneLia.TorroRex.BasicScreens
             // curve, when it has at least four points.
             if (gravitycurve.Count >= 4)
             {
-                StringBuilder strBuilderGrav = new StringBuilder();
-                strBuilderGrav.Append("    API-CURVE ");
-                int gravCurveNum = 0;
-                foreach (KeyValuePair<double, double> kvp in gravitycurve)
-                {
-                    gravCurveNum++;
-                    if (gravCurveNum % 3 == 0)
-                    {
-                        strBuilderGrav.Append("        ");
-                    }
-                    strBuilderGrav.Append(kvp.Value.ToString("F5", System.Globalization.CultureInfo.InvariantCulture) + " " + kvp.Key.ToString("F5", System.Globalization.CultureInfo.InvariantCulture));
-                    if (gravCurveNum != gravitycurve.Count)
-                    {
-                        strBuilderGrav.Append(" / ");
-                        if (gravCurveNum % 3 == 2)
-                        {
-                            strBuilderGrav.Append(" &");
-                            strBuilderGrav.AppendLine("");
-                        }
-                    }
-                }
-                stringBuilder.AppendLine(strBuilderGrav.ToString());
+                stringBuilder.Append("    API-CURVE ");
+                AppendCurvePoints(stringBuilder, gravitycurve);
+                stringBuilder.AppendLine("");
             }
             string viscCurve = GetViscCurves(assay, cutsTable, propertyKeyValuePairs);
             // Viscosity curves come before the other property curves. KinematicViscosity is kept
@@ -400,6 +358,37 @@ namespace BelneLia.TorroRex.BasicScreens
             } 
         }
 
+        /// <summary>
+        /// Writes a curve's points, as every curve of the file is written: each point as percent,
+        /// then value, with invariant-culture F5 so the decimal separator never follows the user's
+        /// locale. After points 2, 5, 8 and so on, " &amp;" continues the line, and points 3, 6, 9
+        /// open the next line with an eight-space indent. The first line therefore holds two points
+        /// and each later line three. The " / " separator is left off after the last point, and
+        /// the line is left open.
+        /// </summary>
+        private static void AppendCurvePoints(StringBuilder stringBuilder, List<KeyValuePair<double, double>> curve)
+        {
+            int distCurveNum = 0;
+            foreach (KeyValuePair<double, double> kvp in curve)
+            {
+                distCurveNum++;
+                if (distCurveNum % 3 == 0)
+                {
+                    stringBuilder.Append("        ");
+                }
+                stringBuilder.Append(kvp.Value.ToString("F5",System.Globalization.CultureInfo.InvariantCulture) + " " + kvp.Key.ToString("F5",System.Globalization.CultureInfo.InvariantCulture));
+                if (distCurveNum != curve.Count)
+                {
+                    stringBuilder.Append(" / ");
+                    if (distCurveNum % 3 == 2)
+                    {
+                        stringBuilder.Append(" &");
+                        stringBuilder.AppendLine("");
+                    }
+                }
+            }
+        }
+
         bool IsDataFromDistillation(IValvariaAssay assay)
         {
             bool isDist = false;
@@ -440,29 +429,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 if(curveData1.Count>=4)
                 { 
                     stringBuilder.Append("    KVISC-CURVE " + refTempStr + " ");
-                    int distCurveNum = 0;
-                    foreach (KeyValuePair<double, double> kvp in curveData1)
-                    {
-                        distCurveNum++;
-                        if (distCurveNum % 3 == 0)
-                        {
-                            stringBuilder.Append("        ");
-                        }
-                        stringBuilder.Append(kvp.Value.ToString("F5", System.Globalization.CultureInfo.InvariantCulture) + " " + kvp.Key.ToString("F5",System.Globalization.CultureInfo.InvariantCulture));
-                        if (distCurveNum != curveData1.Count)
-                        {
-                            stringBuilder.Append(" / ");
-                            if (distCurveNum % 3 == 2)
-                            {
-                                stringBuilder.Append(" &");
-                                stringBuilder.AppendLine("");
-                            }
-                        }
-                        else
-                        {
-                            stringBuilder.AppendLine("");
-                        }
-                    }
+                    AppendCurvePoints(stringBuilder, curveData1);
+                    stringBuilder.AppendLine("");
                     stringBuilder.AppendLine(" ");
                 }
             }
@@ -610,29 +578,8 @@ namespace BelneLia.TorroRex.BasicScreens
                     stringBuilder.AppendLine("    BULK-PROP " + unitPropKvp.Key + " " + bulkValue.Value.ToString("G",System.Globalization.CultureInfo.InvariantCulture));
                 }
                  stringBuilder.Append("    PROP-CURVE " + unitPropKvp.Key + " ");
-                int distCurveNum = 0;
-                foreach (KeyValuePair<double, double> kvp in curveData)
-                {
-                    distCurveNum++;
-                    if (distCurveNum % 3 == 0)
-                    {
-                        stringBuilder.Append("        ");
-                    }
-                    stringBuilder.Append(kvp.Value.ToString("F5", System.Globalization.CultureInfo.InvariantCulture) + " " + kvp.Key.ToString("F5", System.Globalization.CultureInfo.InvariantCulture));
-                    if (distCurveNum != curveData.Count)
-                    {
-                        stringBuilder.Append(" / ");
-                        if (distCurveNum % 3 == 2)
-                        {
-                            stringBuilder.Append(" &");
-                            stringBuilder.AppendLine("");
-                        }
-                    }
-                    else
-                    {
-                        stringBuilder.AppendLine("");
-                    }
-                }
+                AppendCurvePoints(stringBuilder, curveData);
+                stringBuilder.AppendLine("");
                 // A trailing line after each curve separates it from the next keyword.
                 stringBuilder.AppendLine(" ");
             }

@@ -251,7 +251,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     param.Record = record;
                     bool selected = i < TemplateContainer.WholeCrudePropertieSelected.Count && TemplateContainer.WholeCrudePropertieSelected[i];
                     record.DataColumns.Add(selected);
-                    record.DataColumns.Add(GetDescription(param));
+                    record.DataColumns.Add(GetPropertyDescription(param));
                     RawData.DataRecords.Add(record);
                 }
             }
@@ -326,7 +326,9 @@ namespace BelneLia.TorroRex.BasicScreens
                     TemplateContainer.WholeCrudeProperties[rowIndex] = param;
                 }
             }
-            RefreshRowNumber();
+            // The number of selected properties sets the report's smallest page, so the other
+            // steps recheck their row count.
+            RunCommandOnSteps("RefreshRowNumber");
         }
 
         /// <summary>
@@ -344,22 +346,6 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
-        /// The number of selected properties sets the report's smallest page, so the other steps
-        /// recheck their row count.
-        /// </summary>
-        private void RefreshRowNumber()
-        {
-            if (Parent == null || Parent.Parent == null || Parent.Parent.Children == null)
-            {
-                return;
-            }
-            foreach (IValvariaViewModel viewModel in Parent.Parent.Children)
-            {
-                viewModel.RunCommand("RefreshRowNumber", null);
-            }
-        }
-
-        /// <summary>
         /// The instance a parameter stands for: user defined properties from the assays, the
         /// others from the case.
         /// </summary>
@@ -370,18 +356,6 @@ namespace BelneLia.TorroRex.BasicScreens
                 return TemplateContainer.GetPropertyInstanceFromAssays(ValvariaCase, param);
             }
             return VALVARIAUtility.GetPropertyInstanceFromPropertyParameter(ValvariaCase, UnitTable, param);
-        }
-
-        private string GetDescription(VALVARIAPropertyParameter param)
-        {
-            try
-            {
-                return VALVARIAUtility.GetDescriptionStringFromParameter(param, ValvariaCase.CurrentUnits);
-            }
-            catch (Exception)
-            {
-                return param.PropertyName;
-            }
         }
 
         /// <summary>
