@@ -50,12 +50,8 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             get
             {
-                if (_DistillationTable == null && Parent != null && Parent.Parent != null)
-                {
-                    IValvariaAssay assay = Parent.Parent.GetDataObject() as IValvariaAssay;
-                    if (assay != null && assay.IsBackBlend)
-                        _DistillationTable = assay.BackBlend.HeavyStreamRaw;
-                }
+                if (_DistillationTable == null && BackBlendAssay != null)
+                    _DistillationTable = BackBlendAssay.BackBlend.HeavyStreamRaw;
                 return _DistillationTable;
             }
         }
@@ -194,21 +190,12 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
-        /// The heavy stream's distillation points; their percents are put among the shown ones.
+        /// The heavy stream's distillation points (BuildData's SynchronizeLightAndHeavyStreams has
+        /// put their percents among the shown ones).
         /// </summary>
         public virtual List<IValvariaPropertyInstance> GetDistillationPropInstanceList()
         {
-            List<IValvariaPropertyInstance> list = new List<IValvariaPropertyInstance>();
-            if (DistillationTable == null)
-                return list;
-            list.AddRange(DistillationTable.Properties.PropertyInstancesForProperty("Distillation Mass @ X Pct"));
-            list.AddRange(DistillationTable.Properties.PropertyInstancesForProperty("Distillation Vol @ X Pct"));
-            foreach (IValvariaPropertyInstance point in list)
-            {
-                if (point.Parameter != null && !FindValueInDistYield(point.Parameter.ValueInCurrentUnits))
-                    InsertValueInAddedYieldDic(_AddedDistYieldDic, point.Parameter.ValueInCurrentUnits);
-            }
-            return list;
+            return GetDistillationInstances();
         }
 
         /// <summary>
@@ -224,42 +211,6 @@ namespace BelneLia.TorroRex.BasicScreens
         #region Yields
 
         /// <summary>
-        /// Shows the default percents not shown yet.
-        /// </summary>
-        protected void AddDefaultYield()
-        {
-            foreach (double percent in VALVARIADistillationViewModel.DefaultYieldList)
-            {
-                if (!FindValueInDistYield(percent))
-                    InsertValueInAddedYieldDic(_AddedDistYieldDic, percent);
-            }
-        }
-
-        /// <summary>
-        /// Whether the percent is shown.
-        /// </summary>
-        protected bool FindValueInDistYield(double percent)
-        {
-            return _AddedDistYieldDic.Any(p => !p.Key.StartsWith("ADD") && Math.Abs(p.Value - percent) <= VALVARIAPreDefineValue.TOL);
-        }
-
-        /// <summary>
-        /// Puts the percent among the yields, keyed by its text, in ascending order.
-        /// </summary>
-        protected void InsertValueInAddedYieldDic(Dictionary<string, double> yields, double percent)
-        {
-            string key = percent.ToString();
-            if (yields.ContainsKey(key))
-                return;
-            List<KeyValuePair<string, double>> ordered = yields.ToList();
-            int index = ordered.FindIndex(p => !p.Key.StartsWith("ADD") && p.Value > percent);
-            ordered.Insert(index < 0 ? ordered.Count : index, new KeyValuePair<string, double>(key, percent));
-            yields.Clear();
-            foreach (KeyValuePair<string, double> pair in ordered)
-                yields.Add(pair.Key, pair.Value);
-        }
-
-        /// <summary>
         /// Shows a typed percent: in place of the blank row it was typed in (oldValue, its key),
         /// else among the others. Text that is no percent from 0 to 100 is ignored.
         /// </summary>
@@ -270,8 +221,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 return;
             if (!string.IsNullOrEmpty(oldValue) && _AddedDistYieldDic.ContainsKey(oldValue))
                 _AddedDistYieldDic.Remove(oldValue);
-            if (!FindValueInDistYield(percent))
-                InsertValueInAddedYieldDic(_AddedDistYieldDic, percent);
+            InsertYield(percent);
             BuildData();
             PublishChangeEvent();
         }

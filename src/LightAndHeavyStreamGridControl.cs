@@ -301,14 +301,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private bool GetSelectedPercent(object sender, DefaultContextMenuEventArgs e, out object param)
         {
-            List<object> percents = new List<object>();
-            foreach (VALVARIADataTag tag in GetSelectedRowTags())
-            {
-                if (tag.DataType == VALVARIADataColumnType.DistilationPctValue && tag.CustomizedObject != null)
-                    percents.Add(tag.CustomizedObject.ToString());
-            }
-            param = percents;
-            return percents.Count > 0;
+            return GetSelectedRowValues(VALVARIADataColumnType.DistilationPctValue, t => t.CustomizedObject == null ? null : t.CustomizedObject.ToString(), out param);
         }
 
         /// <summary>
@@ -316,14 +309,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private bool GetSelectedProperty(object sender, DefaultContextMenuEventArgs e, out object param)
         {
-            List<object> properties = new List<object>();
-            foreach (VALVARIADataTag tag in GetSelectedRowTags())
-            {
-                if (tag.DataType == VALVARIADataColumnType.PropertyName && tag.PropertyInstance != null)
-                    properties.Add(tag.PropertyInstance);
-            }
-            param = properties;
-            return properties.Count > 0;
+            return GetSelectedRowValues(VALVARIADataColumnType.PropertyName, t => t.PropertyInstance, out param);
         }
 
         /// <summary>
@@ -331,14 +317,24 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private bool GetSelectedComponent(object sender, DefaultContextMenuEventArgs e, out object param)
         {
-            List<object> components = new List<object>();
+            return GetSelectedRowValues(VALVARIADataColumnType.ComponentName, t => t.PropertyInstance, out param);
+        }
+
+        /// <summary>
+        /// The values (those not null) that valueOf takes from the selected rows of that type;
+        /// whether there is any.
+        /// </summary>
+        private bool GetSelectedRowValues(VALVARIADataColumnType dataType, System.Func<VALVARIADataTag, object> valueOf, out object param)
+        {
+            List<object> values = new List<object>();
             foreach (VALVARIADataTag tag in GetSelectedRowTags())
             {
-                if (tag.DataType == VALVARIADataColumnType.ComponentName && tag.PropertyInstance != null)
-                    components.Add(tag.PropertyInstance);
+                object value = tag.DataType == dataType ? valueOf(tag) : null;
+                if (value != null)
+                    values.Add(value);
             }
-            param = components;
-            return components.Count > 0;
+            param = values;
+            return values.Count > 0;
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public override IValvariaPropertiesForCutsTable LightStreamTable
         {
-            get { return ResultAssay == null ? null : ResultAssay.BackBlend.LightStreamTable; }
+            get { return BackBlendAssay == null ? null : BackBlendAssay.BackBlend.LightStreamTable; }
         }
 
         /// <summary>
@@ -34,19 +34,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public override IValvariaPropertiesForCutsTable HeavyStreamTable
         {
-            get { return ResultAssay == null ? null : ResultAssay.BackBlend.HeavyStreamTable; }
-        }
-
-        /// <summary>
-        /// The back-blend assay of the node above the result screen.
-        /// </summary>
-        private IValvariaAssay ResultAssay
-        {
-            get
-            {
-                IValvariaAssay assay = (Parent != null && Parent.Parent != null) ? Parent.Parent.GetDataObject() as IValvariaAssay : null;
-                return (assay != null && assay.IsBackBlend) ? assay : null;
-            }
+            get { return BackBlendAssay == null ? null : BackBlendAssay.BackBlend.HeavyStreamTable; }
         }
 
         /// <summary>
@@ -58,7 +46,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             if (string.Equals(commandname, "Recut"))
             {
-                IValvariaAssay assay = ResultAssay;
+                IValvariaAssay assay = BackBlendAssay;
                 if (assay == null)
                     return;
                 assay.ReCut(assay.BackBlend.HeavyStreamTable);

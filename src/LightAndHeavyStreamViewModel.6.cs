@@ -39,6 +39,19 @@ namespace BelneLia.TorroRex.BasicScreens
         #region Streams
 
         /// <summary>
+        /// The back-blend assay of the node above this view model's parent (the grandparent's
+        /// data object); null when that is no back-blend assay.
+        /// </summary>
+        protected IValvariaAssay BackBlendAssay
+        {
+            get
+            {
+                IValvariaAssay assay = (Parent != null && Parent.Parent != null) ? Parent.Parent.GetDataObject() as IValvariaAssay : null;
+                return (assay != null && assay.IsBackBlend) ? assay : null;
+            }
+        }
+
+        /// <summary>
         /// Whether the cut belongs to the light stream.
         /// </summary>
         public bool IsLightStream(IValvariaCutDescription cut)
@@ -85,8 +98,7 @@ namespace BelneLia.TorroRex.BasicScreens
             if (points.Count == 0 && _AddedDistYieldDic.Count == 0)
             {
                 // The percents the distillation input starts with.
-                foreach (double percent in VALVARIADistillationViewModel.DefaultYieldList)
-                    InsertYield(percent);
+                AddDefaultYield();
                 InitializeDefaultDistillationData();
                 return;
             }
@@ -102,7 +114,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <summary>
         /// The heavy stream's distillation points, mass and volume basis.
         /// </summary>
-        private List<IValvariaPropertyInstance> GetDistillationInstances()
+        protected List<IValvariaPropertyInstance> GetDistillationInstances()
         {
             List<IValvariaPropertyInstance> list = new List<IValvariaPropertyInstance>();
             if (HeavyStreamTable == null)
@@ -113,24 +125,55 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
-        /// Puts a percent among the shown ones, keyed by its text, in ascending order; blank rows
-        /// keep their places.
+        /// Puts a percent among the shown ones, keyed by its text, in ascending order, unless it
+        /// is shown; blank rows keep their places.
         /// </summary>
-        private void InsertYield(double percent)
+        protected void InsertYield(double percent)
         {
-            foreach (KeyValuePair<string, double> pair in _AddedDistYieldDic)
-            {
-                if (!pair.Key.StartsWith(BlankYieldKeyPrefix) && Math.Abs(pair.Value - percent) <= VALVARIAPreDefineValue.TOL)
-                    return;
-            }
-            List<KeyValuePair<string, double>> ordered = _AddedDistYieldDic.ToList();
-            int index = ordered.FindIndex(p => !p.Key.StartsWith(BlankYieldKeyPrefix) && p.Value > percent);
-            if (index < 0)
-                index = ordered.Count;
-            ordered.Insert(index, new KeyValuePair<string, double>(percent.ToString(), percent));
-            _AddedDistYieldDic.Clear();
+            if (!FindValueInDistYield(percent))
+                InsertValueInAddedYieldDic(_AddedDistYieldDic, percent);
+        }
+
+        /// <summary>
+        /// Shows the default percents not shown yet.
+        /// </summary>
+        protected void AddDefaultYield()
+        {
+            foreach (double percent in VALVARIADistillationViewModel.DefaultYieldList)
+                InsertYield(percent);
+        }
+
+        /// <summary>
+        /// Whether the percent is shown (blank rows aside).
+        /// </summary>
+        protected bool FindValueInDistYield(double percent)
+        {
+            return _AddedDistYieldDic.Any(p => !p.Key.StartsWith(BlankYieldKeyPrefix) && Math.Abs(p.Value - percent) <= VALVARIAPreDefineValue.TOL);
+        }
+
+        /// <summary>
+        /// Puts the percent among the yields, keyed by its text, before the first larger percent
+        /// (blank rows keep their places); a key already there is left.
+        /// </summary>
+        protected void InsertValueInAddedYieldDic(Dictionary<string, double> yields, double percent)
+        {
+            string key = percent.ToString();
+            if (yields.ContainsKey(key))
+                return;
+            InsertYieldAt(yields, yields.ToList().FindIndex(p => !p.Key.StartsWith(BlankYieldKeyPrefix) && p.Value > percent), key, percent);
+        }
+
+        /// <summary>
+        /// Puts an entry at that place among the yields (after the last when the place is -1);
+        /// the others keep their order.
+        /// </summary>
+        private static void InsertYieldAt(Dictionary<string, double> yields, int index, string key, double value)
+        {
+            List<KeyValuePair<string, double>> ordered = yields.ToList();
+            ordered.Insert(index < 0 ? ordered.Count : index, new KeyValuePair<string, double>(key, value));
+            yields.Clear();
             foreach (KeyValuePair<string, double> pair in ordered)
-                _AddedDistYieldDic.Add(pair.Key, pair.Value);
+                yields.Add(pair.Key, pair.Value);
         }
 
         #endregion
@@ -399,20 +442,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
             foreach (IValvariaPropertyInstance instance in shown)
             {
-                VALVARIADataRecord record = new VALVARIADataRecord();
-                VALVARIAPropertyParameter parameter = VALVARIAUtility.GetPropertyParameterFromInstance(instance, unitSet);
-                if (parameter != null)
-                    parameter.Record = record;
-                record.Tag = new VALVARIADataTag()
-                {
-                    DataType = VALVARIADataColumnType.PropertyName,
-                    PropertyInstance = instance,
-                    PropertyParameter = parameter,
-                    Case = Case,
-                    UnitTable = UnitTable,
-                    Source = VALVARIAGridDataSource.Case
-                };
-                record.DataColumns.Add(string.IsNullOrEmpty(instance.Description) ? instance.Property.Name : instance.Description);
+                VALVARIADataRecord record = CreatePropertyRecord(instance, unitSet);
                 foreach (IValvariaCutDescription cut in cuts)
                 {
                     IValvariaPropertiesForCutsTable stream = IsLightStream(cut) ? LightStreamTable : HeavyStreamTable;
@@ -435,6 +465,29 @@ namespace BelneLia.TorroRex.BasicScreens
                 Source = VALVARIAGridDataSource.GridBlank
             };
             RawData.DataRecords.Add(blank);
+        }
+
+        /// <summary>
+        /// A property row with its tag and its name (the instance's description, else the
+        /// property's name); the caller adds a value per cut.
+        /// </summary>
+        protected VALVARIADataRecord CreatePropertyRecord(IValvariaPropertyInstance instance, IValvariaUnitSet unitSet)
+        {
+            VALVARIADataRecord record = new VALVARIADataRecord();
+            VALVARIAPropertyParameter parameter = VALVARIAUtility.GetPropertyParameterFromInstance(instance, unitSet);
+            if (parameter != null)
+                parameter.Record = record;
+            record.Tag = new VALVARIADataTag()
+            {
+                DataType = VALVARIADataColumnType.PropertyName,
+                PropertyInstance = instance,
+                PropertyParameter = parameter,
+                Case = Case,
+                UnitTable = UnitTable,
+                Source = VALVARIAGridDataSource.Case
+            };
+            record.DataColumns.Add(string.IsNullOrEmpty(instance.Description) ? instance.Property.Name : instance.Description);
+            return record;
         }
 
         /// <summary>
@@ -645,14 +698,7 @@ namespace BelneLia.TorroRex.BasicScreens
         public void InsertBlankRow(string yield)
         {
             string key = BlankYieldKeyPrefix + (++_blankYieldCount).ToString(CultureInfo.InvariantCulture);
-            List<KeyValuePair<string, double>> ordered = _AddedDistYieldDic.ToList();
-            int index = FindYieldIndex(ordered, yield);
-            if (index < 0)
-                index = ordered.Count;
-            ordered.Insert(index, new KeyValuePair<string, double>(key, VALVARIAPreDefineValue.FEMPTY));
-            _AddedDistYieldDic.Clear();
-            foreach (KeyValuePair<string, double> pair in ordered)
-                _AddedDistYieldDic.Add(pair.Key, pair.Value);
+            InsertYieldAt(_AddedDistYieldDic, FindYieldIndex(_AddedDistYieldDic.ToList(), yield), key, VALVARIAPreDefineValue.FEMPTY);
             BuildData();
         }
 
@@ -700,14 +746,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public void PublishChangeEvent()
         {
-            IValvariaAssay assay = Assay;
-            if (EventAggregator == null || assay == null)
-                return;
-            IValvariaCase valvariaCase = Case;
-            VALVARIAAssayChangeEventArgs args = new VALVARIAAssayChangeEventArgs(VALVARIAAssayChangedType.InputChangedAssay,
-                new List<Guid>() { assay.uuid }, valvariaCase == null ? Guid.Empty : valvariaCase.uuid);
-            args.Sender = this;
-            EventAggregator.GetEvent<VALVARIAAssayChangeEvent>().Publish(args);
+            PublishAssayChange(VALVARIAAssayChangedType.InputChangedAssay);
         }
 
         /// <summary>
@@ -718,11 +757,19 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             if (rebuild)
                 BuildData();
+            PublishAssayChange(VALVARIAAssayChangedType.InputPropertyChanged);
+        }
+
+        /// <summary>
+        /// Tells the program of a change of that kind to the assay, sent by this view model.
+        /// </summary>
+        private void PublishAssayChange(VALVARIAAssayChangedType changedType)
+        {
             IValvariaAssay assay = Assay;
             if (EventAggregator == null || assay == null)
                 return;
             IValvariaCase valvariaCase = Case;
-            VALVARIAAssayChangeEventArgs args = new VALVARIAAssayChangeEventArgs(VALVARIAAssayChangedType.InputPropertyChanged,
+            VALVARIAAssayChangeEventArgs args = new VALVARIAAssayChangeEventArgs(changedType,
                 new List<Guid>() { assay.uuid }, valvariaCase == null ? Guid.Empty : valvariaCase.uuid);
             args.Sender = this;
             EventAggregator.GetEvent<VALVARIAAssayChangeEvent>().Publish(args);

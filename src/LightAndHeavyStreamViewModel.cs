@@ -202,15 +202,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 // Rebuilt on every read rather than cached: null unless the grandparent's data
                 // object is a back-blend assay, otherwise that assay's heavy stream raw table.
                 // Callers that read it several times get a fresh lookup each time.
-                _HeavyStreamTable = null;
-                if (Parent != null && Parent.Parent != null)
-                {
-                    IValvariaAssay assay = Parent.Parent.GetDataObject() as IValvariaAssay;
-                    if (assay != null && assay.IsBackBlend)
-                    {                             
-                        _HeavyStreamTable = assay.BackBlend.HeavyStreamRaw;                        
-                    }
-                }
+                IValvariaAssay assay = BackBlendAssay;
+                _HeavyStreamTable = assay == null ? null : assay.BackBlend.HeavyStreamRaw;
                 return _HeavyStreamTable;
             }
         }
@@ -224,15 +217,8 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 // Same rule as HeavyStreamTable: re-resolved from the grandparent on every read,
                 // and null unless the assay is a back-blend.
-                _LightStreamTable = null;
-                if (Parent != null && Parent.Parent != null)
-                {
-                    IValvariaAssay assay = Parent.Parent.GetDataObject() as IValvariaAssay;
-                    if (assay != null && assay.IsBackBlend)
-                    {
-                        _LightStreamTable = assay.BackBlend.LightStreamRaw;                         
-                    }
-                }
+                IValvariaAssay assay = BackBlendAssay;
+                _LightStreamTable = assay == null ? null : assay.BackBlend.LightStreamRaw;
                 return _LightStreamTable;
             }
         }

@@ -25,7 +25,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public override IValvariaPropertiesForCutsTable LightStreamTable
         {
-            get { return ResultAssay == null ? null : ResultAssay.BackBlend.LightStreamTable; }
+            get { return BackBlendAssay == null ? null : BackBlendAssay.BackBlend.LightStreamTable; }
         }
 
         /// <summary>
@@ -33,19 +33,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public override IValvariaPropertiesForCutsTable HeavyStreamTable
         {
-            get { return ResultAssay == null ? null : ResultAssay.BackBlend.HeavyStreamTable; }
-        }
-
-        /// <summary>
-        /// The back-blend assay of the node above the result screen.
-        /// </summary>
-        private IValvariaAssay ResultAssay
-        {
-            get
-            {
-                IValvariaAssay assay = (Parent != null && Parent.Parent != null) ? Parent.Parent.GetDataObject() as IValvariaAssay : null;
-                return (assay != null && assay.IsBackBlend) ? assay : null;
-            }
+            get { return BackBlendAssay == null ? null : BackBlendAssay.BackBlend.HeavyStreamTable; }
         }
 
         protected override VALVARIADataColumnType NameColumnType { get { return VALVARIADataColumnType.Temp; } }

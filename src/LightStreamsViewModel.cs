@@ -66,20 +66,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 if (instance.Property == null || instance.Property.GroupName != "Yields")
                     continue;
-                VALVARIADataRecord record = new VALVARIADataRecord();
-                VALVARIAPropertyParameter parameter = VALVARIAUtility.GetPropertyParameterFromInstance(instance, unitSet);
-                if (parameter != null)
-                    parameter.Record = record;
-                record.Tag = new VALVARIADataTag()
-                {
-                    DataType = VALVARIADataColumnType.PropertyName,
-                    PropertyInstance = instance,
-                    PropertyParameter = parameter,
-                    Case = Case,
-                    UnitTable = UnitTable,
-                    Source = VALVARIAGridDataSource.Case
-                };
-                record.DataColumns.Add(string.IsNullOrEmpty(instance.Description) ? instance.Property.Name : instance.Description);
+                VALVARIADataRecord record = CreatePropertyRecord(instance, unitSet);
                 foreach (IValvariaCutDescription cut in cuts)
                     record.DataColumns.Add(GetDoubleValue(LightStreamTable, instance, cut));
                 RawData.DataRecords.Add(record);
