@@ -44,10 +44,28 @@ namespace BelneLia.TorroRex.GridControls
             }
         }
 
+        private DataTemplate _headerContentTemplate;
+
         /// <summary>
-        /// The template that shows the header.
+        /// The template that shows the header; the grid shows the header text without one.
         /// </summary>
-        public DataTemplate HeaderContentTemplate { get; set; }
+        public DataTemplate HeaderContentTemplate
+        {
+            get { return _headerContentTemplate; }
+            set
+            {
+                _headerContentTemplate = value;
+                OnPropertyChanged("HeaderContentTemplate");
+            }
+        }
+
+        /// <summary>
+        /// The header as text, as a header template showing the column itself reads it.
+        /// </summary>
+        public override string ToString()
+        {
+            return _header == null ? string.Empty : _header.ToString();
+        }
 
         /// <summary>
         /// The data type of the column's cells, such as DataRow.StringType.

@@ -1,9 +1,16 @@
-// Stand-in for the host's grid control: a plain WPF control holding the table it shows (in an
-// inner WPF DataGrid, its cells' values as read-only text), its selection and display settings,
-// and raising the events the module's editors handle.
+// Stand-in for the host's grid control: a plain WPF control holding the table it shows in an inner
+// WPF DataGrid, a GridControlCell for each cell, and its selection and display settings. It hands
+// what the user does to the module as the host's grid does: the selection (SelectedCells,
+// SelectedRows, SelectedColumns, CurrentCell, SelectionChanged), edits (RequestAdorningEditor,
+// GridCellValidation, CellControlEditModeChanged), the context menu with its default items
+// (DefaultContextMenuOpening), pastes (CanPasteChecking, DataPasting, CellPasting,
+// DataPasteCompleted) and double-clicks on a cell (MouseDoubleClick from the GridControlCell).
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 using System.Windows.Media;
 using BelneLia.TorroRex.GridControls.EventArgs;
 
@@ -83,15 +90,27 @@ namespace BelneLia.TorroRex.GridControls
         private static void OnDataSourcePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             GridControl grid = (GridControl)d;
+            grid._pickedColumns.Clear();
             grid._dataGrid.Columns.Clear();
             DataTable table = e.NewValue as DataTable;
+            grid._dataGrid.SelectionMode = grid.SelectionMode;
             grid._dataGrid.ItemsSource = table == null ? null : table.Rows;
             if (table != null)
             {
-                // Each column shows its cells' values as text, read-only.
+                // Each column shows its cells in GridControlCells, in the order of the columns'
+                // DisplayIndex when they number the columns, else in table order.
+                bool ordered = table.Columns.Select(c => c.DisplayIndex).OrderBy(i => i).SequenceEqual(Enumerable.Range(0, table.Columns.Count));
                 for (int i = 0; i < table.Columns.Count; i++)
                 {
-                    grid._dataGrid.Columns.Add(new DataGridTextColumn { Header = table.Columns[i], IsReadOnly = true, Binding = new System.Windows.Data.Binding("[" + i + "].Value") });
+                    grid._dataGrid.Columns.Add(new CellColumn(grid, table.Columns[i]));
+                    if (!ordered)
+                    {
+                        table.Columns[i].DisplayIndex = i;
+                    }
+                }
+                foreach (DataColumn column in table.Columns.OrderBy(c => c.DisplayIndex).ToList())
+                {
+                    grid._dataGrid.Columns[table.Columns.IndexOf(column)].DisplayIndex = column.DisplayIndex;
                 }
             }
             System.EventHandler<DataSourceChangedEventArgs> handler = grid.DataSourceChanged;
@@ -346,6 +365,19 @@ namespace BelneLia.TorroRex.GridControls
         public GridControl()
         {
             _dataGrid.AutoGenerateColumns = false;
+            _dataGrid.SelectionUnit = DataGridSelectionUnit.CellOrRowHeader;
+            _dataGrid.CanUserAddRows = false;
+            _dataGrid.CanUserDeleteRows = false;
+            _dataGrid.CanUserReorderColumns = false;
+            _dataGrid.RowHeaderWidth = 16;
+            _dataGrid.SelectedCellsChanged += DataGrid_SelectedCellsChanged;
+            _dataGrid.CurrentCellChanged += DataGrid_CurrentCellChanged;
+            _dataGrid.Sorting += DataGrid_Sorting;
+            _dataGrid.BeginningEdit += DataGrid_BeginningEdit;
+            _dataGrid.PreparingCellForEdit += DataGrid_PreparingCellForEdit;
+            ContextMenu = new ContextMenu();
+            ContextMenuOpening += GridControl_ContextMenuOpening;
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Paste, (s, e) => Paste(), (s, e) => e.CanExecute = CurrentCell.Row != null));
             AddVisualChild(_dataGrid);
         }
 
@@ -385,5 +417,452 @@ namespace BelneLia.TorroRex.GridControls
                 column.IsFrozen = frozen;
             }
         }
+
+        #region User actions
+
+        private readonly List<DataColumn> _pickedColumns = new List<DataColumn>();
+        private bool _pickingColumn;
+
+        /// <summary>
+        /// Shows a column's header text where the column has no header template of its own.
+        /// </summary>
+        private static readonly DataTemplate HeaderTextTemplate = CreateHeaderTextTemplate();
+
+        private static DataTemplate CreateHeaderTextTemplate()
+        {
+            FrameworkElementFactory text = new FrameworkElementFactory(typeof(TextBlock));
+            text.SetBinding(TextBlock.TextProperty, new System.Windows.Data.Binding("Header"));
+            DataTemplate template = new DataTemplate { VisualTree = text };
+            template.Seal();
+            return template;
+        }
+
+        /// <summary>
+        /// Whether the cell refuses edits: the cell or its column is read-only, or it is a label.
+        /// </summary>
+        internal static bool IsReadOnlyCell(IDataCell cell)
+        {
+            return cell.IsReadOnly || cell.UIType == CellUIType.Label || (cell.Column != null && cell.Column.IsReadOnly);
+        }
+
+        /// <summary>
+        /// Whether the cell shows a check box, which a click edits.
+        /// </summary>
+        internal static bool IsCheckBoxCell(IDataCell cell)
+        {
+            return cell.UIType == CellUIType.CheckBox || cell.ValueType == DataRow.BooleanType;
+        }
+
+        /// <summary>
+        /// The value of text entered into the cell: null for no text, a number for a number cell
+        /// (false when the text is no number), else the text.
+        /// </summary>
+        internal static bool TryGetTypedValue(IDataCell cell, string text, out object value)
+        {
+            value = string.IsNullOrEmpty(text) ? null : text;
+            if (value == null || cell.ValueType != DataRow.DoubleType)
+            {
+                return true;
+            }
+            double number;
+            bool parsed = double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out number);
+            value = number;
+            return parsed;
+        }
+
+        /// <summary>
+        /// Offers a value entered into the cell to GridCellValidation, through a cell like it that
+        /// holds the value; when accepted the value is written to the cell. True when written or
+        /// unchanged.
+        /// </summary>
+        internal bool WriteEditedValue(IDataCell cell, object value)
+        {
+            if (Equals(value, cell.Value))
+            {
+                return true;
+            }
+            DataCell entered = new DataCell(cell.Row, cell.Column, null, null) { Value = value, ValueType = cell.ValueType, Tag = cell.Tag, UIType = cell.UIType, ItemsSource = cell.ItemsSource, IsReadOnly = cell.IsReadOnly, HostControl = cell.HostControl };
+            CellValueValidateEventArgs args = new CellValueValidateEventArgs(entered) { Result = true };
+            System.EventHandler<CellValueValidateEventArgs> handler = GridCellValidation;
+            if (handler != null)
+            {
+                handler(this, args);
+            }
+            if (!args.Result)
+            {
+                return false;
+            }
+            cell.Value = args.Value;
+            return true;
+        }
+
+        /// <summary>
+        /// Makes the shown cell the current cell and starts editing it.
+        /// </summary>
+        internal bool BeginCellEdit(GridControlCell host)
+        {
+            DataGridColumn column = _dataGrid.Columns.FirstOrDefault(c => c.Header == host.Column);
+            if (column == null || host.Row == null)
+            {
+                return false;
+            }
+            _dataGrid.CurrentCell = new DataGridCellInfo(host.Row, column);
+            return _dataGrid.BeginEdit();
+        }
+
+        /// <summary>
+        /// Ends the edit of the current cell, keeping or dropping the change.
+        /// </summary>
+        internal bool EndCellEdit(bool commitChange)
+        {
+            return commitChange ? _dataGrid.CommitEdit(DataGridEditingUnit.Cell, true) : _dataGrid.CancelEdit(DataGridEditingUnit.Cell);
+        }
+
+        /// <summary>
+        /// Raises CellControlEditModeChanged for the shown cell.
+        /// </summary>
+        internal void RaiseEditModeChanged(GridControlCell host)
+        {
+            System.EventHandler<GridControlCellEventArgs> handler = CellControlEditModeChanged;
+            if (host != null && host.Cell != null && handler != null)
+            {
+                handler(this, new GridControlCellEventArgs { Cell = host.Cell, GridControlCell = host });
+            }
+        }
+
+        /// <summary>
+        /// Asks the module for an editor over the cell entering edit mode.
+        /// </summary>
+        internal void RaiseRequestAdorningEditor(BelneLia.TorroRex.Utility.RequestAdorningEditorRoutedEventArgs args)
+        {
+            System.EventHandler<BelneLia.TorroRex.Utility.RequestAdorningEditorRoutedEventArgs> handler = RequestAdorningEditor;
+            if (handler != null)
+            {
+                handler(this, args);
+            }
+        }
+
+        /// <summary>
+        /// Takes the inner grid's selection: its cells, its whole rows, and the columns picked by
+        /// their header while all their cells stay selected; then raises SelectionChanged.
+        /// </summary>
+        private void DataGrid_SelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
+        {
+            if (_pickingColumn)
+            {
+                return;
+            }
+            _selectedCells.Clear();
+            foreach (DataGridCellInfo info in _dataGrid.SelectedCells)
+            {
+                DataRow row = info.Item as DataRow;
+                DataColumn column = info.Column == null ? null : info.Column.Header as DataColumn;
+                if (row != null && column != null)
+                {
+                    _selectedCells.Add(new DataCellInfo(row, column));
+                }
+            }
+            _selectedRows.Clear();
+            _selectedRows.AddRange(_dataGrid.SelectedItems.OfType<DataRow>());
+            HashSet<DataCellInfo> selected = new HashSet<DataCellInfo>(_selectedCells);
+            _pickedColumns.RemoveAll(c => BoundRows.Any(r => !selected.Contains(new DataCellInfo(r, c))));
+            _selectedColumns.Clear();
+            _selectedColumns.AddRange(_pickedColumns);
+            if (DataSource != null)
+            {
+                foreach (DataColumn column in DataSource.Columns)
+                {
+                    column.IsColumnSelected = _pickedColumns.Contains(column);
+                }
+            }
+            RoutedEventHandler handler = SelectionChanged;
+            if (handler != null)
+            {
+                handler(this, new RoutedEventArgs());
+            }
+        }
+
+        private void DataGrid_CurrentCellChanged(object sender, System.EventArgs e)
+        {
+            DataGridCellInfo info = _dataGrid.CurrentCell;
+            CurrentCell = new DataCellInfo(info.Item as DataRow, info.Column == null ? null : info.Column.Header as DataColumn);
+        }
+
+        /// <summary>
+        /// A click on a column header selects the column (with Ctrl, adds it) instead of sorting.
+        /// </summary>
+        private void DataGrid_Sorting(object sender, DataGridSortingEventArgs e)
+        {
+            e.Handled = true;
+            DataColumn column = e.Column.Header as DataColumn;
+            if (column == null || SelectionMode == DataGridSelectionMode.Single)
+            {
+                return;
+            }
+            _pickingColumn = true;
+            if ((Keyboard.Modifiers & ModifierKeys.Control) == 0)
+            {
+                _dataGrid.UnselectAllCells();
+                _pickedColumns.Clear();
+            }
+            if (!_pickedColumns.Contains(column))
+            {
+                _pickedColumns.Add(column);
+            }
+            foreach (object item in _dataGrid.Items)
+            {
+                DataGridCellInfo info = new DataGridCellInfo(item, e.Column);
+                if (!_dataGrid.SelectedCells.Contains(info))
+                {
+                    _dataGrid.SelectedCells.Add(info);
+                }
+            }
+            _pickingColumn = false;
+            DataGrid_SelectedCellsChanged(_dataGrid, null);
+        }
+
+        private void DataGrid_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
+        {
+            DataRow row = e.Row.Item as DataRow;
+            DataColumn column = e.Column.Header as DataColumn;
+            e.Cancel = row == null || column == null || IsReadOnlyCell(row[column]) || IsCheckBoxCell(row[column]);
+        }
+
+        private void DataGrid_PreparingCellForEdit(object sender, DataGridPreparingCellForEditEventArgs e)
+        {
+            RaiseEditModeChanged(e.EditingElement as GridControlCell);
+        }
+
+        /// <summary>
+        /// Opens the grid's context menu: its default items (column chooser, freeze, unfreeze),
+        /// then DefaultContextMenuOpening with where it opens, for handlers to add their items.
+        /// </summary>
+        private void GridControl_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            e.Handled = true;
+            DependencyObject source = e.OriginalSource as DependencyObject;
+            GridControlCell cell = FindSelfOrParent(source, typeof(GridControlCell)) as GridControlCell;
+            DataGridColumnHeader header = FindSelfOrParent(source, typeof(DataGridColumnHeader)) as DataGridColumnHeader;
+            DataGridColumn headerColumn = header == null ? null : header.Column;
+            Button button = FindSelfOrParent(source, typeof(Button)) as Button;
+            DataColumn column = cell != null ? cell.Column : (headerColumn == null ? null : headerColumn.Header as DataColumn);
+            ContextMenu menu = new ContextMenu { PlacementTarget = this };
+            menu.Items.Add(new MenuItem { Header = DisplayColumnChooserCommand.Text, Command = DisplayColumnChooserCommand, CommandTarget = this });
+            menu.Items.Add(new MenuItem { Header = FreezeColumnCommand.Text, Command = FreezeColumnCommand, CommandParameter = column, CommandTarget = this });
+            menu.Items.Add(new MenuItem { Header = UnfreezeColumnCommand.Text, Command = UnfreezeColumnCommand, CommandParameter = column, CommandTarget = this });
+            DefaultContextMenuEventArgs args = new DefaultContextMenuEventArgs
+            {
+                GridControl = this,
+                DefaultContextMenu = menu,
+                IsOpenFromGridCell = cell != null,
+                SourceCell = cell,
+                IsOpenFromRowHeader = FindSelfOrParent(source, typeof(DataGridRowHeader)) != null,
+                IsOpenFromColumnHeader = headerColumn != null,
+                SourceColumnHeader = headerColumn == null ? null : new GridControlColumnHeader { DisplayIndex = headerColumn.DisplayIndex, Column = headerColumn },
+                IsOpenFromHeaderPrefixArea = button != null && button.Command == DataGrid.SelectAllCommand
+            };
+            args.IsOpenFromBlankArea = !args.IsOpenFromGridCell && !args.IsOpenFromRowHeader && !args.IsOpenFromColumnHeader && !args.IsOpenFromHeaderPrefixArea;
+            System.EventHandler<DefaultContextMenuEventArgs> handler = DefaultContextMenuOpening;
+            if (handler != null)
+            {
+                handler(this, args);
+            }
+            menu.IsOpen = true;
+        }
+
+        private static DependencyObject FindSelfOrParent(DependencyObject source, System.Type type)
+        {
+            return source != null && type.IsInstanceOfType(source) ? source : BelneLia.TorroRex.Utility.VALVARIAUtility.GetParentByType(source, type);
+        }
+
+        /// <summary>
+        /// Pastes the clipboard's text from the current cell on: its lines are rows and its tabs
+        /// part cells. DataPasting may cancel or take over the paste; each cell is offered to
+        /// CellPasting (a read-only cell with Result false) and written when Result is true; then
+        /// DataPasteCompleted tells the range filled.
+        /// </summary>
+        private void Paste()
+        {
+            DataRow startRow = CurrentCell.Row;
+            DataColumn startColumn = CurrentCell.Column;
+            GridControlCanPasteEventArgs canPaste = new GridControlCanPasteEventArgs();
+            if (CanPasteChecking != null)
+            {
+                CanPasteChecking(this, canPaste);
+            }
+            if (DataSource == null || startRow == null || startColumn == null || !canPaste.CanPaste || !Clipboard.ContainsText())
+            {
+                return;
+            }
+            List<IList<string>> data = Clipboard.GetText().Replace("\r\n", "\n").TrimEnd('\n').Split('\n').Select(line => (IList<string>)line.Split('\t').ToList()).ToList();
+            List<DataRow> rows = BoundRows.ToList();
+            List<DataColumn> columns = _dataGrid.Columns.OrderBy(c => c.DisplayIndex).Select(c => (DataColumn)c.Header).ToList();
+            GridControlPastingEventArgs pasting = new GridControlPastingEventArgs { StartRowIndex = rows.IndexOf(startRow), StartColumnIndex = columns.IndexOf(startColumn), PastingData = data };
+            if (DataPasting != null)
+            {
+                DataPasting(this, pasting);
+            }
+            if (pasting.Cancel || pasting.Handled)
+            {
+                return;
+            }
+            int pastedRows = 0;
+            int pastedColumns = 0;
+            for (int r = 0; r < data.Count && pasting.StartRowIndex + r < rows.Count; r++)
+            {
+                for (int c = 0; c < data[r].Count && pasting.StartColumnIndex + c < columns.Count; c++)
+                {
+                    IDataCell cell = rows[pasting.StartRowIndex + r][columns[pasting.StartColumnIndex + c]];
+                    object value;
+                    if (!TryGetTypedValue(cell, data[r][c], out value))
+                    {
+                        continue;
+                    }
+                    CellPastingEventArgs cellPasting = new CellPastingEventArgs(cell, value, r, c) { Result = !IsReadOnlyCell(cell) };
+                    if (CellPasting != null)
+                    {
+                        CellPasting(this, cellPasting);
+                    }
+                    if (cellPasting.Result)
+                    {
+                        cell.Value = cellPasting.Value;
+                    }
+                    pastedColumns = System.Math.Max(pastedColumns, c + 1);
+                }
+                pastedRows = r + 1;
+            }
+            if (DataPasteCompleted != null)
+            {
+                DataPasteCompleted(this, new GridControlPasteCompletedEventArgs { StartRowIndex = pasting.StartRowIndex, StartColumnIndex = pasting.StartColumnIndex, SelectedRowsCount = pastedRows, SelectedColumnsCount = pastedColumns });
+            }
+            _dataGrid.Items.Refresh();
+        }
+
+        /// <summary>
+        /// A column of the inner grid showing one DataColumn: its header is the DataColumn, shown
+        /// by the column's HeaderContentTemplate or as its header text, and each cell a
+        /// GridControlCell; in edit mode the cell shows the editor a RequestAdorningEditor handler
+        /// gives, else a combo box of the cell's choices or a text box.
+        /// </summary>
+        private class CellColumn : DataGridColumn
+        {
+            private readonly GridControl _grid;
+            private readonly DataColumn _column;
+
+            public CellColumn(GridControl grid, DataColumn column)
+            {
+                _grid = grid;
+                _column = column;
+                Header = column;
+                Visibility = column.Visibility;
+                CanUserSort = true;
+                System.Windows.Data.BindingOperations.SetBinding(this, HeaderTemplateProperty, new System.Windows.Data.Binding("HeaderContentTemplate") { Source = column, TargetNullValue = HeaderTextTemplate });
+            }
+
+            protected override FrameworkElement GenerateElement(DataGridCell cell, object dataItem)
+            {
+                return CreateHost(dataItem, false);
+            }
+
+            protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem)
+            {
+                GridControlCell host = CreateHost(dataItem, true);
+                if (host.Cell != null)
+                {
+                    _grid.CurrentCell = new DataCellInfo(host.Row, _column);
+                    BelneLia.TorroRex.Utility.RequestAdorningEditorRoutedEventArgs request = new BelneLia.TorroRex.Utility.RequestAdorningEditorRoutedEventArgs { AdornedCell = host };
+                    _grid.RaiseRequestAdorningEditor(request);
+                    host.HasOwnEditor = request.AdorningEditor == null;
+                    if (request.AdorningEditor != null)
+                    {
+                        host.Content = request.AdorningEditor;
+                    }
+                    else if ((host.Cell.UIType == CellUIType.ComboBox || host.Cell.UIType == CellUIType.Combo) && host.Cell.ItemsSource != null)
+                    {
+                        host.Content = new ComboBox { ItemsSource = host.Cell.ItemsSource, SelectedItem = host.Cell.Value };
+                    }
+                    else
+                    {
+                        host.Content = new TextBox { Text = host.Cell.ValueAsString };
+                    }
+                }
+                return host;
+            }
+
+            protected override object PrepareCellForEdit(FrameworkElement editingElement, RoutedEventArgs editingEventArgs)
+            {
+                GridControlCell host = (GridControlCell)editingElement;
+                TextBox text = host.HasOwnEditor ? host.Content as TextBox : null;
+                TextCompositionEventArgs typed = editingEventArgs as TextCompositionEventArgs;
+                if (text != null && typed != null)
+                {
+                    text.Text = typed.Text;
+                    text.CaretIndex = text.Text.Length;
+                }
+                else if (text != null)
+                {
+                    text.SelectAll();
+                }
+                UIElement editor = host.Content as UIElement;
+                if (editor != null)
+                {
+                    editor.Focus();
+                }
+                return null;
+            }
+
+            protected override bool CommitCellEdit(FrameworkElement editingElement)
+            {
+                GridControlCell host = editingElement as GridControlCell;
+                if (host == null || host.Cell == null)
+                {
+                    return true;
+                }
+                if (host.HasOwnEditor)
+                {
+                    TextBox text = host.Content as TextBox;
+                    object value = text == null ? ((ComboBox)host.Content).SelectedItem ?? host.Cell.Value : null;
+                    if ((text != null && !TryGetTypedValue(host.Cell, text.Text, out value)) || !_grid.WriteEditedValue(host.Cell, value))
+                    {
+                        return false;
+                    }
+                }
+                EndHostEdit(host);
+                return true;
+            }
+
+            protected override void CancelCellEdit(FrameworkElement editingElement, object uneditedValue)
+            {
+                GridControlCell host = editingElement as GridControlCell;
+                if (host != null)
+                {
+                    EndHostEdit(host);
+                }
+            }
+
+            private void EndHostEdit(GridControlCell host)
+            {
+                host.IsInEditMode = false;
+                host.Content = null;
+                _grid.RaiseEditModeChanged(host);
+            }
+
+            private GridControlCell CreateHost(object dataItem, bool editing)
+            {
+                DataRow row = dataItem as DataRow;
+                GridControlCell host = new GridControlCell { Grid = _grid, IsInEditMode = editing, Cell = row == null ? null : row[_column] };
+                if (host.Cell != null)
+                {
+                    host.Cell.HostControl = host;
+                }
+                if (!editing)
+                {
+                    host.ShowValue();
+                }
+                return host;
+            }
+        }
+
+        #endregion
     }
 }

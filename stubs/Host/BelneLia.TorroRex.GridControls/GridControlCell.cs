@@ -1,25 +1,39 @@
-// Stand-in for the host grid's cell control: a plain WPF control that knows whether it edits.
+// Stand-in for the host grid's cell control: the plain WPF control that shows one cell of a
+// GridControl (its value as text, or a check box), and the editor over it while it edits. A click
+// on the shown value lands on the control itself, as the module's mouse handlers read it.
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 
 namespace BelneLia.TorroRex.GridControls
 {
     /// <summary>
     /// The control showing one cell.
     /// </summary>
-    public class GridControlCell : Control
+    public class GridControlCell : ContentControl
     {
+        /// <summary>
+        /// The grid showing the cell; null for a control outside a grid.
+        /// </summary>
+        internal GridControl Grid { get; set; }
+
+        /// <summary>
+        /// Whether the editor shown is the grid's own text box or combo box, whose text or choice
+        /// the grid writes on commit (an editor a handler gave writes the cell itself).
+        /// </summary>
+        internal bool HasOwnEditor { get; set; }
+
         /// <summary>
         /// Whether the cell is being edited.
         /// </summary>
-        public bool IsInEditMode { get; private set; }
+        public bool IsInEditMode { get; internal set; }
 
         /// <summary>
         /// Starts editing unless the cell is read-only; true when editing.
         /// </summary>
         public bool BeginEditModeIfPossible(bool selectAll)
         {
-            IsInEditMode = true;
-            return IsInEditMode;
+            return IsInEditMode || (Grid != null && Grid.BeginCellEdit(this));
         }
 
         /// <summary>
@@ -27,8 +41,7 @@ namespace BelneLia.TorroRex.GridControls
         /// </summary>
         public bool EndEditModeIfPossible(bool commitChange)
         {
-            IsInEditMode = false;
-            return true;
+            return !IsInEditMode || (Grid != null && Grid.EndCellEdit(commitChange));
         }
 
         /// <summary>
@@ -66,6 +79,39 @@ namespace BelneLia.TorroRex.GridControls
         public DataColumn Column
         {
             get { return Cell == null ? null : Cell.Column; }
+        }
+
+        /// <summary>
+        /// Shows the cell's value: a check box for a check box cell (a click writes its state
+        /// through the grid), else the value as text.
+        /// </summary>
+        internal void ShowValue()
+        {
+            if (Cell != null && Grid != null && GridControl.IsCheckBoxCell(Cell))
+            {
+                CheckBox box = new CheckBox { IsChecked = Cell.Value as bool?, IsEnabled = !GridControl.IsReadOnlyCell(Cell), HorizontalAlignment = HorizontalAlignment.Center };
+                box.Click += (sender, e) =>
+                {
+                    if (!Grid.WriteEditedValue(Cell, box.IsChecked == true))
+                    {
+                        box.IsChecked = Cell.Value as bool?;
+                    }
+                };
+                Content = box;
+            }
+            else
+            {
+                Content = new TextBlock { Text = Cell == null ? string.Empty : Cell.ValueAsString, IsHitTestVisible = false, Margin = new Thickness(2, 0, 2, 0) };
+            }
+        }
+
+        /// <summary>
+        /// The cell control itself is hit anywhere within it, so that mouse events name it as
+        /// their original source.
+        /// </summary>
+        protected override HitTestResult HitTestCore(PointHitTestParameters hitTestParameters)
+        {
+            return new Rect(RenderSize).Contains(hitTestParameters.HitPoint) ? new PointHitTestResult(this, hitTestParameters.HitPoint) : null;
         }
     }
 }
