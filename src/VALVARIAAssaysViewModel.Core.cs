@@ -82,6 +82,25 @@ namespace BelneLia.TorroRex.BasicScreens
         #region Properties
 
         /// <summary>
+        /// The node shows the summary's name and opens the assays screen on this view model.
+        /// </summary>
+        public override VALVARIANodeConfig NodeConfig
+        {
+            get
+            {
+                return new VALVARIANodeConfig()
+                {
+                    MainFactoryKey = VALVARIAScreenFactoryKeys.AssaysScreenFactory,
+                    MainSubject = new VALVARIAScreenSubject() { ViewModel = this },
+                    NodeDisplayText = Name
+                };
+            }
+            set
+            {
+            }
+        }
+
+        /// <summary>
         /// The case whose assays the summary shows: the data object of the parent case node.
         /// </summary>
         public IValvariaCase Case

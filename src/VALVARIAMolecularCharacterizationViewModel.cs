@@ -127,6 +127,25 @@ namespace BelneLia.TorroRex.BasicScreens
             get { return _regressOrEvaluationCommand; }
         }
 
+        /// <summary>
+        /// The node shows the view model's name and opens the MC screen on this view model.
+        /// </summary>
+        public override VALVARIANodeConfig NodeConfig
+        {
+            get
+            {
+                return new VALVARIANodeConfig()
+                {
+                    MainFactoryKey = VALVARIAMolecularCharacterizationScreen.FactoryKey,
+                    MainSubject = new VALVARIAScreenSubject() { ViewModel = this },
+                    NodeDisplayText = Name
+                };
+            }
+            set
+            {
+            }
+        }
+
         #endregion
 
         #region Setting up
