@@ -962,7 +962,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         #region Private methods
         /// <summary>
-        /// Only these four commands are re-queried after a selection change.
+        /// Only these six commands are re-queried after a selection change.
         /// </summary>
         private void RaiseExecuteCommandChanged()
         {
@@ -970,6 +970,8 @@ namespace BelneLia.TorroRex.BasicScreens
             (CopyAssayCommand as DelegateCommand<object>).RaiseCanExecuteChanged();
             (ExportAssayCommand as DelegateCommand<object>).RaiseCanExecuteChanged();
             (SelectedChangedCommand as DelegateCommand<object>).RaiseCanExecuteChanged();
+            (ExportPropertyTableToCSVCommand as DelegateCommand<object>).RaiseCanExecuteChanged();
+            (ExportPropertyTableToPIMSCSVFileCommand as DelegateCommand<object>).RaiseCanExecuteChanged();
         }
         #endregion
 

@@ -163,7 +163,7 @@ namespace BelneLia.TorroRex.BasicScreens
             VALVARIADataTag tag = rec.Tag as VALVARIADataTag;
             if (tag == null || tag.CustomizedObject == null)
                 return;
-            IValvariaAssay assay = (tag.CustomizedObject as VALVARIAAssayViewModel).Assay;
+            IValvariaAssay assay = (tag.CustomizedObject as IValvariaViewModel).GetDataObject() as IValvariaAssay;
             if (assay == null)
                 return;
             // The new name is checked only when the assay already has a valid fluid package.

@@ -246,13 +246,13 @@ namespace BelneLia.TorroRex.BasicScreens
 			else if (String.Equals("SetUnitOfCutUnit", commandname))
 			{
 				var vrResult = args as VALVARIACommandComplexResult;
-				// Parameters[0] is the column header display name and Parameters[1] is the unit
-				// name. Every column whose header matches gets the new unit.
+				// Parameters[0] is the property name the header's unit selector sends and
+				// Parameters[1] is the unit name. Every column of that property gets the new unit.
 				string ch = (vrResult.Parameters as List<object>)[0] as string;
 				string unit = (vrResult.Parameters as List<object>)[1] as string;
 				foreach (var item in this.AddedCutProperty)
 				{
-					string pro = this.GetColumnHeaderDisplayName(item);
+					string pro = item.PropSelectItem;
 					if (String.Equals(pro, ch))
 					{
 						IValvariaUnitValue uFeild = item.CutProperty.Property.UnitDimension.FindValue(unit);

@@ -66,6 +66,7 @@ namespace BelneLia.TorroRex.BasicScreens
             Name = VALVARIABasicScreensResource.TextAssaysSummary;
             InitializeCommands();
             SetRegionAndCountryInfo();
+            _rawData.PropertyChanged += RawData_PropertyChanged;
         }
 
         #endregion
@@ -376,27 +377,7 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             set
             {
-                if (Case == null || string.IsNullOrEmpty(value))
-                {
-                    return;
-                }
-                IValvariaAssayRefsys fp = Case.FindFluidPackage(value);
-                if (fp == null)
-                {
-                    return;
-                }
-                List<Guid> ids = new List<Guid>();
-                foreach (IValvariaAssay assay in _selectedAssays)
-                {
-                    assay.RefsysFluidPkg = fp;
-                    ids.Add(assay.uuid);
-                    UpdateHYSYSFluidPackageChangedAssayData(assay);
-                }
-                OnPropertyChanged("SelectFluidPackage");
-                if (ids.Count > 0)
-                {
-                    EventAggregator.GetEvent<VALVARIAAssayChangeEvent>().Publish(new VALVARIAAssayChangeEventArgs(VALVARIAAssayChangedType.FluidPackageChanged, ids, Case.uuid));
-                }
+                SetFluidPackage(_selectedAssays, value);
             }
         }
 
@@ -985,7 +966,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     Header = GetColumnHeaderDisplayName(vm),
                     DefaultDataType = vm.IsAssayDescriptionProp ? typeof(string) : typeof(double),
                     Width = 120,
-                    Tag = new VALVARIADataTag { DataType = VALVARIADataColumnType.CutProperty, CustomizedObject = vm },
+                    Tag = new VALVARIADataTag { DataType = VALVARIADataColumnType.CutProperty, CustomizedObject = vm, PropertyParameter = new VALVARIAPropertyParameter { PropertyName = vm.PropSelectItem } },
                     IsFrozen = vm.IsAssayName,
                     IsReadOnly = !(vm.IsAssayName || vm.IsAssayFluidPackage),
                     CanChangeVisibility = !vm.IsAssayName
@@ -1230,6 +1211,62 @@ namespace BelneLia.TorroRex.BasicScreens
                 return value.GetValueInUnits(column.UnitValue);
             }
             return value.ValueSI;
+        }
+
+        /// <summary>
+        /// Gives the case's fluid package of that name to the assays, refreshes their rows and
+        /// publishes the change; an unknown name changes nothing.
+        /// </summary>
+        private void SetFluidPackage(List<IValvariaAssay> assays, string name)
+        {
+            if (Case == null || string.IsNullOrEmpty(name))
+            {
+                return;
+            }
+            IValvariaAssayRefsys fp = Case.FindFluidPackage(name);
+            if (fp == null)
+            {
+                return;
+            }
+            List<Guid> ids = new List<Guid>();
+            foreach (IValvariaAssay assay in assays)
+            {
+                assay.RefsysFluidPkg = fp;
+                ids.Add(assay.uuid);
+                UpdateHYSYSFluidPackageChangedAssayData(assay);
+            }
+            OnPropertyChanged("SelectFluidPackage");
+            if (ids.Count > 0)
+            {
+                EventAggregator.GetEvent<VALVARIAAssayChangeEvent>().Publish(new VALVARIAAssayChangeEventArgs(VALVARIAAssayChangedType.FluidPackageChanged, ids, Case.uuid));
+            }
+        }
+
+        /// <summary>
+        /// A value written into a row's cell: a name other than the assay's renames it through
+        /// its node's "Rename" command, a fluid package name other than the assay's sets that
+        /// package on it. Values the view model writes itself are the assay's and change nothing.
+        /// </summary>
+        private void RawData_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            VALVARIADataRecord record = sender as VALVARIADataRecord;
+            VALVARIADataTag tag = record == null ? null : record.Tag as VALVARIADataTag;
+            IValvariaViewModel node = tag == null ? null : tag.CustomizedObject as IValvariaViewModel;
+            IValvariaAssay assay = node == null ? null : node.GetDataObject() as IValvariaAssay;
+            VALVARIACutPropertyVM column = GetCutPropVM(VALVARIAUtility.GetDataIndexFromString(e.PropertyName));
+            if (assay == null || column == null)
+            {
+                return;
+            }
+            string value = record[column.BindColumnIndex] as string;
+            if (column.IsAssayName && !string.Equals(value, assay.Name))
+            {
+                node.RunCommand("Rename", value);
+            }
+            else if (column.IsAssayFluidPackage && (assay.RefsysFluidPkg == null || !string.Equals(value, assay.RefsysFluidPkg.FluidPackageName)))
+            {
+                SetFluidPackage(new List<IValvariaAssay> { assay }, value);
+            }
         }
 
         /// <summary>

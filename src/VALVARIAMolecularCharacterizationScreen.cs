@@ -57,11 +57,13 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 characterizeViewModel.IsInputChanged = true;
             }
-            // SetAssayToChildren runs before the control is shown and bound. Otherwise the notice
-            // replaces it, and a later dirty update can swap the control back in.
+            // SetAssayToChildren and BuildData (the tab parts' data, the regression grid's among
+            // them) run before the control is shown and bound. Otherwise the notice replaces it,
+            // and a later dirty update can swap the control back in.
             if (assay != null && assay.MolecularCharacterization)
             {
                 characterizeViewModel.SetAssayToChildren();
+                characterizeViewModel.BuildData();
                 this.Content = this.SceenContentControl;
                 this.SceenContentControl.DataContext = ViewModel;
             }

@@ -246,12 +246,16 @@ namespace BelneLia.TorroRex.BasicScreens
 
         /// <summary>
         /// "InitializeChildViewModel" (args: the assay) sets the assay up and builds the tab parts;
-        /// "ExecuteRegressOrEvaluationCommand" runs the regression or evaluation.
+        /// "SetAssay" (args: the assay), as the assay node hands it to its children, keeps the
+        /// assay; "ExecuteRegressOrEvaluationCommand" runs the regression or evaluation.
         /// </summary>
         public override void RunCommand(string commandname, object args)
         {
             switch (commandname)
             {
+                case "SetAssay":
+                    Assay = args as IValvariaAssay;
+                    break;
                 case "InitializeChildViewModel":
                     IValvariaAssay assay = args as IValvariaAssay;
                     if (assay != null)

@@ -11,8 +11,8 @@ namespace VALVARIA.BasicScreens.Tests
 {
     /// <summary>
     /// The case node's tree and the assays list of a stand-in case: the case's assays as rows,
-    /// copying and deleting them, the region and country filters, the table export, and the
-    /// characterize commands behind the licence check.
+    /// names and fluid packages typed into them, copying and deleting them, the region and
+    /// country filters, the table export, and the characterize commands behind the licence check.
     /// </summary>
     [Collection("Library configuration")]
     public class AssaysListTests
@@ -22,6 +22,17 @@ namespace VALVARIA.BasicScreens.Tests
         /// </summary>
         public class NodeViewModel : VALVARIABasicViewModel
         {
+            /// <summary>
+            /// "Rename" renames the assay, as the assay node does (its class loads WPF types).
+            /// </summary>
+            public override void RunCommand(string commandname, object args)
+            {
+                if (commandname == "Rename")
+                {
+                    ((IValvariaAssay)GetDataObject()).Name = (string)args;
+                }
+                base.RunCommand(commandname, args);
+            }
         }
 
         private readonly UnityContainer _container = new UnityContainer();
@@ -139,6 +150,30 @@ namespace VALVARIA.BasicScreens.Tests
 
             Assert.Equal(new object[] { 1.5, null }, assays.RawData.DataRecords.Select(r => r.DataColumns[column.BindColumnIndex]));
             Assert.Equal("Sulfur", assays.DataFields[column.BindColumnIndex].Header);
+        }
+
+        [Fact]
+        public void NameAndFluidPackageTypedIntoARowReachTheAssay()
+        {
+            VALVARIAAssayRefsys pr = new VALVARIAAssayRefsys { FluidPackageName = "PR" };
+            VALVARIAAssayRefsys srk = new VALVARIAAssayRefsys { FluidPackageName = "SRK" };
+            _case.FluidPackages.Add(pr);
+            _case.FluidPackages.Add(srk);
+            IValvariaAssay assay = Assay("Arab Light - 1", "Asia", "Saudi Arabia");
+            assay.RefsysFluidPkg = pr;
+            VALVARIAAssaysViewModel assays = AssaysNode(CaseNode());
+            assays.RebuildRawData();
+            VALVARIADataRecord row = assays.RawData.DataRecords.Single();
+            int fluidPackageColumn = assays.AddedCutProperty.Single(c => c.IsAssayFluidPackage).BindColumnIndex;
+
+            row[assays.GetAssayNameCutPropVM().BindColumnIndex] = "Arab Light Export";
+            row[fluidPackageColumn] = "SRK";
+
+            Assert.Equal("Arab Light Export", assay.Name);
+            Assert.Same(srk, assay.RefsysFluidPkg);
+            VALVARIAAssayChangeEventArgs change = _changes.Single();
+            Assert.Equal(VALVARIAAssayChangedType.FluidPackageChanged, change.ChangedType);
+            Assert.Equal(new[] { assay.uuid }, change.AssaysID);
         }
 
         [Fact]

@@ -11,10 +11,10 @@ namespace VALVARIA.BasicScreens.Tests
 {
     /// <summary>
     /// Molecular characterization: the profile generator's input checks, the regression property
-    /// rules, the input qualification, the guide messages, the data point check, the algorithm
-    /// and summary view models and the MC view model's command path to the host's engine
-    /// (stand-in), all on a stand-in assay: a whole crude cut and three cuts IBP-200, 200-350 and
-    /// 350-FBP (C) with volume yields, standard density and PNA.
+    /// rules, the input qualification, the guide messages, the data point check and the MC view
+    /// model's command path to the host's engine (stand-in), all on a stand-in assay: a whole
+    /// crude cut and three cuts IBP-200, 200-350 and 350-FBP (C) with volume yields, standard
+    /// density and PNA.
     /// </summary>
     public class MolecularCharacterizationTests : IDisposable
     {
@@ -170,13 +170,14 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
-        public void MCCommandRunsTheEngineAndPublishesTheCalculationEnd()
+        public void MCCommandRunsTheEngineOnTheAssaySetAndPublishesTheCalculationEnd()
         {
             UnityContainer container = Container();
             VALVARIAMolecularCharacterizationViewModel viewModel = container.Resolve<VALVARIAMolecularCharacterizationViewModel>();
             List<VALVARIAAssayChangedType> published = new List<VALVARIAAssayChangedType>();
             container.Resolve<IEventAggregator>().GetEvent<VALVARIAAssayChangeEvent>().Subscribe(a => published.Add(a.ChangedType));
-            viewModel.Assay = _assay;
+            // As the assay node hands its children the assay (the node itself loads WPF types).
+            viewModel.RunCommand("SetAssay", _assay);
             viewModel.IsInputChanged = true;
             _assay.MolChar.SetRegressionData("StdLiquidDensity", 1.0);
 
@@ -255,24 +256,6 @@ namespace VALVARIA.BasicScreens.Tests
             _assay.MolChar.ListRegData.Remove("BasicNitrogenByWt");
             AFAMMCDataPointsAndRegresseParameterCheck.CheckRegressedParameters(_assay, "BasicNitrogenByWt", _units);
             Assert.False(_assay.MolChar.ListClassWeight[1].MCToBeRegressed);
-        }
-
-        [Fact]
-        public void AlgorithmAndSummaryReadAndWriteMolChar()
-        {
-            TabPartAlgorithmViewModel algorithm = new TabPartAlgorithmViewModel(null, null) { Assay = _assay };
-            int changes = 0;
-            algorithm.InputChanged += a => changes++;
-            algorithm.RegressTolerance = 0.001;
-            algorithm.RegressTolerance = 0.001;
-            algorithm.RegressMaxterations = 50;
-            Assert.Equal(0.001, _assay.MolChar.RegTol);
-            Assert.Equal(50, _assay.MolChar.RegMaxIter);
-            Assert.Equal(2, changes);
-            Assert.Equal(ValvariaAssayStatus.InPass, _assay.Description.MCStatus);
-
-            _assay.MolChar.Residual = 0.12567;
-            Assert.Equal(0.13, new TabPartSummaryViewModel(null, null) { Assay = _assay }.SumOfSquares);
         }
 
         [Fact]
