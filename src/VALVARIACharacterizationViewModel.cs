@@ -667,10 +667,11 @@ namespace BelneLia.TorroRex.BasicScreens
 
 
 
-                // Parameters: both sides without a parameter is a duplicate. Both with one is a
-                // duplicate when the values differ by less than TOL. A stored parameter of VType
-                // None, or a parameter on only one side, is not a duplicate.
-                if (property.Parameter == null && !tag.PropertyParameter.ParameterValue.HasValue)
+                // Parameters: both sides without a parameter (a stored one that is null or unknown,
+                // with no text) is a duplicate. Both with one is a duplicate when the values differ
+                // by less than TOL. A stored parameter of VType None, or a parameter on only one
+                // side, is not a duplicate.
+                if ((property.Parameter == null || (property.Parameter.VType == ValvariaValueType.vaf_UNKNOWN && string.IsNullOrEmpty(property.Parameter.StringValue))) && !tag.PropertyParameter.ParameterValue.HasValue)
                 {
                     return true;
                 }

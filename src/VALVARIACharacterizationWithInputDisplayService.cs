@@ -58,7 +58,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         continue;
                     }
 
-                    double? inputValue = GetInputValue(input, rowTag.PropertyInstance, columnTag.CutDescription);
+                    double? inputValue = GetInputValue(input, rowTag.PropertyInstance, columnTag.CutDescription, ViewModel.GetCurrentUnitSet());
                     object output = record.DataColumns[i];
                     if (output == null && !inputValue.HasValue)
                     {
@@ -139,7 +139,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     value = table.CreateAt(columnTag.CutDescription, rowTag.PropertyInstance);
                 }
-                value.ValueInCurrentUnits = number;
+                value.SetValueInUnits(number, VALVARIAUtility.GetDisplayUnitValue(rowTag.PropertyInstance, ViewModel.GetCurrentUnitSet()));
                 value.VType = ValvariaValueType.vaf_REAL;
             }
             else
@@ -182,9 +182,10 @@ namespace BelneLia.TorroRex.BasicScreens
 
         /// <summary>
         /// The value entered for the property at the cut (the same property and method at a cut of
-        /// the same bounds), in current units; null when none was entered.
+        /// the same bounds), in the unit the output beside it is shown in; null when none was
+        /// entered.
         /// </summary>
-        private static double? GetInputValue(IValvariaPropertiesForCutsTable input, IValvariaPropertyInstance instance, IValvariaCutDescription cut)
+        private static double? GetInputValue(IValvariaPropertiesForCutsTable input, IValvariaPropertyInstance instance, IValvariaCutDescription cut, IValvariaUnitSet units)
         {
             if (input == null)
             {
@@ -206,7 +207,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     IValvariaPropertyValue value = input[inputCut, inputInstance];
                     if (value != null && value.VType != ValvariaValueType.None && value.VType != ValvariaValueType.vaf_UNKNOWN)
                     {
-                        return value.ValueInCurrentUnits;
+                        return value.GetValueInUnits(VALVARIAUtility.GetDisplayUnitValue(instance, units));
                     }
                 }
             }

@@ -597,10 +597,11 @@ namespace BelneLia.TorroRex.BasicScreens
                     if (v == null || v.VType != ValvariaValueType.ValvariaValueType_Actual)
                         continue;
 
-                    // An instance without its own unit takes the SI value.
+                    // An instance without its own unit takes the value in the case's unit, as the
+                    // new value beside it is shown.
                     if (inst.UnitValue == null)
                     {
-                        val = v.ValueSI;
+                        val = (double?)GetValueInShownUnit(v, inst);
                         break;
                     }
 

@@ -213,17 +213,24 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
-        public void Distillation_UpdateCutTemperature_ReadsABoundInTheCaseUnit()
+        public void Distillation_UpdateCutTemperature_ReadsAPlainAndARelativeBoundInTheCaseUnit()
         {
+            // The input and pure-component grids read their bounds the same way, through their
+            // grid table's columns (WPF types); the distillation grid reads its fields.
             IValvariaCutDescription cut = Cut(_assay.DistillationData, "Whole", 50, 550);
             GridlessDistillation vm = Distillation();
             vm.SetFields(new VALVARIADataField("[0]"), new VALVARIADataField("[1]") { Tag = new VALVARIADataTag() { CutDescription = cut } });
+            VALVARIADataRecord lower = new VALVARIADataRecord();
+            lower.DataColumns.Add(string.Empty);
+            lower.DataColumns.Add("60");
             VALVARIADataRecord upper = new VALVARIADataRecord();
             upper.DataColumns.Add(string.Empty);
             upper.DataColumns.Add("<120");
 
+            vm.UpdateCutTemperature(0, lower, true);
             vm.UpdateCutTemperature(0, upper, false);
 
+            Assert.Equal(60.0, cut.LowerTemperature.ValueInCurrentUnits, 6);
             Assert.Equal(ValvariaRelative.LessThan, cut.UpperTemperature.Relationship);
             Assert.Equal(120.0, cut.UpperTemperature.ValueInCurrentUnits, 6);
         }

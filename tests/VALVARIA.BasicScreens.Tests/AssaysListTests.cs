@@ -168,6 +168,9 @@ namespace VALVARIA.BasicScreens.Tests
         public void CopyAddsRenamedAssaysAndPublishesThem()
         {
             IValvariaAssay source = Assay("Crude A", "Asia", "China");
+            IValvariaPropertyInstance sulfur = new VALVARIAPropertyInstance(new VALVARIAProperty("SulfurByWt"));
+            ((VALVARIAAssayDescription)source.Description).SetDetailBulkValue(sulfur, new VALVARIAPropertyValue(1.97));
+            source.Description.FromSource = "Lab report 7";
             Assay("Crude A - 1", "Asia", "China");
             VALVARIAAssaysViewModel assays = AssaysNode(CaseNode());
             assays.SelectedAssays.Add(source);
@@ -177,6 +180,9 @@ namespace VALVARIA.BasicScreens.Tests
             IValvariaAssay copy = _case.FindAssay("Crude A - 2");
             Assert.NotNull(copy);
             Assert.Equal("Asia", copy.Description.Region);
+            Assert.Equal("Lab report 7", copy.Description.FromSource);
+            Assert.Equal(1.97, copy.Description.DetailBulkValue(Assert.Single(copy.Description.DetailProperties.PropertyInstances)).ValueSI);
+            Assert.NotSame(source.Description.DetailBulkValue(sulfur), copy.Description.DetailBulkValue(sulfur));
             Assert.Contains(assays.Children, c => c.GetDataObject() == copy);
             VALVARIAAssayChangeEventArgs change = _changes.Single();
             Assert.Equal(VALVARIAAssayChangedType.AddNewAssays, change.ChangedType);

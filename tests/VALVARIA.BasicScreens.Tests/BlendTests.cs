@@ -166,6 +166,26 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
+        public void FractionWriteBack_OfTheFractionShown_RaisesNoFurtherEdit()
+        {
+            // UpdateNormalizeFraction writes each stored fraction back into the source's record;
+            // a change there reaches RawData_PropertyChanged (WPF: its message box), which writes
+            // them back again. The record as BuildBindingData makes it (grid table: WPF), one
+            // step in.
+            VALVARIABlendsViewModel viewModel = Blend(0.4, 0.6);
+            IValvariaAssay a = _case.FindAssay("A");
+            VALVARIADataRecord record = new VALVARIADataRecord { Tag = a };
+            record.DataColumns.Add("A");
+            record.DataColumns.Add(0.4);
+            record.DataColumns.Add(null);
+            viewModel.RawData.DataRecords.Add(record);
+
+            record[1] = viewModel.BlendSourceAssays[a];
+
+            Assert.Equal(0.4, viewModel.BlendSourceAssays[a]);
+        }
+
+        [Fact]
         public void UpdateBlendAssay_BlendsAgainWithTheFractionsOfTheInformationList()
         {
             RunUpToWpf(Blend(0.25, 0.75), "CreateBlendAssay", new VALVARIACommandGeneralResult { Parameter = "AB" });

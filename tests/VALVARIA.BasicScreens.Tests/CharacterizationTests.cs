@@ -171,9 +171,12 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
-        public void ValidationRows_AreTheAssayErrorsSplitIntoPriorityAndDescription()
+        public void ValidationRows_AreTheCharacterizationMessagesSplitIntoPriorityAndDescription()
         {
-            _assay.Errors.Add("Warning@Yield above 100 %");
+            IValvariaPropertyInstance yield = _assay.MergedRawData.Properties.CreatePropertyInstance("CutYieldByWt");
+            _assay.MergedRawData.CreateAt(_cuts[0], yield).ValueSI = 60;
+            _assay.MergedRawData.CreateAt(_cuts[1], yield).ValueSI = 50;
+            new VALVARIACharacterization(_container, _aggregator).CharacterizeAssay(_assayNode, true);
             _assay.Errors.Add("no priority here");
             _assay.Errors.Add("Error@Bad@split");
             VALVARIACharacterizationValidationViewModel vm = new VALVARIACharacterizationValidationViewModel(_container, _aggregator) { Parent = _assayNode };
@@ -182,22 +185,25 @@ namespace VALVARIA.BasicScreens.Tests
             typeof(VALVARIACharacterizationValidationViewModel).GetMethod("GenerateDataRows", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, null);
 
             VALVARIADataRecord row = Assert.Single(vm.RawData.DataRecords);
-            Assert.Equal(new object[] { "Warning", "Yield above 100 %", null }, row.DataColumns.ToArray());
+            Assert.Equal(new object[] { "Warning", "The cut yields (CutYieldByWt) add up to 110 %, past 100 %.", null }, row.DataColumns.ToArray());
         }
 
         [Fact]
-        public void DuplicateProperty_MatchesTheSameUnitAndParameterOnly()
+        public void DuplicateProperty_MatchesTheSameUnitAndParameterOrBothWithoutOne()
         {
             IValvariaPropertyInstance stored = _assay.Characterization.Properties.CreatePropertyInstance("API");
             stored.UnitValue = new VALVARIAUnitValue("%");
             stored.Parameter.ValueSI = 50;
             stored.Parameter.VType = ValvariaValueType.vaf_REAL;
+            _assay.Characterization.Properties.CreatePropertyInstance("SulfurByWt");
             VALVARIACharacterizationViewModel vm = CreateViewModel();
             VALVARIADataTag sameUnit = new VALVARIADataTag { PropertyParameter = new VALVARIAPropertyParameter { PropertyName = "API", UnitValue = "%", ParameterValue = 50 } };
             VALVARIADataTag otherUnit = new VALVARIADataTag { PropertyParameter = new VALVARIAPropertyParameter { PropertyName = "API", UnitValue = "F", ParameterValue = 50 } };
+            VALVARIADataTag sulfur = new VALVARIADataTag { PropertyParameter = new VALVARIAPropertyParameter { PropertyName = "SulfurByWt" } };
 
             Assert.True(vm.IsDuplicateProperty(sameUnit));
             Assert.False(vm.IsDuplicateProperty(otherUnit));
+            Assert.True(vm.IsDuplicateProperty(sulfur));
         }
 
         [Fact]

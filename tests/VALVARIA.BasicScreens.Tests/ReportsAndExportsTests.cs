@@ -43,6 +43,15 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         /// <summary>
+        /// Characterizes the assay through the characterization service, its property table
+        /// stored as a characterization run stores it.
+        /// </summary>
+        private static void Characterize(IValvariaCase valvariaCase, IValvariaUnitTable units, IValvariaAssay assay)
+        {
+            new VALVARIACharacterization(Container(valvariaCase, units), null).CharacterizeAssayInParallel(new List<IValvariaAssay> { assay }, null, false, true, false);
+        }
+
+        /// <summary>
         /// A template with the built-in Whole Crude cut, a Naphtha cut, a GC cut property (for
         /// Benzene), two general information items and a whole-crude property.
         /// </summary>
@@ -140,6 +149,32 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
+        public void InpExport_DataTable_KeepsEachViscosityTemperatureApart()
+        {
+            // GetViscCurves writes the KVISC curves with System.Windows.Point (WPF); the table it
+            // reads them from is built one step before.
+            VALVARIAUnitTable units = Units();
+            VALVARIACase valvariaCase = new VALVARIACase { CurrentUnits = units };
+            IValvariaAssay assay = valvariaCase.CreateAssay("A");
+            IValvariaPropertiesForCutsTable input = assay.namedRawDataCuts["Input"];
+            IValvariaCutDescription light = Cut(input, "Light", 20, 150);
+            IValvariaPropertyInstance at104F = input.Properties.CreatePropertyInstance("KinematicViscosity");
+            at104F.Parameter.ValueSI = 313.15;
+            IValvariaPropertyInstance at212F = input.Properties.CreatePropertyInstance("KinematicViscosity");
+            at212F.Parameter.ValueSI = 373.15;
+            input.CreateAt(light, at104F).ValueSI = 2.0e-6;
+            input.CreateAt(light, at212F).ValueSI = 0.8e-6;
+            Characterize(valvariaCase, units, assay);
+            VALVARIAToPlusInpFileViewModel export = new VALVARIAToPlusInpFileViewModel { UnityContainer = Container(valvariaCase, units) };
+            MethodInfo getDataTable = typeof(VALVARIAToPlusInpFileViewModel).GetMethod("GetDataTable", BindingFlags.Instance | BindingFlags.NonPublic);
+
+            IValvariaPropertiesForCutsTable table = (IValvariaPropertiesForCutsTable)getDataTable.Invoke(export, new object[] { assay, false });
+
+            Assert.Equal(2.0e-6, table[light, at104F].ValueSI);
+            Assert.Equal(0.8e-6, table[light, at212F].ValueSI);
+        }
+
+        [Fact]
         public void InpExport_PetroPropList_NamesEachMappedPropertyOnceWithItsExtrapolation()
         {
             // CreateInpStr builds its curves with System.Windows.Point (WPF), so the .inp text is
@@ -161,7 +196,7 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
-        public void PlanningCsvExport_WritesTheTickedAssaysThroughTheMappings()
+        public void PlanningCsvExport_WritesTheTickedCharacterizedAssaysThroughTheMappings()
         {
             VALVARIAUnitTable units = Units();
             VALVARIACase valvariaCase = new VALVARIACase { CurrentUnits = units };
@@ -173,13 +208,15 @@ namespace VALVARIA.BasicScreens.Tests
                 IValvariaPropertyInstance propane = assay.ComponentData.Properties.CreatePropertyInstance("VolumeComposition");
                 propane.Parameter.StringValue = "Propane";
                 assay.ComponentData.CreateAt(whole, propane).ValueSI = 1.5 * n;
-                IValvariaPropertyInstance sulfur = assay.RefSYSPropertyTable.Properties.CreatePropertyInstance("SulfurByWt");
-                IValvariaPropertyInstance nickel = assay.RefSYSPropertyTable.Properties.CreatePropertyInstance("NickelByWt");
-                IValvariaCutDescription light = Cut(assay.RefSYSPropertyTable, "Light", 20, 150);
-                IValvariaCutDescription heavy = Cut(assay.RefSYSPropertyTable, "Heavy", 150, 350);
-                assay.RefSYSPropertyTable.CreateAt(light, sulfur).ValueSI = 0.25 * n;
-                assay.RefSYSPropertyTable.CreateAt(heavy, sulfur).ValueSI = 2.5 * n;
-                assay.RefSYSPropertyTable.CreateAt(heavy, nickel).ValueSI = 9;
+                IValvariaPropertiesForCutsTable input = assay.namedRawDataCuts["Input"];
+                IValvariaPropertyInstance sulfur = input.Properties.CreatePropertyInstance("SulfurByWt");
+                IValvariaPropertyInstance nickel = input.Properties.CreatePropertyInstance("NickelByWt");
+                IValvariaCutDescription light = Cut(input, "Light", 20, 150);
+                IValvariaCutDescription heavy = Cut(input, "Heavy", 150, 350);
+                input.CreateAt(light, sulfur).ValueSI = 0.25 * n;
+                input.CreateAt(heavy, sulfur).ValueSI = 2.5 * n;
+                input.CreateAt(heavy, nickel).ValueSI = 9;
+                Characterize(valvariaCase, units, assay);
             }
             valvariaCase.FindAssay("B").Description.PIMSTag = "BBB";
 

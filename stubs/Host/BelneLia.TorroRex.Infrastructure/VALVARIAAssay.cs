@@ -164,9 +164,10 @@ namespace BelneLia.TorroRex.Infrastructure
 
         /// <summary>
         /// The host recuts its characterization curves into the table's cuts. The stand-in copies,
-        /// for each of the table's cuts and property instances, the value of the same property at
-        /// a cut of Characterization with the same bounds; a cut from IBP to FBP (the whole crude)
-        /// without one takes the assay's whole crude value (Description.DetailBulkValue, then
+        /// for each of the table's cuts and property instances, the value of the same property and
+        /// parameter (VALVARIAUtility.IsSameParameter) at a cut of Characterization with the same
+        /// bounds; a cut from IBP to FBP (the whole crude) without one takes the assay's whole
+        /// crude value of that property and parameter (Description.DetailBulkValue, then
         /// BulkProperty, then for a distillation point the percent off at its temperature).
         /// </summary>
         public void ReCut(IValvariaPropertiesForCutsTable table)
@@ -175,12 +176,12 @@ namespace BelneLia.TorroRex.Infrastructure
             {
                 foreach (IValvariaPropertyInstance instance in table.Properties.PropertyInstances)
                 {
-                    IValvariaPropertyValue source = FindCharacterizationValue(cut, instance.Property.Name);
+                    IValvariaPropertyValue source = FindCharacterizationValue(cut, instance);
                     if (source == null && BelneLia.TorroRex.Utility.VALVARIAUtility.IsWholeCrudeCut(cut))
                     {
                         foreach (IValvariaPropertyInstance bulk in _description.DetailProperties.PropertyInstancesForProperty(instance.Property.Name))
                         {
-                            source = _description.DetailBulkValue(bulk);
+                            source = BelneLia.TorroRex.Utility.VALVARIAUtility.IsSameParameter(bulk, instance) ? _description.DetailBulkValue(bulk) : null;
                             if (source != null)
                             {
                                 break;
@@ -239,7 +240,7 @@ namespace BelneLia.TorroRex.Infrastructure
             return new VALVARIAPropertyValue(percent);
         }
 
-        private IValvariaPropertyValue FindCharacterizationValue(IValvariaCutDescription cut, string propertyName)
+        private IValvariaPropertyValue FindCharacterizationValue(IValvariaCutDescription cut, IValvariaPropertyInstance property)
         {
             foreach (IValvariaCutDescription own in _characterization.Cuts.Cuts)
             {
@@ -247,10 +248,10 @@ namespace BelneLia.TorroRex.Infrastructure
                 {
                     continue;
                 }
-                foreach (IValvariaPropertyInstance instance in _characterization.Properties.PropertyInstancesForProperty(propertyName))
+                foreach (IValvariaPropertyInstance instance in _characterization.Properties.PropertyInstancesForProperty(property.Property.Name))
                 {
                     IValvariaPropertyValue value = _characterization[own, instance];
-                    if (value != null)
+                    if (value != null && BelneLia.TorroRex.Utility.VALVARIAUtility.IsSameParameter(instance, property))
                     {
                         return value;
                     }
@@ -343,9 +344,9 @@ namespace BelneLia.TorroRex.Infrastructure
         }
 
         /// <summary>
-        /// The whole-crude value of the instance's property (and of its text parameter, such as a
-        /// component): from the characterization, then the component data, then the description's
-        /// bulk values; null when none holds it.
+        /// The whole-crude value of the instance's property and parameter (such as a component or
+        /// a temperature): from the characterization, then the component data, then the
+        /// description's bulk values; null when none holds it.
         /// </summary>
         public IValvariaPropertyValue BulkProperty(IValvariaPropertyInstance instance)
         {
@@ -363,7 +364,7 @@ namespace BelneLia.TorroRex.Infrastructure
                     }
                     foreach (IValvariaPropertyInstance own in table.Properties.PropertyInstancesForProperty(instance.Property.Name))
                     {
-                        if (!string.Equals(own.Parameter.StringValue ?? string.Empty, instance.Parameter.StringValue ?? string.Empty, System.StringComparison.OrdinalIgnoreCase))
+                        if (!BelneLia.TorroRex.Utility.VALVARIAUtility.IsSameParameter(own, instance))
                         {
                             continue;
                         }
@@ -377,7 +378,7 @@ namespace BelneLia.TorroRex.Infrastructure
             }
             foreach (IValvariaPropertyInstance bulk in _description.DetailProperties.PropertyInstancesForProperty(instance.Property.Name))
             {
-                IValvariaPropertyValue value = _description.DetailBulkValue(bulk);
+                IValvariaPropertyValue value = BelneLia.TorroRex.Utility.VALVARIAUtility.IsSameParameter(bulk, instance) ? _description.DetailBulkValue(bulk) : null;
                 if (value != null)
                 {
                     return value;
@@ -395,7 +396,9 @@ namespace BelneLia.TorroRex.Infrastructure
         /// The host's engine fits curves to the input and works out every cut's properties; the
         /// stand-in does the plainest thing: the input tables (the merged cut and whole crude data,
         /// the distillation and the pure components) are taken over as they were entered, the
-        /// characterization messages are cleared and the status becomes characterized (None).
+        /// characterization messages are cleared, a warning ("Warning@...") is kept for cut
+        /// yields (CutYieldByWt or CutYieldByVol) adding up past 100 %, and the status becomes
+        /// characterized (None).
         /// </summary>
         public void Characterize()
         {
@@ -408,6 +411,24 @@ namespace BelneLia.TorroRex.Infrastructure
             _characterizedDistillation.MergeAndOverwrite(_distillationData);
             _characterizedComponents.MergeAndOverwrite(_componentData);
             Errors.Clear();
+            foreach (string yieldName in new string[] { "CutYieldByWt", "CutYieldByVol" })
+            {
+                foreach (IValvariaPropertyInstance yield in _characterization.Properties.PropertyInstancesForProperty(yieldName))
+                {
+                    double total = 0;
+                    foreach (System.Collections.Generic.KeyValuePair<IValvariaCutDescription, IValvariaPropertyValue> pair in _characterization.ValuesForProperty(yield))
+                    {
+                        if (pair.Value != null && pair.Value.VType != ValvariaValueType.Empty && !BelneLia.TorroRex.Utility.VALVARIAUtility.IsWholeCrudeCut(pair.Key))
+                        {
+                            total += pair.Value.ValueSI;
+                        }
+                    }
+                    if (total > 100 + UI.Infrastructure.VALVARIAPreDefineValue.TOL)
+                    {
+                        Errors.Add(string.Format("Warning@The cut yields ({0}) add up to {1} %, past 100 %.", yieldName, total));
+                    }
+                }
+            }
             _description.Status = ValvariaAssayStatus.None;
         }
 

@@ -37,14 +37,65 @@ namespace BelneLia.TorroRex.Infrastructure
         public string Well { get; set; }
 
         /// <summary>
-        /// The country the crude comes from.
+        /// The country the crude comes from; it joins the countries assays can be given.
         /// </summary>
-        public string Country { get; set; }
+        public string Country
+        {
+            get { return _country; }
+            set
+            {
+                _country = value;
+                AddName(_countriesGiven, value);
+            }
+        }
 
         /// <summary>
-        /// The region the crude comes from.
+        /// The region the crude comes from; it joins the regions assays can be given.
         /// </summary>
-        public string Region { get; set; }
+        public string Region
+        {
+            get { return _region; }
+            set
+            {
+                _region = value;
+                AddName(_regionsGiven, value);
+            }
+        }
+
+        private string _country;
+        private string _region;
+
+        /// <summary>
+        /// The host's lists of regions and countries; the stand-in's lists are those that assays
+        /// were given, shared by every description.
+        /// </summary>
+        private static readonly System.Collections.Generic.SortedSet<string> _regionsGiven = new System.Collections.Generic.SortedSet<string>();
+        private static readonly System.Collections.Generic.SortedSet<string> _countriesGiven = new System.Collections.Generic.SortedSet<string>();
+
+        /// <summary>
+        /// Adds a name that is not empty to the list.
+        /// </summary>
+        private static void AddName(System.Collections.Generic.SortedSet<string> names, string name)
+        {
+            if (!string.IsNullOrEmpty(name))
+            {
+                lock (names)
+                {
+                    names.Add(name);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The names of the list, in order.
+        /// </summary>
+        private static System.Collections.Generic.List<string> Names(System.Collections.Generic.SortedSet<string> names)
+        {
+            lock (names)
+            {
+                return new System.Collections.Generic.List<string>(names);
+            }
+        }
 
         /// <summary>
         /// The source the data were taken from.
@@ -174,14 +225,20 @@ namespace BelneLia.TorroRex.Infrastructure
             new System.Collections.Generic.Dictionary<IValvariaPropertyInstance, int>();
 
         /// <summary>
-        /// The regions an assay can be given: those of the stand-in's region list.
+        /// The regions an assay can be given: every region an assay was given.
         /// </summary>
-        public System.Collections.Generic.IEnumerable<string> Regions { get; set; } = new System.Collections.Generic.List<string>();
+        public System.Collections.Generic.IEnumerable<string> Regions
+        {
+            get { return Names(_regionsGiven); }
+        }
 
         /// <summary>
-        /// The countries an assay can be given.
+        /// The countries an assay can be given: every country an assay was given.
         /// </summary>
-        public System.Collections.Generic.IEnumerable<string> Countries { get; set; } = new System.Collections.Generic.List<string>();
+        public System.Collections.Generic.IEnumerable<string> Countries
+        {
+            get { return Names(_countriesGiven); }
+        }
 
         /// <summary>
         /// The blend details of a back blend assay.

@@ -35,11 +35,13 @@ namespace BelneLia.TorroRex.Infrastructure
         }
 
         /// <summary>
-        /// Adds a new, empty assay of that name to the case and returns it.
+        /// Adds a new, empty assay of that name (its description's name too) to the case and
+        /// returns it.
         /// </summary>
         public IValvariaAssay CreateAssay(string name)
         {
             VALVARIAAssay assay = new VALVARIAAssay(name);
+            assay.Description.Name = name;
             _assays.Add(assay);
             return assay;
         }
@@ -141,7 +143,7 @@ namespace BelneLia.TorroRex.Infrastructure
 
         /// <summary>
         /// Adds a copy of the assay under the new name: its kind, method, fluid package,
-        /// description and tables.
+        /// description (with its whole crude values, copied) and tables.
         /// </summary>
         public IValvariaAssay CopyAssay(IValvariaAssay source, string newName)
         {
@@ -167,6 +169,15 @@ namespace BelneLia.TorroRex.Infrastructure
             to.CharacterizationNotes = from.CharacterizationNotes;
             to.LaboratoryName = from.LaboratoryName;
             to.SampleDateAsString = from.SampleDateAsString;
+            to.FromSource = from.FromSource;
+            to.CharacterizedBy = from.CharacterizedBy;
+            to.CharacterizationDateAsString = from.CharacterizationDateAsString;
+            foreach (IValvariaPropertyInstance instance in from.DetailProperties.PropertyInstances)
+            {
+                IValvariaPropertyValue value = from.DetailBulkValue(instance);
+                VALVARIAPropertyValue bulk = value == null ? null : new VALVARIAPropertyValue(value.ValueSI) { VType = value.VType };
+                ((VALVARIAAssayDescription)to).SetDetailBulkValue(instance, bulk);
+            }
             copy.Characterization.MergeAndOverwrite(source.Characterization);
             copy.ComponentData.MergeAndOverwrite(source.ComponentData);
             copy.DistillationData.MergeAndOverwrite(source.DistillationData);

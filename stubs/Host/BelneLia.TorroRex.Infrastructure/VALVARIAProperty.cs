@@ -14,8 +14,8 @@ namespace BelneLia.TorroRex.Infrastructure
             Name = name;
             // The host's property list defines each property's parameter; the stand-in knows the
             // parameters of the properties the module creates by name: a temperature for the
-            // distillation points, a percent distilled for the distillation curves, a
-            // component's name for the compositions.
+            // distillation points, a percent distilled for the distillation curves (whose values
+            // are temperatures), a component's name for the compositions.
             switch (name)
             {
                 case "Distillation Mass @ Temp":
@@ -27,6 +27,7 @@ namespace BelneLia.TorroRex.Infrastructure
                 case "Distillation Vol @ X Pct":
                     ParameterType = ValvariaValueType.Real;
                     ParameterUnitDimensionName = "Percent";
+                    _valueDimensionName = "Temperature";
                     break;
                 case "MassComposition":
                 case "VolumeComposition":
@@ -52,11 +53,17 @@ namespace BelneLia.TorroRex.Infrastructure
         public IValvariaUnitDimension UnitDimension { get; set; }
 
         /// <summary>
-        /// The name of UnitDimension, or null.
+        /// The name of the dimension of the values of a property known by name (the distillation
+        /// curves' temperatures), shown while UnitDimension is not set.
+        /// </summary>
+        private readonly string _valueDimensionName;
+
+        /// <summary>
+        /// The name of UnitDimension; without one, that of a property known by name, or null.
         /// </summary>
         public string UnitDimensionName
         {
-            get { return UnitDimension == null ? null : UnitDimension.Name; }
+            get { return UnitDimension == null ? _valueDimensionName : UnitDimension.Name; }
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for the host's list of the property instances of a table: a plain list. The host
 // takes a new instance's definition from its property list; this stand-in gives it a bare
-// definition of that name (no unit dimension, no parameter type).
+// definition of that name (no unit dimension or parameter type but those VALVARIAProperty knows
+// by name).
 using System.Collections.Generic;
 
 namespace BelneLia.TorroRex.Infrastructure

@@ -150,12 +150,13 @@ namespace BelneLia.TorroRex.Infrastructure
         }
 
         /// <summary>
-        /// The temperature in default units, which are SI (K).
+        /// The temperature in default units: the unit it is shown in (CurrentUnit), as a bound
+        /// typed with a relation is read.
         /// </summary>
         public double ValueInDefaultUnits
         {
-            get { return ValueSI; }
-            set { ValueSI = value; }
+            get { return ValueInCurrentUnits; }
+            set { ValueInCurrentUnits = value; }
         }
 
         /// <summary>

@@ -25,9 +25,6 @@ namespace BelneLia.TorroRex.Infrastructure
         /// <summary>Molecular characterization: the last run passed.</summary>
         Pass,
 
-        /// <summary>An assay in its normal state, neither being built nor deleted.</summary>
-        Normal,
-
         /// <summary>An assay taken from an assay library.</summary>
         Library,
         CharacterizationFailed,
@@ -56,6 +53,8 @@ namespace BelneLia.TorroRex.Infrastructure
         Succeeded = ValvariaAssayCharacterized,
         /// <summary>Characterized (the assay similarity window's name).</summary>
         Success = ValvariaAssayCharacterized,
+        /// <summary>Characterized (the assay report's select step's name).</summary>
+        Normal = ValvariaAssayCharacterized,
         /// <summary>Characterized with good results (the stream grid's name).</summary>
         valvariaAssayStatus_Prediction = Good,
         /// <summary>The characterization failed (the result screen's name).</summary>

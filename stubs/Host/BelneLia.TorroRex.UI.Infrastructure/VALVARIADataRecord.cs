@@ -32,7 +32,8 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         public object Tag { get; set; }
 
         /// <summary>
-        /// The value at that index; setting it raises PropertyChanged with "[index]" and the old and new value.
+        /// The value at that index; setting another value raises PropertyChanged with "[index]" and
+        /// the old and new value (writing the value it holds raises nothing).
         /// </summary>
         public object this[int index]
         {
@@ -40,6 +41,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             set
             {
                 object oldValue = _dataColumns[index];
+                if (Equals(oldValue, value))
+                {
+                    return;
+                }
                 _dataColumns[index] = value;
                 PropertyChangedEventHandler handler = PropertyChanged;
                 if (handler != null)

@@ -44,9 +44,9 @@ namespace BelneLia.TorroRex.UI.Infrastructure
 
         /// <summary>
         /// Resolves the named view model from Container, sets it on the current case's assay of
-        /// that name and keeps it as the assay's node. The host hangs the node into its case tree;
-        /// the stand-in, which has no tree, adds it to the given parent's children when a parent
-        /// is given.
+        /// that name and keeps it as the assay's node, added to the given parent's children; without
+        /// a parent, to those of the current case's assays node (the case tree's), as the host's
+        /// tree puts it.
         /// </summary>
         public IValvariaViewModel AddEmptyAssay(string assayName, string viewModelName, IValvariaViewModel parent)
         {
@@ -54,6 +54,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             if (assay == null || Container == null)
             {
                 return null;
+            }
+            if (parent == null && CurrentCaseModel != null)
+            {
+                parent = CurrentCaseModel.GetChildByType("VALVARIAAssaysViewModel");
             }
             IValvariaViewModel viewModel = Container.Resolve<IValvariaViewModel>(viewModelName);
             viewModel.Name = assayName;

@@ -293,7 +293,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                     foreach (IValvariaCutDescription cut in cuts)
                     {
                         IValvariaPropertyValue value = table[cut, instance];
-                        record.DataColumns.Add(IsKnown(value) ? (object)value.ValueInCurrentUnits : null);
+                        record.DataColumns.Add(IsKnown(value) ? (object)value.GetValueInUnits(VALVARIAUtility.GetDisplayUnitValue(instance, units)) : null);
                     }
                     record.DataColumns.Add(null);
                     record.Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.PropertyData, PropertyInstance = instance, PropertyParameter = parameter, UnitTable = UnitTable, Case = Case };
@@ -402,7 +402,8 @@ namespace BelneLia.TorroRex.UI.Infrastructure
 
         /// <summary>
         /// Writes an edited value (record sender, property "[i]") to CutsTable: a number sets the
-        /// value in current units, an empty cell clears it. Edits of other cells are left alone.
+        /// value in the unit it is shown in, an empty cell clears it. Edits of other cells are
+        /// left alone.
         /// </summary>
         public virtual void RawData_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -448,7 +449,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                 {
                     value = table.CreateAt(columnTag.CutDescription, rowTag.PropertyInstance);
                 }
-                value.ValueInCurrentUnits = number;
+                value.SetValueInUnits(number, VALVARIAUtility.GetDisplayUnitValue(rowTag.PropertyInstance, GetCurrentUnitSet()));
                 value.VType = ValvariaValueType.vaf_REAL;
             }
             else

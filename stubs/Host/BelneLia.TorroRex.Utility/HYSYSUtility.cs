@@ -1,6 +1,6 @@
 // Stand-in for the host's HYSYS helpers. The host recalculates an assay's property table with
-// the assay's HYSYS fluid package; without a simulator this stand-in keeps the table the
-// regression left and only checks its arguments.
+// the assay's HYSYS fluid package; without a simulator this stand-in fills the table from the
+// assay's characterization, as GetAspenPlusPropertyTable copies it.
 using System;
 using BelneLia.TorroRex.Infrastructure;
 
@@ -12,7 +12,8 @@ namespace BelneLia.TorroRex.Utility
     public static class HYSYSUtility
     {
         /// <summary>
-        /// Recalculates the assay's property table; the stand-in keeps the regression's table.
+        /// Recalculates the assay's property table (RefSYSPropertyTable); the stand-in makes it a
+        /// copy of the assay's characterization.
         /// </summary>
         public static void CalculatePropertyTable(IUnityContainer container, IValvariaAssay assay)
         {
@@ -20,6 +21,8 @@ namespace BelneLia.TorroRex.Utility
             {
                 throw new ArgumentNullException(container == null ? "container" : "assay");
             }
+            ((VALVARIAPropertiesForCutsTable)assay.RefSYSPropertyTable).Clear();
+            assay.RefSYSPropertyTable.MergeAndOverwrite(assay.Characterization);
         }
     }
 }

@@ -603,7 +603,7 @@ namespace BelneLia.TorroRex.Utility
 
         /// <summary>
         /// Whether two instances stand for the same measurement: the same property and method,
-        /// and parameters equal within VALVARIAPreDefineValue.TOL (or both without a number).
+        /// and the same parameter (IsSameParameter).
         /// </summary>
         public static bool ComparePropertyInstance(IValvariaPropertyInstance first, IValvariaPropertyInstance second)
         {
@@ -616,6 +616,21 @@ namespace BelneLia.TorroRex.Utility
                 return false;
             }
             if (!string.Equals(string.IsNullOrEmpty(first.Method) ? null : first.Method, string.IsNullOrEmpty(second.Method) ? null : second.Method))
+            {
+                return false;
+            }
+            return IsSameParameter(first, second);
+        }
+
+        /// <summary>
+        /// Whether two instances have the same parameter: the same text (a component, case
+        /// ignored) and numbers equal within VALVARIAPreDefineValue.TOL (or both without a number).
+        /// </summary>
+        public static bool IsSameParameter(IValvariaPropertyInstance first, IValvariaPropertyInstance second)
+        {
+            string firstText = first.Parameter == null ? null : first.Parameter.StringValue;
+            string secondText = second.Parameter == null ? null : second.Parameter.StringValue;
+            if (!string.Equals(firstText ?? string.Empty, secondText ?? string.Empty, StringComparison.OrdinalIgnoreCase))
             {
                 return false;
             }
