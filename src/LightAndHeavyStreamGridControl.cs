@@ -15,8 +15,9 @@ namespace BelneLia.TorroRex.BasicScreens
     /// <summary>
     /// The grid of the light and heavy streams (LightAndHeavyStreamViewModel): the header
     /// templates of its columns, its context menu (remove a cut, a distillation percent, a
-    /// property or a component, insert a distillation percent), the add-cut column, deleting
-    /// values, pasting and dragging columns. Every change goes to the view model's commands.
+    /// property or a component, insert a distillation percent), the add-cut column, the property
+    /// picker of the property rows, deleting values, pasting and dragging columns. Every change
+    /// goes to the view model's commands.
     /// </summary>
     public class LightAndHeavyStreamGridControl : VALVARIACompositeEditorControl
     {
@@ -30,6 +31,7 @@ namespace BelneLia.TorroRex.BasicScreens
             Resources.Add("AddNewColumnHeaderTemplate", CreateAddNewColumnTemplate());
             Resources.Add("TemperatureDataColumnHeaderTemplate", CreateHeaderTemplate(typeof(TemperatureDataColumnHeader)));
             Resources.Add("TemperatureColumnHeaderTemplate", CreateHeaderTemplate(typeof(TemperatureColumnHeader)));
+            InsertCompositeControl("ParameterControl", new VALVARIAPropertyParameterControl() { IsAllowChangeProperty = true });
 
             AddNewColumnCommand = new DelegateCommand<object>(ExecuteAddNewColumnCommand);
             RemoveCutCommand = new DelegateCommand<object>(ExecuteRemoveCutCommand);
@@ -164,6 +166,39 @@ namespace BelneLia.TorroRex.BasicScreens
                 return;
             newValue.BuildData();
             SetColumnsTemplate();
+            LightAndHeavyStreamViewModel viewModel = newValue as LightAndHeavyStreamViewModel;
+            VALVARIAPropertyParameterControl parameterControl = GetCompositeControl("ParameterControl") as VALVARIAPropertyParameterControl;
+            if (viewModel != null && parameterControl != null)
+            {
+                parameterControl.ComponentMap = new VALVARIAComponentMap(viewModel.UnityContainer);
+                parameterControl.CurrentCase = viewModel.Case;
+                parameterControl.PropertyFilter = viewModel.PropFilter;
+                parameterControl.DispContext = viewModel.DispContext;
+                parameterControl.AvailableProperties = viewModel.GetAvailableProperties();
+                parameterControl.ComponentList = viewModel.GetComponentList();
+            }
+        }
+
+        /// <summary>
+        /// The name cell of a property row, or of the blank row that adds one, being edited gets
+        /// the property picker, as in the heavy streams grid.
+        /// </summary>
+        public override void MainGrid_RequestAdorningEditor(object sender, RequestAdorningEditorRoutedEventArgs e)
+        {
+            GridControl grid = sender as GridControl;
+            if (grid == null || e.AdornedCell == null || grid.CurrentCell.Data == null)
+                return;
+            GridControlCell gridControlCell = grid.CurrentCell.Data.HostControl;
+            if (!gridControlCell.IsInEditMode || !VALVARIAGridCellHelp.IsCellType(e.AdornedCell, VALVARIADataColumnType.HeaderColumn))
+                return;
+            VALVARIADataTag tag = VALVARIAGridCellHelp.GetCellDataContext(e.AdornedCell);
+            if (tag != null && (VALVARIAGridCellHelp.IsCellRowType(e.AdornedCell, VALVARIADataColumnType.DistillationInputProperty) || VALVARIAGridCellHelp.IsCellRowType(e.AdornedCell, VALVARIADataColumnType.Blank)))
+            {
+                IValvariaCompositeControl propertyControl = GetCompositeControl("ParameterControl");
+                propertyControl.InitializeControl(tag);
+                e.AdorningEditor = propertyControl as Control;
+                propertyControl.AdorningCell = gridControlCell;
+            }
         }
 
         /// <summary>
@@ -309,7 +344,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private bool GetSelectedProperty(object sender, DefaultContextMenuEventArgs e, out object param)
         {
-            return GetSelectedRowValues(VALVARIADataColumnType.PropertyName, t => t.PropertyInstance, out param);
+            return GetSelectedRowValues(VALVARIADataColumnType.DistillationInputProperty, t => t.PropertyInstance, out param);
         }
 
         /// <summary>

@@ -271,7 +271,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 VALVARIADataTag other = record.Tag as VALVARIADataTag;
                 if (other == null || ReferenceEquals(other, tag) || other.PropertyInstance == null || other.PropertyParameter == null)
                     continue;
-                if (other.DataType != VALVARIADataColumnType.PropertyName)
+                if (other.DataType != VALVARIADataColumnType.DistillationInputProperty)
                     continue;
                 if (VALVARIAUtility.IsTheSameProperty(other.PropertyParameter, tag.PropertyParameter))
                     return true;
@@ -458,7 +458,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 blank.DataColumns.Add(null);
             blank.Tag = new VALVARIADataTag()
             {
-                DataType = VALVARIADataColumnType.Added_Property,
+                DataType = VALVARIADataColumnType.Blank,
                 PropertyParameter = new VALVARIAPropertyParameter(),
                 Case = Case,
                 UnitTable = UnitTable,
@@ -479,7 +479,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 parameter.Record = record;
             record.Tag = new VALVARIADataTag()
             {
-                DataType = VALVARIADataColumnType.PropertyName,
+                DataType = VALVARIADataColumnType.DistillationInputProperty,
                 PropertyInstance = instance,
                 PropertyParameter = parameter,
                 Case = Case,
@@ -552,11 +552,11 @@ namespace BelneLia.TorroRex.BasicScreens
                     UpdateDistillationData(row, column);
                 }
             }
-            else if (tag.DataType == VALVARIADataColumnType.PropertyName && column > 0)
+            else if (tag.DataType == VALVARIADataColumnType.DistillationInputProperty && column > 0)
             {
                 UpdatePropertyData(column, record);
             }
-            else if (tag.DataType == VALVARIADataColumnType.Added_Property && column == 0)
+            else if (tag.DataType == VALVARIADataColumnType.Blank && column == 0)
             {
                 if (!AddPropertyFromBlankRow(tag))
                     return;

@@ -189,7 +189,8 @@ namespace BelneLia.TorroRex.BasicScreens
           MessageBox.Show(VALVARIAShellResource.Message_BlendNameNeeded, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
           return;
         }
-        if (string.IsNullOrEmpty(this.ViewModel.PimsCode))
+        // Where the run mode hides the PIMS code box (upstream), no PIMS code is asked for.
+        if (TextboxPIMSCode.Visibility == System.Windows.Visibility.Visible && string.IsNullOrEmpty(this.ViewModel.PimsCode))
         {
           MessageBox.Show(VALVARIABasicScreensResource.Message_PimsCodeNeeded, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
 

@@ -322,7 +322,10 @@ namespace BelneLia.TorroRex.BasicScreens
                     Tag = new VALVARIADataTag()
                     {
                         DataType = column.IsAssayDescriptionProp ? this.DescriptionColumnType : this.PropertyColumnType,
-                        CustomizedObject = column
+                        CustomizedObject = column,
+                        // The header's unit selector sends this name, by which SetUnitOfCutUnit
+                        // finds the column.
+                        PropertyParameter = new VALVARIAPropertyParameter() { PropertyName = this.GetColumnHeaderDisplayName(column) }
                     }
                 };
                 result.Add(dataColumn);

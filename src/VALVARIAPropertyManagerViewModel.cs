@@ -206,7 +206,7 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
-        /// Shows a property's detail for editing; a saved change rebuilds the grid.
+        /// Shows a property's detail for editing; a saved change or a reset rebuilds the grid.
         /// </summary>
         /// <param name="data">The property's record.</param>
         public void EditPropertyDetailData(VALVARIAPropertyData data)
@@ -216,13 +216,35 @@ namespace BelneLia.TorroRex.BasicScreens
                 return;
             }
 
-            VALVARIAPropertyDetailDataControl window = new VALVARIAPropertyDetailDataControl(data);
+            VALVARIAPropertyDetailDataControl window = new VALVARIAPropertyDetailDataControl(data) { Container = this.UnityContainer };
             window.Owner = Application.Current.MainWindow;
             window.ShowDialog();
-            if (data.SaveChange)
+            if (this.TakePropertyDetail(data))
             {
                 this.BuildData();
             }
+        }
+
+        /// <summary>
+        /// Takes the detail dialog's answer: a reset puts the property's initial data back; a
+        /// reset or a saved change is told to the other screens with the property's name.
+        /// </summary>
+        /// <param name="data">The property's record.</param>
+        /// <returns>True when the property's detail changed, so the grid is to be rebuilt.</returns>
+        public bool TakePropertyDetail(VALVARIAPropertyData data)
+        {
+            if (data.ResetProperty)
+            {
+                data.ResetProperty = false;
+                data.RestoreInitialData();
+            }
+            else if (!data.SaveChange)
+            {
+                return false;
+            }
+
+            this.EventAggregator.GetEvent<VALVARIAPropertyDetailChangedEvent>().Publish(new VALVARIAPropertyDetailChangedEventArgs() { PropertyName = data.Name });
+            return true;
         }
 
         /// <summary>

@@ -688,8 +688,8 @@ namespace BelneLia.TorroRex.BasicScreens
             return curveData;
         }
         /// <summary>
-        /// X is the cut's standard liquid density in API. With firstItem set, Y is a running sum of
-        /// centroid percents: 10, 25 and 40 give 10, 35 and 75.
+        /// X is the cut's standard liquid density in API. With firstItem set, Y is each cut's
+        /// centroid percent, as in GetPropCurve: 10, 25 and 40 give 10, 25 and 40.
         /// </summary>
         List<KeyValuePair<double, double>> GetGravCurve(IValvariaAssay assay, IValvariaPropertiesForCutsTable cutsTable,
             Dictionary<IValvariaCutDescription, double> propertyKeyValuePairs)
@@ -744,7 +744,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     if (firstItem)
                     {
-                        tempPoint.Y = propkvp.Value + curveData.Last().Value;
+                        tempPoint.Y = propkvp.Value;
                     }
                     else
                     {

@@ -175,6 +175,32 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
+        public void PropertyManager_ResetPutsTheInitialDataBackAndEachChangeIsToldWithThePropertysName()
+        {
+            _container.RegisterInstance<IValvariaPropertyList>(new VALVARIAPropertyList(new VALVARIAProperty("Density") { PIMSTag = "DEN" }));
+            List<string> told = new List<string>();
+            _aggregator.GetEvent<VALVARIAPropertyDetailChangedEvent>().Subscribe(a => told.Add(a.PropertyName));
+            VALVARIAPropertyManagerViewModel vm = new VALVARIAPropertyManagerViewModel(_container, _aggregator);
+            vm.ReloadPropertyData();
+            VALVARIAPropertyData density = vm.Properties[0];
+
+            // The detail dialog's answer, one step in (the dialog is a WPF window); Cancel first.
+            Assert.False(vm.TakePropertyDetail(density));
+            density.PIMSTag = "DENS";
+            density.Precision = "3";
+            density.SaveChange = true;
+            Assert.True(vm.TakePropertyDetail(density));
+            Assert.Equal("DENS", density.PIMSTag);
+            density.ResetProperty = true;
+            Assert.True(vm.TakePropertyDetail(density));
+
+            Assert.Equal("DEN", density.PIMSTag);
+            Assert.Null(density.Precision);
+            Assert.False(density.ResetProperty);
+            Assert.Equal(new[] { "Density", "Density" }, told);
+        }
+
+        [Fact]
         public void PropertyMatchSetting_WritesTheChosenOptionToTheAssay()
         {
             VALVARIAAssay assay = new VALVARIAAssay("A");

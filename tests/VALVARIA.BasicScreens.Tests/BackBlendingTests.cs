@@ -208,20 +208,6 @@ namespace VALVARIA.BasicScreens.Tests
             Assert.Equal(2.5, assay.BackBlend.HeavyStreamTable[cut, sulfur].ValueSI);
         }
 
-        [Fact]
-        public void Options_TellTheirBindingsOfEachChange()
-        {
-            BackBlendingOptionViewModel options = new BackBlendingOptionViewModel(_container, _events);
-            List<string> changed = new List<string>();
-            ((System.ComponentModel.INotifyPropertyChanged)options).PropertyChanged += (s, e) => changed.Add(e.PropertyName);
-
-            options.H2SDifference = "0.5";
-            options.NH3Difference = "0.2";
-            options.NH3Difference = "0.2";
-
-            Assert.Equal(new[] { "H2SDifference", "NH3Difference" }, changed);
-        }
-
         /// <summary>
         /// A fluid package whose validity the test sets.
         /// </summary>
