@@ -1,5 +1,6 @@
 // Stand-in for the host's editor of a property and its parameter shown over a grid cell: a plain
-// WPF combo box of the available properties; choosing one writes it back through the cell.
+// WPF combo box of the available properties; choosing one gives the row's tag that property and
+// writes its description into the cell through the grid's validation, then closes the editor.
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
@@ -58,6 +59,7 @@ namespace BelneLia.TorroRex.Utility
         /// </summary>
         public void InitializeControl(VALVARIADataTag tag)
         {
+            _tag = tag;
             Items.Clear();
             if (tag == null || AvailableProperties == null)
             {
@@ -70,6 +72,34 @@ namespace BelneLia.TorroRex.Utility
                     Items.Add(property.Name);
                 }
             }
+        }
+
+        private VALVARIADataTag _tag;
+
+        /// <summary>
+        /// A property picked from the open list becomes the tag's property and the cell's
+        /// description; the editor then closes, keeping the change when the grid took it.
+        /// </summary>
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            string name = SelectedItem as string;
+            if (!IsDropDownOpen || name == null || _tag == null || AdorningCell == null || AdorningCell.Cell == null || AdorningCell.Grid == null)
+            {
+                return;
+            }
+            if (_tag.PropertyParameter == null)
+            {
+                _tag.PropertyParameter = new VALVARIAPropertyParameter();
+            }
+            string oldName = _tag.PropertyParameter.PropertyName;
+            _tag.PropertyParameter.PropertyName = name;
+            bool written = AdorningCell.Grid.WriteEditedValue(AdorningCell.Cell, VALVARIAUtility.GetDescriptionStringFromParameter(_tag.PropertyParameter, null));
+            if (!written)
+            {
+                _tag.PropertyParameter.PropertyName = oldName;
+            }
+            Hide(written);
         }
 
         /// <summary>
