@@ -168,8 +168,9 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
-        /// Unchecks the rows whose name is empty, whose temperatures are not numbers, or whose
-        /// cut the current table has already; their reasons are reported.
+        /// Unchecks the rows whose name is empty or whose temperatures are neither numbers nor the
+        /// open ends the rows show (IBP below, FBP above), which the caller reads as IBP and FBP;
+        /// their reasons are reported.
         /// </summary>
         private void ExecuteAddButtonCommand(object args)
         {
@@ -181,8 +182,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 double upper;
                 string name = record.DataColumns[1] == null ? string.Empty : record.DataColumns[1].ToString();
                 bool valid = !string.IsNullOrEmpty(name)
-                    && record.DataColumns[2] != null && VALVARIAGetValueUtility.getPropertyValueFromsValue(record.DataColumns[2].ToString(), out lower)
-                    && record.DataColumns[3] != null && VALVARIAGetValueUtility.getPropertyValueFromsValue(record.DataColumns[3].ToString(), out upper);
+                    && record.DataColumns[2] != null && (record.DataColumns[2].ToString() == "IBP" || VALVARIAGetValueUtility.getPropertyValueFromsValue(record.DataColumns[2].ToString(), out lower))
+                    && record.DataColumns[3] != null && (record.DataColumns[3].ToString() == "FBP" || VALVARIAGetValueUtility.getPropertyValueFromsValue(record.DataColumns[3].ToString(), out upper));
                 if (!valid)
                 {
                     VALVARIAMessageService.HandleMessage(string.Format(VALVARIABasicScreensResource.MessageAddCutInvalid, name));

@@ -1777,7 +1777,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             // The display service without input uses the base raw-data handling; the one with
             // input handles changes itself. The constructor subscribes this method.
-            if (ResultDisplayService is VALVARIACharacterizationWithoutInputDisplayService)
+            if (!(ResultDisplayService is VALVARIACharacterizationWithInputDisplayService))
             {
                 base.RawData_PropertyChanged(sender, e);
             }

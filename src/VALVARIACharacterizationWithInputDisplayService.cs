@@ -24,7 +24,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         /// <summary>
         /// Makes the records from the characterized cuts table, then puts the input value next to
-        /// each output value.
+        /// each output value: from the merged raw data, else from the input screens' "Input" table.
         /// </summary>
         public override void BuildRawData()
         {
@@ -32,6 +32,8 @@ namespace BelneLia.TorroRex.BasicScreens
 
             IValvariaAssay assay = ViewModel.Parent == null ? null : ViewModel.Parent.GetDataObject() as IValvariaAssay;
             IValvariaPropertiesForCutsTable input = assay == null ? null : assay.MergedRawData;
+            IValvariaPropertiesForCutsTable entered = null;
+            if (assay != null) assay.namedRawDataCuts.TryGetValue("Input", out entered);
 
             foreach (VALVARIADataField field in ViewModel.DataFields)
             {
@@ -58,7 +60,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         continue;
                     }
 
-                    double? inputValue = GetInputValue(input, rowTag.PropertyInstance, columnTag.CutDescription);
+                    double? inputValue = GetInputValue(input, rowTag.PropertyInstance, columnTag.CutDescription) ?? GetInputValue(entered, rowTag.PropertyInstance, columnTag.CutDescription);
                     object output = record.DataColumns[i];
                     if (output == null && !inputValue.HasValue)
                     {
@@ -204,7 +206,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         continue;
                     }
                     IValvariaPropertyValue value = input[inputCut, inputInstance];
-                    if (value != null && value.VType != ValvariaValueType.None && value.VType != ValvariaValueType.vaf_UNKNOWN)
+                    if (value != null && value.VType != ValvariaValueType.None && value.VType != ValvariaValueType.Empty && value.VType != ValvariaValueType.vaf_UNKNOWN)
                     {
                         return value.ValueInCurrentUnits;
                     }

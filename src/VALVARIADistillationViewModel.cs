@@ -509,7 +509,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // Add Blank Column.
             VALVARIADataTag firstBlankTag = new VALVARIADataTag
             {
-                DataType = VALVARIADataColumnType.BlankColumn
+                DataType = VALVARIADataColumnType.AddNewItem
             };
 
             width = 100;

@@ -119,6 +119,14 @@ namespace BelneLia.TorroRex.BasicScreens
                 OnPropertyChanged("DistillationData");
             }
         }
+        /// <summary>
+        /// Drops the table and this node's own children's data (the base clears only its own).
+        /// </summary>
+        public override void Clear()
+        {
+            base.Clear();
+            ClearChildren(_pureComponent, _DistillationData);
+        }
         public override bool TableIsReadonly()
         {
             return true;

@@ -307,9 +307,17 @@ namespace BelneLia.TorroRex.BasicScreens
             Table = null;
             DataFields.Clear();
             RawData.Clear();
-            VALVARIAPureComponentViewModel pure = _pureComponent as VALVARIAPureComponentViewModel;
+            ClearChildren(_pureComponent, _distillationData);
+        }
+
+        /// <summary>
+        /// Drops the children's data; the distillation view model also lets go of its events.
+        /// </summary>
+        protected static void ClearChildren(IValvariaViewModel pureComponent, IValvariaViewModel distillationData)
+        {
+            VALVARIAPureComponentViewModel pure = pureComponent as VALVARIAPureComponentViewModel;
             if (pure != null) pure.ClearData();
-            VALVARIADistillationViewModel distillation = _distillationData as VALVARIADistillationViewModel;
+            VALVARIADistillationViewModel distillation = distillationData as VALVARIADistillationViewModel;
             if (distillation != null) distillation.Clear();
         }
 

@@ -42,6 +42,24 @@ namespace VALVARIA.BasicScreens.Tests
             }
         }
 
+        /// <summary>
+        /// The library input's distillation view model, counting the rebuilds asked for.
+        /// </summary>
+        private class GridlessLibraryDistillation : VALVARIAFromLibraryDistillationViewModel
+        {
+            public GridlessLibraryDistillation(IUnityContainer container, IEventAggregator aggregator)
+                : base(container, aggregator)
+            {
+            }
+
+            public int Builds { get; private set; }
+
+            public override void BuildData()
+            {
+                Builds++;
+            }
+        }
+
         private readonly VALVARIACase _case = new VALVARIACase();
         private readonly IValvariaAssay _assay;
         private readonly VALVARIABasicViewModel _assayViewModel = new VALVARIABasicViewModel();
@@ -115,6 +133,27 @@ namespace VALVARIA.BasicScreens.Tests
             model.RunCommand("RemoveLibraryProperty", new VALVARIAPropertyCustomizationEventArgs() { PropertyName = "API" });
 
             Assert.Equal(new[] { "Density" }, input.Properties.PropertyInstances.Select(p => p.Property.Name));
+        }
+
+        [Fact]
+        public void LibraryInputModel_EnableEdit_LetsGoOfItsOwnChildren()
+        {
+            _container.RegisterType<IValvariaViewModel, VALVARIAInputModel>("ValvariaInputModel");
+            _container.RegisterType<IValvariaViewModel, GridlessLibraryDistillation>("VALVARIAFromLibraryDistillationViewModel");
+            _container.RegisterType<IValvariaViewModel, GridlessDistillation>("VALVARIADistillationViewModel");
+            VALVARIAFromLibraryInputModel library = new VALVARIAFromLibraryInputModel(_container, _aggregator) { Parent = _assayViewModel };
+            _assayViewModel.Children.Add(library);
+            GridlessLibraryDistillation dropped = (GridlessLibraryDistillation)library.DistillationData;
+
+            library.RunCommand("EnableEdit", null);
+            for (int edit = 0; edit < 2; edit++)
+            {
+                _aggregator.GetEvent<VALVARIAAssayChangeEvent>().Publish(new VALVARIAAssayChangeEventArgs(VALVARIAAssayChangedType.VALVARIAAssayModified, new List<System.Guid> { _assay.uuid }, _case.uuid) { InputChangeSource = VALVARIAAssayInputChangeSource.VALVARIAAssayChangeSourceScreen });
+            }
+
+            GridlessDistillation input = (GridlessDistillation)((VALVARIAInputModel)Assert.Single(_assayViewModel.Children)).DistillationData;
+            Assert.Equal(0, dropped.Builds);
+            Assert.Equal(2, input.Builds);
         }
 
         [Fact]
@@ -237,6 +276,25 @@ namespace VALVARIA.BasicScreens.Tests
             _aggregator.GetEvent<VALVARIAGlobalUnitSetChangedEvent>().Publish(new VALVARIAGlobalUnitSetChangedEventArgs() { CaseId = _case.uuid, ChangeFromCase = true });
 
             Assert.Equal(1, vm.Builds);
+        }
+
+        [Fact]
+        public void AddCuts_KeepsTheOpenEndedCutsItOffersTicked()
+        {
+            IValvariaPropertiesForCutsTable input = _assay.namedRawDataCuts["Input"];
+            Cut(input, "IBP-180", VALVARIAPreDefineValue.IBP, 180);
+            Cut(input, "180-350", 180, 350);
+            Cut(input, "350+", 350, VALVARIAPreDefineValue.FBP);
+            VALVARIAAddCutsViewModel vm = new VALVARIAAddCutsViewModel() { Case = _case, InputCutsTable = input, CurrentCutsTable = _assay.DistillationData };
+            vm.BuildRawData();
+            List<VALVARIADataRecord> cuts = vm.RawData.DataRecords.Take(3).ToList();
+            cuts.ForEach(record => record[0] = true);
+
+            vm.AddButtonCommand.Execute(null);
+
+            Assert.Equal(new[] { "IBP", "180", "350" }, cuts.Select(record => record[2]));
+            Assert.Equal(new[] { "180", "350", "FBP" }, cuts.Select(record => record[3]));
+            Assert.All(cuts, record => Assert.Equal(true, record[0]));
         }
 
         [Fact]

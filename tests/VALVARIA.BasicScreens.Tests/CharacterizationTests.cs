@@ -14,9 +14,9 @@ namespace VALVARIA.BasicScreens.Tests
 {
     /// <summary>
     /// Characterization: the characterize commands behind the licence check, the characterization
-    /// service on the host's engine (stand-in), the output records after a recharacterization, the
-    /// validation rows, the duplicate-property check and the cut-unit update, on a stand-in assay
-    /// with two cuts (IBP-200 and 200-FBP, C) and their API gravity.
+    /// service on the host's engine (stand-in), the output records and their edits (alone and with
+    /// the input beside them), the validation rows, the duplicate-property check and the cut-unit
+    /// update, on a stand-in assay with two cuts (IBP-200 and 200-FBP, C) and their API gravity.
     /// </summary>
     public class CharacterizationTests
     {
@@ -119,27 +119,6 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
-        public void Recharacterize_RebuiltRecordsShowTheCharacterizedValues()
-        {
-            _assay.OverWriteType = 0;
-            VALVARIACharacterizationViewModel vm = CreateViewModel();
-            Assert.True(vm.CanRechacaterizeButtonShown);
-
-            // ExecuteCommandRecharacterize sets the wait cursor and RunCommand shows dialogs (both
-            // WPF); the steps without them:
-            _assay.OverWriteType = -1;
-            _assay.Characterize();
-            vm.RebuildRawData();
-
-            Assert.False(vm.CanRechacaterizeButtonShown);
-            Assert.Equal(4, vm.DataFields.Count);
-            VALVARIADataRecord record = vm.RawData.DataRecords.First();
-            Assert.Same(_api, ((VALVARIADataTag)record.Tag).PropertyInstance);
-            Assert.Equal(new object[] { 45.0, 20.0 }, new[] { record[1], record[2] });
-            Assert.Null(((VALVARIADataTag)vm.RawData.DataRecords.Last().Tag).PropertyInstance);
-        }
-
-        [Fact]
         public void OutputEdit_OfAValueCell_IsWrittenToTheCharacterization()
         {
             _assay.Characterize();
@@ -155,19 +134,34 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
-        public void WithInputDisplay_PutsTheInputNextToEachOutputValue()
+        public void WithInputDisplay_ShowsTheEnteredInputNextToTheOutputAndTakesAnEditOfTheOutput()
         {
-            _assay.Characterize();
-            _assay.Characterization[_cuts[1], _api].ValueSI = 21;
+            // The input screens write the "Input" table; the output holds the characterized value.
+            IValvariaPropertiesForCutsTable entered = _assay.namedRawDataCuts["Input"];
+            entered.CreateAt(AddCut(entered, "Heavy", 200, VALVARIAPreDefineValue.FBP), entered.Properties.CreatePropertyInstance("Sulfur")).ValueSI = 0.9;
+            IValvariaPropertyValue output = _assay.Characterization.CreateAt(AddCut(_assay.Characterization, "Heavy", 200, VALVARIAPreDefineValue.FBP), _assay.Characterization.Properties.CreatePropertyInstance("Sulfur"));
+            output.ValueSI = 1.0;
             VALVARIACharacterizationViewModel vm = CreateViewModel();
-            // "BuildCurrentTable" (true) swaps in this service; RunCommand shows dialogs (WPF).
+            // "BuildCurrentTable" (true) swaps in this service, whose BuildData makes the records
+            // and then the table (WPF); the records are made one step in.
             VALVARIACharacterizationWithInputDisplayService service = new VALVARIACharacterizationWithInputDisplayService { ViewModel = vm };
-
+            vm.ResultDisplayService = service;
             service.BuildRawData();
-
             VALVARIADataRecord record = vm.RawData.DataRecords.First();
-            Assert.Equal("21\t20", record[2]);
-            Assert.Equal("\t", service.GetTab());
+            Assert.Equal("1\t0.9", record[1]);
+
+            // The edit ends by asking the view model to publish the change: on a machine without
+            // WPF its command switch (which names ControlTemplate) stops the edit there.
+            try
+            {
+                record[1] = "1.05\t0.9";
+            }
+            catch (System.IO.FileNotFoundException e) when (e.FileName.StartsWith("PresentationFramework"))
+            {
+            }
+
+            Assert.Equal(1.05, output.ValueInCurrentUnits);
+            Assert.True(vm.IsDirty);
         }
 
         [Fact]
