@@ -625,7 +625,8 @@ namespace BelneLia.TorroRex.GridControls
         {
             DataRow row = e.Row.Item as DataRow;
             DataColumn column = e.Column.Header as DataColumn;
-            e.Cancel = row == null || column == null || IsReadOnlyCell(row[column]) || IsCheckBoxCell(row[column]);
+            IDataCell cell = row == null || column == null ? null : row[column];
+            e.Cancel = cell == null || IsReadOnlyCell(cell) || IsCheckBoxCell(cell);
         }
 
         private void DataGrid_PreparingCellForEdit(object sender, DataGridPreparingCellForEditEventArgs e)

@@ -179,14 +179,7 @@ namespace BelneLia.TorroRex.Infrastructure
                     IValvariaPropertyValue source = FindCharacterizationValue(cut, instance);
                     if (source == null && BelneLia.TorroRex.Utility.VALVARIAUtility.IsWholeCrudeCut(cut))
                     {
-                        foreach (IValvariaPropertyInstance bulk in _description.DetailProperties.PropertyInstancesForProperty(instance.Property.Name))
-                        {
-                            source = BelneLia.TorroRex.Utility.VALVARIAUtility.IsSameParameter(bulk, instance) ? _description.DetailBulkValue(bulk) : null;
-                            if (source != null)
-                            {
-                                break;
-                            }
-                        }
+                        source = DescriptionBulkValue(instance);
                         // Then the whole-crude values the assay holds (compositions by component),
                         // and the distillation points worked out from the cut yields.
                         if (source == null)
@@ -376,6 +369,14 @@ namespace BelneLia.TorroRex.Infrastructure
                     }
                 }
             }
+            return DescriptionBulkValue(instance);
+        }
+
+        /// <summary>
+        /// The description's whole-crude value of the instance's property and parameter, or null.
+        /// </summary>
+        private IValvariaPropertyValue DescriptionBulkValue(IValvariaPropertyInstance instance)
+        {
             foreach (IValvariaPropertyInstance bulk in _description.DetailProperties.PropertyInstancesForProperty(instance.Property.Name))
             {
                 IValvariaPropertyValue value = BelneLia.TorroRex.Utility.VALVARIAUtility.IsSameParameter(bulk, instance) ? _description.DetailBulkValue(bulk) : null;
