@@ -522,18 +522,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 HeavyStreamsViewModel heavyStreamsViewModel = newValue as HeavyStreamsViewModel;
                 heavyStreamsViewModel.BuildData();                
                 SetColumnsTemplate();
-                IValvariaCompositeControl propertyControl = GetCompositeControl("ParameterControl");
-                VALVARIAPropertyParameterControl parameterControl = propertyControl as VALVARIAPropertyParameterControl;
-                if (parameterControl != null)
-                {
-                    parameterControl.ComponentMap = new VALVARIAComponentMap(heavyStreamsViewModel.UnityContainer);
-                    parameterControl.CurrentCase = heavyStreamsViewModel.Case;
-                    parameterControl.PropertyFilter = heavyStreamsViewModel.PropFilter;
-                    parameterControl.DispContext = heavyStreamsViewModel.DispContext;
-                    parameterControl.AvailableProperties = heavyStreamsViewModel.GetAvailableProperties();
-                    parameterControl.ComponentList = heavyStreamsViewModel.GetComponentList();
-
-                }
+                LightAndHeavyStreamGridControl.FillPropertyPicker(GetCompositeControl("ParameterControl") as VALVARIAPropertyParameterControl, heavyStreamsViewModel);
                 IValvariaCompositeControl unitControl = GetCompositeControl("UnitControl");
                 VALVARIAUnitControl parameterUnitControl = unitControl as VALVARIAUnitControl;
                 if (parameterUnitControl != null)                
@@ -1364,17 +1353,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public void OnAddRemoveUserProperty()
         {
-            IValvariaCompositeControl compositeControl1 = GetCompositeControl("ParameterControl");
-            VALVARIAPropertyParameterControl parameterControl = compositeControl1 as VALVARIAPropertyParameterControl;
-            if (parameterControl != null)
-            {
-                parameterControl.ComponentMap = new VALVARIAComponentMap((ViewModel as HeavyStreamsViewModel).UnityContainer);
-                parameterControl.ComponentList = (ViewModel as HeavyStreamsViewModel).GetComponentList();
-                parameterControl.CurrentCase = (ViewModel as HeavyStreamsViewModel).Case;
-                parameterControl.PropertyFilter = (ViewModel as HeavyStreamsViewModel).PropFilter;
-                parameterControl.DispContext = (ViewModel as HeavyStreamsViewModel).DispContext;
-                parameterControl.AvailableProperties = (ViewModel as HeavyStreamsViewModel).GetAvailableProperties();
-            }
+            LightAndHeavyStreamGridControl.FillPropertyPicker(GetCompositeControl("ParameterControl") as VALVARIAPropertyParameterControl, ViewModel as HeavyStreamsViewModel);
         }
        
 

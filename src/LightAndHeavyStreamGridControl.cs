@@ -167,8 +167,19 @@ namespace BelneLia.TorroRex.BasicScreens
             newValue.BuildData();
             SetColumnsTemplate();
             LightAndHeavyStreamViewModel viewModel = newValue as LightAndHeavyStreamViewModel;
-            VALVARIAPropertyParameterControl parameterControl = GetCompositeControl("ParameterControl") as VALVARIAPropertyParameterControl;
-            if (viewModel != null && parameterControl != null)
+            if (viewModel != null)
+            {
+                FillPropertyPicker(GetCompositeControl("ParameterControl") as VALVARIAPropertyParameterControl, viewModel);
+            }
+        }
+
+        /// <summary>
+        /// Gives a stream grid's property picker the view model's case, components and the
+        /// properties it may offer; a missing picker is left alone.
+        /// </summary>
+        internal static void FillPropertyPicker(VALVARIAPropertyParameterControl parameterControl, LightAndHeavyStreamViewModel viewModel)
+        {
+            if (parameterControl != null)
             {
                 parameterControl.ComponentMap = new VALVARIAComponentMap(viewModel.UnityContainer);
                 parameterControl.CurrentCase = viewModel.Case;

@@ -140,17 +140,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 viewModel.BuildData();
                 SetColumnsTemplate();
 
-                IValvariaCompositeControl compParamCtrl = GetCompositeControl("ParameterControl");
-                VALVARIAPropertyParameterControl parameterControl = compParamCtrl as VALVARIAPropertyParameterControl;
-                if (parameterControl != null)
-                {
-                    parameterControl.ComponentMap = new VALVARIAComponentMap(viewModel.UnityContainer);
-                    parameterControl.CurrentCase = viewModel.Case;
-                    parameterControl.PropertyFilter = viewModel.PropFilter;
-                    parameterControl.DispContext = viewModel.DispContext;
-                    parameterControl.AvailableProperties = viewModel.GetAvailableProperties();
-                    parameterControl.ComponentList = viewModel.GetComponentList();
-                }
+                LightAndHeavyStreamGridControl.FillPropertyPicker(GetCompositeControl("ParameterControl") as VALVARIAPropertyParameterControl, viewModel);
 
                 IValvariaCompositeControl compCompCtrl = GetCompositeControl("ComponentControl");
                 VALVARIAComponentControl componentControl = compCompCtrl as VALVARIAComponentControl;
