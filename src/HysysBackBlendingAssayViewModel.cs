@@ -98,10 +98,16 @@ namespace BelneLia.TorroRex.BasicScreens
         /// The characterize commands (as the children send them, under the menu items' names, or
         /// under the ribbon's) characterize the back-blend assay when the licence allows it:
         /// both streams are cut again from the assay (the host's recut), the children rebuild
-        /// and the program is told. A refused licence is reported and changes nothing.
+        /// and the program is told. A refused licence is reported and changes nothing. "Rename"
+        /// (a name typed on the assay's row of the assays list) renames the assay.
         /// </summary>
         public override void RunCommand(string commandname, object args)
         {
+            if (string.Equals(commandname, "Rename"))
+            {
+                VALVARIAAssaysViewModel.RenameNodeAssay(this, _assay, args as string, EventAggregator);
+                return;
+            }
             if (!IsCharacterizeCommand(commandname))
             {
                 base.RunCommand(commandname, args);

@@ -1289,6 +1289,38 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
+        /// Renames the assay of a blend or back-blend node as an assay's node renames its own: to
+        /// the name typed, or to it with " - n" while another assay of the case has that name (the
+        /// user is told); the node takes the name and the rename is announced. False without a
+        /// name or an assay.
+        /// </summary>
+        public static bool RenameNodeAssay(IValvariaViewModel node, IValvariaAssay assay, string newName, IEventAggregator eventAggregator)
+        {
+            if (assay == null || string.IsNullOrEmpty(newName))
+            {
+                return false;
+            }
+            IValvariaCase valvariaCase = VALVARIAUtility.GetParentCase(node);
+            string name = newName;
+            for (int number = 1; valvariaCase != null && valvariaCase.Assays.Any(a => a != assay && string.Equals(a.Name, name)); number++)
+            {
+                name = newName + " - " + number;
+            }
+            if (!string.Equals(name, newName))
+            {
+                VALVARIAMessageService.HandleMessage(string.Format(VALVARIABasicScreensResource.MessageAssayNameExist, newName));
+            }
+            string oldName = assay.Name;
+            assay.Name = name;
+            node.Name = name;
+            eventAggregator.GetEvent<VALVARIAAddNodeEvent>().Publish(new VALVARIAAddNodeEventArgs { Updatenode = node, SubModels = new List<IValvariaViewModel>() });
+            VALVARIAAssayChangeEventArgs args = new VALVARIAAssayChangeEventArgs(VALVARIAAssayChangedType.Assay_Add, new List<Guid> { assay.uuid }, valvariaCase == null ? Guid.Empty : valvariaCase.uuid);
+            args.NameItemList.AddItem(assay.uuid, name, oldName);
+            eventAggregator.GetEvent<VALVARIAAssayChangeEvent>().Publish(args);
+            return true;
+        }
+
+        /// <summary>
         /// Refreshes the status and fluid package cells of the assay after its fluid package
         /// changed.
         /// </summary>

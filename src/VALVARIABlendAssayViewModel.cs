@@ -122,6 +122,19 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
+        /// "Rename" (a name typed on the blend's row of the assays list) renames the blend assay.
+        /// </summary>
+        public override void RunCommand(string commandname, object args)
+        {
+            if (string.Equals(commandname, "Rename"))
+            {
+                VALVARIAAssaysViewModel.RenameNodeAssay(this, _blendAsAssay, args as string, _eventAggregator);
+                return;
+            }
+            base.RunCommand(commandname, args);
+        }
+
+        /// <summary>
         /// The blend assay.
         /// </summary>
         public override object GetDataObject()

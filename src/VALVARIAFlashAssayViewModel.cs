@@ -549,10 +549,13 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             Dictionary<string, double?> ret = new Dictionary<string, double?>();
 
-            // Add throws if two backup instances share a Description.
+            // Add throws if two backup instances share a Description. A value kept in SI (its
+            // instance has no unit of its own) is given in the unit the new value is shown in.
             foreach (IValvariaPropertyInstance backupInst in _backupFlashBulkTableData.Keys)
             {
-                ret.Add(backupInst.Description, _backupFlashBulkTableData[backupInst]);
+                double? value = _backupFlashBulkTableData[backupInst];
+                IValvariaUnitValue unit = backupInst.UnitValue == null && value.HasValue ? GetShownUnit(backupInst) : null;
+                ret.Add(backupInst.Description, unit == null ? value : unit.ConvertSIToThis(value.Value));
             }
 
             return ret;

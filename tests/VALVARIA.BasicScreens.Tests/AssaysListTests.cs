@@ -50,7 +50,8 @@ namespace VALVARIA.BasicScreens.Tests
             // whose WPF types do not load here.
             _container.RegisterFactory<IValvariaViewModel>("VALVARIAAssaysViewModel", c => new VALVARIAAssaysViewModel(_container, _events));
             _container.RegisterType<IValvariaViewModel, NodeViewModel>("VALVARIAAssayViewModel");
-            _container.RegisterType<IValvariaViewModel, NodeViewModel>("VALVARIABlendAssayViewModel");
+            _container.RegisterType<IValvariaViewModel, VALVARIABlendAssayViewModel>("VALVARIABlendAssayViewModel");
+            _container.RegisterType<IValvariaViewModel, VALVARIABasicViewModel>("ValvariaCharacterizationViewModel");
             _events.GetEvent<VALVARIAAssayChangeEvent>().Subscribe(_changes.Add);
             _events.GetEvent<VALVARIAAddNodeEvent>().Subscribe(_added.Add);
             _events.GetEvent<VALVARIADeleteNodeEvent>().Subscribe(_deleted.Add);
@@ -153,7 +154,7 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
-        public void NameAndFluidPackageTypedIntoARowReachTheAssay()
+        public void NameAndFluidPackageTypedIntoARowReachTheAssayOrBlend()
         {
             VALVARIAAssayRefsys pr = new VALVARIAAssayRefsys { FluidPackageName = "PR" };
             VALVARIAAssayRefsys srk = new VALVARIAAssayRefsys { FluidPackageName = "SRK" };
@@ -161,19 +162,26 @@ namespace VALVARIA.BasicScreens.Tests
             _case.FluidPackages.Add(srk);
             IValvariaAssay assay = Assay("Arab Light - 1", "Asia", "Saudi Arabia");
             assay.RefsysFluidPkg = pr;
+            IValvariaAssay blend = Assay("Blend 1", "Asia", "China", ValvariaAssayType.Blend);
             VALVARIAAssaysViewModel assays = AssaysNode(CaseNode());
             assays.RebuildRawData();
-            VALVARIADataRecord row = assays.RawData.DataRecords.Single();
+            VALVARIADataRecord row = assays.RawData.DataRecords[0];
+            int nameColumn = assays.GetAssayNameCutPropVM().BindColumnIndex;
             int fluidPackageColumn = assays.AddedCutProperty.Single(c => c.IsAssayFluidPackage).BindColumnIndex;
 
-            row[assays.GetAssayNameCutPropVM().BindColumnIndex] = "Arab Light Export";
+            row[nameColumn] = "Arab Light Export";
             row[fluidPackageColumn] = "SRK";
+            // A blend's row renames the blend, to a name no other assay has.
+            assays.RawData.DataRecords[1][nameColumn] = "Arab Light Export";
 
             Assert.Equal("Arab Light Export", assay.Name);
             Assert.Same(srk, assay.RefsysFluidPkg);
-            VALVARIAAssayChangeEventArgs change = _changes.Single();
-            Assert.Equal(VALVARIAAssayChangedType.FluidPackageChanged, change.ChangedType);
+            VALVARIAAssayChangeEventArgs change = _changes.Single(c => c.ChangedType == VALVARIAAssayChangedType.FluidPackageChanged);
             Assert.Equal(new[] { assay.uuid }, change.AssaysID);
+            Assert.Equal("Arab Light Export - 1", blend.Name);
+            Assert.Equal("Arab Light Export - 1", assays.Children[1].Name);
+            Assert.Equal("Arab Light Export - 1", assays.RawData.DataRecords[1][nameColumn]);
+            Assert.Equal(new[] { blend.uuid }, _changes.Single(c => c.ChangedType == VALVARIAAssayChangedType.Assay_Add).AssaysID);
         }
 
         [Fact]

@@ -124,7 +124,7 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
-        public void AnUnchangedBulkValueInItsUnitIsNotStoredAsSI()
+        public void BulkValuesAreShownInOneUnitAndAnUnchangedOneIsNotStoredAsSI()
         {
             VALVARIAAssay assay = new VALVARIAAssay("A");
             VALVARIAFlashAssayViewModel vm = FlashViewModel(assay, 4);
@@ -132,6 +132,13 @@ namespace VALVARIA.BasicScreens.Tests
             IValvariaPropertyInstance api = bulk.Properties.PropertyInstances.Single();
             ((VALVARIAProperty)api.Property).UnitDimension = Units().FindDimension("Temperature");
             bulk[bulk.Cuts[0], api].ValueSI = 300.0;
+
+            // The old value, kept in SI for Cancel, is shown in the unit of the new one beside it.
+            vm.BuildBindingData_BulkProperty();
+            VALVARIADataRecord shown = vm.BulkPropertyRawData.DataRecords[0];
+            Assert.Equal(30.0 - 273.15, (double)shown[1], 6);
+            Assert.Equal(300.0 - 273.15, (double)shown[2], 6);
+
             VALVARIADataRecord record = new VALVARIADataRecord();
             record.DataColumns.Add("API");
             record.DataColumns.Add(null);
