@@ -56,6 +56,7 @@ namespace BelneLia.TorroRex.BasicScreens
             _eventAggregator = eventAggregator;
             Type = "VALVARIABlendAssayViewModel";
             _rawData.PropertyChanged += RawData_PropertyChanged;
+            _detailsRawData.PropertyChanged += DetailsRawData_PropertyChanged;
         }
 
         #endregion
@@ -816,6 +817,22 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             table.ItemsSource = _detailsRawData.DataRecords;
             DetailsTable = table;
+        }
+
+        /// <summary>
+        /// A unit chosen in a details row's Units cell: the row's value is shown in that unit.
+        /// </summary>
+        private void DetailsRawData_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            VALVARIADataRecord record = sender as VALVARIADataRecord;
+            VALVARIADataTag tag = record == null ? null : record.Tag as VALVARIADataTag;
+            if (e.PropertyName != "[1]" || tag == null || tag.PropertyInstance == null || _blendAsAssay == null)
+            {
+                return;
+            }
+            IValvariaUnitDimension dimension = tag.UnitTable == null || string.IsNullOrEmpty(tag.PropertyInstance.UnitDimensionName) ? null : tag.UnitTable.FindDimension(tag.PropertyInstance.UnitDimensionName);
+            IValvariaUnitValue unit = dimension == null ? null : dimension.FindValue(record[1] as string);
+            record[2] = VALVARIAUtility.GetValidateValueByUnit(_blendAsAssay.Description.DetailBulkValue(tag.PropertyInstance), tag.PropertyInstance, unit);
         }
 
         /// <summary>

@@ -3,8 +3,9 @@
 // what the user does to the module as the host's grid does: the selection (SelectedCells,
 // SelectedRows, SelectedColumns, CurrentCell, SelectionChanged), edits (RequestAdorningEditor,
 // GridCellValidation, CellControlEditModeChanged), the context menu with its default items
-// (DefaultContextMenuOpening), pastes (CanPasteChecking, DataPasting, CellPasting,
-// DataPasteCompleted) and double-clicks on a cell (MouseDoubleClick from the GridControlCell).
+// (DefaultContextMenuOpening), copies (DataCopying), pastes (CanPasteChecking, DataPasting,
+// CellPasting, DataPasteCompleted), column drags (ColumnDragCompleted) and double-clicks on a cell
+// (MouseDoubleClick from the GridControlCell). A shown cell follows its record's changes.
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -368,7 +369,7 @@ namespace BelneLia.TorroRex.GridControls
             _dataGrid.SelectionUnit = DataGridSelectionUnit.CellOrRowHeader;
             _dataGrid.CanUserAddRows = false;
             _dataGrid.CanUserDeleteRows = false;
-            _dataGrid.CanUserReorderColumns = false;
+            _dataGrid.ColumnReordered += DataGrid_ColumnReordered;
             _dataGrid.RowHeaderWidth = 16;
             _dataGrid.SelectedCellsChanged += DataGrid_SelectedCellsChanged;
             _dataGrid.CurrentCellChanged += DataGrid_CurrentCellChanged;
@@ -378,6 +379,7 @@ namespace BelneLia.TorroRex.GridControls
             ContextMenu = new ContextMenu();
             ContextMenuOpening += GridControl_ContextMenuOpening;
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Paste, (s, e) => Paste(), (s, e) => e.CanExecute = CurrentCell.Row != null));
+            CommandManager.AddPreviewExecutedHandler(this, GridControl_PreviewExecuted);
             AddVisualChild(_dataGrid);
         }
 
@@ -594,13 +596,22 @@ namespace BelneLia.TorroRex.GridControls
         private void DataGrid_Sorting(object sender, DataGridSortingEventArgs e)
         {
             e.Handled = true;
-            DataColumn column = e.Column.Header as DataColumn;
+            PickColumn(e.Column, (Keyboard.Modifiers & ModifierKeys.Control) != 0);
+        }
+
+        /// <summary>
+        /// Selects all cells of the shown column and picks it as a selected column, besides the
+        /// columns picked before or instead of them.
+        /// </summary>
+        private void PickColumn(DataGridColumn shown, bool add)
+        {
+            DataColumn column = shown.Header as DataColumn;
             if (column == null || SelectionMode == DataGridSelectionMode.Single)
             {
                 return;
             }
             _pickingColumn = true;
-            if ((Keyboard.Modifiers & ModifierKeys.Control) == 0)
+            if (!add)
             {
                 _dataGrid.UnselectAllCells();
                 _pickedColumns.Clear();
@@ -611,7 +622,7 @@ namespace BelneLia.TorroRex.GridControls
             }
             foreach (object item in _dataGrid.Items)
             {
-                DataGridCellInfo info = new DataGridCellInfo(item, e.Column);
+                DataGridCellInfo info = new DataGridCellInfo(item, shown);
                 if (!_dataGrid.SelectedCells.Contains(info))
                 {
                     _dataGrid.SelectedCells.Add(info);
@@ -619,6 +630,87 @@ namespace BelneLia.TorroRex.GridControls
             }
             _pickingColumn = false;
             DataGrid_SelectedCellsChanged(_dataGrid, null);
+        }
+
+        /// <summary>
+        /// A column header dropped at another place: each DataColumn takes its new DisplayIndex,
+        /// the dragged column is selected and ColumnDragCompleted raised with it, once the drop is
+        /// done; a DisplayIndex the handlers set back moves the shown column back.
+        /// </summary>
+        private void DataGrid_ColumnReordered(object sender, DataGridColumnEventArgs e)
+        {
+            DataGridColumn shown = e.Column;
+            DataColumn column = shown.Header as DataColumn;
+            if (column == null)
+            {
+                return;
+            }
+            TakeDisplayIndexes();
+            PickColumn(shown, false);
+            Dispatcher.BeginInvoke(new System.Action(() =>
+            {
+                System.EventHandler<ColumnDragCompletedEventArgs> handler = ColumnDragCompleted;
+                if (handler != null)
+                {
+                    handler(this, new ColumnDragCompletedEventArgs { Column = column });
+                }
+                if (_dataGrid.Columns.Contains(shown) && shown.DisplayIndex != column.DisplayIndex && column.DisplayIndex >= 0 && column.DisplayIndex < _dataGrid.Columns.Count)
+                {
+                    shown.DisplayIndex = column.DisplayIndex;
+                    TakeDisplayIndexes();
+                }
+            }));
+        }
+
+        /// <summary>
+        /// Gives each DataColumn the place its shown column has.
+        /// </summary>
+        private void TakeDisplayIndexes()
+        {
+            foreach (DataGridColumn shown in _dataGrid.Columns)
+            {
+                ((DataColumn)shown.Header).DisplayIndex = shown.DisplayIndex;
+            }
+        }
+
+        /// <summary>
+        /// Ctrl+C on the grid, outside a cell's text editor, copies through DataCopying instead of
+        /// the inner grid's own copy.
+        /// </summary>
+        private void GridControl_PreviewExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (e.Command == ApplicationCommands.Copy && !(e.OriginalSource is TextBoxBase))
+            {
+                e.Handled = true;
+                Copy();
+            }
+        }
+
+        /// <summary>
+        /// Copies the selection: DataCopying gets a new data object holding the selection's text
+        /// (a line per row it takes in, the values of its shown columns in display order split by
+        /// tabs, a cell outside the selection empty); unless a handler set Handled, that data
+        /// object goes on the clipboard.
+        /// </summary>
+        private void Copy()
+        {
+            HashSet<DataCellInfo> selected = new HashSet<DataCellInfo>(_selectedCells);
+            List<DataRow> rows = GridControlCopyEventArgs.GetOrderedIncludedRows(DataSource, _selectedRows, _selectedColumns, _selectedCells);
+            List<DataColumn> columns = GridControlCopyEventArgs.GetOrderedIncludedColumns(DataSource, _selectedRows, _selectedColumns, _selectedCells)
+                .Where(c => c.Visibility == Visibility.Visible).OrderBy(c => c.DisplayIndex).ToList();
+            string text = string.Concat(rows.Select(r => string.Join("\t", columns.Select(c => selected.Contains(new DataCellInfo(r, c)) ? r[c].ValueAsString : string.Empty)) + "\r\n"));
+            DataObject data = new DataObject();
+            data.SetText(text);
+            GridControlCopyEventArgs args = new GridControlCopyEventArgs { DataObject = data, Text = text };
+            System.EventHandler<GridControlCopyEventArgs> handler = DataCopying;
+            if (handler != null)
+            {
+                handler(this, args);
+            }
+            if (!args.Handled)
+            {
+                Clipboard.SetDataObject(args.DataObject);
+            }
         }
 
         private void DataGrid_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
@@ -856,9 +948,15 @@ namespace BelneLia.TorroRex.GridControls
                 {
                     host.Cell.HostControl = host;
                 }
+                Bindings.BindingDataRow bound = row as Bindings.BindingDataRow;
+                System.ComponentModel.INotifyPropertyChanged record = bound == null ? null : bound.DataItem as System.ComponentModel.INotifyPropertyChanged;
                 if (!editing)
                 {
                     host.ShowValue();
+                    if (record != null)
+                    {
+                        host.FollowRecord(record);
+                    }
                 }
                 return host;
             }

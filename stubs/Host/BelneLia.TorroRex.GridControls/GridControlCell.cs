@@ -1,6 +1,7 @@
 // Stand-in for the host grid's cell control: the plain WPF control that shows one cell of a
-// GridControl (its value as text, or a check box), and the editor over it while it edits. A click
-// on the shown value lands on the control itself, as the module's mouse handlers read it.
+// GridControl (its value as text, or a check box, shown again when its record changes), and the
+// editor over it while it edits. A click on the shown value lands on the control itself, as the
+// module's mouse handlers read it.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -103,6 +104,23 @@ namespace BelneLia.TorroRex.GridControls
             {
                 Content = new TextBlock { Text = Cell == null ? string.Empty : Cell.ValueAsString, IsHitTestVisible = false, Margin = new Thickness(2, 0, 2, 0) };
             }
+        }
+
+        /// <summary>
+        /// While the control is shown, a change the record of its cell raises shows the cell's
+        /// value again, unless the cell is being edited.
+        /// </summary>
+        internal void FollowRecord(System.ComponentModel.INotifyPropertyChanged record)
+        {
+            System.ComponentModel.PropertyChangedEventHandler changed = (sender, e) => Dispatcher.BeginInvoke(new System.Action(() =>
+            {
+                if (!IsInEditMode)
+                {
+                    ShowValue();
+                }
+            }));
+            Loaded += (sender, e) => record.PropertyChanged += changed;
+            Unloaded += (sender, e) => record.PropertyChanged -= changed;
         }
 
         /// <summary>

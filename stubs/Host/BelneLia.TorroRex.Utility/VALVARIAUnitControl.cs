@@ -1,5 +1,6 @@
 // Stand-in for the host's unit editor shown over a grid cell: a plain WPF combo box of the units
-// of the cell's property dimension; choosing one writes it back through the cell.
+// of the cell's property dimension; choosing one makes it the unit of the tag's parameter and, in
+// a Unit column, writes it into the cell through the grid's validation.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,6 +66,33 @@ namespace BelneLia.TorroRex.Utility
         public bool CanShow()
         {
             return AdorningCell != null && _tag != null && Items.Count > 0;
+        }
+
+        /// <summary>
+        /// A unit picked from the open list becomes the unit of the tag's parameter and, in a
+        /// cell of a Unit column, the cell's value through the grid's validation; the editor then
+        /// closes, keeping the change when it was taken.
+        /// </summary>
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            string name = SelectedItem as string;
+            if (!IsDropDownOpen || name == null || _tag == null || AdorningCell == null || AdorningCell.Cell == null)
+            {
+                return;
+            }
+            if (_tag.PropertyParameter == null)
+            {
+                _tag.PropertyParameter = new VALVARIAPropertyParameter();
+            }
+            string oldUnit = _tag.PropertyParameter.UnitValue;
+            _tag.PropertyParameter.UnitValue = name;
+            bool written = !AdorningCell.IsCellType(VALVARIADataColumnType.Unit) || (AdorningCell.Grid != null && AdorningCell.Grid.WriteEditedValue(AdorningCell.Cell, name));
+            if (!written)
+            {
+                _tag.PropertyParameter.UnitValue = oldUnit;
+            }
+            Hide(written);
         }
 
         /// <summary>
