@@ -830,8 +830,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 return;
             }
-            IValvariaUnitDimension dimension = tag.UnitTable == null || string.IsNullOrEmpty(tag.PropertyInstance.UnitDimensionName) ? null : tag.UnitTable.FindDimension(tag.PropertyInstance.UnitDimensionName);
-            IValvariaUnitValue unit = dimension == null ? null : dimension.FindValue(record[1] as string);
+            IValvariaUnitValue unit = VALVARIAUtility.GetUnitValueFromDimensionAndUnit(tag.UnitTable, tag.PropertyInstance.UnitDimensionName, record[1] as string);
             record[2] = VALVARIAUtility.GetValidateValueByUnit(_blendAsAssay.Description.DetailBulkValue(tag.PropertyInstance), tag.PropertyInstance, unit);
         }
 
