@@ -123,13 +123,18 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
-        /// "Rename" (a name typed on the blend's row of the assays list) renames the blend assay.
+        /// "Rename" (a name typed on the blend's row of the assays list) renames the blend assay
+        /// and retitles its characterization node from the new name.
         /// </summary>
         public override void RunCommand(string commandname, object args)
         {
             if (string.Equals(commandname, "Rename"))
             {
-                VALVARIAAssaysViewModel.RenameNodeAssay(this, _blendAsAssay, args as string, _eventAggregator);
+                IValvariaViewModel characterization = GetChildByType("ValvariaCharacterizationViewModel");
+                if (VALVARIAAssaysViewModel.RenameNodeAssay(this, _blendAsAssay, args as string, _eventAggregator) && characterization != null)
+                {
+                    characterization.Name = _blendAsAssay.Name + " - " + VALVARIABasicScreensResource.TextCharacterizationModelName;
+                }
                 return;
             }
             base.RunCommand(commandname, args);

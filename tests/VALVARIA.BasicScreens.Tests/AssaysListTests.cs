@@ -51,7 +51,8 @@ namespace VALVARIA.BasicScreens.Tests
             _container.RegisterFactory<IValvariaViewModel>("VALVARIAAssaysViewModel", c => new VALVARIAAssaysViewModel(_container, _events));
             _container.RegisterType<IValvariaViewModel, NodeViewModel>("VALVARIAAssayViewModel");
             _container.RegisterType<IValvariaViewModel, VALVARIABlendAssayViewModel>("VALVARIABlendAssayViewModel");
-            _container.RegisterType<IValvariaViewModel, VALVARIABasicViewModel>("ValvariaCharacterizationViewModel");
+            // The characterization view model's stand-in carries its Type, as the real one sets it.
+            _container.RegisterFactory<IValvariaViewModel>("ValvariaCharacterizationViewModel", c => new VALVARIABasicViewModel { Type = "ValvariaCharacterizationViewModel" });
             _events.GetEvent<VALVARIAAssayChangeEvent>().Subscribe(_changes.Add);
             _events.GetEvent<VALVARIAAddNodeEvent>().Subscribe(_added.Add);
             _events.GetEvent<VALVARIADeleteNodeEvent>().Subscribe(_deleted.Add);
@@ -180,6 +181,7 @@ namespace VALVARIA.BasicScreens.Tests
             Assert.Equal(new[] { assay.uuid }, change.AssaysID);
             Assert.Equal("Arab Light Export - 1", blend.Name);
             Assert.Equal("Arab Light Export - 1", assays.Children[1].Name);
+            Assert.Equal("Arab Light Export - 1 - Characterization", assays.Children[1].Children.Single().Name);
             Assert.Equal("Arab Light Export - 1", assays.RawData.DataRecords[1][nameColumn]);
             Assert.Equal(new[] { blend.uuid }, _changes.Single(c => c.ChangedType == VALVARIAAssayChangedType.Assay_Add).AssaysID);
         }

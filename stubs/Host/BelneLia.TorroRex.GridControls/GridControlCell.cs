@@ -107,8 +107,9 @@ namespace BelneLia.TorroRex.GridControls
         }
 
         /// <summary>
-        /// While the control is shown, a change the record of its cell raises shows the cell's
-        /// value again, unless the cell is being edited.
+        /// While the control is shown, a change the record of its cell raises, or a change of a
+        /// VALVARIADataRecord's DataColumns, shows the cell's value again, unless the cell is being
+        /// edited.
         /// </summary>
         internal void FollowRecord(System.ComponentModel.INotifyPropertyChanged record)
         {
@@ -119,8 +120,26 @@ namespace BelneLia.TorroRex.GridControls
                     ShowValue();
                 }
             }));
-            Loaded += (sender, e) => record.PropertyChanged += changed;
-            Unloaded += (sender, e) => record.PropertyChanged -= changed;
+            System.Collections.Specialized.NotifyCollectionChangedEventHandler columnsChanged = (sender, e) => changed(sender, null);
+            UI.Infrastructure.VALVARIADataRecord dataRecord = record as UI.Infrastructure.VALVARIADataRecord;
+            UI.Infrastructure.VALVARIADataColumnCollection columns = null;
+            Loaded += (sender, e) =>
+            {
+                record.PropertyChanged += changed;
+                if (dataRecord != null)
+                {
+                    columns = dataRecord.DataColumns;
+                    columns.CollectionChanged += columnsChanged;
+                }
+            };
+            Unloaded += (sender, e) =>
+            {
+                record.PropertyChanged -= changed;
+                if (columns != null)
+                {
+                    columns.CollectionChanged -= columnsChanged;
+                }
+            };
         }
 
         /// <summary>
