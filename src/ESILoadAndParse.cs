@@ -352,18 +352,18 @@ namespace BelneLia.TorroRex.BasicScreens
             if (!isESIFormat) return;
 
             // ThermoScientific
-            if (filePath.ToUpperInvariant().Contains("HCOONH4"))
+            if (Path.GetFileName(filePath).ToUpperInvariant().Contains("HCOONH4"))
                 _esiType = ESIType.HCOONOH4;
 
-            else if (filePath.ToUpperInvariant().Contains("APPI"))
+            else if (Path.GetFileName(filePath).ToUpperInvariant().Contains("APPI"))
                 _esiType = ESIType.HCOONOH4;
 
 
             // Bruker datafile, these are the defaults
-            else if (filePath.ToUpperInvariant().Contains("POS"))
+            else if (Path.GetFileName(filePath).ToUpperInvariant().Contains("POS"))
                 _esiType = ESIType.POS;
 
-            else if (filePath.ToUpperInvariant().Contains("NEG"))
+            else if (Path.GetFileName(filePath).ToUpperInvariant().Contains("NEG"))
                 _esiType = ESIType.NEG;
 
             else
