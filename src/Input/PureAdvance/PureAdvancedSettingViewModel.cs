@@ -174,6 +174,9 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
         /// </summary>
         protected void ExecuteCommandOnOK(object arg)
         {
+            var savedMaxBP = this.Assay.AdvSetting.GCMaxBP.ToList();
+            var savedStdDev = this.Assay.AdvSetting.GCStdDev.ToList();
+            var rowComponents = new HashSet<string>();
             this.Assay.AdvSetting.GCMaxBP.Clear();
             this.Assay.AdvSetting.GCStdDev.Clear();
 
@@ -188,6 +191,7 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
                     continue;
                 }
 
+                rowComponents.Add(strValvariaComponent);
                 double? bpValue = rowData.DataColumns[1] as double?;
                 double? cmValue = rowData.DataColumns[2] as double?;
 
@@ -196,13 +200,21 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
                 // 503.15.
                 double normalBpValue = this.CurTmpunit.ConvertSIToThis(component.MaxBP);
                 if (bpValue != null && bpValue.HasValue 
-                    && Math.Abs(bpValue.Value - normalBpValue) > this.dTolGap)
+                    && (Double.IsNaN(normalBpValue) || Math.Abs(bpValue.Value - normalBpValue) > this.dTolGap))
                     this.Assay.AdvSetting.SetGCMaxBP(strValvariaComponent, this.CurTmpunit.ConvertToSI(bpValue.Value));
 
                 if (cmValue != null && cmValue.HasValue
-                    && Math.Abs(cmValue.Value - component.StdDeviation) > this.dTolGap)
+                    && (Double.IsNaN(component.StdDeviation) || Math.Abs(cmValue.Value - component.StdDeviation) > this.dTolGap))
                     this.Assay.AdvSetting.SetGCStdDev(strValvariaComponent, cmValue.Value);
             }
+
+            // Overrides for displayed components that have no editable row are kept as saved.
+            foreach (var pair in savedMaxBP)
+                if (!rowComponents.Contains(pair.Key.ToUpperInvariant()) && this.DisplayedGcComponents.ContainsValue(pair.Key.ToUpperInvariant()))
+                    this.Assay.AdvSetting.SetGCMaxBP(pair.Key, pair.Value);
+            foreach (var pair in savedStdDev)
+                if (!rowComponents.Contains(pair.Key.ToUpperInvariant()) && this.DisplayedGcComponents.ContainsValue(pair.Key.ToUpperInvariant()))
+                    this.Assay.AdvSetting.SetGCStdDev(pair.Key, pair.Value);
         }
 
         protected bool CanExecuteCommandOnOK(object arg)
