@@ -187,6 +187,7 @@ namespace BelneLia.TorroRex.BasicScreens
             DataTable dataTable = MainGrid.DataSource;
             if (dataTable == null) return null;
             StringBuilder[] buffer = new StringBuilder[3] { new StringBuilder(), new StringBuilder(), new StringBuilder() };
+            bool hasCopiedColumn = false;
 
             foreach (DataColumn col in dataTable.Columns)
             {
@@ -209,6 +210,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         // The header column adds an empty cut-name cell and the two temperature
                         // labels, with the unit name when one is found.
                         buffer[0].Append(string.Empty);
+                        hasCopiedColumn = true;
 
                         if (unit != null)
                         {
@@ -224,14 +226,15 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 else if (colTag != null && colTag.DataType == VALVARIADataColumnType.PropertyColumn)
                 {
-                    // A separator is only added once the lower temperature line has text, so no
+                    // A separator is only added once a column has been copied, so no
                     // tab precedes the first copied column.
-                    if (buffer[1].Length > 0)
+                    if (hasCopiedColumn)
                     {
                         buffer[0].Append("\t");
                         buffer[1].Append("\t");
                         buffer[2].Append("\t");
                     }
+                    hasCopiedColumn = true;
                     buffer[0].Append(colTag.CutDescription.Name);
 
                     var unit = GetLUTempUnit();
@@ -263,7 +266,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 else
                 {
                     // Any other column type adds only a separator and no text.
-                    if (buffer[1].Length > 0)
+                    if (hasCopiedColumn)
                     {
                         buffer[0].Append("\t");
                         buffer[1].Append("\t");
