@@ -553,15 +553,15 @@ namespace BelneLia.TorroRex.BasicScreens
             if (!string.IsNullOrEmpty(DefaultComponentBasis))
                 basis = DefaultComponentBasis;
             // Precedence is cut values, then input table, then DefaultComponentBasis, then mass.
-            // Once the cut has no composition value, the input-table result is taken even when it
-            // is empty. The earlier fallback survives only if a call throws, for example when
+            // Once the cut has no composition value, the input-table result is taken unless it
+            // is empty. The earlier fallback also survives if a call throws, for example when
             // there is no parent.
             try
             {
                 var cutbasis = GetDefaultBasisByCutValue(cut);
                 if (string.IsNullOrEmpty(cutbasis))
-                    basis = GetDefaultBasisByInputTable();
-                else
+                    cutbasis = GetDefaultBasisByInputTable();
+                if (!string.IsNullOrEmpty(cutbasis))
                     basis = cutbasis;
             }
             catch (Exception)
