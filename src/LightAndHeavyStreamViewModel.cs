@@ -288,8 +288,9 @@ namespace BelneLia.TorroRex.BasicScreens
                 foreach (IValvariaProperty property in group.Properties)
                 {
                     // Formula properties always pass. Other properties pass only when listed under
-                    // their group's name in the assay-inputs map.
-                    if (!property.IsFormula && !_AssayInputsProperties[group.Name].Contains(property.Name))
+                    // their group's name in the assay-inputs map; a group the map does not list
+                    // (only "User Defined" gets here) passes whole.
+                    if (!property.IsFormula && _AssayInputsProperties.ContainsKey(group.Name) && !_AssayInputsProperties[group.Name].Contains(property.Name))
                     {
                         continue;
                     }
