@@ -68,7 +68,9 @@ namespace BelneLia.TorroRex.BasicScreens
                 // In positive mode, N1 alone maps to Basic Nitrogen and S1 alone maps to
                 // Mercaptans.
                 case ESIType.POS:
-                    if (myClass.Contains("N1O1"))
+                    if (myClass.Contains("Na1O1S1"))
+                        myClass = "";
+                    else if (myClass.Contains("N1O1"))
                         myClass = "Basic Nitrogen-Oxygen [N1O1]";
                     else if (myClass.Contains("O1N1"))
                         myClass = "Basic Nitrogen-Oxygen [N1O1]";
@@ -339,7 +341,7 @@ namespace BelneLia.TorroRex.BasicScreens
                                             // so a negative shift can still bring it to 0 or
                                             // below. The check further down then drops that row.
                                             iRowCN = iRowCN + iOldCN;
-                                            for (int iClassCol = 2; iClassCol <= _xls.ColCountInRow(iClassRow); iClassCol++)
+                                            for (int iClassCol = 2; iClassCol <= _xls.ColFromIndex(iClassRow, _xls.ColCountInRow(iClassRow)); iClassCol++)
                                             {
                                                 object oRow = _xls.GetCellValue(iClassRow, iClassCol);
                                                 object oCol = _xls.GetCellValue(classStartRow, iClassCol);
@@ -617,12 +619,13 @@ namespace BelneLia.TorroRex.BasicScreens
                     valvariaAssayMCAdvData.APPI.C13_Num.Clear();
                     valvariaAssayMCAdvData.APPI.S34_Num.Clear();
                 }
-                // The replacement is logged only when a class or weight dictionary held data.
-                // SignalClassDictionary is cleared along with them, but its own count is not
+                // The replacement is logged only when a class, weight or signal dictionary held data.
+                // SignalClassDictionary is cleared along with them, and its own count is also
                 // tested.
                 if ((valvariaAssayMCAdvData.APPI.MolClassDictionary.Count != 0 ||
                     valvariaAssayMCAdvData.APPI.MassClassDictionary.Count != 0) ||
-                    valvariaAssayMCAdvData.APPI.MolecularWeightDictionary.Count != 0
+                    valvariaAssayMCAdvData.APPI.MolecularWeightDictionary.Count != 0 ||
+                    valvariaAssayMCAdvData.APPI.SignalClassDictionary.Count != 0
                     )
                 {
                     _logFile.ReplaceFile("APPI FT-ICR");
@@ -674,7 +677,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 if ((valvariaAssayMCAdvData.ESIPos.MolClassDictionary.Count != 0 ||
                     valvariaAssayMCAdvData.ESIPos.MassClassDictionary.Count != 0 ) ||
-                    valvariaAssayMCAdvData.ESIPos.MolecularWeightDictionary.Count != 0
+                    valvariaAssayMCAdvData.ESIPos.MolecularWeightDictionary.Count != 0 ||
+                    valvariaAssayMCAdvData.ESIPos.SignalClassDictionary.Count != 0
                     )
                 {
                     _logFile.ReplaceFile("ESI+ FT-ICR");
@@ -726,7 +730,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 if ((valvariaAssayMCAdvData.ESINeg.MolClassDictionary.Count != 0 ||
                     valvariaAssayMCAdvData.ESINeg.MassClassDictionary.Count != 0) ||
-                    valvariaAssayMCAdvData.ESINeg.MolecularWeightDictionary.Count != 0
+                    valvariaAssayMCAdvData.ESINeg.MolecularWeightDictionary.Count != 0 ||
+                    valvariaAssayMCAdvData.ESINeg.SignalClassDictionary.Count != 0
                     )
                 {
                     _logFile.ReplaceFile("ESI- FT-ICR");

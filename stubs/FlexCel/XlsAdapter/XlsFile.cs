@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using ClosedXML.Excel;
 using FlexCel.Core;
 
@@ -153,13 +154,22 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// The last column of <paramref name="row"/> on the active sheet that holds something
-        /// (0 for an empty row).
+        /// How many cells of <paramref name="row"/> on the active sheet hold something (0 for an
+        /// empty row). As in FlexCel, this is not the last column: ColFromIndex gives each cell's.
         /// </summary>
         public int ColCountInRow(int row)
         {
-            IXLCell lastCell = ActiveWorksheet.Row(row).LastCellUsed();
-            return lastCell == null ? 0 : lastCell.Address.ColumnNumber;
+            return ActiveWorksheet.Row(row).CellsUsed().Count();
+        }
+
+        /// <summary>
+        /// The column of the <paramref name="colIndex"/>-th cell (1-based) of <paramref name="row"/>
+        /// on the active sheet that holds something, 0 when the row has no such cell.
+        /// </summary>
+        public int ColFromIndex(int row, int colIndex)
+        {
+            IXLCell cell = ActiveWorksheet.Row(row).CellsUsed().OrderBy(c => c.Address.ColumnNumber).ElementAtOrDefault(colIndex - 1);
+            return cell == null ? 0 : cell.Address.ColumnNumber;
         }
 
         /// <summary>
