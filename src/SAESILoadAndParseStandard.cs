@@ -165,25 +165,25 @@ namespace BelneLia.TorroRex.BasicScreens
             #endregion
 
             #region identify the type of ESI
-            // Substring tests on the whole path in this order. A path containing more than one
-            // marker takes the first, and an "APPI" path is treated the same as HCOONH4.
-            if (filePath.ToUpperInvariant().Contains("HCOONH4"))
+            // Substring tests on the file name in this order. A name containing more than one
+            // marker takes the first, and an "APPI" name is treated the same as HCOONH4.
+            if (Path.GetFileName(filePath).ToUpperInvariant().Contains("HCOONH4"))
             {
                 _esiType = ESIType.HCOONOH4;
             }
-            else if (filePath.ToUpperInvariant().Contains("APPI"))
+            else if (Path.GetFileName(filePath).ToUpperInvariant().Contains("APPI"))
             {
                 _esiType = ESIType.HCOONOH4;
             }
-            else if (filePath.ToUpperInvariant().Contains("POS"))
+            else if (Path.GetFileName(filePath).ToUpperInvariant().Contains("POS"))
             {
                 _esiType = ESIType.POS;
             }
-            else if (filePath.ToUpperInvariant().Contains("NEG"))
+            else if (Path.GetFileName(filePath).ToUpperInvariant().Contains("NEG"))
             {
                 _esiType = ESIType.NEG;
             }
-            else if (filePath.ToUpperInvariant().Contains("ALL"))
+            else if (Path.GetFileName(filePath).ToUpperInvariant().Contains("ALL"))
             {
                 _esiType = ESIType.ALL;
             }
@@ -288,10 +288,9 @@ namespace BelneLia.TorroRex.BasicScreens
                                 }
                             }
                             #endregion
-                            // foundc is still false after the first row unless row 1 is the
-                            // header, so a properties sheet must start with its header in row 1.
-                            // Otherwise it is logged as skipped at once.
-                            if (!foundc)
+                            // If no header row has been found by the last row, the sheet is
+                            // logged as skipped.
+                            if (!foundc && r > _xls.RowCount)
                             {
                                 _logFile.RecordTabIdentification(_xls.ActiveSheetByName, "could not be matched with a class and has been skipped.");
                                 break;
@@ -411,7 +410,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             object colOneValue = _xls.GetCellValue(r, 5);
                             #region identify concantenated segments for each tank
                             // Grid header row: column 4 contains "DBE" and column 5 contains
-                            // "sum%", both in any case, as the parser choice accepts. Unlike
+                            // "sum%", both in any case, as the parser choice accepts. As on
                             // properties sheets, it may be on any row.
                             if (colSomeValue != null && colOneValue != null && colSomeValue.ToString().ToUpperInvariant().Contains("DBE") && colOneValue.ToString().ToUpperInvariant().Contains("SUM%"))
                             {
@@ -463,7 +462,7 @@ namespace BelneLia.TorroRex.BasicScreens
                                     int myDBE = Convert.ToInt32(_xls.GetCellValue(r, 4).ToString().Replace("+", ""));
                                     // Columns 6 onward carry the carbon number in the header row.
                                     // Columns with an empty or TOTAL header are skipped.
-                                    for (int col = 6; col <= _xls.ColCountInRow(r); col++)
+                                    for (int col = 6; col <= _xls.ColCount; col++)
                                     {
 
                                         object colValue = _xls.GetCellValue(r, col);
