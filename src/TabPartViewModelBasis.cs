@@ -149,7 +149,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 _Assay = value;
                 // Copying the assay's flag through the setter keeps the local field in step and
                 // raises the notification.
-                RegressStatusFlag = Assay.MolChar.RegStatusFlag;
+                if (_Assay != null)
+                    RegressStatusFlag = _Assay.MolChar.RegStatusFlag;
             }
 
         }
