@@ -62,7 +62,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 if (cellTag.PropertyParameter.PropertyName == "IBP")
                 {
-                    if (String.Equals(currentStr.ToUpperInvariant(), "IBP"))
+                    if (currentStr != null && String.Equals(currentStr.ToUpperInvariant(), "IBP"))
                     {
                         e.Result = true;
                     }
@@ -96,7 +96,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 else if (cellTag.PropertyParameter.PropertyName == "FBP")
                 {
-                    if (String.Equals(currentStr.ToUpperInvariant(), "FBP"))
+                    if (currentStr != null && String.Equals(currentStr.ToUpperInvariant(), "FBP"))
                     {
                         e.Result = true;
                     }
