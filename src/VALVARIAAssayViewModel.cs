@@ -527,7 +527,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 while (e.MoveNext())
                 {
                     var propIns = e.Current;
-                    if (!NewPropertyInstance(propIns))
+                    if (propIns.Property == null || !NewPropertyInstance(propIns))
                         continue;
 
                     // Remove the duplicated PropertyInstance
