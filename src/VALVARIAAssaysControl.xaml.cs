@@ -76,7 +76,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
             // The dragged column is taken to be the first selected column. Its display index is
             // then passed together with the bound index of its cut property.
-            DataColumn column = (sender as GridControl).SelectedColumns.First();
+            DataColumn column = (sender as GridControl).SelectedColumns.FirstOrDefault();
             if (column == null)
             {
                 return;
