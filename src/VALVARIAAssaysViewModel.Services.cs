@@ -330,6 +330,12 @@ namespace BelneLia.TorroRex.BasicScreens
                     // its place at the saved index rather than sitting beside it.
                     currentCase.RemoveAssay(assay);
                     var importedAssay = caseManager.ImportCaseGuid(currentCase, sourceAssayName, tempfile, index, false);
+                    // An assay the temp file does not hold (one not exported) goes back to its place.
+                    if (importedAssay == null)
+                    {
+                        currentCase.Assays.Insert(index, assay);
+                        continue;
+                    }
 
                     var view = documentInstance.GetAssayViewModelByUUID(assay.uuid);
                     view.SetDataObject(importedAssay);
