@@ -521,10 +521,18 @@ namespace BelneLia.TorroRex.BasicScreens
 
                                 if (mcViewModel != null)
                                 {
-                                    mcViewModel.InitializeControlViewModels(assay);
-                                    // Whether to use the second version comes from the choice made
-                                    // in the configure dialog.
-                                    mcViewModel.AutoGenerateProfile(generateMCProfileCondigureDlg.isSecondVersion());
+                                    try
+                                    {
+                                        mcViewModel.InitializeControlViewModels(assay);
+                                        // Whether to use the second version comes from the choice made
+                                        // in the configure dialog.
+                                        mcViewModel.AutoGenerateProfile(generateMCProfileCondigureDlg.isSecondVersion());
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        // A failing assay is reported, and the next assays still get their profiles.
+                                        VALVARIAMessageService.HandleMessage(assay.Name + ": " + ex.Message);
+                                    }
                                 }
                             }
                         }
