@@ -68,6 +68,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             var view = this.ViewModel as VALVARIABasicPureComponentViewModel;
             StringBuilder[] stbs = new StringBuilder[] { new StringBuilder(), new StringBuilder(), new StringBuilder() };
+            bool hasColumn = false;
             foreach (GridControls.DataColumn clm in this.MainGrid.DataSource.Columns)
             {
                 if (clm.Visibility == System.Windows.Visibility.Collapsed)
@@ -86,6 +87,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     IValvariaUnitValue pureUnitValue = this.GetLUTempUnit();
                     stbs[0].Append(string.Empty);
+                    hasColumn = true;
                     if (pureUnitValue != null)
                     {
                         stbs[1].Append(Localization.VALVARIABasicScreensResource.TextLTHeader + " (" + pureUnitValue.Name + ") ");
@@ -100,9 +102,9 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 else if (tg != null && tg.DataType == VALVARIADataColumnType.PropertyTemperature)
                 {
-                    // The tab goes before a column only once the temperature line has content, so
+                    // The tab goes before a column only once an earlier column has been written, so
                     // the first column gets no leading tab.
-                    if (stbs[1].Length > 0)
+                    if (hasColumn)
                     {
                         stbs[0].Append("\t");
                         stbs[1].Append("\t");
@@ -110,6 +112,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
 
                     stbs[0].Append(tg.CutDescription.Name);
+                    hasColumn = true;
                     // Converted into the current LT/UT unit so the values match the unit shown in
                     // the header line.
                     IValvariaUnitValue lUTempUnit = view.GetLUTempUnit();
@@ -134,7 +137,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 else
                 {
-                    if (stbs[1].Length > 0)
+                    if (hasColumn)
                     {
                         stbs[0].Append("\t");
                         stbs[1].Append("\t");
