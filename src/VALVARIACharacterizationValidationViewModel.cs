@@ -342,6 +342,8 @@ namespace BelneLia.TorroRex.BasicScreens
         public override string GetDataString(object datasetting)
         {
             // Column headers come from the table, while rows come from RawData.
+            if (this.Table == null)
+                BuildData();
             var tableString = ExportTableToJson(this.Table as BindingDataTable);
             return tableString;
         }
