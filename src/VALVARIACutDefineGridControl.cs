@@ -196,7 +196,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     // "IBP" and "FBP" pass this test because a failed TryParse leaves parDouble at
                     // 0, which is inside the range.
-                    if ((curCellValue.Equals("IBP") || isDouble || curCellValue.Equals("FBP")) && IsWithinIBPAndFBP(parDouble))
+                    if (("IBP".Equals(curCellValue) || isDouble || "FBP".Equals(curCellValue)) && IsWithinIBPAndFBP(parDouble))
                     {
                         e.Result = true;
                     }
