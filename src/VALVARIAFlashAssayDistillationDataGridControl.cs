@@ -474,7 +474,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // A selected column is cleared in every row of the data source.
                 foreach (var row in MainGrid.DataSource.Rows)
                 {
-                    if (row[column] != null)
+                    if (row[column] != null && !row[column].IsReadOnly)
                         row[column].Value = null;
                 }
             }
