@@ -884,8 +884,8 @@ namespace BelneLia.TorroRex.BasicScreens
             propertyStartRow = xls.RowCount + 2;
             
             // Smallest multiple of RowNumberInt above the page's first row, or -1 when none turns
-            // up within Count + 1 pages.
-            for (int i = 1; i <= _cutProperties.Count + 1; i++)
+            // up, which happens only when RowNumberInt is not positive.
+            for (int i = 1; i <= pageStartRow + 1; i++)
             {
                 if (pageStartRow < i * RowNumberInt)
                 {
@@ -935,7 +935,7 @@ namespace BelneLia.TorroRex.BasicScreens
             int nextRowForHorizontalPageBreak = -1;
             // Last data row of this page is two rows above the next multiple of RowNumberInt.
             // Example: a page whose data starts at row 15 with RowNumber 50 gets 48.
-            for (int i = 1; i <= _cutProperties.Count; i++)
+            for (int i = 1; i <= propStartRow + 1; i++)
             {
                 if (propStartRow < i * RowNumberInt)
                 {
@@ -991,6 +991,10 @@ namespace BelneLia.TorroRex.BasicScreens
                         {
                             actualIndex++;
                             endCutIndex = j + 1;
+                            if (actualIndex == cutNumPerPage)
+                            {
+                                break;
+                            }
                             continue;
                         }
 
@@ -998,6 +1002,10 @@ namespace BelneLia.TorroRex.BasicScreens
                         {
                             actualIndex++;
                             endCutIndex = j + 1;
+                            if (actualIndex == cutNumPerPage)
+                            {
+                                break;
+                            }
                         }
                         else
                         {
@@ -1385,7 +1393,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             if (!isFirst)
             {
-                TXlsCellRange copyRang = new TXlsCellRange(1, xls.ColCount, 7, xls.ColCount);
+                TXlsCellRange copyRang = new TXlsCellRange(1, 1, 7, xls.ColCount);
                 xls.InsertAndCopyRange(copyRang, xls.RowCount + 1, 1, 1, TFlxInsertMode.ShiftRowDown);
             }
             else
