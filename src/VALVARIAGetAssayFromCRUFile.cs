@@ -185,14 +185,15 @@ namespace BelneLia.TorroRex.BasicScreens
         #region Import CRU
 
         /// <summary>
-        /// Work-thread body. Every early return leaves without creating an assay, and only the full
-        /// path reaches CloseProgressWindow and the reporting callback.
+        /// Work-thread body. Every early return closes the progress window without creating an
+        /// assay, and only the full path passes the reporting callback to CloseProgressWindow.
         /// </summary>
         private void ImportCRU()
         {
             // A missing file ends the import with no message.
             if (!File.Exists(this.FileName))
             {
+                VALVARIAProgressWindowHelp.CloseProgressWindow(() => { });
                 return;
             }
 
@@ -202,6 +203,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // the file is shown.
             if (cruData == null)
             {
+                VALVARIAProgressWindowHelp.CloseProgressWindow(() => { });
                 MessageBox.Show(
                                 string.Format(VALVARIABasicScreensResource.TextFileNotInRightFormat, this.FileName),
                                 VALVARIAShellResource.Shell_ProductName,
@@ -217,6 +219,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // Without a name no assay is created, so the case is left unchanged.
             if (string.IsNullOrEmpty(assayName))
             {
+                VALVARIAProgressWindowHelp.CloseProgressWindow(() => { });
                 return;
             }
 
