@@ -141,6 +141,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 Content = VALVARIABasicScreensResource.BtnOpen,
             };
+            openFile.Click += Button_Click;
             
             Button checkCon = new Button()
             {
