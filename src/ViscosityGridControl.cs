@@ -206,7 +206,8 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             this.AdorningEditorManager.HideEditor();
             IValvariaCompositeControl editor = this.GetCompositeControl("RegressionControl");
-            editor.AdorningCell = null;
+            if (editor != null)
+                editor.AdorningCell = null;
         }
     }
 }
