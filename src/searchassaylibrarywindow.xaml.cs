@@ -333,7 +333,8 @@ namespace BelneLia.TorroRex.BasicScreens
         /// Turns values into points with x = 1-based position among the cuts (whole-crude cut
         /// excluded) and y = ValueSI. Values for whole crude, cut A and cut B give (1, yA) and (2,
         /// yB). Two assays are therefore matched cut by cut in enumeration order; x comes from
-        /// position only, not from the cut description.
+        /// position only, not from the cut description. A cut without a value gives no point but
+        /// keeps its position.
         /// </summary>
         public static List<Point> GetPropertyDatas(IEnumerable<KeyValuePair<Infrastructure.IValvariaCutDescription, Infrastructure.IValvariaPropertyValue>> values)
         {
@@ -350,6 +351,10 @@ namespace BelneLia.TorroRex.BasicScreens
                 // in x.
                 index++;
                 double x = index;
+                if (keyValuePair.Value == null)
+                {
+                    continue;
+                }
                 double y = keyValuePair.Value.ValueSI;
                 points.Add(new Point(x, y));
             }
