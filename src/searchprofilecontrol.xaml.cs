@@ -337,10 +337,11 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <summary>
         /// Visits the selected rows first, then rows that only have selected cells, skipping rows
         /// already visited. Each visit overwrites SelectedProfile, so with several rows the last
-        /// one visited wins. When no row gives a record, the previous value stays.
+        /// one visited wins. When no row gives a record, it is left null.
         /// </summary>
         public void GetSelectedItem()
         {
+            SelectedProfile = null;
             List<BindingDataRow> sendItems = new List<BindingDataRow>();
             foreach (DataRow item in this.ProfileResultGrid.MainGrid.SelectedRows)
             {
