@@ -145,7 +145,7 @@ namespace BelneLia.TorroRex.BasicScreens {
                     int component = Convert.ToInt32(_xls.GetCellValue(startRow, 1).ToString());
                     component = component + carbonShift;//Add carbon shift to row index
 
-                    for (int col = 2; col <= _xls.ColCountInRow(startRow); col++) {
+                    for (int col = 2; col <= _xls.ColFromIndex(startRow, _xls.ColCountInRow(startRow)); col++) {
                         object objValue = _xls.GetCellValue(startRow, col);
                         // Each column's Z label comes from the Z row (row_start + 1). Columns with
                         // no label, or with a TOTAL label, are skipped.

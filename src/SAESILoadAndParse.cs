@@ -389,7 +389,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                                     // we need eB  = C# x 12.0107 + (C# x 2 - MW x 2 + 2 + N) x 1.00794 + S x 32.065 + O x 15.9994 + N x 14.0067
                                     int dbe = Convert.ToInt32(_xls.GetCellValue(rowIndex, 3).ToString());
-                                    for (int columnIndex = 9; columnIndex <= _xls.ColCountInRow(rowIndex); columnIndex++)
+                                    for (int columnIndex = 9; columnIndex <= _xls.ColFromIndex(rowIndex, _xls.ColCountInRow(rowIndex)); columnIndex++)
                                     {
                                         var colVal = _xls.GetCellValue(rowIndex, columnIndex); //Intensity%
                                         // The carbon number comes from the header row; columns
