@@ -645,10 +645,9 @@ namespace BelneLia.TorroRex.BasicScreens
                     valvariaAssayMCAdvData.APPI.S34_Num.Clear();
                 }
                 // The four distribution maps are cleared, and the replacement logged, only when
-                // MolClass, MassClass or the molecular-weight map holds data. Signal data alone
-                // does not trigger it.
+                // MolClass, MassClass, the molecular-weight map or the signal map holds data.
                 if (!(valvariaAssayMCAdvData.APPI.MolClassDictionary.Count == 0 && valvariaAssayMCAdvData.APPI.MassClassDictionary.Count == 0)
-                    || valvariaAssayMCAdvData.APPI.MolecularWeightDictionary.Count != 0)
+                    || valvariaAssayMCAdvData.APPI.MolecularWeightDictionary.Count != 0 || valvariaAssayMCAdvData.APPI.SignalClassDictionary.Count != 0)
                 {
                     _logFile.ReplaceFile("APPI FT-ICR");
                     valvariaAssayMCAdvData.APPI.MolClassDictionary.Clear();
@@ -689,7 +688,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     valvariaAssayMCAdvData.ESIPos.S34_Num.Clear();
                 }
                 if (!(valvariaAssayMCAdvData.ESIPos.MolClassDictionary.Count == 0 && valvariaAssayMCAdvData.ESIPos.MassClassDictionary.Count == 0)
-                    || valvariaAssayMCAdvData.ESIPos.MolecularWeightDictionary.Count != 0)
+                    || valvariaAssayMCAdvData.ESIPos.MolecularWeightDictionary.Count != 0 || valvariaAssayMCAdvData.ESIPos.SignalClassDictionary.Count != 0)
                 {
                     _logFile.ReplaceFile("ESI+ FT-ICR");
                     valvariaAssayMCAdvData.ESIPos.MolClassDictionary.Clear();
@@ -729,7 +728,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     valvariaAssayMCAdvData.ESINeg.S34_Num.Clear();
                 }
                 if (!(valvariaAssayMCAdvData.ESINeg.MolClassDictionary.Count == 0 && valvariaAssayMCAdvData.ESINeg.MassClassDictionary.Count == 0)
-                    || valvariaAssayMCAdvData.ESINeg.MolecularWeightDictionary.Count != 0)
+                    || valvariaAssayMCAdvData.ESINeg.MolecularWeightDictionary.Count != 0 || valvariaAssayMCAdvData.ESINeg.SignalClassDictionary.Count != 0)
                 {
                     _logFile.ReplaceFile("ESI- FT-ICR");
                     valvariaAssayMCAdvData.ESINeg.MolClassDictionary.Clear();

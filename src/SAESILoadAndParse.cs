@@ -677,7 +677,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // replacement is logged once per block.
                 if (valvariaAssayMCAdvData.APPI.MolClassDictionary.Count != 0 ||
                     valvariaAssayMCAdvData.APPI.MassClassDictionary.Count != 0 ||
-                    valvariaAssayMCAdvData.APPI.MolecularWeightDictionary.Count != 0)
+                    valvariaAssayMCAdvData.APPI.MolecularWeightDictionary.Count != 0 || valvariaAssayMCAdvData.APPI.SignalClassDictionary.Count != 0)
                 {
                     _logFile.ReplaceFile("APPI FT-ICR");
                     valvariaAssayMCAdvData.APPI.MolClassDictionary.Clear();
@@ -726,7 +726,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 if (valvariaAssayMCAdvData.ESIPos.MolClassDictionary.Count !=0 ||
                     valvariaAssayMCAdvData.ESIPos.MassClassDictionary.Count !=0 ||
-                    valvariaAssayMCAdvData.ESIPos.MolecularWeightDictionary.Count !=0)
+                    valvariaAssayMCAdvData.ESIPos.MolecularWeightDictionary.Count !=0 || valvariaAssayMCAdvData.ESIPos.SignalClassDictionary.Count !=0)
                 {
                     _logFile.ReplaceFile("ESI+ FT-ICR");
                     valvariaAssayMCAdvData.ESIPos.MolClassDictionary.Clear();
@@ -775,7 +775,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 if (valvariaAssayMCAdvData.ESINeg.MolClassDictionary.Count !=0 ||
                     valvariaAssayMCAdvData.ESINeg.MassClassDictionary.Count !=0 ||
-                    valvariaAssayMCAdvData.ESINeg.MolecularWeightDictionary.Count !=0)
+                    valvariaAssayMCAdvData.ESINeg.MolecularWeightDictionary.Count !=0 || valvariaAssayMCAdvData.ESINeg.SignalClassDictionary.Count !=0)
                 {
                     _logFile.ReplaceFile("ESI- FT-ICR");
                     valvariaAssayMCAdvData.ESINeg.MolClassDictionary.Clear();

@@ -695,8 +695,8 @@ namespace BelneLia.TorroRex.BasicScreens
                     valvariaAssayMCAdvData.APPI.C13_Num.Clear();
                     valvariaAssayMCAdvData.APPI.S34_Num.Clear();
                 }
-                // The signal class weights are cleared only together with the three grids.
-                if (valvariaAssayMCAdvData.APPI.MolClassDictionary.Count != 0 || valvariaAssayMCAdvData.APPI.MassClassDictionary.Count != 0 || valvariaAssayMCAdvData.APPI.MolecularWeightDictionary.Count != 0)
+                // The signal class weights are cleared together with the three grids, or alone.
+                if (valvariaAssayMCAdvData.APPI.MolClassDictionary.Count != 0 || valvariaAssayMCAdvData.APPI.MassClassDictionary.Count != 0 || valvariaAssayMCAdvData.APPI.MolecularWeightDictionary.Count != 0 || valvariaAssayMCAdvData.APPI.SignalClassDictionary.Count != 0)
                 {
                     ///this data is totally replaced
                     _logFile.ReplaceFile("APPI FT-ICR");
@@ -733,7 +733,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     valvariaAssayMCAdvData.ESIPos.C13_Num.Clear();
                     valvariaAssayMCAdvData.ESIPos.S34_Num.Clear();
                 }
-                if (valvariaAssayMCAdvData.ESIPos.MolClassDictionary.Count != 0 || valvariaAssayMCAdvData.ESIPos.MassClassDictionary.Count != 0 || valvariaAssayMCAdvData.ESIPos.MolecularWeightDictionary.Count != 0)
+                if (valvariaAssayMCAdvData.ESIPos.MolClassDictionary.Count != 0 || valvariaAssayMCAdvData.ESIPos.MassClassDictionary.Count != 0 || valvariaAssayMCAdvData.ESIPos.MolecularWeightDictionary.Count != 0 || valvariaAssayMCAdvData.ESIPos.SignalClassDictionary.Count != 0)
                 {
                     _logFile.ReplaceFile("ESI+ FT-ICR");
                     valvariaAssayMCAdvData.ESIPos.MolClassDictionary.Clear();
@@ -767,7 +767,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     valvariaAssayMCAdvData.ESINeg.C13_Num.Clear();
                     valvariaAssayMCAdvData.ESINeg.S34_Num.Clear();
                 }
-                if (valvariaAssayMCAdvData.ESINeg.MolClassDictionary.Count != 0 || valvariaAssayMCAdvData.ESINeg.MassClassDictionary.Count != 0 || valvariaAssayMCAdvData.ESINeg.MolecularWeightDictionary.Count != 0)
+                if (valvariaAssayMCAdvData.ESINeg.MolClassDictionary.Count != 0 || valvariaAssayMCAdvData.ESINeg.MassClassDictionary.Count != 0 || valvariaAssayMCAdvData.ESINeg.MolecularWeightDictionary.Count != 0 || valvariaAssayMCAdvData.ESINeg.SignalClassDictionary.Count != 0)
                 {
                     _logFile.ReplaceFile("ESI- FT-ICR");
                     valvariaAssayMCAdvData.ESINeg.MolClassDictionary.Clear();
