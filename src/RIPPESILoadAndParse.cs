@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -139,18 +140,18 @@ namespace BelneLia.TorroRex.BasicScreens
             _logFile.RecordESIType("FT-ICR");
             string cutStr = GetCutName(filePath);
             int lvl = 0;
-            // The mode is found anywhere in the upper-cased path, folders included, and is tested
-            // in this order. A path containing both POS and NEG is read as POS, and APPI files use
-            // the HCOONOH4 mapping. An unrecognised path returns after only the two log records.
+            // The mode is found anywhere in the upper-cased file name, and is tested in this
+            // order. A name containing both POS and NEG is read as POS, and APPI files use the
+            // HCOONOH4 mapping. An unrecognised name returns after only the two log records.
             _logFile.RecordESICutRange(cutStr);
             //Identify file type
-            if (filePath.ToUpperInvariant().Contains("HCOONH4"))
+            if (Path.GetFileName(filePath).ToUpperInvariant().Contains("HCOONH4"))
                 _esiType = ESIType.HCOONOH4;
-            else if (filePath.ToUpperInvariant().Contains("APPI"))
+            else if (Path.GetFileName(filePath).ToUpperInvariant().Contains("APPI"))
                 _esiType = ESIType.HCOONOH4;
-            else if (filePath.ToUpperInvariant().Contains("POS"))
+            else if (Path.GetFileName(filePath).ToUpperInvariant().Contains("POS"))
                 _esiType = ESIType.POS;
-            else if (filePath.ToUpperInvariant().Contains("NEG"))
+            else if (Path.GetFileName(filePath).ToUpperInvariant().Contains("NEG"))
                 _esiType = ESIType.NEG;
             else
                 return;

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using FlexCel.Core;
@@ -192,16 +193,16 @@ namespace BelneLia.TorroRex.BasicScreens
             // 12006 ESI neg-MS NegIon.xlsx
             int cutNumber = 0;
             _logFile.RecordESICutRange(gcFiToFCutName);
-            // Matching runs over the whole upper-cased path, folders included, and the first match
-            // wins. A path containing both "POS" and "NEG" is read as positive mode. "HCOONH4" and
+            // Matching runs over the upper-cased file name, and the first match wins. A name
+            // containing both "POS" and "NEG" is read as positive mode. "HCOONH4" and
             // "APPI" select the same type.
-            if (filePath.ToUpperInvariant().Contains("HCOONH4"))
+            if (Path.GetFileName(filePath).ToUpperInvariant().Contains("HCOONH4"))
                 _esiType = ESIType.HCOONOH4;
-            else if (filePath.ToUpperInvariant().Contains("APPI"))
+            else if (Path.GetFileName(filePath).ToUpperInvariant().Contains("APPI"))
                 _esiType = ESIType.HCOONOH4;
-            else if (filePath.ToUpperInvariant().Contains("POS"))
+            else if (Path.GetFileName(filePath).ToUpperInvariant().Contains("POS"))
                 _esiType = ESIType.POS;
-            else if (filePath.ToUpperInvariant().Contains("NEG"))
+            else if (Path.GetFileName(filePath).ToUpperInvariant().Contains("NEG"))
                 _esiType = ESIType.NEG;
             else
                 return;
