@@ -124,6 +124,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             ResidualAndSummaryGridControlViewModel resIDViewModel = ViewModel as ResidualAndSummaryGridControlViewModel;
             StringBuilder[] sbHeaders = new StringBuilder[] { new StringBuilder(), new StringBuilder(), new StringBuilder() };
+            bool hasColumn = false;
 
 
             foreach (DataColumn col in resIDViewModel.Table.Columns)
@@ -136,6 +137,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                     if (tag != null && tag.DataType == VALVARIADataColumnType.TemperatureLablesColumn)
                     {
+                        hasColumn = true;
                         // Both label columns share one tag and are told apart by span. Example:
                         // the span-2 column writes "", "LT (C) " and "UT (C) ". The second column
                         // adds a tab. A cut C1 from 100 to 200 then gives "\t\tC1", "LT (C)
@@ -165,9 +167,9 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     else if (tag != null && tag.DataType == VALVARIADataColumnType.TemperatureDataColumn)
                     {
-                        // A tab is written only after existing text in row 1, so a cut copied
+                        // A tab is written only after an earlier copied column, so a cut copied
                         // without the label columns starts its line with no leading tab.
-                        if (sbHeaders[1].Length > 0)
+                        if (hasColumn)
                         {
                             sbHeaders[0].Append("\t");
                             sbHeaders[1].Append("\t");
@@ -178,6 +180,7 @@ namespace BelneLia.TorroRex.BasicScreens
                        // captions.
                        IValvariaUnitValue lastUnitVal = resIDViewModel.GetLUTempUnit();
                         sbHeaders[0].Append(tag.CutDescription.Name);
+                        hasColumn = true;
                         double temValue = 0.0;
                         // An unset bound still writes an empty cell, so all three lines keep the
                         // same number of cells.
@@ -203,7 +206,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     else  //for a blank column
                     {
                         // A blank column contributes only a separator and an empty cell.
-                        if (sbHeaders[1].Length > 0)
+                        if (hasColumn)
                         {
                             sbHeaders[0].Append("\t");
                             sbHeaders[1].Append("\t");

@@ -62,6 +62,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // With a Temperature column followed by two cut columns and a unit named C, it reads
             // "\tCut1\tCut2", "LT (C) \t100\t200" and "UT (C) \t300\t400".
             StringBuilder[] strArray = {new StringBuilder(), new StringBuilder(), new StringBuilder()};
+            bool hasColumn = false;
             foreach (var column in MainGrid.DataSource.Columns)
             {
                 // Collapsed columns add no field and no separator.
@@ -79,6 +80,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     // The Temperature column has no cut name, but it still takes a field on the
                     // name line so the columns after it line up.
                     strArray[0].Append(string.Empty);
+                    hasColumn = true;
                     if (unit != null)
                     {
                         strArray[1].Append(VALVARIABasicScreensResource.TextLTHeader + " (" + unit.Name + ") ");
@@ -92,15 +94,16 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 else if (tag != null && tag.DataType == VALVARIADataColumnType.TemperatureCutSet)
                 {
-                    // Separators are written only once the lower-bound line has content, so
+                    // Separators are written only once an earlier column has been written, so
                     // columns before the first written one add no leading tab.
-                    if (strArray[1].Length > 0)
+                    if (hasColumn)
                     {
                         strArray[0].Append("\t");
                         strArray[1].Append("\t");
                         strArray[2].Append("\t");
                     }
                     strArray[0].Append(tag.CutDescription.Name);
+                    hasColumn = true;
 
                     var unit = viewModel.GetLUTempUnit();
                     double value = 0.0;
@@ -123,7 +126,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 else
                 {
-                    if (strArray[1].Length > 0)
+                    if (hasColumn)
                     {
                         strArray[0].Append("\t");
                         strArray[1].Append("\t");

@@ -338,6 +338,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // "<LT label>\t<lowerA>\t<lowerB>" and "<UT label>\t<upperA>\t<upperB>", plus the
             // "GetTab" text after each cut value.
             StringBuilder[] strlines = { new StringBuilder(), new StringBuilder(), new StringBuilder() };
+            bool hasColumn = false;
             foreach (DataColumn col in vmTemp.Table.Columns)
             {
                 if (col.Visibility == Visibility.Collapsed)
@@ -352,6 +353,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     {
                         IValvariaUnitValue tempUnit = this.GetLUTempUnit();
                         strlines[0].Append(string.Empty);
+                        hasColumn = true;
 
                         if (tempUnit != null)
                         {
@@ -366,7 +368,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     else if (tag != null && tag.DataType == VALVARIADataColumnType.Temperature)
                     {
-                        if (strlines[1].Length > 0)
+                        if (hasColumn)
                         {
                             strlines[0].Append("\t");
                             strlines[1].Append("\t");
@@ -376,6 +378,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         IValvariaUnitValue modelTempUnit = (this.ViewModel as VALVARIACharacterizationViewModel).GetLUTempUnit();
 
                         strlines[0].Append(tag.CutDescription.Name);
+                        hasColumn = true;
 
                         double cutTemperature = 0d;
 
@@ -409,7 +412,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     else
                     {
-                        if (strlines[1].Length > 0)
+                        if (hasColumn)
                         {
                             strlines[0].Append("\t");
                             strlines[1].Append("\t");
