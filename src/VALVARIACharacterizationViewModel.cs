@@ -496,8 +496,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 foreach (IValvariaProperty attribute in definition.Properties)
                 {
                     // Within a group, formula properties are always kept; others are kept only
-                    // when listed for that group.
-                    if (!attribute.IsFormula && !_AssayResultProperties[definition.Name].Contains(attribute.Name))
+                    // when listed for that group, or when the group is not listed at all.
+                    if (!attribute.IsFormula && _AssayResultProperties.ContainsKey(definition.Name) && !_AssayResultProperties[definition.Name].Contains(attribute.Name))
                     {
                         continue;
                     }

@@ -253,8 +253,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 foreach (var prop in group.Properties)
                 {
                     // Formula properties pass regardless of the name list. Others must be named in
-                    // their group's list.
-                    if (!prop.IsFormula && !singleProps[group.Name].Contains(prop.Name)) continue;
+                    // their group's list, when the group has one.
+                    if (!prop.IsFormula && singleProps.ContainsKey(group.Name) && !singleProps[group.Name].Contains(prop.Name)) continue;
                     if (retVal.ContainsKey(group))
                     {
                         retVal[group].Add(prop);
