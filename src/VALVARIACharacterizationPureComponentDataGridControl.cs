@@ -415,8 +415,8 @@ namespace BelneLia.TorroRex.BasicScreens
 
         /// <summary>
         /// Clears values to an empty string, for selected cells and for every row of selected
-        /// columns. Text columns are skipped so component names survive. Each column's tag must be
-        /// a VALVARIADataTag.
+        /// columns. Text columns are skipped so component names survive, and so are read-only
+        /// cells. Each column's tag must be a VALVARIADataTag.
         /// </summary>
         private void ExecuteDeleteCommand(object sender, ExecutedRoutedEventArgs e)
         {
@@ -427,7 +427,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     continue;
                 }
-                if (cell.Data != null)
+                if (cell.Data != null && !cell.Data.IsReadOnly)
                     cell.Data.Value = string.Empty;
             }
 
@@ -440,7 +440,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 foreach (DataRow row in MainGrid.DataSource.Rows)
                 {
-                    if (row[column] != null)
+                    if (row[column] != null && !row[column].IsReadOnly)
                         row[column].Value = string.Empty;
                 }
             }

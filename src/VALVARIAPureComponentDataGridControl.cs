@@ -522,7 +522,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     continue;
                 }
 
-                if (cell.Data != null)
+                if (cell.Data != null && !cell.Data.IsReadOnly)
                     cell.Data.Value = null;
             }
 
@@ -537,7 +537,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 foreach (DataRow row in this.MainGrid.DataSource.Rows)
                 {
-                    if (row[columnInfo] != null)
+                    if (row[columnInfo] != null && !row[columnInfo].IsReadOnly)
                         row[columnInfo].Value = null;
                 }
             }
