@@ -212,7 +212,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <summary>
         /// X is the 1-based position among non-whole-crude cuts, and Y is the SI value. Example:
         /// [whole crude, 0.80, 0.85] gives (1, 0.80), (2, 0.85). Curves are aligned by cut order,
-        /// not by cut boundaries.
+        /// not by cut boundaries. A cut without a value gives no point but keeps its position.
         /// </summary>
         public static List<System.Windows.Point> GetPropertyDatas(IEnumerable<KeyValuePair<IValvariaCutDescription, IValvariaPropertyValue>> values)
         {
@@ -226,6 +226,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 startX += 1;
                 var x = startX;
+                if (item.Value == null)
+                    continue;
                 var y = item.Value.ValueSI;
                 result.Add(new System.Windows.Point(x, y));
             }
