@@ -478,7 +478,7 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
                         double? settingValue = rowData.DataColumns[j] as double?;
                         double normalValue = j == 1 ? this.CurTmpunit.ConvertSIToThis(component.MaxBP) : component.StdDeviation;
                         if (settingValue != null && settingValue.HasValue
-                            && Math.Abs(settingValue.Value - normalValue) > this.dTolGap)
+                            && (Double.IsNaN(normalValue) || Math.Abs(settingValue.Value - normalValue) > this.dTolGap))
                         {
                             // This only sets the flag. It is cleared only by reset, so it stays
                             // set once any override is seen.
@@ -627,7 +627,7 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
                 {
                     double? settingValue = this.SettingRowDatas.DataRecords[rowIndex][index] as double?;
                     if (settingValue != null && settingValue.HasValue &&
-                        Math.Abs(settingValue.Value - this.CurTmpunit.ConvertSIToThis(component.MaxBP)) > this.dTolGap)
+                        (Double.IsNaN(component.MaxBP) || Math.Abs(settingValue.Value - this.CurTmpunit.ConvertSIToThis(component.MaxBP)) > this.dTolGap))
                         valueChanged = true;
                 }
 
@@ -635,7 +635,7 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
                 {
                     double? settingValue = this.SettingRowDatas.DataRecords[rowIndex][index] as double?;
                     if (settingValue != null && settingValue.HasValue &&
-                        Math.Abs(settingValue.Value - component.StdDeviation) > this.dTolGap)
+                        (Double.IsNaN(component.StdDeviation) || Math.Abs(settingValue.Value - component.StdDeviation) > this.dTolGap))
                         valueChanged = true;
 
                 }
