@@ -147,6 +147,19 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
+        public void AStandardFtIcrPropertiesSheetIsReadBelowATitleLine()
+        {
+            string path = Workbook("Sample5.xlsx", null,
+                ("HC", new[] { Row(null, null, null, "DBE", "Sum%", 20), Row(null, null, null, 0, 100, 10) }),
+                ("Properties", new[] { Row("Class weights"), Row("Test", null, null, "Value"), Row("HC", null, null, 80), Row("S1", null, null, 20) }));
+            VALVARIAAssay assay = new VALVARIAAssay("A");
+
+            ViewModelFor(assay).ImportFiles(new[] { path });
+
+            Assert.Equal(0.2, assay.MolChar.ListMCAdvData[5].APPI.SignalClassDictionary["Thiophene/Sulfide [S1]"], 12);
+        }
+
+        [Fact]
         public void ImportsARippFtIcrWorkbookTurningZIntoDbe()
         {
             // N1 class, Z = -5 and -7: DBE = (2 - Z + 1) / 2 = 4 and 5.
@@ -163,6 +176,53 @@ namespace VALVARIA.BasicScreens.Tests
             Assert.Equal(0.1, cut.ESINeg.MolClassDictionary["Neutral Nitrogen [N1]"][20, 5], 12);
             Assert.Equal(0.6, cut.ESINeg.SignalClassDictionary["Neutral Nitrogen [N1]"], 12);
             Assert.Equal(0.2, cut.ESINeg.SignalClassDictionary["Aromatic Acids [O2]"], 12);
+        }
+
+        [Fact]
+        public void ARippGridRowIsReadToItsLastFilledZColumnPastBlankCells()
+        {
+            // Row 21 has nothing under Z -5 and its value under Z -7 (DBE 5).
+            string path = Workbook("Sample6_NEG.xlsx", null,
+                ("N1", new[] { Row("Z", -5, -7), Row("C#"), Row(20, 30), Row(21, null, 10) }));
+            VALVARIAAssay assay = new VALVARIAAssay("A");
+
+            ViewModelFor(assay).ImportFiles(new[] { path });
+
+            Assert.True(assay.MolChar.ListMCAdvData[6].ESINeg.MolClassDictionary["Neutral Nitrogen [N1]"][21, 5] > 0);
+        }
+
+        [Fact]
+        public void ARippWorkbookOfSignalSharesOnlyCanBeImportedAgain()
+        {
+            string first = Workbook("Sample6_NEG.xlsx", null,
+                ("N1", new[] { Row("Z", -5), Row("C#") }),
+                ("Intensity", new[] { Row("类型", "%"), Row("N1", 30), Row("N2", 10) }));
+            VALVARIAAssay assay = new VALVARIAAssay("A");
+            VALVARIAAdvancedAnalyticalDataViewModel viewModel = ViewModelFor(assay);
+            viewModel.ImportFiles(new[] { first });
+            string second = Workbook("Sample6_NEG.xlsx", null,
+                ("N1", new[] { Row("Z", -5), Row("C#") }),
+                ("Intensity", new[] { Row("类型", "%"), Row("N1", 10), Row("O2", 10) }));
+
+            viewModel.ImportFiles(new[] { second });
+
+            Assert.Equal(1.0 / 3.0, assay.MolChar.ListMCAdvData[6].ESINeg.SignalClassDictionary["Neutral Nitrogen [N1]"], 12);
+        }
+
+        [Fact]
+        public void AnEsiFileInAFolderNamedLikeAnotherModeIsReadInItsOwnFileNamesMode()
+        {
+            string path = Workbook("Sample3_NEG.xlsx", null, EsiDataSheet(Row(1, 1, 300, 2, null, null, "N1", 1, 20, 5)));
+            string folder = Path.Combine(_dir, "Proposals");
+            Directory.CreateDirectory(folder);
+            string moved = Path.Combine(folder, Path.GetFileName(path));
+            File.Move(path, moved);
+            VALVARIAAssay assay = new VALVARIAAssay("A");
+
+            ViewModelFor(assay).ImportFiles(new[] { moved });
+
+            Assert.Equal("Neg-FT-ICR-MS", assay.MolChar.ListMCAdvData[3].DataType);
+            Assert.Empty(assay.MolChar.ListMCAdvData[3].ESIPos.MolClassDictionary);
         }
 
         [Fact]

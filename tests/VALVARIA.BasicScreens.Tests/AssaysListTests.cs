@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using BelneLia.TorroRex.BasicScreens;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure;
@@ -184,6 +186,31 @@ namespace VALVARIA.BasicScreens.Tests
             Assert.Equal("Arab Light Export - 1 - Characterization", assays.Children[1].Children.Single().Name);
             Assert.Equal("Arab Light Export - 1", assays.RawData.DataRecords[1][nameColumn]);
             Assert.Equal(new[] { blend.uuid }, _changes.Single(c => c.ChangedType == VALVARIAAssayChangedType.Assay_Add).AssaysID);
+        }
+
+        [Fact]
+        public void RegressingAnAssayWithABlendKeepsBothInTheCaseInTheirOrder()
+        {
+            Assay("Crude A", "Asia", "China");
+            Assay("Blend 1", "Asia", "China", ValvariaAssayType.Blend);
+            VALVARIACaseViewModel caseNode = CaseNode();
+            string temp = Path.Combine(Path.GetTempPath(), "regress" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            _container.RegisterInstance<IValvariaOptions>(new VALVARIAOptions { RunMode = VALVARIARunMode.Addin, TempPath = temp });
+            _container.RegisterInstance<IValvariaCaseManager>(new VALVARIACaseManager());
+            _container.RegisterInstance<IValvariaDocument>(new VALVARIADocument { CurrentCase = _case, CurrentCaseModel = caseNode, Container = _container });
+            _container.RegisterInstance<IValvariaCalculateAssay>(new VALVARIACalculateAssay());
+            _container.RegisterInstance<IValvariaCharaterization>(new VALVARIACharacterization(_container, _events));
+            VALVARIAAssaysViewModel assays = AssaysNode(caseNode);
+            foreach (IValvariaAssay assay in _case.Assays)
+            {
+                assays.SelectedAssays.Add(assay);
+            }
+
+            // The step after the command's progress window, which is a WPF window.
+            typeof(VALVARIAAssaysViewModel).GetMethod("RegressAssaysInParallel", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(assays, null);
+
+            Assert.Equal(new[] { "Crude A", "Blend 1" }, _case.Assays.Select(a => a.Name));
+            Directory.Delete(temp, true);
         }
 
         [Fact]

@@ -208,6 +208,28 @@ namespace VALVARIA.BasicScreens.Tests
             Assert.Equal(2.5, assay.BackBlend.HeavyStreamTable[cut, sulfur].ValueSI);
         }
 
+        [Fact]
+        public void AvailableProperties_OfferTheUserDefinedGroupThatTheInputsFilterDoesNotList()
+        {
+            _container.RegisterInstance<IValvariaPropertyList>(new UserDefinedProperties());
+
+            Dictionary<IValvariaPropertyGroup, IList<IValvariaProperty>> available = new LightAndHeavyStreamViewModel(_container, _events).GetAvailableProperties();
+
+            Assert.Equal("MyProp", Assert.Single(Assert.Single(available).Value).Name);
+        }
+
+        /// <summary>
+        /// A property list of one "User Defined" group holding one plain (not formula) property.
+        /// </summary>
+        private sealed class UserDefinedProperties : IValvariaPropertyList
+        {
+            private readonly VALVARIAPropertyGroup _group = new VALVARIAPropertyGroup("User Defined", new[] { new VALVARIAProperty("MyProp") });
+            public IValvariaProperty Find(string name) { return null; }
+            public IValvariaPropertyGroupList GroupList { get { return _group; } }
+            public bool RemoveProperty(IValvariaProperty property) { return false; }
+            public IEnumerable<IValvariaProperty> Properties { get { return _group.Properties; } }
+        }
+
         /// <summary>
         /// A fluid package whose validity the test sets.
         /// </summary>
