@@ -189,7 +189,7 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             else
             {
-                _esiType = ESIType.ALL; // refer to Story 1156: Since we do not have dedicated ESI-FT-ICR pos or ESI-FT-ICR Neg in application UI, we will read and accommodate the data under “ESI FT-ICR”. As discussed, we will import the “ALL” file for ESI assuming that the user will not import a new ESIALL, ESIPos, ESINeg file on the same tank
+                _esiType = ESIType.ALL; // Since we do not have dedicated ESI-FT-ICR pos or ESI-FT-ICR Neg in application UI, we will read and accommodate the data under “ESI FT-ICR”. As discussed, we will import the “ALL” file for ESI assuming that the user will not import a new ESIALL, ESIPos, ESINeg file on the same tank
             }
             #endregion
 
