@@ -304,7 +304,7 @@ namespace BelneLia.TorroRex.BasicScreens
             IValvariaUnitTable unitTable = UnityContainer.Resolve<IValvariaUnitTable>();
 
             int checkcount = 0, uncheckcount = 0;
-            foreach (String mt in MCPropNames)
+            foreach (String propName in MCPropNames)
             {
                 VALVARIADataRecord dataRecord = new VALVARIADataRecord();
 
@@ -317,14 +317,14 @@ namespace BelneLia.TorroRex.BasicScreens
                 // none matched, the name would land at index 1 and shift the columns.
                 foreach (String key in PropGroups.Keys)
                 {
-                    if (PropGroups[key].Contains(mt))
+                    if (PropGroups[key].Contains(propName))
                     {
                         dataRecord.DataColumns.Add(key);
                         break;
                     }
                 }
                 
-                dataRecord.DataColumns.Add(mt);
+                dataRecord.DataColumns.Add(propName);
 
                 this.RawData.DataRecords.Add(dataRecord);
 
@@ -383,9 +383,9 @@ namespace BelneLia.TorroRex.BasicScreens
                     IList<object> list = Table.GetFilterDataItem();
 
                     Boolean? newvalue = checkcol.IsChecked;
-                    foreach (object so in list)
+                    foreach (object item in list)
                     {
-                        VALVARIADataRecord record = so as VALVARIADataRecord;
+                        VALVARIADataRecord record = item as VALVARIADataRecord;
                         if (record != null)
                         {
                             // Records with no columns are left alone.
@@ -443,7 +443,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     // Always returns the full sorted list from PropGroups, whatever RemoveProperty
                     // took out. The caller reads it back from Result.
-                    VALVARIACommandGeneralResult propname = args as VALVARIACommandGeneralResult;
+                    VALVARIACommandGeneralResult result = args as VALVARIACommandGeneralResult;
                     
                     List<String> propNameArray = new List<String>();
                     foreach (KeyValuePair<String, List<String>> propGrp in PropGroups)
@@ -453,7 +453,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                     propNameArray.Sort();
 
-                    propname.Result = propNameArray;
+                    result.Result = propNameArray;
                     break;
                 }
                 default:

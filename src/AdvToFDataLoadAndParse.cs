@@ -33,14 +33,14 @@ namespace BelneLia.TorroRex.BasicScreens {
         /// </summary>
         /// <param name="filePath"></param>
         /// <param name="assay"></param>
-        /// <param name="_logFile"></param>
-        public void Parse(string filePath, IValvariaAssay assay, AFAMMCImportAdvancedAnalyticalDataLog _logFile) {
+        /// <param name="log"></param>
+        public void Parse(string filePath, IValvariaAssay assay, AFAMMCImportAdvancedAnalyticalDataLog log) {
 
             // Only the active sheet is read, and every GetCellValue call below addresses it.
             _xls = new XlsFile(filePath);
 
             // record the ESI type
-            _logFile.RecordESIType("GC-FI-ToF");
+            log.RecordESIType("GC-FI-ToF");
 
             bool isVailid = false;
 
@@ -52,7 +52,7 @@ namespace BelneLia.TorroRex.BasicScreens {
             // The cut number comes from the file name. Names without "sample" give "0". Names with
             // "sample" but no digit give an empty string, and cutNumber then stays -1.
             string strCut = GetCutName(filePath);
-            _logFile.RecordGCFIToFCutRange(strCut); //record the CutName regardless of its correctness or not
+            log.RecordGCFIToFCutRange(strCut); //record the CutName regardless of its correctness or not
             int carbonShift = 0;
             int dbeShift = 0;
             if (!string.IsNullOrEmpty(strCut)) {
@@ -86,14 +86,14 @@ namespace BelneLia.TorroRex.BasicScreens {
                     if (cutNumber != -1)
                         cutNumberWiseRows.Add(cutNumber, new List<int> { iStart, iEnd - 1 });
                     else
-                        _logFile.RecordTabIdentification(_xls.ActiveSheetByName, "holds a Sample block at rows " + iStart + " to " + (iEnd - 1) + " with no cut number. This block has been skipped.");
+                        log.RecordTabIdentification(_xls.ActiveSheetByName, "holds a Sample block at rows " + iStart + " to " + (iEnd - 1) + " with no cut number. This block has been skipped.");
                     cutNumber = -1; iStart = -1; iEnd = -1; //reset
                 }
                 // Validity is checked on every row, including row 1. A sheet whose first row does
                 // not start a Sample/Z/C# header is logged as skipped before any assay data is
                 // cleared.
                 if (!isVailid) {//if not valid file detected
-                    _logFile.RecordTabIdentification(_xls.ActiveSheetByName, "is not in the correct CUP GC ToF format. This file has been skipped.");
+                    log.RecordTabIdentification(_xls.ActiveSheetByName, "is not in the correct CUP GC ToF format. This file has been skipped.");
                     return; //just return from this file and go to the next
                 }
 
@@ -123,7 +123,7 @@ namespace BelneLia.TorroRex.BasicScreens {
             }
             // Reached only for a valid sheet. Both shifts are final here, so they apply equally to
             // every block.
-            _logFile.RecordTabIdentification(_xls.ActiveSheetByName, "is currently being read into GALVARA.");
+            log.RecordTabIdentification(_xls.ActiveSheetByName, "is currently being read into GALVARA.");
 
             foreach (KeyValuePair<int, List<int>> kv in cutNumberWiseRows) {
 
@@ -142,8 +142,8 @@ namespace BelneLia.TorroRex.BasicScreens {
                     // Data rows start three below the Sample row, past the Z and C# rows. Column 1
                     // must hold an integer carbon number. For example, carbon 12 with a carbon
                     // shift of 1 is stored at row index 13.
-                    int component = Convert.ToInt32(_xls.GetCellValue(startRow, 1).ToString());
-                    component = component + carbonShift;//Add carbon shift to row index
+                    int carbonNumber = Convert.ToInt32(_xls.GetCellValue(startRow, 1).ToString());
+                    carbonNumber = carbonNumber + carbonShift;//Add carbon shift to row index
 
                     for (int col = 2; col <= _xls.ColFromIndex(startRow, _xls.ColCountInRow(startRow)); col++) {
                         object objValue = _xls.GetCellValue(startRow, col);
@@ -156,7 +156,7 @@ namespace BelneLia.TorroRex.BasicScreens {
                             continue;
                         // A label such as "2/4" names several Z values, and the cell's value is
                         // shared equally among them.
-                        string[] arr1 = objType.ToString().Split('/');
+                        string[] zLabels = objType.ToString().Split('/');
                         if (objValue != null && objValue.ToString() != "") {
                             double preValue;
                             double.TryParse(objValue.ToString(), out preValue);
@@ -165,28 +165,28 @@ namespace BelneLia.TorroRex.BasicScreens {
                             // does not parse becomes 0 and is later dropped, because zero values
                             // are never stored.
                             preValue = preValue / 100;
-                            double dividerNumber = Convert.ToDouble(arr1.Length);
+                            double dividerNumber = Convert.ToDouble(zLabels.Length);
 
                             preValue = preValue / dividerNumber;
-                            foreach (string number in arr1) {
-                                bool bFlag = false;
+                            foreach (string number in zLabels) {
+                                bool isSulfur = false;
                                 if (number.Contains('S'))
-                                    bFlag = true;
+                                    isSulfur = true;
 
                                 // An "S" marks a sulfur species. It is removed before the Z number
                                 // is parsed.
-                                int tempDBE = Convert.ToInt32(number.Replace("S", ""));
+                                int z = Convert.ToInt32(number.Replace("S", ""));
 
                                 // DBE = (2 - Z) / 2 uses integer division, which truncates toward
                                 // zero. For example, Z = -6 gives 4, Z = 2 gives 0, and Z = -1
                                 // gives 1.
-                                int DBE = (2 - tempDBE) / 2;
+                                int DBE = (2 - z) / 2;
                                 DBE += dbeShift;
-                                if (bFlag) {
+                                if (isSulfur) {
                                     // Sulfur species with a negative DBE are dropped. All others
                                     // go to one sulfur class regardless of DBE.
                                     if (DBE >= 0)
-                                        addComponentDicDicEntry(ref dicFamilyAndMatrix, "Thiophene/Sulfide [S1]", component, DBE, preValue);
+                                        addComponentDicDicEntry(ref dicFamilyAndMatrix, "Thiophene/Sulfide [S1]", carbonNumber, DBE, preValue);
 
                                 }
                                 else {
@@ -194,13 +194,13 @@ namespace BelneLia.TorroRex.BasicScreens {
                                     // naphthenes, 4 and above is aromatics. A negative DBE is
                                     // dropped.
                                     if (DBE == 0) {
-                                        addComponentDicDicEntry(ref dicFamilyAndMatrix, "Paraffins [HC]", component, DBE, preValue);
+                                        addComponentDicDicEntry(ref dicFamilyAndMatrix, "Paraffins [HC]", carbonNumber, DBE, preValue);
                                     }
                                     else if (DBE == 1 || DBE == 2 || DBE == 3) {
-                                        addComponentDicDicEntry(ref dicFamilyAndMatrix, "Naphthenes [HC]", component, DBE, preValue);
+                                        addComponentDicDicEntry(ref dicFamilyAndMatrix, "Naphthenes [HC]", carbonNumber, DBE, preValue);
                                     }
                                     else if (DBE >= 4) {
-                                        addComponentDicDicEntry(ref dicFamilyAndMatrix, "Aromatics [HC]", component, DBE, preValue);
+                                        addComponentDicDicEntry(ref dicFamilyAndMatrix, "Aromatics [HC]", carbonNumber, DBE, preValue);
                                     }
                                 }
                             }
@@ -212,7 +212,7 @@ namespace BelneLia.TorroRex.BasicScreens {
 
                 }
                 //Clear the assay's MC AdvData before load new data.
-                ClearAssayMCAdvData(assay.MolChar.ListMCAdvData[cut_number], _logFile);
+                ClearAssayMCAdvData(assay.MolChar.ListMCAdvData[cut_number], log);
 
                 // The cut's old data is cleared only once its whole block has parsed. A parse
                 // exception therefore leaves this cut's earlier data in place.
@@ -225,7 +225,7 @@ namespace BelneLia.TorroRex.BasicScreens {
                     // dicFamilyAndMatrix, so every key added is new. Classes that received only
                     // zero values never appear.
                     assay.MolChar.ListMCAdvData[cut_number].AdvToFData.Add(kvPair.Key, kvPair.Value);
-                    _logFile.RecordClassFound(kvPair.Key);
+                    log.RecordClassFound(kvPair.Key);
                 } //end specific cut
 
             } // end of each cut
@@ -236,17 +236,17 @@ namespace BelneLia.TorroRex.BasicScreens {
         /// Clear one assay mc advanced data 
         /// </summary>
         /// <param name="valvariaAssayMCAdvData">MCAdvData in Assay to be cleared</param>
-        /// <param name="_logFile"> File information</param>
-        private void ClearAssayMCAdvData(IValvariaAssayMCAdvData valvariaAssayMCAdvData, AFAMMCImportAdvancedAnalyticalDataLog _logFile) {
+        /// <param name="log"> File information</param>
+        private void ClearAssayMCAdvData(IValvariaAssayMCAdvData valvariaAssayMCAdvData, AFAMMCImportAdvancedAnalyticalDataLog log) {
             // check if need to reset
             if (valvariaAssayMCAdvData.NOISEToFVolData != null) {
                 // NOISE and GC-FI-ToF data are logged as replaced whenever their collections
                 // exist, even if they are already empty.
-                _logFile.ReplaceFile("NOISE");
+                log.ReplaceFile("NOISE");
                 valvariaAssayMCAdvData.NOISEToFVolData.Clear();
             }
             if (valvariaAssayMCAdvData.AdvToFData != null) {
-                _logFile.ReplaceFile("GC-FI-ToF");
+                log.ReplaceFile("GC-FI-ToF");
                 valvariaAssayMCAdvData.AdvToFData.Clear();
             }
             if (valvariaAssayMCAdvData.APPI != null) {
@@ -281,7 +281,7 @@ namespace BelneLia.TorroRex.BasicScreens {
                 // here holds data. SignalClassDictionary is cleared with them but is not tested.
                 if (valvariaAssayMCAdvData.APPI.MolClassDictionary.Count != 0 || valvariaAssayMCAdvData.APPI.MassClassDictionary.Count != 0
                     || valvariaAssayMCAdvData.APPI.MolecularWeightDictionary.Count != 0) {
-                    _logFile.ReplaceFile("APPI FT-ICR");
+                    log.ReplaceFile("APPI FT-ICR");
                     valvariaAssayMCAdvData.APPI.MolClassDictionary.Clear();
                     valvariaAssayMCAdvData.APPI.MassClassDictionary.Clear();
                     valvariaAssayMCAdvData.APPI.MolecularWeightDictionary.Clear();
@@ -318,7 +318,7 @@ namespace BelneLia.TorroRex.BasicScreens {
                 }
                 if (valvariaAssayMCAdvData.ESIPos.MolClassDictionary.Count != 0 || valvariaAssayMCAdvData.ESIPos.MassClassDictionary.Count != 0
                     || valvariaAssayMCAdvData.ESIPos.MolecularWeightDictionary.Count != 0) {
-                    _logFile.ReplaceFile("ESI+ FT-ICR");
+                    log.ReplaceFile("ESI+ FT-ICR");
                     valvariaAssayMCAdvData.ESIPos.MolClassDictionary.Clear();
                     valvariaAssayMCAdvData.ESIPos.MassClassDictionary.Clear();
                     valvariaAssayMCAdvData.ESIPos.MolecularWeightDictionary.Clear();
@@ -354,7 +354,7 @@ namespace BelneLia.TorroRex.BasicScreens {
                 }
                 if (valvariaAssayMCAdvData.ESINeg.MolClassDictionary.Count != 0 || valvariaAssayMCAdvData.ESINeg.MassClassDictionary.Count != 0
                     || valvariaAssayMCAdvData.ESINeg.MolecularWeightDictionary.Count != 0) {
-                    _logFile.ReplaceFile("ESI- FT-ICR");
+                    log.ReplaceFile("ESI- FT-ICR");
                     valvariaAssayMCAdvData.ESINeg.MolClassDictionary.Clear();
                     valvariaAssayMCAdvData.ESINeg.MassClassDictionary.Clear();
                     valvariaAssayMCAdvData.ESINeg.MolecularWeightDictionary.Clear();
@@ -366,20 +366,20 @@ namespace BelneLia.TorroRex.BasicScreens {
         /// <summary>
         /// Adds a value to the class matrix at the given carbon number and DBE
         /// </summary>
-        /// <param name="myClass">to store the each cut data,
+        /// <param name="classGrids">to store the each cut data,
         /// class key to data in 100*50 array</param>
-        /// <param name="myKey1"> class name</param>
+        /// <param name="className"> class name</param>
         /// <param name="myCN"> species number</param>
         /// <param name="myDBE"> numbers of RING and double bond</param>
         /// <param name="myValue"> the value stored in matrix</param>
-        private void addComponentDicDicEntry(ref Dictionary<string, double[,]> myClass, string myKey1, int myCN, int myDBE, double myValue) {
+        private void addComponentDicDicEntry(ref Dictionary<string, double[,]> classGrids, string className, int myCN, int myDBE, double myValue) {
 
             // Zero values never create a class matrix, so a class appears only if some cell is
             // non-zero.
             if (myValue != 0) {
                 double[,] theMatrixValue;
 
-                if (!myClass.TryGetValue(myKey1, out theMatrixValue)) {
+                if (!classGrids.TryGetValue(className, out theMatrixValue)) {
 
                     // The matrix has carbon-number rows 0..99 and DBE columns 0..49.
                     theMatrixValue = new double[100, 50];
@@ -388,7 +388,7 @@ namespace BelneLia.TorroRex.BasicScreens {
                             theMatrixValue[i, j] = 0;
                         }
                     }
-                    myClass.Add(myKey1, theMatrixValue);
+                    classGrids.Add(className, theMatrixValue);
                 }
 
                 // Out-of-range indices are clamped instead of throwing. Carbon numbers below 1 go

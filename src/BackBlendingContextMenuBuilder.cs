@@ -48,34 +48,34 @@ namespace BelneLia.TorroRex.BasicScreens
             var copyMenu = new MenuItem() { Command = ApplicationCommands.Copy, Header = VALVARIABasicScreensResource.MenuItem_Copy };
             var pasteMenu = new MenuItem() { Command = ApplicationCommands.Paste, Header = VALVARIABasicScreensResource.MenuItem_Paste };
 
-            var removeRowMenues = new List<MenuItem>();
-            var insertRowMenues = new List<MenuItem>();
-            var removeColumnMenues = new List<MenuItem>();
+            var columnMenus = new List<MenuItem>();
+            var rowMenus = new List<MenuItem>();
+            var cellMenus = new List<MenuItem>();
 
             if (removeEntireColumnMenu != null)
             {
-                removeRowMenues.Add(removeEntireColumnMenu);
-                removeColumnMenues.Add(removeEntireColumnMenu);
+                columnMenus.Add(removeEntireColumnMenu);
+                cellMenus.Add(removeEntireColumnMenu);
             }
             if (insertEntireRowMenu != null)
             {
-                insertRowMenues.Add(insertEntireRowMenu);
-                removeColumnMenues.Add(insertEntireRowMenu);
+                rowMenus.Add(insertEntireRowMenu);
+                cellMenus.Add(insertEntireRowMenu);
             }
             if (removeDistillationPercentMenu != null)
             {
-                insertRowMenues.Add(removeDistillationPercentMenu);
-                removeColumnMenues.Add(removeDistillationPercentMenu);
+                rowMenus.Add(removeDistillationPercentMenu);
+                cellMenus.Add(removeDistillationPercentMenu);
             }
             if (removeInputPropertyMenu != null)
             {
-                insertRowMenues.Add(removeInputPropertyMenu);
-                removeColumnMenues.Add(removeInputPropertyMenu);
+                rowMenus.Add(removeInputPropertyMenu);
+                cellMenus.Add(removeInputPropertyMenu);
             }
             if (removeComponentMenu != null)
             {
-                insertRowMenues.Add(removeComponentMenu);
-                removeColumnMenues.Add(removeComponentMenu);
+                rowMenus.Add(removeComponentMenu);
+                cellMenus.Add(removeComponentMenu);
             }
 
             // Column cases are tested first, so a cell with both columns and rows selected gets
@@ -83,14 +83,14 @@ namespace BelneLia.TorroRex.BasicScreens
             if (e.IsOpenFromColumnHeader || (e.IsOpenFromGridCell && grid.SelectedColumns.Any()))
             {
                 var offsetIndex = 0;
-                foreach (var removeRowMenu in removeRowMenues)
+                foreach (var columnMenu in columnMenus)
                 {
                     // An increasing offset keeps the items in list order at the top, ahead of the
                     // default entries.
-                    InsertMenuItem(e, removeRowMenu, offsetIndex);
+                    InsertMenuItem(e, columnMenu, offsetIndex);
                     offsetIndex++;
                 }
-                if (removeRowMenues.Any())
+                if (columnMenus.Any())
                 {
                     // Adds a separator only if something was inserted above the default entries.
                     InsertSeparater(e, offsetIndex);
@@ -101,9 +101,9 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             else if (e.IsOpenFromRowHeader || (e.IsOpenFromGridCell && grid.SelectedRows.Any()))
             {
-                foreach (var insertRowMenu in insertRowMenues)
+                foreach (var rowMenu in rowMenus)
                 {
-                    AddMenuItem(e, insertRowMenu);
+                    AddMenuItem(e, rowMenu);
                 }
                 AddSeparater(e);
                 AddMenuItem(e, copyMenu);
@@ -111,9 +111,9 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             else if (e.IsOpenFromGridCell)
             {
-                foreach (var removeColumnMenu in removeColumnMenues)
+                foreach (var cellMenu in cellMenus)
                 {
-                    AddMenuItem(e, removeColumnMenu);
+                    AddMenuItem(e, cellMenu);
                 }
                 AddSeparater(e);
                 AddMenuItem(e, copyMenu);

@@ -343,11 +343,11 @@ namespace BelneLia.TorroRex.BasicScreens
 			if(vm == null) return;
 			if (assay.IsRefSYSSimEnv)
 			{
-				var EventArgs = new UI.Infrastructure.Events.VALVARIAInputViewEventArgs()
+				var inputViewArgs = new UI.Infrastructure.Events.VALVARIAInputViewEventArgs()
 				{
 					AssayId = assay.uuid,
 				};
-				this.EventAggregator.GetEvent<UI.Infrastructure.Events.VALVARIAInputViewEvent>().Publish(EventArgs);
+				this.EventAggregator.GetEvent<UI.Infrastructure.Events.VALVARIAInputViewEvent>().Publish(inputViewArgs);
 			}
 			else
 			{

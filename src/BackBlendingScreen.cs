@@ -166,11 +166,11 @@ namespace BelneLia.TorroRex.BasicScreens
 		protected override void OnZoomChanged(double oldValue, double newValue)
 		{
 			base.OnZoomChanged(oldValue, newValue);
-			var controls = this.Content as BackBlendingControl;
-            if (controls != null)
+			var control = this.Content as BackBlendingControl;
+            if (control != null)
             {
-                if (controls.HeavyStreamGrid != null)
-                    controls.HeavyStreamGrid.OnZoomChanged(oldValue, newValue);
+                if (control.HeavyStreamGrid != null)
+                    control.HeavyStreamGrid.OnZoomChanged(oldValue, newValue);
             }
 		}
 
@@ -204,8 +204,8 @@ namespace BelneLia.TorroRex.BasicScreens
 				this.Dispatcher.BeginInvoke(
 				   new Action(() =>
 						{
-							var cpScreen = this.Content as BackBlendingControl;
-							cpScreen.UpdatePropertySource();
+							var control = this.Content as BackBlendingControl;
+							control.UpdatePropertySource();
                         }
 						));
 			}

@@ -64,17 +64,17 @@ namespace BelneLia.TorroRex.BasicScreens
             Type = "BackBlendingViewModel"; 
 
 
-            IValvariaViewModel assayChargesVm = UnityContainer.Resolve<IValvariaViewModel>("LightStreamsViewModel");
-            assayChargesVm.Parent = this;
-            this.Children.Add(assayChargesVm);
+            IValvariaViewModel lightStreamsVm = UnityContainer.Resolve<IValvariaViewModel>("LightStreamsViewModel");
+            lightStreamsVm.Parent = this;
+            this.Children.Add(lightStreamsVm);
 
-            IValvariaViewModel assayProdsVm = UnityContainer.Resolve<IValvariaViewModel>("LightAndHeavyStreamViewModel");
-            assayProdsVm.Parent = this;
-            this.Children.Add(assayProdsVm);
+            IValvariaViewModel lightAndHeavyStreamVm = UnityContainer.Resolve<IValvariaViewModel>("LightAndHeavyStreamViewModel");
+            lightAndHeavyStreamVm.Parent = this;
+            this.Children.Add(lightAndHeavyStreamVm);
 
-            IValvariaViewModel backBlendingVm = UnityContainer.Resolve<IValvariaViewModel>("BackBlendingOptionViewModel");
-            backBlendingVm.Parent = this;
-            this.Children.Add(backBlendingVm);
+            IValvariaViewModel optionVm = UnityContainer.Resolve<IValvariaViewModel>("BackBlendingOptionViewModel");
+            optionVm.Parent = this;
+            this.Children.Add(optionVm);
 
             // The heavy streams editor, shown on its own tab.
             IValvariaViewModel heavyStreamsVm = UnityContainer.Resolve<IValvariaViewModel>("HeavyStreamsViewModel");

@@ -43,8 +43,8 @@ namespace BelneLia.TorroRex.BasicScreens
                     xyield = xkvp.Value.ValueInCurrentUnits;
 
                 double yyield = 0;
-                xkvps = this.Assay.Characterization.ValuesForCut(y);
-                var ykvp = xkvps.FirstOrDefault(kvp => kvp.Key.Property.Name.Equals(propname));
+                var ykvps = this.Assay.Characterization.ValuesForCut(y);
+                var ykvp = ykvps.FirstOrDefault(kvp => kvp.Key.Property.Name.Equals(propname));
                 if (ykvp.Value == null)
                     yyield = 0;
                 else

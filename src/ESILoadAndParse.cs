@@ -60,10 +60,10 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <summary>
         /// Convert ESI classes (eg N1) and their data to VALVARIA-compliant classnames (eg Basic Nitrogen)
         /// </summary>
-        /// <param name="_esiType">enum type of raw data tab (HCOONH4, POS, NEG)</param>
+        /// <param name="esiType">enum type of raw data tab (HCOONH4, POS, NEG)</param>
         /// <param name="myClass">raw data ESI class (eg N1)</param>
         /// <returns>Molchar Class name</returns>
-        private string IdentifyESIClass(ESIType _esiType, string myClass)
+        private string IdentifyESIClass(ESIType esiType, string myClass)
         {
             // ignore isotopes. dont double add. Only expecting to see one isotope type in a spreadsheet though.
             myClass = myClass.Replace("C13*1", "");
@@ -72,7 +72,7 @@ namespace BelneLia.TorroRex.BasicScreens
             myClass = myClass.Replace("S34*2", "");
             myClass = myClass.Replace(" ", "");
 
-            switch (_esiType)
+            switch (esiType)
             {
                 // Both HCOONH4 and APPI files are parsed with this branch. Only hydrocarbon and
                 // sulfur classes are kept.
@@ -196,25 +196,25 @@ namespace BelneLia.TorroRex.BasicScreens
         /// Adds a peak value to a class grid, creating the grid on first use. A zero value returns
         /// early, so a class whose peaks are all zero never gets a grid.
         /// </summary>
-        private void addComponentDicDicEntry(ref Dictionary<string, double[,]> myClass, string myKey1, int myCN, int myDBE, double myValue)
+        private void addComponentDicDicEntry(ref Dictionary<string, double[,]> classGrids, string className, int myCN, int myDBE, double myValue)
         {
             if (myValue == 0)
                 return;
 
-            double[,] myDic;
-            if (!myClass.TryGetValue(myKey1, out myDic))
+            double[,] grid;
+            if (!classGrids.TryGetValue(className, out grid))
             {
-                myDic = new double[100, 50];
+                grid = new double[100, 50];
 
-                for (int areaidx = 0; areaidx < 100; areaidx++)
+                for (int cn = 0; cn < 100; cn++)
                 {
-                    for (int intensidx = 0; intensidx < 50; intensidx++)
+                    for (int dbe = 0; dbe < 50; dbe++)
                     {
-                        myDic[areaidx, intensidx] = 0;
+                        grid[cn, dbe] = 0;
                     }
                 }
 
-                myClass.Add(myKey1, myDic);
+                classGrids.Add(className, grid);
             }
 
             // -- bound it - don't want to lose data. CN and DBE should never get hit.
@@ -227,32 +227,32 @@ namespace BelneLia.TorroRex.BasicScreens
             if (myDBE > 49)
                 myDBE = 49;
 
-            myDic[myCN, myDBE] = myValue + myDic[myCN, myDBE];
+            grid[myCN, myDBE] = myValue + grid[myCN, myDBE];
         }
 
         /// <summary>
         /// Same as addComponentDicDicEntry except the bin is overwritten, not summed. The last peak
         /// read for a CN/DBE pair decides the stored value.
         /// </summary>
-        private void setComponentDicDicEntry(ref Dictionary<string, double[,]> myClass, string myKey1, int myCN, int myDBE, double myValue)
+        private void setComponentDicDicEntry(ref Dictionary<string, double[,]> classGrids, string className, int myCN, int myDBE, double myValue)
         {
             if (myValue == 0)
                 return;
 
-            double[,] myDic;
-            if (!myClass.TryGetValue(myKey1, out myDic))
+            double[,] grid;
+            if (!classGrids.TryGetValue(className, out grid))
             {
-                myDic = new double[100, 50];
+                grid = new double[100, 50];
 
-                for (int areaidx = 0; areaidx < 100; areaidx++)
+                for (int cn = 0; cn < 100; cn++)
                 {
-                    for (int intensidx = 0; intensidx < 50; intensidx++)
+                    for (int dbe = 0; dbe < 50; dbe++)
                     {
-                        myDic[areaidx, intensidx] = 0;
+                        grid[cn, dbe] = 0;
                     }
                 }
 
-                myClass.Add(myKey1, myDic);
+                classGrids.Add(className, grid);
             }
 
             // -- bound it - don't want to lose data. CN and DBE should never get hit.
@@ -265,25 +265,25 @@ namespace BelneLia.TorroRex.BasicScreens
             if (myDBE > 49)
                 myDBE = 49;
 
-            myDic[myCN, myDBE] = myValue;
+            grid[myCN, myDBE] = myValue;
         }
 
         /// <summary>
         /// Keeps a running total per class name. A zero value neither creates nor changes an entry.
         /// </summary>
-        private void addComponentClassWtDicEntry(ref Dictionary<string, double> myClass, string myKey1, double myValue)
+        private void addComponentClassWtDicEntry(ref Dictionary<string, double> classTotals, string className, double myValue)
         {
             if (myValue == 0)
                 return;
 
             double myLocalValue;
-            if (!myClass.TryGetValue(myKey1, out myLocalValue))
+            if (!classTotals.TryGetValue(className, out myLocalValue))
             {
                 myLocalValue = 0;
-                myClass.Add(myKey1, myLocalValue);
+                classTotals.Add(className, myLocalValue);
             }
 
-            myClass[myKey1] = myValue + myClass[myKey1];
+            classTotals[className] = myValue + classTotals[className];
         }
 
 
@@ -293,8 +293,8 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <param name="filePath">name of incoming datafile</param>
         /// <param name="isESIFormat">is it an ESI-formatted file</param>
         /// <param name="assay"></param>
-        /// <param name="_logFile"></param>
-        public void Parse(string filePath, out bool isESIFormat, IValvariaAssay assay, AFAMMCImportAdvancedAnalyticalDataLog _logFile )
+        /// <param name="log"></param>
+        public void Parse(string filePath, out bool isESIFormat, IValvariaAssay assay, AFAMMCImportAdvancedAnalyticalDataLog log )
         {
 
             _xls = new XlsFile(filePath);
@@ -303,12 +303,12 @@ namespace BelneLia.TorroRex.BasicScreens
             // "Data" passes. On failure isESIFormat is false and nothing is touched.
             if (!_xls.ActiveSheetByName.Contains("Data"))
             {
-                _logFile.RecordTabIdentification(_xls.ActiveFileName, @" does not contain a 'Data' tab and will be skipped.");
+                log.RecordTabIdentification(_xls.ActiveFileName, @" does not contain a 'Data' tab and will be skipped.");
                 isESIFormat = false;
                 return;
             }
             else
-                _logFile.RecordTabIdentification(_xls.ActiveSheetByName, @"is currently being read into AAM.");
+                log.RecordTabIdentification(_xls.ActiveSheetByName, @"is currently being read into AAM.");
 
 
             // columns categories where data will actually be extracted.
@@ -373,7 +373,7 @@ namespace BelneLia.TorroRex.BasicScreens
             _cutName = this.GetCutName(filePath);
 
             // -- cut name
-            _logFile.RecordESICutRange(_cutName);
+            log.RecordESICutRange(_cutName);
 
             // all this below because this data has be rearranged by category instead of data columns.
             // count the number of lines in the file that can possibly be incorporated into the assay
@@ -381,10 +381,10 @@ namespace BelneLia.TorroRex.BasicScreens
             {
 
                 int cutId = Convert.ToInt32(_cutName.ToString());
-                IValvariaAssayMCAdvData myMCGCToFEntry = assay.MolChar.ListMCAdvData[cutId];
+                IValvariaAssayMCAdvData cutAdvData = assay.MolChar.ListMCAdvData[cutId];
 
                 // wipe out any old data
-                ClearAssayMCAdvData(assay.MolChar.ListMCAdvData[cutId], _logFile);
+                ClearAssayMCAdvData(assay.MolChar.ListMCAdvData[cutId], log);
 
                 assay.MolChar.ListMCAdvData[cutId].FilePath = filePath;
                 assay.MolChar.ListMCAdvData[cutId].FileName = Path.GetFileNameWithoutExtension(filePath);
@@ -395,19 +395,19 @@ namespace BelneLia.TorroRex.BasicScreens
                 switch (_esiType)
                 {
                     case ESIType.HCOONOH4:
-                        currentAssayMCAdvDataFTICR = myMCGCToFEntry.APPI;
+                        currentAssayMCAdvDataFTICR = cutAdvData.APPI;
                         assay.MolChar.ListMCAdvData[cutId].DataType = "APPI-FT-ICR-MS";
-                        _logFile.RecordESIType("APPI-FT-ICR-MS");
+                        log.RecordESIType("APPI-FT-ICR-MS");
                         break;
                     case ESIType.POS:
-                        currentAssayMCAdvDataFTICR = myMCGCToFEntry.ESIPos;
+                        currentAssayMCAdvDataFTICR = cutAdvData.ESIPos;
                         assay.MolChar.ListMCAdvData[cutId].DataType = "Pos-FT-ICR-MS";
-                        _logFile.RecordESIType("Pos-FT-ICR-MS");
+                        log.RecordESIType("Pos-FT-ICR-MS");
                         break;
                     case ESIType.NEG:
-                        currentAssayMCAdvDataFTICR = myMCGCToFEntry.ESINeg;
+                        currentAssayMCAdvDataFTICR = cutAdvData.ESINeg;
                         assay.MolChar.ListMCAdvData[cutId].DataType = "Neg-FT-ICR-MS";
-                        _logFile.RecordESIType("Neg-FT-ICR-MS");
+                        log.RecordESIType("Neg-FT-ICR-MS");
                         break;
                 }
 
@@ -516,20 +516,20 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     //sum whole dictionary
                     double tot = 0.0;
-                    for (int areaidx = 0; areaidx < 100; areaidx++)
+                    for (int cn = 0; cn < 100; cn++)
                     {
-                        for (int intensidx = 0; intensidx < 50; intensidx++)
+                        for (int dbe = 0; dbe < 50; dbe++)
                         {
-                            tot = tot + item.Value[areaidx, intensidx];
+                            tot = tot + item.Value[cn, dbe];
                         }
                     }
 
                     // -- normalize wrt/tot
-                    for (int areaidx = 0; areaidx < 100; areaidx++)
+                    for (int cn = 0; cn < 100; cn++)
                     {
-                        for (int intensidx = 0; intensidx < 50; intensidx++)
+                        for (int dbe = 0; dbe < 50; dbe++)
                         {
-                            item.Value[areaidx, intensidx] /= tot;
+                            item.Value[cn, dbe] /= tot;
                         }
                     }
                     currentAssayMCAdvDataFTICR.MassClassDictionary.Add(item.Key, item.Value);
@@ -540,20 +540,20 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     //sum whole dictionary
                     double tot = 0.0;
-                    for (int areaidx = 0; areaidx < 100; areaidx++)
+                    for (int cn = 0; cn < 100; cn++)
                     {
-                        for (int intensidx = 0; intensidx < 50; intensidx++)
+                        for (int dbe = 0; dbe < 50; dbe++)
                         {
-                            tot = tot + item.Value[areaidx, intensidx];
+                            tot = tot + item.Value[cn, dbe];
                         }
                     }
 
                     // -- normalize
-                    for (int areaidx = 0; areaidx < 100; areaidx++)
+                    for (int cn = 0; cn < 100; cn++)
                     {
-                        for (int intensidx = 0; intensidx < 50; intensidx++)
+                        for (int dbe = 0; dbe < 50; dbe++)
                         {
-                            item.Value[areaidx, intensidx] /= tot;
+                            item.Value[cn, dbe] /= tot;
                         }
                     }
 
@@ -580,14 +580,14 @@ namespace BelneLia.TorroRex.BasicScreens
                 // validate by reporting data
                 foreach (KeyValuePair<string, double[,]> entry in MolClassDictionary)
                 {
-                    _logFile.RecordClassFound(entry.Key);
+                    log.RecordClassFound(entry.Key);
                 }
 
                 // The logged value is the summed intensity times mass held in this instance, not
                 // the fraction stored on the assay.
                 foreach (KeyValuePair<string, double> entry in SignalClassDictionary)
                 {
-                    _logFile.RecordClassWtComputed(entry.Key + " has ByWt% set to " + entry.Value);
+                    log.RecordClassWtComputed(entry.Key + " has ByWt% set to " + entry.Value);
                 }
 
             }
@@ -599,17 +599,17 @@ namespace BelneLia.TorroRex.BasicScreens
         /// NOISE and GC-FI-ToF are logged as replaced whenever they are present, even if already
         /// empty.
         /// </summary>
-        private void ClearAssayMCAdvData(IValvariaAssayMCAdvData valvariaAssayMCAdvData, AFAMMCImportAdvancedAnalyticalDataLog _logFile)
+        private void ClearAssayMCAdvData(IValvariaAssayMCAdvData valvariaAssayMCAdvData, AFAMMCImportAdvancedAnalyticalDataLog log)
         {
             if (valvariaAssayMCAdvData.NOISEToFVolData != null)
             {
-                _logFile.ReplaceFile("NOISE");
+                log.ReplaceFile("NOISE");
                 valvariaAssayMCAdvData.NOISEToFVolData.Clear();
             }
 
             if (valvariaAssayMCAdvData.AdvToFData != null)
             {
-                _logFile.ReplaceFile("GC-FI-ToF");
+                log.ReplaceFile("GC-FI-ToF");
                 valvariaAssayMCAdvData.AdvToFData.Clear();
             }
 
@@ -649,7 +649,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (!(valvariaAssayMCAdvData.APPI.MolClassDictionary.Count == 0 && valvariaAssayMCAdvData.APPI.MassClassDictionary.Count == 0)
                     || valvariaAssayMCAdvData.APPI.MolecularWeightDictionary.Count != 0 || valvariaAssayMCAdvData.APPI.SignalClassDictionary.Count != 0)
                 {
-                    _logFile.ReplaceFile("APPI FT-ICR");
+                    log.ReplaceFile("APPI FT-ICR");
                     valvariaAssayMCAdvData.APPI.MolClassDictionary.Clear();
                     valvariaAssayMCAdvData.APPI.MassClassDictionary.Clear();
                     valvariaAssayMCAdvData.APPI.MolecularWeightDictionary.Clear();
@@ -690,7 +690,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (!(valvariaAssayMCAdvData.ESIPos.MolClassDictionary.Count == 0 && valvariaAssayMCAdvData.ESIPos.MassClassDictionary.Count == 0)
                     || valvariaAssayMCAdvData.ESIPos.MolecularWeightDictionary.Count != 0 || valvariaAssayMCAdvData.ESIPos.SignalClassDictionary.Count != 0)
                 {
-                    _logFile.ReplaceFile("ESI+ FT-ICR");
+                    log.ReplaceFile("ESI+ FT-ICR");
                     valvariaAssayMCAdvData.ESIPos.MolClassDictionary.Clear();
                     valvariaAssayMCAdvData.ESIPos.MassClassDictionary.Clear();
                     valvariaAssayMCAdvData.ESIPos.MolecularWeightDictionary.Clear();
@@ -730,7 +730,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (!(valvariaAssayMCAdvData.ESINeg.MolClassDictionary.Count == 0 && valvariaAssayMCAdvData.ESINeg.MassClassDictionary.Count == 0)
                     || valvariaAssayMCAdvData.ESINeg.MolecularWeightDictionary.Count != 0 || valvariaAssayMCAdvData.ESINeg.SignalClassDictionary.Count != 0)
                 {
-                    _logFile.ReplaceFile("ESI- FT-ICR");
+                    log.ReplaceFile("ESI- FT-ICR");
                     valvariaAssayMCAdvData.ESINeg.MolClassDictionary.Clear();
                     valvariaAssayMCAdvData.ESINeg.MassClassDictionary.Clear();
                     valvariaAssayMCAdvData.ESINeg.MolecularWeightDictionary.Clear();

@@ -136,8 +136,8 @@ namespace BelneLia.TorroRex.BasicScreens
         public override string GetSelectColumnString()
         {
             HeavyStreamsViewModel viewModel = ViewModel as HeavyStreamsViewModel;
-            StringBuilder[] excelTempCrudeEvapCuts = new StringBuilder[1];
-            excelTempCrudeEvapCuts[0] = new StringBuilder();
+            StringBuilder[] headerLines = new StringBuilder[1];
+            headerLines[0] = new StringBuilder();
 
             foreach (DataColumn dataColumn in viewModel.Table.Columns)
             {
@@ -151,21 +151,21 @@ namespace BelneLia.TorroRex.BasicScreens
                     if (dataTag != null && dataTag.DataType == VALVARIADataColumnType.Property)
                     {
                         var lt = GetLUTempUnit();
-                        excelTempCrudeEvapCuts[0].Append(string.Empty);                        
+                        headerLines[0].Append(string.Empty);                        
                     }
                     else if (dataTag != null && dataTag.DataType == VALVARIADataColumnType.Cut)
                     {
-                        excelTempCrudeEvapCuts[0].Append("\t");
-                        excelTempCrudeEvapCuts[0].Append(dataTag.CutDescription.Name);
+                        headerLines[0].Append("\t");
+                        headerLines[0].Append(dataTag.CutDescription.Name);
                     }
                     else
                         continue;
                 }
             }
             StringBuilder retSb = new StringBuilder();
-            foreach (var excelTempCrudeEvapCut in excelTempCrudeEvapCuts)
+            foreach (var line in headerLines)
             {
-                retSb.Append(excelTempCrudeEvapCut.ToString());
+                retSb.Append(line.ToString());
                 retSb.Append(Environment.NewLine);
             }
             return retSb.ToString();
@@ -1018,22 +1018,22 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private void ExecuteInsertPropertyCommand(object args)
         {
-            var further = args as IValvariaPropertyInstance;
-            var further1= args.ToString();
-            if (further != null)
+            var yieldInstance = args as IValvariaPropertyInstance;
+            var yieldKey= args.ToString();
+            if (yieldInstance != null)
             {
                 if ((ViewModel as HeavyStreamsViewModel).Table == null)
                     return;
-                string selPropertyStr = further.Parameter.ValueInCurrentUnitsString;
+                string selPropertyStr = yieldInstance.Parameter.ValueInCurrentUnitsString;
                 (ViewModel as HeavyStreamsViewModel).InsertBlankRow(selPropertyStr);
                 (ViewModel as HeavyStreamsViewModel).BuildData();
                 SetColumnsTemplate();
             }
-            else if (!string.IsNullOrEmpty(further1))
+            else if (!string.IsNullOrEmpty(yieldKey))
             {
                 if ((ViewModel as HeavyStreamsViewModel).Table == null)
                     return;
-                (ViewModel as HeavyStreamsViewModel).InsertBlankRow(further1);
+                (ViewModel as HeavyStreamsViewModel).InsertBlankRow(yieldKey);
                 (ViewModel as HeavyStreamsViewModel).BuildData();
             }
         }
@@ -1048,19 +1048,19 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 foreach(var selectKey in selectKeys)
                 {
-                    var further = selectKey as IValvariaPropertyInstance;
-                    var further1= selectKey.ToString();                    
-                    if (further != null)
+                    var yieldInstance = selectKey as IValvariaPropertyInstance;
+                    var yieldKey= selectKey.ToString();                    
+                    if (yieldInstance != null)
                     {
-                        string selPropertyStr = further.Parameter.ValueInCurrentUnitsString;
+                        string selPropertyStr = yieldInstance.Parameter.ValueInCurrentUnitsString;
 
                         (ViewModel as HeavyStreamsViewModel).RemoveDistillationYield(selPropertyStr);
                         (ViewModel as HeavyStreamsViewModel).BuildData();
                         SetColumnsTemplate();
                     }
-                    else if (!string.IsNullOrEmpty(further1))
+                    else if (!string.IsNullOrEmpty(yieldKey))
                     {
-                        (ViewModel as HeavyStreamsViewModel).RemoveDistillationYield(further1);
+                        (ViewModel as HeavyStreamsViewModel).RemoveDistillationYield(yieldKey);
                         (ViewModel as HeavyStreamsViewModel).BuildData();
                     }
                 }
@@ -1279,20 +1279,20 @@ namespace BelneLia.TorroRex.BasicScreens
         public override void MainGrid_DataCopying(object sender, GridControlCopyEventArgs e)
         {
             e.Handled = true;
-            StringBuilder excelTempCrudeEvapCuts = new StringBuilder();
+            StringBuilder clipboardText = new StringBuilder();
 
             string selectColumnString = GetSelectColumnString();
-            excelTempCrudeEvapCuts.Append(selectColumnString);
+            clipboardText.Append(selectColumnString);
 
             string generatedText = e.GenerateTextToCopy();
-            excelTempCrudeEvapCuts.Append(generatedText);
+            clipboardText.Append(generatedText);
 
             var clipboardData = new DataObject();
             var gridCellData = new ClipboardGridCellData();
             gridCellData.Content = generatedText;
             gridCellData.Header = selectColumnString;
             GetSelectedCellsData(e, gridCellData.DataRecords);
-            clipboardData.SetData(DataFormats.Text, excelTempCrudeEvapCuts.ToString());
+            clipboardData.SetData(DataFormats.Text, clipboardText.ToString());
             clipboardData.SetData("ClipboardGridCellData", gridCellData);
             // The clipboard is emptied first so no format from an earlier copy stays next to the
             // two formats set here.

@@ -122,23 +122,23 @@ namespace BelneLia.TorroRex.BasicScreens
                 dataColumnWidth = ColumnWidthSetting[0];
             }
 
-            bool isLTReadOnly = false;
+            bool isLabelReadOnly = false;
 
             // Column keys run [0] for labels, [1] to [n] for the cuts and [n+1] for the blank
             // column.
-            VALVARIADataColumnWithSetting colLT = new VALVARIADataColumnWithSetting("[0]");
-            colLT.Header = VALVARIABasicScreensResource.TextHeavyStream;
-            colLT.DefaultDataType = DataRow.DoubleType;
-            colLT.Width = dataColumnWidth;
-            colLT.Tag = colTag;
-            colLT.IsColumnSelected = true;
-            colLT.BindingMode = System.Windows.Data.BindingMode.TwoWay;
-            colLT.IsFrozen = true;
-            colLT.CanChangeVisibility = false;
-            colLT.CanSorting = false;
-            colLT.IsReadOnly = isLTReadOnly;
-            fields.Add(colLT);
-            colLT.PropertyChanged += Column_PropertyChanged;
+            VALVARIADataColumnWithSetting labelColumn = new VALVARIADataColumnWithSetting("[0]");
+            labelColumn.Header = VALVARIABasicScreensResource.TextHeavyStream;
+            labelColumn.DefaultDataType = DataRow.DoubleType;
+            labelColumn.Width = dataColumnWidth;
+            labelColumn.Tag = colTag;
+            labelColumn.IsColumnSelected = true;
+            labelColumn.BindingMode = System.Windows.Data.BindingMode.TwoWay;
+            labelColumn.IsFrozen = true;
+            labelColumn.CanChangeVisibility = false;
+            labelColumn.CanSorting = false;
+            labelColumn.IsReadOnly = isLabelReadOnly;
+            fields.Add(labelColumn);
+            labelColumn.PropertyChanged += Column_PropertyChanged;
 
             int colIndex = 1;
             foreach (IValvariaCutDescription cut in this.DistillationTable.Cuts.Cuts)
@@ -200,7 +200,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
             this.RawData.Clear();
 
-            Dictionary<int, string> colValues = new Dictionary<int, string>();
+            Dictionary<int, string> colBasis = new Dictionary<int, string>();
             Dictionary<int, string> colCurves = new Dictionary<int, string>();
 
             // Runs before any row is built because it also fills _AddedDistYieldDic, which drives
@@ -208,10 +208,10 @@ namespace BelneLia.TorroRex.BasicScreens
             // properties.
             List<IValvariaPropertyInstance> distillPropInstList = GetDistillationPropInstanceList();
 
-            // Fills colCurves and colValues keyed by zero-based cut index. The rows below append
+            // Fills colCurves and colBasis keyed by zero-based cut index. The rows below append
             // their values in enumeration order, and yield matching reads them by index, so each
             // must hold one entry per cut, in cut order.
-            ResetBasisAndCurvyType(distillPropInstList, colValues, colCurves);
+            ResetBasisAndCurvyType(distillPropInstList, colBasis, colCurves);
 
             // The first four rows are fixed: curve type (row 0), basis (row 1), units (row 2) and
             // the distillation-percent header (row 3). SetTableFormat treats rows below 4 as
@@ -229,7 +229,7 @@ namespace BelneLia.TorroRex.BasicScreens
             VALVARIADataRecord basisBlankRow = new VALVARIADataRecord();
             basisBlankRow.Tag = null;
             basisBlankRow.DataColumns.Add(VALVARIABasicScreensResource.TextBasis);
-            foreach (var value in colValues.Values)
+            foreach (var value in colBasis.Values)
             {
                 basisBlankRow.DataColumns.Add(value);
             }
@@ -272,14 +272,14 @@ namespace BelneLia.TorroRex.BasicScreens
             // instance. Only yields with at least one match get an entry. SetTableFormat looks
             // rows up by parsing their label back to a double, so a key must equal the label's
             // parsed value exactly.
-            Dictionary<double, Dictionary<int, IValvariaPropertyInstance>> tempDic = new Dictionary<double,Dictionary<int,IValvariaPropertyInstance>>();
+            Dictionary<double, Dictionary<int, IValvariaPropertyInstance>> yieldCellInstances = new Dictionary<double,Dictionary<int,IValvariaPropertyInstance>>();
 
             int addedCount = 0;
             foreach (string key in _AddedDistYieldDic.Keys)
             {
                 // Keys starting with ADD stand for placeholder yield rows. Each has an empty
                 // label, the key in CustomizedObject and a change handler, but no data cells and
-                // no tempDic entry.
+                // no yieldCellInstances entry.
                 if (key.StartsWith("ADD"))
                 {
                     VALVARIADataRecord row1 = new VALVARIADataRecord();
@@ -306,7 +306,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     {
                         row1.DataColumns.Add(null);
                     }
-                    Dictionary<int, IValvariaPropertyInstance> tempdic = new Dictionary<int, IValvariaPropertyInstance>();
+                    Dictionary<int, IValvariaPropertyInstance> rowCellInstances = new Dictionary<int, IValvariaPropertyInstance>();
                     int columnIndex1 = 0;
                     foreach (IValvariaCutDescription cut in this.DistillationTable.Cuts.Cuts)
                     {
@@ -328,7 +328,7 @@ namespace BelneLia.TorroRex.BasicScreens
                                 continue;
                             }
 
-                            if (string.Equals(colValues[columnIndex1], VALVARIABasicScreensResource.TextMassBasis))
+                            if (string.Equals(colBasis[columnIndex1], VALVARIABasicScreensResource.TextMassBasis))
                             {
                                 if (!propInstance.Description.StartsWith("Distillation Mass @ X Pct"))
                                 {
@@ -344,7 +344,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             }
 
                             // The row tag keeps the first matched instance. Later columns may
-                            // match other instances, which are kept per cell through tempDic.
+                            // match other instances, which are kept per cell through yieldCellInstances.
                             if ((row1.Tag as VALVARIADataTag).PropertyInstance == null)
                             {
                                 (row1.Tag as VALVARIADataTag).PropertyInstance = propInstance;
@@ -352,20 +352,20 @@ namespace BelneLia.TorroRex.BasicScreens
 
                             // The column index is read before the value is appended. The label
                             // sits in column 0, so the first cut lands in column 1 and the second
-                            // in column 2. SetTableFormat uses these indices from tempDic to retag
+                            // in column 2. SetTableFormat uses these indices from yieldCellInstances to retag
                             // the cells.
                             int index = row1.DataColumns.Count;
                             value = VALVARIAUtility.GetValidateValue(this.DistillationTable[cut, propInstance], propInstance, this.Case.CurrentUnits);
-                            tempdic.Add(index, propInstance);
+                            rowCellInstances.Add(index, propInstance);
                             break;
                         }
                         row1.DataColumns.Add(value);
                         columnIndex1++;
                     }
 
-                    if (tempdic.Count > 0)
+                    if (rowCellInstances.Count > 0)
                     {
-                        tempDic.Add(_AddedDistYieldDic[key], tempdic);
+                        yieldCellInstances.Add(_AddedDistYieldDic[key], rowCellInstances);
                     }
 
                     (row1.Tag as VALVARIADataTag).PropertyParameter.Record = row1;
@@ -375,7 +375,7 @@ namespace BelneLia.TorroRex.BasicScreens
             }
 
             // When no yields were collected, default yields are added as label-only rows. They
-            // have no tempDic entry, so SetTableFormat leaves their data columns read-only.
+            // have no yieldCellInstances entry, so SetTableFormat leaves their data columns read-only.
             if (_AddedDistYieldDic.Count == 0)
             {
                 this.AddDefaultYield();
@@ -455,11 +455,11 @@ namespace BelneLia.TorroRex.BasicScreens
             // ItemsSource must be set before formatting, because SetTableFormat reads table.Rows
             // and indexes RawData in step with them.
             table.ItemsSource = this.RawData.DataRecords;
-            SetTableFormat(table, tempDic);
+            SetTableFormat(table, yieldCellInstances);
             return table;
         }
 
-        private void SetTableFormat(BindingDataTable table, Dictionary<double, Dictionary<int, IValvariaPropertyInstance>> tempDic)
+        private void SetTableFormat(BindingDataTable table, Dictionary<double, Dictionary<int, IValvariaPropertyInstance>> yieldCellInstances)
         {
             List<string> fottomcurveList = new List<string>();
             fottomcurveList.Add(VALVARIABasicScreensResource.TextTBP);
@@ -600,7 +600,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     // A label that is not a number, or a yield with no matched cells, makes the
                     // whole row read-only. Otherwise each matched cell becomes a double cell
                     // tagged with its own property instance.
-                    if (!canParseToDouble || !tempDic.ContainsKey(rowId))
+                    if (!canParseToDouble || !yieldCellInstances.ContainsKey(rowId))
                     {
                         for (int i = 1; i < table.Columns.Count; i++)
                         {
@@ -609,15 +609,15 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     else
                     {
-                        foreach (var id in tempDic[rowId].Keys)
+                        foreach (var id in yieldCellInstances[rowId].Keys)
                         {
                             if (row[id] != null)
                             {
                                 row[id].ValueType = DataRow.DoubleType;
                                 row[id].Tag = new VALVARIADataTag()
                                 {
-                                    PropertyInstance = tempDic[rowId][id],
-                                    PropertyParameter = VALVARIAUtility.GetPropertyParameterFromInstance(tempDic[rowId][id], Case.CurrentUnits),
+                                    PropertyInstance = yieldCellInstances[rowId][id],
+                                    PropertyParameter = VALVARIAUtility.GetPropertyParameterFromInstance(yieldCellInstances[rowId][id], Case.CurrentUnits),
                                     UnitTable = UnitTable,
                                     Source = VALVARIAGridDataSource.Standard
                                 };
@@ -645,7 +645,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 // The Curve-tagged column is column 0, created in CreateBindingFields; the
                 // tooltips below go on it.
-                var spinupCol = table.Columns.FirstOrDefault(c => c.Tag is VALVARIADataTag && (c.Tag as VALVARIADataTag).DataType == VALVARIADataColumnType.Curve);
+                var labelColumn = table.Columns.FirstOrDefault(c => c.Tag is VALVARIADataTag && (c.Tag as VALVARIADataTag).DataType == VALVARIADataColumnType.Curve);
                 var i1 = -1;
 
                 foreach (var row1 in table.Rows)
@@ -699,15 +699,15 @@ namespace BelneLia.TorroRex.BasicScreens
 
                     // Yield-type properties (by mole, volume or weight) get the yield tooltip.
                     // Other property rows and string rows get the double-click edit tooltip.
-                    if (spinupCol != null && (tag.DataType == VALVARIADataColumnType.PropertyValue || tag.DataType == VALVARIADataColumnType.String))
+                    if (labelColumn != null && (tag.DataType == VALVARIADataColumnType.PropertyValue || tag.DataType == VALVARIADataColumnType.String))
                     {
                         if (tag.PropertyInstance != null && tag.PropertyInstance.Property != null
                             && (tag.PropertyInstance.Property.Name.Equals("CutYieldByMol") ||
                                 tag.PropertyInstance.Property.Name.Equals("CutYieldByVol") ||
                                 tag.PropertyInstance.Property.Name.Equals("CutYieldByWt")))
-                            row1[spinupCol].Tooltip = VALVARIABasicScreensResource.TooltipYieldDistillationType;
+                            row1[labelColumn].Tooltip = VALVARIABasicScreensResource.TooltipYieldDistillationType;
                         else
-                            row1[spinupCol].Tooltip = VALVARIAPimsWrapperResource.TooltipDoubleClickEdit;
+                            row1[labelColumn].Tooltip = VALVARIAPimsWrapperResource.TooltipDoubleClickEdit;
                     }
                 }
             }
@@ -799,10 +799,10 @@ namespace BelneLia.TorroRex.BasicScreens
                         if (!unitName.Equals("%"))
                         {
                             IValvariaUnitDimension dimension = this.UnitTable.FindDimension(prop.Property.ParameterUnitDimensionName);
-                            IValvariaUnitValue value = dimension.Values.FirstOrDefault(u => u.Name.Equals(unitName));
-                            IValvariaUnitValue value2 = dimension.Values.FirstOrDefault(u => u.Name.Equals("%"));
-                            double siValue = value.ConvertToSI(value1);
-                            value1 = value2.ConvertSIToThis(siValue);
+                            IValvariaUnitValue caseUnit = dimension.Values.FirstOrDefault(u => u.Name.Equals(unitName));
+                            IValvariaUnitValue percentUnit = dimension.Values.FirstOrDefault(u => u.Name.Equals("%"));
+                            double siValue = caseUnit.ConvertToSI(value1);
+                            value1 = percentUnit.ConvertSIToThis(siValue);
                         }
 
                         prop.Parameter.ValueInCurrentUnits = value1;
@@ -1061,10 +1061,10 @@ namespace BelneLia.TorroRex.BasicScreens
                             if (!unitName.Equals("%"))
                             {
                                 IValvariaUnitDimension dimension = this.UnitTable.FindDimension(prop.Property.ParameterUnitDimensionName);
-                                IValvariaUnitValue value = dimension.Values.FirstOrDefault(u => u.Name.Equals(unitName));
-                                IValvariaUnitValue value2 = dimension.Values.FirstOrDefault(u => u.Name.Equals("%"));
-                                double siValue = value.ConvertToSI(value1);
-                                value1 = value2.ConvertSIToThis(siValue);
+                                IValvariaUnitValue caseUnit = dimension.Values.FirstOrDefault(u => u.Name.Equals(unitName));
+                                IValvariaUnitValue percentUnit = dimension.Values.FirstOrDefault(u => u.Name.Equals("%"));
+                                double siValue = caseUnit.ConvertToSI(value1);
+                                value1 = percentUnit.ConvertSIToThis(siValue);
                             }
 
                             prop.Parameter.ValueInCurrentUnits = value1;
@@ -1205,12 +1205,12 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     curPropertyInstance.Parameter.ValueInCurrentUnits = value;
                     // A new point has no value at the cut yet: it gets one.
-                    IValvariaPropertyValue valuemass = this.DistillationTable[cutDesInCutsTable, curPropertyInstance] ?? this.DistillationTable.CreateAt(cutDesInCutsTable, curPropertyInstance);
+                    IValvariaPropertyValue pointValue = this.DistillationTable[cutDesInCutsTable, curPropertyInstance] ?? this.DistillationTable.CreateAt(cutDesInCutsTable, curPropertyInstance);
                     // A Void entry leaves the cell's shown value as it was; the cell is retagged
                     // either way.
-                    if (valuemass.VType != ValvariaValueType.Void)
+                    if (pointValue.VType != ValvariaValueType.Void)
                     {
-                        row[currentColumnIndex].Value = VALVARIAUtility.GetValidateValue(valuemass, curPropertyInstance,this.Case.CurrentUnits);
+                        row[currentColumnIndex].Value = VALVARIAUtility.GetValidateValue(pointValue, curPropertyInstance,this.Case.CurrentUnits);
                     }
                     row[currentColumnIndex].Tag = new VALVARIADataTag() { PropertyInstance = curPropertyInstance, UnitTable = UnitTable, Source = VALVARIAGridDataSource.Standard };
                 }
@@ -1299,17 +1299,17 @@ namespace BelneLia.TorroRex.BasicScreens
                     curPropertyInstance.Method = curveType;
                 }
                 curPropertyInstance.Parameter.ValueInCurrentUnits = value;
-                IValvariaPropertyValue valuemass = this.DistillationTable.CreateAt(cutDesInCutsTable, curPropertyInstance);
+                IValvariaPropertyValue pointValue = this.DistillationTable.CreateAt(cutDesInCutsTable, curPropertyInstance);
                 double oldValue = VALVARIAPreDefineValue.FEMPTY;
                 // The cell's shown value moves to the new entry; a blank or non-numeric cell makes
                 // the entry Void.
                 if (row[currentColumnIndex].Value != null && double.TryParse(row[currentColumnIndex].Value.ToString(), out oldValue))
                 {
-                    valuemass.ValueInCurrentUnits = oldValue;
+                    pointValue.ValueInCurrentUnits = oldValue;
                 }
                 else
                 {
-                    valuemass.VType = ValvariaValueType.Void;
+                    pointValue.VType = ValvariaValueType.Void;
                 }
                 row[currentColumnIndex].Tag = new VALVARIADataTag() { PropertyInstance = curPropertyInstance, UnitTable = UnitTable, Source = VALVARIAGridDataSource.Standard };
             }
@@ -1362,10 +1362,10 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (!currentUnitName.Equals("%"))
                 {
                     IValvariaUnitDimension dimension = this.UnitTable.FindDimension(propInst.Property.ParameterUnitDimensionName);
-                    IValvariaUnitValue value = dimension.Values.FirstOrDefault(u => u.Name.Equals(currentUnitName));
-                    IValvariaUnitValue value2 = dimension.Values.FirstOrDefault(u => u.Name.Equals("%"));
-                    double siValue = value.ConvertToSI(propInst.Parameter.ValueInCurrentUnits);
-                    result = value2.ConvertSIToThis(siValue);
+                    IValvariaUnitValue caseUnit = dimension.Values.FirstOrDefault(u => u.Name.Equals(currentUnitName));
+                    IValvariaUnitValue percentUnit = dimension.Values.FirstOrDefault(u => u.Name.Equals("%"));
+                    double siValue = caseUnit.ConvertToSI(propInst.Parameter.ValueInCurrentUnits);
+                    result = percentUnit.ConvertSIToThis(siValue);
                 }
                 else
                 {

@@ -169,11 +169,11 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
-        /// Each cut's curve type and basis, as the grid shows them (in colCurves and colValues by
+        /// Each cut's curve type and basis, as the grid shows them (in colCurves and colBasis by
         /// cut index). A cut without its own takes them from its first distillation point, else
         /// TBP on mass basis, and keeps them.
         /// </summary>
-        protected void ResetBasisAndCurvyType(List<IValvariaPropertyInstance> distillPropInstList, Dictionary<int, string> colValues, Dictionary<int, string> colCurves)
+        protected void ResetBasisAndCurvyType(List<IValvariaPropertyInstance> distillPropInstList, Dictionary<int, string> colBasis, Dictionary<int, string> colCurves)
         {
             int index = 0;
             foreach (IValvariaCutDescription cut in GetGridCuts())
@@ -184,7 +184,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (string.IsNullOrEmpty(Basis.BasisToDisplayText(cut.LightBasis)))
                     cut.LightBasis = (point != null && point.Property.Name == "Distillation Vol @ X Pct") ? Basis.Volume : Basis.Mass;
                 colCurves[index] = CurveType.CurveTypeToDisplayText(cut.CurveType);
-                colValues[index] = Basis.BasisToDisplayText(cut.LightBasis);
+                colBasis[index] = Basis.BasisToDisplayText(cut.LightBasis);
                 index++;
             }
         }

@@ -459,16 +459,16 @@ namespace BelneLia.TorroRex.BasicScreens
             InitializeDefaultComponentBasis();
             var WtMolBasisCut = new Dictionary<int, string>();
             ResetBasis(currentlightstreamcuts);
-            var gcgpprops = GetGCComponentsList();
+            var componentNames = GetGCComponentsList();
             var map = new VALVARIAComponentMap(UnityContainer);
             
             
             // Row order matters: a header row, the basis row tagged Basis, the component rows,
             // then one blank row sized to the cut count.
-            var assayp = new VALVARIADataRecord();
-            assayp.Tag = null;
-            assayp.DataColumns.Add(VALVARIABasicScreensResource.TextComponents + ":");
-            this.RawData.DataRecords.Add(assayp);
+            var componentsHeaderRow = new VALVARIADataRecord();
+            componentsHeaderRow.Tag = null;
+            componentsHeaderRow.DataColumns.Add(VALVARIABasicScreensResource.TextComponents + ":");
+            this.RawData.DataRecords.Add(componentsHeaderRow);
 
             var methods = InitMethodRow(currentlightstreamcuts);
             if (methods != null)
@@ -476,7 +476,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 this.RawData.DataRecords.Add(methods);
                 methods.Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.Basis };
             }
-            InitComponetsRows(gcgpprops, map, currentlightstreamcuts, this.RawData);
+            InitComponetsRows(componentNames, map, currentlightstreamcuts, this.RawData);
 
             //add blank row
             var blankcomponentrow = GenerateComponentBlankRow();

@@ -57,9 +57,9 @@ namespace BelneLia.TorroRex.BasicScreens {
         {
             var list = new List<IValvariaPropertyGroup>();
 
-            var init = _container.Resolve<IValvariaPropertyList>();
+            var propertyList = _container.Resolve<IValvariaPropertyList>();
 
-            var groupList = init.GroupList;
+            var groupList = propertyList.GroupList;
 
             foreach (var group in groupList.Groups)
             {

@@ -38,8 +38,8 @@ namespace BelneLia.TorroRex.BasicScreens
             // or has no tag or instance, the list stays empty and nothing is renamed.
             if (Table.Rows[currentRowIndex] is BindingDataRow && (Table.Rows[currentRowIndex] as BindingDataRow).DataItem is VALVARIADataRecord)
             {
-                VALVARIADataRecord acollrec1 = (Table.Rows[currentRowIndex] as BindingDataRow).DataItem as VALVARIADataRecord;
-                VALVARIADataTag rowtag = acollrec1.Tag as VALVARIADataTag;
+                VALVARIADataRecord record = (Table.Rows[currentRowIndex] as BindingDataRow).DataItem as VALVARIADataRecord;
+                VALVARIADataTag rowtag = record.Tag as VALVARIADataTag;
 
                 if (rowtag != null)
                 {
@@ -279,12 +279,12 @@ namespace BelneLia.TorroRex.BasicScreens
             #region Get the ui display text values from the Basis row
 
             //get the Basis from the Basis row
-            string riduibasis = Table.Rows[currentRowIndex][currentColumnIndex].ValueAsString;
+            string basisText = Table.Rows[currentRowIndex][currentColumnIndex].ValueAsString;
 
             //set up the AssayCut LightBasis
-            if (string.Equals(riduibasis, VALVARIABasicScreensResource.TextMoleBasis))
+            if (string.Equals(basisText, VALVARIABasicScreensResource.TextMoleBasis))
                 cutDescription.LightBasis = "mole";
-            else if (string.Equals(riduibasis, VALVARIABasicScreensResource.TextMassBasis))
+            else if (string.Equals(basisText, VALVARIABasicScreensResource.TextMassBasis))
                 cutDescription.LightBasis = "mass";
             else
                 cutDescription.LightBasis = "volume";
@@ -292,7 +292,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
             // The curve type comes from the curve type row of the same column and is converted
             // from its display text before it is used as a method name.
-            string uicurvetype =
+            string curveType =
                 CurveType.DisplayTextToCurveType(Table.Rows[_curveTypeRowOffset][currentColumnIndex].ValueAsString);
             IEnumerable<IValvariaPropertyInstance> massproplist =
                  HeavyStreamTable.Properties.PropertyInstancesForProperty("Distillation Mass @ X Pct");
@@ -315,17 +315,17 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 //this is an exisiting prop instance
                 IValvariaPropertyInstance userprop = GetExistingPropertyInstance(Basis.DisplayTextToBasis(olduibasis),
-                            uicurvetype, row[0].ToString().Replace("%", "").Trim());
-                double i;
+                            curveType, row[0].ToString().Replace("%", "").Trim());
+                double percent;
                 // Rows whose label does not parse as a number are skipped.
-                if (!double.TryParse(row[0].ToString(), out i))
+                if (!double.TryParse(row[0].ToString(), out percent))
                     continue;
                 if (userprop != null)
                 {
                     // An existing point keeps its stored percentage instead of the parsed label.
                     // Its value for this cut is cleared so the point is held only under the new
                     // basis.
-                    i = userprop.Parameter.ValueInCurrentUnits;
+                    percent = userprop.Parameter.ValueInCurrentUnits;
                     if (HeavyStreamTable[cutDescription, userprop] != null)
                     {
                         HeavyStreamTable[cutDescription, userprop] = (IValvariaPropertyValue)null;
@@ -335,11 +335,11 @@ namespace BelneLia.TorroRex.BasicScreens
                 IEnumerable<IValvariaPropertyInstance> proplist = null;
 
                 // An empty basis cell selects the mass distillation property.
-                if (string.IsNullOrEmpty(riduibasis) || riduibasis.Equals(VALVARIABasicScreensResource.TextMassBasis))
+                if (string.IsNullOrEmpty(basisText) || basisText.Equals(VALVARIABasicScreensResource.TextMassBasis))
                 {
                     proplist = massproplist;
                 }
-                else if (riduibasis.Equals(VALVARIABasicScreensResource.TextVolumeBasis))
+                else if (basisText.Equals(VALVARIABasicScreensResource.TextVolumeBasis))
                 {
                     proplist = volproplist;
                 }
@@ -350,7 +350,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     // method, so an instance already holding that point is reused and no duplicate
                     // is created. Text "50" would not match "50.0".
                     if (prop.Parameter.ValueInCurrentUnitsString.CompareTo(row[0].ToString().Replace("%", "").Trim()) == 0 &&
-                                                  prop.Method.CompareTo(uicurvetype) == 0)
+                                                  prop.Method.CompareTo(curveType) == 0)
                     {
                         propinst = prop;
                         break;
@@ -358,19 +358,19 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 if (propinst == null)
                 {
-                    if (string.IsNullOrEmpty(riduibasis) || riduibasis.Equals(VALVARIABasicScreensResource.TextMassBasis))
+                    if (string.IsNullOrEmpty(basisText) || basisText.Equals(VALVARIABasicScreensResource.TextMassBasis))
                     {
                         propinst = HeavyStreamTable.Properties.CreatePropertyInstance("Distillation Mass @ X Pct");
                     }
-                    else if (riduibasis.Equals(VALVARIABasicScreensResource.TextVolumeBasis))
+                    else if (basisText.Equals(VALVARIABasicScreensResource.TextVolumeBasis))
                     {
                         propinst = HeavyStreamTable.Properties.CreatePropertyInstance("Distillation Vol @ X Pct");
                     }
                     // A new instance gets the curve type as its method so the lookup above finds
                     // it on the next pass.
-                    propinst.Method = uicurvetype;
+                    propinst.Method = curveType;
                 }
-                propinst.Parameter.ValueInCurrentUnits = i;
+                propinst.Parameter.ValueInCurrentUnits = percent;
                 IValvariaPropertyValue val = HeavyStreamTable.CreateAt(cutDescription,propinst);
                 // A cell that does not parse leaves the value marked Empty instead of storing a
                 // number.
@@ -424,10 +424,10 @@ namespace BelneLia.TorroRex.BasicScreens
             cutDescription.CurveType = CurveType.DisplayTextToCurveType(uicurvetype);
 
             //get the Basis from the Basis row
-            string riduibasis = Table.Rows[_basisTypeRowOffset][currentColumnIndex].ValueAsString;
+            string basisText = Table.Rows[_basisTypeRowOffset][currentColumnIndex].ValueAsString;
             // The basis is converted before any forced change below, so existing points are found
             // under the basis they were stored with.
-            string uibasis = Basis.DisplayTextToBasis(riduibasis);
+            string basis = Basis.DisplayTextToBasis(basisText);
 
             //Also update the cutDescription.
             bool basisChangeReq = false;
@@ -435,18 +435,18 @@ namespace BelneLia.TorroRex.BasicScreens
             // basis to volume. A mole basis is left as it is.
             if (uicurvetype.Equals(VALVARIABasicScreensResource.TextD2887))
             {
-                if (string.IsNullOrEmpty(riduibasis) || riduibasis.Equals(VALVARIABasicScreensResource.TextVolumeBasis))
+                if (string.IsNullOrEmpty(basisText) || basisText.Equals(VALVARIABasicScreensResource.TextVolumeBasis))
                 {
-                    riduibasis = VALVARIABasicScreensResource.TextMassBasis;
+                    basisText = VALVARIABasicScreensResource.TextMassBasis;
                     basisChangeReq = true;
                 }
             }
             else if (uicurvetype.Equals(VALVARIABasicScreensResource.TextD86) ||
                 uicurvetype.Equals(VALVARIABasicScreensResource.TextD1160))
             {
-                if (string.IsNullOrEmpty(riduibasis) || riduibasis.Equals(VALVARIABasicScreensResource.TextMassBasis))
+                if (string.IsNullOrEmpty(basisText) || basisText.Equals(VALVARIABasicScreensResource.TextMassBasis))
                 {
-                    riduibasis = VALVARIABasicScreensResource.TextVolumeBasis;
+                    basisText = VALVARIABasicScreensResource.TextVolumeBasis;
                     basisChangeReq = true;
                 }
             }
@@ -456,8 +456,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 // The forced basis is written back into the basis row's record so the grid shows
                 // it, and the cut's LightBasis is set to match.
                 VALVARIADataRecord ar = ((Table.Rows[_basisTypeRowOffset] as BindingDataRow).DataItem as VALVARIADataRecord);
-                ar.DataColumns[currentColumnIndex] = riduibasis;
-                cutDescription.LightBasis = Basis.DisplayTextToBasis(riduibasis);
+                ar.DataColumns[currentColumnIndex] = basisText;
+                cutDescription.LightBasis = Basis.DisplayTextToBasis(basisText);
             }
 
             IEnumerable<IValvariaPropertyInstance> massproplist =
@@ -467,7 +467,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
             // The old curve type is converted once for the existing-point lookup, while matched
             // and new instances use the new curve type.
-            string olduiCurveType = CurveType.DisplayTextToCurveType(olduicurvetype);
+            string oldCurveType = CurveType.DisplayTextToCurveType(olduicurvetype);
             foreach (DataRow row in Table.Rows)
             {
                 if ((row[currentColumnIndex] == null) || (row[0] == null) || string.IsNullOrEmpty(row[0].ToString()) ||
@@ -482,14 +482,14 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
 
                 //this is an exisiting prop instance
-                IValvariaPropertyInstance userprop = GetExistingPropertyInstance(uibasis,
-                            olduiCurveType, row[0].ToString().Replace("%", "").Trim());
-                double i;
-                if (!double.TryParse(row[0].ToString(), out i))
+                IValvariaPropertyInstance userprop = GetExistingPropertyInstance(basis,
+                            oldCurveType, row[0].ToString().Replace("%", "").Trim());
+                double percent;
+                if (!double.TryParse(row[0].ToString(), out percent))
                     continue;
                 if (userprop != null)
                 {
-                    i = userprop.Parameter.ValueInCurrentUnits;
+                    percent = userprop.Parameter.ValueInCurrentUnits;
                     if (HeavyStreamTable[cutDescription, userprop] != null)
                     {
                         HeavyStreamTable[cutDescription, userprop] = (IValvariaPropertyValue)null;
@@ -498,11 +498,11 @@ namespace BelneLia.TorroRex.BasicScreens
                 IValvariaPropertyInstance propinst = null;
                 IEnumerable<IValvariaPropertyInstance> proplist = null;
 
-                if (string.IsNullOrEmpty(riduibasis) || riduibasis.Equals(VALVARIABasicScreensResource.TextMassBasis))
+                if (string.IsNullOrEmpty(basisText) || basisText.Equals(VALVARIABasicScreensResource.TextMassBasis))
                 {
                     proplist = massproplist;
                 }
-                else if (riduibasis.Equals(VALVARIABasicScreensResource.TextVolumeBasis))
+                else if (basisText.Equals(VALVARIABasicScreensResource.TextVolumeBasis))
                 {
                     proplist = volproplist;
                 }
@@ -518,17 +518,17 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 if (propinst == null)
                 {
-                    if (string.IsNullOrEmpty(riduibasis) || riduibasis.Equals(VALVARIABasicScreensResource.TextMassBasis))
+                    if (string.IsNullOrEmpty(basisText) || basisText.Equals(VALVARIABasicScreensResource.TextMassBasis))
                     {
                         propinst = HeavyStreamTable.Properties.CreatePropertyInstance("Distillation Mass @ X Pct");
                     }
-                    else if (riduibasis.Equals(VALVARIABasicScreensResource.TextVolumeBasis))
+                    else if (basisText.Equals(VALVARIABasicScreensResource.TextVolumeBasis))
                     {
                         propinst = HeavyStreamTable.Properties.CreatePropertyInstance("Distillation Vol @ X Pct");
                     }
                     propinst.Method = CurveType.DisplayTextToCurveType(uicurvetype);
                 }
-                propinst.Parameter.ValueInCurrentUnits = i;
+                propinst.Parameter.ValueInCurrentUnits = percent;
                 IValvariaPropertyValue val = HeavyStreamTable.CreateAt(cutDescription, propinst);
                 double value = VALVARIAPreDefineValue.FEMPTY;
                 if (row[currentColumnIndex].Value != null && double.TryParse(row[currentColumnIndex].Value.ToString(), out value))
@@ -629,8 +629,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 massproplist.First().Property.ParameterUnitDimensionName);
                 IValvariaUnitValue currentUnitValue = percdimension.Values.FirstOrDefault(u => u.Name.Equals(currentUnitName));
                 IValvariaUnitValue percentValue = percdimension.Values.FirstOrDefault(u => u.Name.Equals("%"));
-                double oldYieldSI = currentUnitValue.ConvertToSI(dblNewDistYieldVal);
-                dblNewDistYieldVal = percentValue.ConvertSIToThis(oldYieldSI);
+                double newYieldSI = currentUnitValue.ConvertToSI(dblNewDistYieldVal);
+                dblNewDistYieldVal = percentValue.ConvertSIToThis(newYieldSI);
             }
 
             //show the updated distillation yield on other task button

@@ -315,13 +315,13 @@ namespace BelneLia.TorroRex.BasicScreens
 
         protected void InitializeDefaultDistillationData()
         {
-            foreach (string cutName in _AddedDistYieldDic.Keys)
+            foreach (string yieldKey in _AddedDistYieldDic.Keys)
             {
-                double defaultYield = _AddedDistYieldDic[cutName];
-                string strAssayCut = CurveType.DisplayTextToCurveType(VALVARIABasicScreensResource.TextTBP);
+                double defaultYield = _AddedDistYieldDic[yieldKey];
+                string curveType = CurveType.DisplayTextToCurveType(VALVARIABasicScreensResource.TextTBP);
 
-                IValvariaPropertyInstance massYieldInstance = GetYieldPropertyInstance(HeavyStreamTable, "Distillation Mass @ X Pct", strAssayCut, defaultYield);
-                IValvariaPropertyInstance volYieldInstance = GetYieldPropertyInstance(HeavyStreamTable, "Distillation Vol @ X Pct", strAssayCut, defaultYield);
+                IValvariaPropertyInstance massYieldInstance = GetYieldPropertyInstance(HeavyStreamTable, "Distillation Mass @ X Pct", curveType, defaultYield);
+                IValvariaPropertyInstance volYieldInstance = GetYieldPropertyInstance(HeavyStreamTable, "Distillation Vol @ X Pct", curveType, defaultYield);
 
                 foreach (IValvariaCutDescription cut in HeavyStreamTable.Cuts.Cuts)
                 {

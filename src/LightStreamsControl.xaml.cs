@@ -600,16 +600,16 @@ namespace BelneLia.TorroRex.BasicScreens
             IValvariaAssay assay = this.ViewModel.Parent.GetDataObject() as IValvariaAssay;
             if (assay.ComponentData != null)
             {
-                IValvariaPropertiesForCutsTable pp = assay.ComponentData;
+                IValvariaPropertiesForCutsTable componentData = assay.ComponentData;
                 #region read data
                 #region cuts data
                 st.ComponentCuts = new List<VALVARIASerializableComponentCut>();
                 st.Components = new List<VALVARIASerializableComponent>();
                 List<string> compTexts = new List<string>();
-                foreach (IValvariaCutDescription c in pp.Cuts.Cuts)
+                foreach (IValvariaCutDescription c in componentData.Cuts.Cuts)
                 {
                     string method = string.Empty;
-                    foreach (KeyValuePair<IValvariaPropertyInstance, IValvariaPropertyValue> valPair in pp.ValuesForCut(c))
+                    foreach (KeyValuePair<IValvariaPropertyInstance, IValvariaPropertyValue> valPair in componentData.ValuesForCut(c))
                     {
                         // Only mass and volume composition values count, both for collecting
                         // components and for choosing each cut's basis.

@@ -43,9 +43,9 @@ namespace BelneLia.TorroRex.BasicScreens
         /// The wrapped distribution may be null, as title rows pass it. Every MolDist-backed getter
         /// then returns null and its setter does nothing.
         /// </summary>
-        public MCMolDistCellValue(IValvariaAssayMCMolDist paraBase)
+        public MCMolDistCellValue(IValvariaAssayMCMolDist molDist)
         {
-            MolDist = paraBase;
+            MolDist = molDist;
         }
 
         public IValvariaAssayMCMolDist MolDist { get; set; }
@@ -398,8 +398,8 @@ namespace BelneLia.TorroRex.BasicScreens
     public class MCMolDistCellValueDecorator : MCMolDistCellValue
     {
         #region Constructors
-        public MCMolDistCellValueDecorator(IValvariaAssayMCMolDist paraBase)
-            : base(paraBase)
+        public MCMolDistCellValueDecorator(IValvariaAssayMCMolDist molDist)
+            : base(molDist)
         {
         }
         #endregion

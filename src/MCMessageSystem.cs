@@ -227,7 +227,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             var parameters = string.Empty;
             // Class weights count only when flagged for regression. Distributions are taken
-            // regardless of flags, because GetMolDistilationParameterMessage checks each
+            // regardless of flags, because GetMolDistributionParameterMessage checks each
             // parameter's flag and returns empty when neither is set.
             var classWeights = assay.MolChar.ListClassWeight.FindAll(p => (p.MCParamName.Equals("Paraffins [HC]") || p.MCParamName.Equals("Naphthenes [HC]") || p.MCParamName.Equals("Aromatics [HC]")) && p.MCToBeRegressed);
             if (classWeights != null)
@@ -245,7 +245,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 foreach (var distParam in molDistilitaions)
                 {
-                    parameters += GetMolDistilationParameterMessage(distParam);
+                    parameters += GetMolDistributionParameterMessage(distParam);
                 }
             }
 
@@ -326,7 +326,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 foreach (var distParam in molDistilitaions)
                 {
-                    guideMessage += GetMolDistilationParameterMessage(distParam);
+                    guideMessage += GetMolDistributionParameterMessage(distParam);
                 }
             }
             return guideMessage;
@@ -374,7 +374,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 // In class-weight mode, sulfoxide and then thiophene/sulfide parameters are added,
                 // each only when that class lacks enough data points.
-                totalParameters = sulfideClassWeightParameterUsedForOtherSulfurMessage(assay, totalParameters);
+                totalParameters = sulfoxideClassWeightParameterUsedForOtherSulfurMessage(assay, totalParameters);
                 totalParameters = thiopheneParametersUsedForOtherSulfurMessage(assay, totalParameters);
             }
             else
@@ -389,17 +389,17 @@ namespace BelneLia.TorroRex.BasicScreens
                 var parameters = AFAMMCDataPointsAndRegresseParameterCheck.GetRegressedMercaptaneSulfurParametersNumber(assay);
                 if (datapoints >= parameters)
                 {
-                    var param = assay.MolChar.ListClassWeight.FindAll(p => p.MCParamName.Equals("Mercaptans [S1]") && p.MCToBeRegressed);
-                    if (param != null)
+                    var classWeights = assay.MolChar.ListClassWeight.FindAll(p => p.MCParamName.Equals("Mercaptans [S1]") && p.MCToBeRegressed);
+                    if (classWeights != null)
                     {
-                        foreach (var para in param)
+                        foreach (var param in classWeights)
                         {
-                            totalParameters += GetCheckedClassWeightParametersMessage(para.MCParamName);
+                            totalParameters += GetCheckedClassWeightParametersMessage(param.MCParamName);
                         }
                     }
                 }
             }
-            //Need regress distillation parameters
+            //Need regress distribution parameters
             var distParameters = assay.MolChar.ListMolDistribution.FindAll(p => p.BelongToClass.Equals("Mercaptans [S1]"));
             // Mercaptan distribution parameters are added in both modes, after any class-weight
             // lines.
@@ -407,7 +407,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 foreach (var distParam in distParameters)
                 {
-                    totalParameters += GetMolDistilationParameterMessage(distParam);
+                    totalParameters += GetMolDistributionParameterMessage(distParam);
                 }
             }
 
@@ -423,7 +423,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// Appends the sulfoxide class-weight line to the text passed in and returns the combined
         /// text.
         /// </summary>
-        private static string sulfideClassWeightParameterUsedForOtherSulfurMessage(IValvariaAssay assay, string guideMessage)
+        private static string sulfoxideClassWeightParameterUsedForOtherSulfurMessage(IValvariaAssay assay, string guideMessage)
         {
             var sulfideDataPoints = AFAMMCDataPointsAndRegresseParameterCheck.GetSulfoxidePropertyDataPoints(assay);
             var sulfideParameters = AFAMMCDataPointsAndRegresseParameterCheck.GetRegressedSulfoxideParametersNumber(assay);
@@ -459,7 +459,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // points. Thiophene/sulfide's own class weights and distributions follow
             // unconditionally.
             totalParameters = mercaptaneSulfurClassWeightParameterUsedForOtherSulfurMessage(assay, totalParameters);
-            totalParameters = sulfideClassWeightParameterUsedForOtherSulfurMessage(assay, totalParameters);
+            totalParameters = sulfoxideClassWeightParameterUsedForOtherSulfurMessage(assay, totalParameters);
 
             //Need regress classweight parameters
             var classWeights = assay.MolChar.ListClassWeight.FindAll(p => p.MCParamName.Equals("Thiophene/Sulfide [S1]") && p.MCToBeRegressed);
@@ -471,13 +471,13 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
             }
 
-            //Need regress distillation parameters
+            //Need regress distribution parameters
             var distParameters = assay.MolChar.ListMolDistribution.FindAll(p => p.BelongToClass.Equals("Thiophene/Sulfide [S1]"));
             if (distParameters != null)
             {
                 foreach (var distParam in distParameters)
                 {
-                    totalParameters += GetMolDistilationParameterMessage(distParam);
+                    totalParameters += GetMolDistributionParameterMessage(distParam);
                 }
             }
 
@@ -516,13 +516,13 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
             }
 
-            //Need regress distillation parameters
+            //Need regress distribution parameters
             var distParameters = assay.MolChar.ListMolDistribution.FindAll(p => p.BelongToClass.Equals("Neutral Nitrogen [N1]") || p.BelongToClass.Equals("Basic Nitrogen [N1]"));
             if (distParameters != null)
             {
                 foreach (var distParam in distParameters)
                 {
-                    totalParameters += GetMolDistilationParameterMessage(distParam);
+                    totalParameters += GetMolDistributionParameterMessage(distParam);
                 }
             }
 
@@ -588,7 +588,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 foreach (var distParam in distParameters)
                 {
-                    totalParameters += GetMolDistilationParameterMessage(distParam);
+                    totalParameters += GetMolDistributionParameterMessage(distParam);
                 }
             }
 
@@ -674,7 +674,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 foreach (var distParam in distParameters)
                 {
-                    totalParameters += GetMolDistilationParameterMessage(distParam);
+                    totalParameters += GetMolDistributionParameterMessage(distParam);
                 }
             }
 
@@ -693,7 +693,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// Builds the distribution-parameter line for one structure of one molecule class, keyed by
         /// its flag combination.
         /// </summary>
-        private static string GetMolDistilationParameterMessage(IValvariaAssayMCMolDist distParam)
+        private static string GetMolDistributionParameterMessage(IValvariaAssayMCMolDist distParam)
         {
             var guideMessagePart = string.Empty;
             // Either parameter may be null, and null is treated as not flagged. Both flagged gives

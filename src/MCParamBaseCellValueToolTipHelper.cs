@@ -6,29 +6,29 @@ namespace BelneLia.TorroRex.BasicScreens
         /// Returns null for a missing cell, a missing record, an empty property name or a property
         /// with no tooltip.
         /// </summary>
-        public static string GetToolTipByProperty(string PropertyName, MCParamBaseCellValue ParaBase)
+        public static string GetToolTipByProperty(string PropertyName, MCParamBaseCellValue cellValue)
         {
-            if(ParaBase == null || ParaBase.ParaBase == null || string.IsNullOrEmpty(PropertyName))
+            if(cellValue == null || cellValue.ParaBase == null || string.IsNullOrEmpty(PropertyName))
                 return null;
             // The summary wrapper gets a tooltip only on the parameter name. This check must come
             // before the general branches, because those give other columns tooltips as well.
-            if(ParaBase is MolecularSpecificationSummaryParamBaseCellValueWrapper)
+            if(cellValue is MolecularSpecificationSummaryParamBaseCellValueWrapper)
             {
                 if(PropertyName == "MCParamName")
                 {
-                    return ParaBase.MCParamName;
+                    return cellValue.MCParamName;
                 }
                 return null;
             }
             else if(PropertyName == "MCParamName")
             {
-                return ParaBase.MCParamName;
+                return cellValue.MCParamName;
             }
             else if(PropertyName == "RegressImage")
             {
-                if(ParaBase.MCToBeRegressed == null)
+                if(cellValue.MCToBeRegressed == null)
                     return null;
-                if(ParaBase.MCToBeRegressed.Value)
+                if(cellValue.MCToBeRegressed.Value)
                     return "Click to disable regress";
                 else
                     return "Click to enable regress";
@@ -36,7 +36,7 @@ namespace BelneLia.TorroRex.BasicScreens
             else if(PropertyName == "MCParamValue")
             {
                 // Bounds are inserted as they are. A null bound prints as empty text.
-                return string.Format("The parameter should be less than {0} and greater than {1}.", ParaBase.UpperBound, ParaBase.LowerBound);
+                return string.Format("The parameter should be less than {0} and greater than {1}.", cellValue.UpperBound, cellValue.LowerBound);
             }
             else if (PropertyName == "AvgCarbonNumber") {
                 return "Avg Carbon Number";

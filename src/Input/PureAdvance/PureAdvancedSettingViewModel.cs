@@ -193,7 +193,7 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
 
                 rowComponents.Add(strValvariaComponent);
                 double? bpValue = rowData.DataColumns[1] as double?;
-                double? cmValue = rowData.DataColumns[2] as double?;
+                double? stdDevValue = rowData.DataColumns[2] as double?;
 
                 // Compares in the displayed unit, then stores in SI. For example, with a Celsius
                 // unit and a default of 500 K, 226.85 is not stored, while 230 is stored as
@@ -203,9 +203,9 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
                     && (Double.IsNaN(normalBpValue) || Math.Abs(bpValue.Value - normalBpValue) > this.dTolGap))
                     this.Assay.AdvSetting.SetGCMaxBP(strValvariaComponent, this.CurTmpunit.ConvertToSI(bpValue.Value));
 
-                if (cmValue != null && cmValue.HasValue
-                    && (Double.IsNaN(component.StdDeviation) || Math.Abs(cmValue.Value - component.StdDeviation) > this.dTolGap))
-                    this.Assay.AdvSetting.SetGCStdDev(strValvariaComponent, cmValue.Value);
+                if (stdDevValue != null && stdDevValue.HasValue
+                    && (Double.IsNaN(component.StdDeviation) || Math.Abs(stdDevValue.Value - component.StdDeviation) > this.dTolGap))
+                    this.Assay.AdvSetting.SetGCStdDev(strValvariaComponent, stdDevValue.Value);
             }
 
             // Overrides for displayed components that have no editable row are kept as saved.
@@ -506,8 +506,8 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
             bindingConnect = string.Format("[{0}]", 0);
             // Each "[n]" binding indexes column n of a VALVARIADataRecord: 0 is the name, 1 is the
             // maximum boiling point, 2 is the standard deviation.
-            var runDesColumn = new BindingDataColumn(bindingConnect) { CanSorting = false, DefaultDataType = DataRow.StringType, BindingMode = BindingMode.TwoWay };
-            columnList.Add(runDesColumn);
+            var nameColumn = new BindingDataColumn(bindingConnect) { CanSorting = false, DefaultDataType = DataRow.StringType, BindingMode = BindingMode.TwoWay };
+            columnList.Add(nameColumn);
 
             DataTemplate headerTemplate = new DataTemplate { DataType = typeof(DataColumn) };
             FrameworkElementFactory stackpanelFactory = new FrameworkElementFactory(typeof(StackPanel));
@@ -528,7 +528,7 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
             headerTemplate.VisualTree = stackpanelFactory;
 
             bindingConnect = string.Format("[{0}]", 1);
-            var runDataColumn = new BindingDataColumn(bindingConnect)
+            var valueColumn = new BindingDataColumn(bindingConnect)
             {
                 HeaderContentTemplate = headerTemplate,
                 CanSorting = false,
@@ -536,11 +536,11 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
                 ,
                 BindingMode = BindingMode.TwoWay
             };
-            runDataColumn.CellContentHorizontalAlignment = HorizontalAlignment.Right;
-            columnList.Add(runDataColumn);
+            valueColumn.CellContentHorizontalAlignment = HorizontalAlignment.Right;
+            columnList.Add(valueColumn);
 
             bindingConnect = string.Format("[{0}]", 2);
-            runDataColumn = new BindingDataColumn(bindingConnect)
+            valueColumn = new BindingDataColumn(bindingConnect)
             {
                 Header = TorroRex.Localization.VALVARIABasicScreensResource.AdvancedHeader2,
                 CanSorting = false,
@@ -548,8 +548,8 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
                 ,
                 BindingMode = BindingMode.TwoWay
             };
-            runDataColumn.CellContentHorizontalAlignment = HorizontalAlignment.Right;
-            columnList.Add(runDataColumn);
+            valueColumn.CellContentHorizontalAlignment = HorizontalAlignment.Right;
+            columnList.Add(valueColumn);
 
             this.SettingTable = new BindingDataTable(columnList);
             this.SettingTable.ItemsSource = this.SettingRowDatas.DataRecords;
