@@ -42,7 +42,7 @@ namespace BelneLia.TorroRex.BasicScreens {
             // record the ESI type
             log.RecordESIType("GC-FI-ToF");
 
-            bool isVailid = false;
+            bool isValid = false;
 
             int iStart = -1;
             int iEnd = -1;
@@ -72,7 +72,7 @@ namespace BelneLia.TorroRex.BasicScreens {
                 if (objSample != null && objSample.ToString().Contains("Sample") && objZ != null &&
                 objC != null && objZ.ToString().Contains("Z") && objC.ToString().Contains("C#")) {
 
-                    isVailid = true; //set as valid format file since find the key strings "Sample", "Z", "C#"
+                    isValid = true; //set as valid format file since find the key strings "Sample", "Z", "C#"
                     iStart = row;
 
                 }
@@ -92,7 +92,7 @@ namespace BelneLia.TorroRex.BasicScreens {
                 // Validity is checked on every row, including row 1. A sheet whose first row does
                 // not start a Sample/Z/C# header is logged as skipped before any assay data is
                 // cleared.
-                if (!isVailid) {//if not valid file detected
+                if (!isValid) {//if not valid file detected
                     log.RecordTabIdentification(_xls.ActiveSheetByName, "is not in the correct CUP GC ToF format. This file has been skipped.");
                     return; //just return from this file and go to the next
                 }

@@ -357,7 +357,7 @@ namespace BelneLia.TorroRex.BasicScreens
 			}
 		}
         #endregion
-        private bool ValidateAssayViewModelForCharacterzing()
+        private bool ValidateAssayViewModelForCharacterizing()
         {
             // Characterizing is allowed only under these two parent types and never for
             // intermediate assays.
@@ -398,7 +398,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 case "CharacterMatchCut":
                 case "CharacterMatchWholeCrude":
-                    return ValidateAssayViewModelForCharacterzing();
+                    return ValidateAssayViewModelForCharacterizing();
             }
             return true;
         }

@@ -668,7 +668,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// characterization defers to the first molecular child's regress check. Without such a
         /// child, and for every other assay, cut yields must be complete and the FP valid.
         /// </summary>
-        private bool ValidateAssayViewModelForCharacterzing()
+        private bool ValidateAssayViewModelForCharacterizing()
         {
             if (Parent.Type != "VALVARIAAssayViewModel" && Parent.Type != "HysysBackBlendingAssayViewModel")
                 return false;
@@ -711,10 +711,10 @@ namespace BelneLia.TorroRex.BasicScreens
             switch (commandname)
             {
                 case "CharacterMatchCut":
-                    return ValidateAssayViewModelForCharacterzing();
+                    return ValidateAssayViewModelForCharacterizing();
 
                 case "CharacterMatchWholeCrude":
-                    return ValidateAssayViewModelForCharacterzing();
+                    return ValidateAssayViewModelForCharacterizing();
             }
 
             return true;

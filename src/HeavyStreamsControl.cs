@@ -485,7 +485,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <summary>
         /// The table is rebuilt after the cut sync so the grid shows the synced cuts.
         /// </summary>
-        private void ExecutSyncCutCommand(object args)
+        private void ExecuteSyncCutCommand(object args)
         {
             (ViewModel as HeavyStreamsViewModel).DistillationSyncCut();
             (ViewModel as HeavyStreamsViewModel).BuildData();
@@ -498,17 +498,17 @@ namespace BelneLia.TorroRex.BasicScreens
 
         public void InitializeCommand()
         {
-            RemoveInputPropertyCommnad = new DelegateCommand<object>(ExecutRemoveInputPropertyCommand, CanExecuteRemoveInputPropertyCommand);
-            AddNewColumnCommand = new DelegateCommand<object>(ExecutAddNewColumnCommand, CanExecuteAddNewColumnCommand);
-            RemoveCutCommand = new DelegateCommand<object>(ExecutRemoveCutCommand, CanExecuteRemoveCutCommand);
+            RemoveInputPropertyCommnad = new DelegateCommand<object>(ExecuteRemoveInputPropertyCommand, CanExecuteRemoveInputPropertyCommand);
+            AddNewColumnCommand = new DelegateCommand<object>(ExecuteAddNewColumnCommand, CanExecuteAddNewColumnCommand);
+            RemoveCutCommand = new DelegateCommand<object>(ExecuteRemoveCutCommand, CanExecuteRemoveCutCommand);
             InsertPropertyCommand = new DelegateCommand<object>(ExecuteInsertPropertyCommand, CanExecuteInsertPropertyCommand);
-            RemovePropertyCommand = new DelegateCommand<object>(ExecutRemovePropertyCommand, CanExecuteRemovePropertyCommand);
+            RemovePropertyCommand = new DelegateCommand<object>(ExecuteRemovePropertyCommand, CanExecuteRemovePropertyCommand);
             // Routed binding, so the Delete key clears cells through ExecuteDeleteCommand.
             CommandBindings.Add(new CommandBinding(
                         ApplicationCommands.Delete,
                         ExecuteDeleteCommand,
                         CanExecuteDeleteCommand));
-            SyncCutCommand = new DelegateCommand<object>(ExecutSyncCutCommand, CanExecuteSyncCutCommand);
+            SyncCutCommand = new DelegateCommand<object>(ExecuteSyncCutCommand, CanExecuteSyncCutCommand);
         }
         /// <summary>
         /// The table is built before column templates are set, because the templates read the
@@ -1041,7 +1041,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <summary>
         /// Removes each selected yield by its key and rebuilds the table after each removal.
         /// </summary>
-        private void ExecutRemovePropertyCommand(object args)
+        private void ExecuteRemovePropertyCommand(object args)
         {
             var selectKeys=args as List<object>;
             if(selectKeys!=null && selectKeys.Count>0)
@@ -1067,7 +1067,7 @@ namespace BelneLia.TorroRex.BasicScreens
             }
         }
 
-        private void ExecutRemoveInputPropertyCommand(object args)
+        private void ExecuteRemoveInputPropertyCommand(object args)
         {
             var selectKeys = args as List<object>;
             if (selectKeys != null && selectKeys.Count > 0)
@@ -1102,7 +1102,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// Widths are backed up and the focused temperature header leaves edit mode before the new
         /// cut is added. This keeps pending header text from being lost in the rebuild.
         /// </summary>
-        private void ExecutAddNewColumnCommand(object args)
+        private void ExecuteAddNewColumnCommand(object args)
         {
             if ((ViewModel as HeavyStreamsViewModel).Table == null)
                 return;
@@ -1131,7 +1131,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// Widths are backed up before each cut removal so the remaining columns keep their width
         /// after the rebuild.
         /// </summary>
-        private void ExecutRemoveCutCommand(object args)
+        private void ExecuteRemoveCutCommand(object args)
         {
             var selectKeys=args as List<object>;
             if(selectKeys != null && selectKeys.Count>0)

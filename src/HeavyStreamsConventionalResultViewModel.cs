@@ -461,11 +461,11 @@ namespace BelneLia.TorroRex.BasicScreens
 
         private void SetTableFormat(BindingDataTable table, Dictionary<double, Dictionary<int, IValvariaPropertyInstance>> yieldCellInstances)
         {
-            List<string> fottomcurveList = new List<string>();
-            fottomcurveList.Add(VALVARIABasicScreensResource.TextTBP);
-            fottomcurveList.Add(VALVARIABasicScreensResource.TextD86);
-            fottomcurveList.Add(VALVARIABasicScreensResource.TextD2887);
-            fottomcurveList.Add(VALVARIABasicScreensResource.TextD1160);
+            List<string> bottomCurveList = new List<string>();
+            bottomCurveList.Add(VALVARIABasicScreensResource.TextTBP);
+            bottomCurveList.Add(VALVARIABasicScreensResource.TextD86);
+            bottomCurveList.Add(VALVARIABasicScreensResource.TextD2887);
+            bottomCurveList.Add(VALVARIABasicScreensResource.TextD1160);
             List<string> bottomBasisList = new List<string>();
             bottomBasisList.Add(VALVARIABasicScreensResource.TextMassBasis);
             bottomBasisList.Add(VALVARIABasicScreensResource.TextVolumeBasis);
@@ -504,7 +504,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 table.Rows[0][table.Columns[column]].UIType = CellUIType.Combo;
                 this.UpdateFontStyleCutDataCell(table.Rows[0][table.Columns[column]]);
-                table.Rows[0][table.Columns[column]].ItemsSource = fottomcurveList;
+                table.Rows[0][table.Columns[column]].ItemsSource = bottomCurveList;
                 // A D2887 column shows its basis as plain text with no combo. Picking D2887
                 // switches an empty or volume basis to mass in
                 // UpdatePropertyInstForCurveTypeChange.

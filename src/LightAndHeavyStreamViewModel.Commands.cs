@@ -476,7 +476,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 this.RawData.DataRecords.Add(methods);
                 methods.Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.Basis };
             }
-            InitComponetsRows(componentNames, map, currentlightstreamcuts, this.RawData);
+            InitComponentsRows(componentNames, map, currentlightstreamcuts, this.RawData);
 
             //add blank row
             var blankcomponentrow = GenerateComponentBlankRow();

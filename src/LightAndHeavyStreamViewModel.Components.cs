@@ -30,7 +30,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <param name="compMap"></param>
         /// <param name="cuts"></param>
         /// <param name="rawdata"></param>
-        private void InitComponetsRows(List<string> compList, VALVARIAComponentMap compMap,
+        private void InitComponentsRows(List<string> compList, VALVARIAComponentMap compMap,
             IEnumerable<IValvariaCutDescription> cuts, VALVARIADataCollection rawdata)
         {
             // Builds one record per entry of compList, in list order. Column 0 holds the display

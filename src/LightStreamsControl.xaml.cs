@@ -460,18 +460,18 @@ namespace BelneLia.TorroRex.BasicScreens
         #region RelayCommand
         public void InitializeCommand()
         {
-            this.AddNewColumnCommand = new DelegateCommand<object>(this.ExecutAddNewColumnCommand,
+            this.AddNewColumnCommand = new DelegateCommand<object>(this.ExecuteAddNewColumnCommand,
                 this.CanExecuteAddNewColumnCommand);
-            this.RemoveCutCommand = new DelegateCommand<object>(this.ExecutRemoveCutCommand,
+            this.RemoveCutCommand = new DelegateCommand<object>(this.ExecuteRemoveCutCommand,
                 this.CanExecuteRemoveCutCommand);
-            this.RemoveComponentCommand = new DelegateCommand<object>(this.ExecutRemoveComponentCommand,
+            this.RemoveComponentCommand = new DelegateCommand<object>(this.ExecuteRemoveComponentCommand,
                 this.CanExecuteRemoveComponentCommand);
 
             this.CommandBindings.Add(new CommandBinding(ApplicationCommands.Delete,
                                                          ExecuteDeleteCommand, CanExecuteDeleteCommand));
         }
 
-        private void ExecutAddNewColumnCommand(object args)
+        private void ExecuteAddNewColumnCommand(object args)
         {
             if ((ViewModel as LightStreamsViewModel).Table == null)
                 return;
@@ -483,10 +483,10 @@ namespace BelneLia.TorroRex.BasicScreens
             // A temperature header being edited under the keyboard focus ends its edit before the
             // cut is added.
             IInputElement focusedEle = Keyboard.FocusedElement;
-            DependencyObject dateHeader = VALVARIAUtility.GetParentByType(focusedEle as DependencyObject, typeof(DataColumnHeaderControl));
-            if (dateHeader != null)
+            DependencyObject dataHeader = VALVARIAUtility.GetParentByType(focusedEle as DependencyObject, typeof(DataColumnHeaderControl));
+            if (dataHeader != null)
             {
-                TemperatureDataColumnHeader temperatureDataColumnHeader = VALVARIAUtility.GetChildByType(dateHeader, typeof(TemperatureDataColumnHeader)) as TemperatureDataColumnHeader;
+                TemperatureDataColumnHeader temperatureDataColumnHeader = VALVARIAUtility.GetChildByType(dataHeader, typeof(TemperatureDataColumnHeader)) as TemperatureDataColumnHeader;
                 if (temperatureDataColumnHeader != null)
                 {
                     temperatureDataColumnHeader.EndEditMode();
@@ -506,7 +506,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// Column widths are backed up and handed to the view model before each cut is removed.
         /// Items that are not cut descriptions are skipped.
         /// </summary>
-        private void ExecutRemoveCutCommand(object args)
+        private void ExecuteRemoveCutCommand(object args)
         {
             List<object> selectedCuts = args as List<object>;
             if (selectedCuts != null && selectedCuts.Count > 0)
@@ -530,7 +530,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <summary>
         /// Items that are not property instances are skipped. A null or empty list does nothing.
         /// </summary>
-        private void ExecutRemoveComponentCommand(object args)
+        private void ExecuteRemoveComponentCommand(object args)
         {
             List<object> selectedComponents = args as List<object>;
             if (selectedComponents != null && selectedComponents.Count > 0)
@@ -557,15 +557,15 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private void ExecuteDeleteCommand(object sender, ExecutedRoutedEventArgs e)
         {
-            foreach (DataCellInfo dateCellInfo in this.MainGrid.SelectedCells)
+            foreach (DataCellInfo dataCellInfo in this.MainGrid.SelectedCells)
             {
-                VALVARIADataTag tag = dateCellInfo.Column.Tag as VALVARIADataTag;
+                VALVARIADataTag tag = dataCellInfo.Column.Tag as VALVARIADataTag;
                 if (tag.DataType == VALVARIADataColumnType.PropertyParameter)
                 {
                     continue;
                 }
-                if (dateCellInfo.Data != null)
-                    dateCellInfo.Data.Value = null;
+                if (dataCellInfo.Data != null)
+                    dataCellInfo.Data.Value = null;
             }
             foreach (GridControls.DataColumn dataColumn in this.MainGrid.SelectedColumns)
             {

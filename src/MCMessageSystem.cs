@@ -238,12 +238,12 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
             }
             
-            var molDistilitaions = assay.MolChar.ListMolDistribution.FindAll(p =>
+            var molDistributions = assay.MolChar.ListMolDistribution.FindAll(p =>
                 p.BelongToClass.Equals("Paraffins [HC]") || p.BelongToClass.Equals("Naphthenes [HC]") ||
                 p.BelongToClass.Equals("Aromatics [HC]"));
-            if (molDistilitaions != null)
+            if (molDistributions != null)
             {
-                foreach (var distParam in molDistilitaions)
+                foreach (var distParam in molDistributions)
                 {
                     parameters += GetMolDistributionParameterMessage(distParam);
                 }
@@ -321,10 +321,10 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
             }
 
-            var molDistilitaions = assay.MolChar.ListMolDistribution.FindAll(p => p.BelongToClass.Equals("Thiophene/Sulfide [S1]"));
-            if (molDistilitaions != null)
+            var molDistributions = assay.MolChar.ListMolDistribution.FindAll(p => p.BelongToClass.Equals("Thiophene/Sulfide [S1]"));
+            if (molDistributions != null)
             {
-                foreach (var distParam in molDistilitaions)
+                foreach (var distParam in molDistributions)
                 {
                     guideMessage += GetMolDistributionParameterMessage(distParam);
                 }

@@ -238,18 +238,18 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
         /// </summary>
         protected void ExecuteCommandOnDeleteRow(object arg)
         {
-            var indexs = this.FindRowsNeedDelete(arg);
-            indexs.Sort();
-            while (indexs.Count() > 0)
+            var indexes = this.FindRowsNeedDelete(arg);
+            indexes.Sort();
+            while (indexes.Count() > 0)
             {
-                int index = indexs[indexs.Count - 1];
+                int index = indexes[indexes.Count - 1];
                 string strComponentName = this.SettingRowDatas.DataRecords[index][0] as string;
 
                 // The name is freed in DisplayedGcComponents so the same component can be entered
                 // again in the blank row.
                 this.DisplayedGcComponents.Remove(strComponentName);
                 this.SettingRowDatas.DataRecords.RemoveAt(index);
-                indexs.RemoveAt(indexs.Count - 1);
+                indexes.RemoveAt(indexes.Count - 1);
             }
 
             (this.CommandReset as DelegateCommand<object>).RaiseCanExecuteChanged();
@@ -262,7 +262,7 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
         /// </summary>
         private List<int> FindRowsNeedDelete(object arg)
         {
-            List<int> indexs = new List<int>();
+            List<int> indexes = new List<int>();
             if (arg is GridControl gridControl)
             {
                 foreach (DataCellInfo cell in gridControl.SelectedCells)
@@ -273,15 +273,15 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
                         continue;
                     }
                     int index = gridControl.DataSource.Rows.IndexOf(cell.Row);
-                    if (index != -1 && !indexs.Contains(index))
+                    if (index != -1 && !indexes.Contains(index))
                     {
                         var strDisplayed = this.SettingRowDatas.DataRecords[index][0] as string;
                         if (!this.GcComponentsInPureTable.ContainsKey(strDisplayed))
-                            indexs.Add(index);
+                            indexes.Add(index);
                     }
                 }
             }
-            return indexs;
+            return indexes;
         }
 
         protected bool CanExecuteCommandOnDeleteRow(object arg)
