@@ -86,7 +86,6 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 if (this._eventAggregator != value)
                 {
-                    var originValue = this._eventAggregator;
                     this._eventAggregator = value;
                 }
             }

@@ -36,14 +36,12 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 // Each read builds a new config that points back at this view model, with display
                 // text matching Name.
-                VALVARIANodeConfig nodeConfig = new VALVARIANodeConfig()
+                return new VALVARIANodeConfig()
                 {
                     MainFactoryKey = "VALVARIA.BuiltInAssayLibraryScreenFactory",
                     MainSubject = new VALVARIAScreenSubject() { ViewModel = this },
                     NodeDisplayText = VALVARIABasicScreensResource.TextOGJ2013Library
                 };
-
-                return nodeConfig;
             }
             // Assignments are ignored, because the getter always builds the config from this view
             // model.

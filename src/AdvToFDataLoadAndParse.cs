@@ -56,7 +56,7 @@ namespace BelneLia.TorroRex.BasicScreens {
             int carbonShift = 0;
             int dbeShift = 0;
             if (!string.IsNullOrEmpty(strCut)) {
-                cutNumber = Convert.ToInt32(strCut.ToString());
+                cutNumber = Convert.ToInt32(strCut);
             }
 
             // The scan runs one row past RowCount, so a block that ends on the last used row still

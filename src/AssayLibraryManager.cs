@@ -101,15 +101,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // On a null view model the grid also keeps its previous view model.
             if (newValue != null)
             {
-                VALVARIABuiltInAssayLibraryViewModel vm = newValue as VALVARIABuiltInAssayLibraryViewModel;
-                if (vm == null)
-                {
-                    return;
-                }
-
-                // The grid shares this control's view model; the explicit cast throws if it does
-                // not implement IValvariaViewModel.
-                MainGrid.ViewModel = (IValvariaViewModel)vm;
+                MainGrid.ViewModel = newValue;
             }
         }
 

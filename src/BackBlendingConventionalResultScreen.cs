@@ -57,7 +57,7 @@ namespace BelneLia.TorroRex.BasicScreens {
                     // SetupControlByViewModel, so the grid bindings are set here.
                     backconvCtrl.HeavyStreamResultGrid.SetGridBinding("ViewModel.Table");
                     backconvCtrl.MessageGrid.SetGridBinding("ViewModel.Table");
-                    (this.ViewModel as BackBlendingConventionalResultViewModel).UpdateAssayStatusBar();
+                    vm.UpdateAssayStatusBar();
 
                     // Subscribed only for result view models. OnClosed unsubscribes without that
                     // check.

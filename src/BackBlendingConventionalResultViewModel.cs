@@ -109,7 +109,6 @@ namespace BelneLia.TorroRex.BasicScreens
 			{
 				if(!ReferenceEquals(_eventAggregator, value))
 				{
-                    var oldValue = _eventAggregator;
 					if(_eventAggregator != null)
 						UnregisterEvents(_eventAggregator);
 					_eventAggregator = value;
@@ -381,10 +380,8 @@ namespace BelneLia.TorroRex.BasicScreens
 				}
 			}
 		
-			bool canCharacterize = VALVARIAUtility.IsCutYieldCompleted(this.UnityContainer, assay) &&
+			return VALVARIAUtility.IsCutYieldCompleted(this.UnityContainer, assay) &&
 				VALVARIAUtility.IsWithValidFp(this.UnityContainer, assay);
-
-            return canCharacterize;
         }
 
 	    /// <summary>

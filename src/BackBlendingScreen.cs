@@ -98,7 +98,6 @@ namespace BelneLia.TorroRex.BasicScreens
 			// the header.
 			if (ViewModel == null || !args.AssaysID.Contains((ViewModel as BackBlendingViewModel).Assay.uuid)) return;
 
-			var vm = this.ViewModel as BackBlendingViewModel;
 			if (args.ChangedType == VALVARIAAssayChangedType.Rename)
 			{
 				this.Header = ViewModel.Parent.Name + " - BackBlending";

@@ -124,13 +124,12 @@ namespace BelneLia.TorroRex.BasicScreens
             // A new config is built on every read, and assigned values are discarded.
             get
             {
-                VALVARIANodeConfig config = new VALVARIANodeConfig()
+                return new VALVARIANodeConfig()
                 {
                     MainFactoryKey = "BackBlendingScreenFactory",
                     MainSubject = new VALVARIAScreenSubject() { ViewModel = this },
                     NodeDisplayText = "BackBlending"
                 };
-                return config;
             }
             set
             {
@@ -203,7 +202,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // Example result: <ViewModel ObjectId="{assay guid}" Type="BackBlendingViewModel"
                 // />. ObjectId is written only when the data object is an assay.
                 VALVARIAXmlDataHelper xmlDataSet = new VALVARIAXmlDataHelper();
-                XmlElement vm_element = (XmlElement)xmlDataSet.CreateElement("ViewModel");
+                XmlElement vm_element = xmlDataSet.CreateElement("ViewModel");
                 if (GetDataObject() is IValvariaAssay)
                 {
                     Guid uuid = (GetDataObject() as IValvariaAssay).uuid;
@@ -349,7 +348,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         private bool CanExecuteCommandExportToCSV(object arg)
         {
-            IValvariaDocument doc = UnityContainer.Resolve<IValvariaDocument>();
+            UnityContainer.Resolve<IValvariaDocument>();
             IValvariaAssay assay = this.Parent.GetDataObject() as IValvariaAssay;
 
             if (assay == null)
@@ -370,8 +369,8 @@ namespace BelneLia.TorroRex.BasicScreens
 
         private void ExecuteCommandExportToCSV(object obj)
         {
-            IValvariaCaseManager caseManager = this.UnityContainer.Resolve<IValvariaCaseManager>();
-            IValvariaDocument doc = UnityContainer.Resolve<IValvariaDocument>();
+            this.UnityContainer.Resolve<IValvariaCaseManager>();
+            UnityContainer.Resolve<IValvariaDocument>();
             IValvariaAssay assay = this.Parent.GetDataObject() as IValvariaAssay;
             if (assay == null)
                 return;
@@ -398,7 +397,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         private bool CanExecuteCommandExportToPIMSCSV(object arg)
         {
-            IValvariaDocument doc = UnityContainer.Resolve<IValvariaDocument>();
+            UnityContainer.Resolve<IValvariaDocument>();
             IValvariaAssay assay = this.Parent.GetDataObject() as IValvariaAssay;
 
             if (assay == null)
@@ -691,9 +690,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
             }
 
-            bool bValid = ( VALVARIAUtility.IsCutYieldCompleted(this.UnityContainer, assay) && VALVARIAUtility.IsWithValidFp(this.UnityContainer, assay));
-
-            return bValid;
+            return VALVARIAUtility.IsCutYieldCompleted(this.UnityContainer, assay) && VALVARIAUtility.IsWithValidFp(this.UnityContainer, assay);
         }
 
         /// <summary>

@@ -380,7 +380,7 @@ namespace BelneLia.TorroRex.BasicScreens
             if (!string.IsNullOrEmpty(_cutName))
             {
 
-                int cutId = Convert.ToInt32(_cutName.ToString());
+                int cutId = Convert.ToInt32(_cutName);
                 IValvariaAssayMCAdvData cutAdvData = assay.MolChar.ListMCAdvData[cutId];
 
                 // wipe out any old data
@@ -431,13 +431,13 @@ namespace BelneLia.TorroRex.BasicScreens
                     int idx = Convert.ToInt32(vIDx.ToString());
 
                     string myClassList = IdentifyESIClass(_esiType, vClass.ToString());
-                    if (myClassList.ToString() == "")
+                    if (myClassList == "")
                         continue;
 
                     // Per-peak maps keep the first row seen for an id. A repeated id is still
                     // added again to the distributions further down.
                     if (!currentAssayMCAdvDataFTICR.Class.ContainsKey(idx))
-                        currentAssayMCAdvDataFTICR.Class.Add(idx, myClassList.ToString());
+                        currentAssayMCAdvDataFTICR.Class.Add(idx, myClassList);
 
                     if (vMass != null && vMass.ToString() != "" && !currentAssayMCAdvDataFTICR.T_Mass.ContainsKey(idx))
                     {
@@ -457,20 +457,17 @@ namespace BelneLia.TorroRex.BasicScreens
 
                     if (vType != null && vType.ToString() != "" && !currentAssayMCAdvDataFTICR.Type.ContainsKey(idx))
                     {
-                        int tempType = Convert.ToInt32(vType.ToString());
-                        currentAssayMCAdvDataFTICR.Type.Add(idx, tempType);
+                        currentAssayMCAdvDataFTICR.Type.Add(idx, Convert.ToInt32(vType.ToString()));
                     }
 
                     if (vCN != null && vCN.ToString() != "" && !currentAssayMCAdvDataFTICR.C_Num.ContainsKey(idx))
                     {
-                        int tempC_Num = Convert.ToInt32(vCN.ToString());
-                        currentAssayMCAdvDataFTICR.C_Num.Add(idx, tempC_Num);
+                        currentAssayMCAdvDataFTICR.C_Num.Add(idx, Convert.ToInt32(vCN.ToString()));
                     }
 
                     if (vDBE != null && vDBE.ToString() != "" && !currentAssayMCAdvDataFTICR.DBE.ContainsKey(idx))
                     {
-                        int tempDBE = Convert.ToInt32(vDBE.ToString());
-                        currentAssayMCAdvDataFTICR.DBE.Add(idx, tempDBE);
+                        currentAssayMCAdvDataFTICR.DBE.Add(idx, Convert.ToInt32(vDBE.ToString()));
                     }
 
 
@@ -487,18 +484,18 @@ namespace BelneLia.TorroRex.BasicScreens
                         Double.TryParse(vMass.ToString(), out T_Mass);
 
                         //-------------
-                        string[] myClassarray = myClassList.ToString().Split('|');
+                        string[] myClassarray = myClassList.Split('|');
                         foreach (string myClass in myClassarray)
                         {
-                            addComponentDicDicEntry(ref MolClassDictionary, myClass.ToString(), CN, DBE, intensity);
+                            addComponentDicDicEntry(ref MolClassDictionary, myClass, CN, DBE, intensity);
                             // The bin ends up holding 1/T_Mass of the last peak read for that
                             // CN/DBE pair.
-                            setComponentDicDicEntry(ref MolecularWeightDictionary, myClass.ToString(), CN, DBE, 1 / T_Mass);    // avg 1/molwt of any given DBE-CN pair
+                            setComponentDicDicEntry(ref MolecularWeightDictionary, myClass, CN, DBE, 1 / T_Mass);    // avg 1/molwt of any given DBE-CN pair
                             // Each peak is weighted by intensity times mass. For example,
                             // intensity 2 at mass 300 adds 600 to its bin and 600 to the class
                             // total.
-                            addComponentDicDicEntry(ref MassClassDictionary, myClass.ToString(), CN, DBE, intensity * T_Mass);  // % intensity in the ClassCN/DBE bin
-                            addComponentClassWtDicEntry(ref SignalClassDictionary, myClass.ToString(), intensity * T_Mass);        // total intensity in the class
+                            addComponentDicDicEntry(ref MassClassDictionary, myClass, CN, DBE, intensity * T_Mass);  // % intensity in the ClassCN/DBE bin
+                            addComponentClassWtDicEntry(ref SignalClassDictionary, myClass, intensity * T_Mass);        // total intensity in the class
                         }
                     }
 
@@ -572,8 +569,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // normalize and add to output target
                 foreach (KeyValuePair<string, double> entry in SignalClassDictionary)
                 {
-                    double myFrac = 0.0;
-                    myFrac = SignalClassDictionary[entry.Key] / grandtot;
+                    double myFrac = SignalClassDictionary[entry.Key] / grandtot;
                     currentAssayMCAdvDataFTICR.SignalClassDictionary.Add(entry.Key, myFrac);
                 }
 

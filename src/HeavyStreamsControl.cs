@@ -150,7 +150,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     VALVARIADataTag dataTag = dataColumn.Tag as VALVARIADataTag;
                     if (dataTag != null && dataTag.DataType == VALVARIADataColumnType.Property)
                     {
-                        var lt = GetLUTempUnit();
+                        GetLUTempUnit();
                         headerLines[0].Append(string.Empty);                        
                     }
                     else if (dataTag != null && dataTag.DataType == VALVARIADataColumnType.Cut)
@@ -260,7 +260,6 @@ namespace BelneLia.TorroRex.BasicScreens
                 List<object> listedDistillations = new List<object>();
                 List<object> listedProperties = new List<object>();
                 List<object> cutObjList = new List<object>();
-                string properties = string.Empty;
                 IEnumerable<DataRow> selectedRows = null;
                 if (e.GridControl != null && e.GridControl.SelectedRows != null && e.GridControl.SelectedRows.Count() > 0)
                 {
@@ -523,8 +522,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 heavyStreamsViewModel.BuildData();                
                 SetColumnsTemplate();
                 LightAndHeavyStreamGridControl.FillPropertyPicker(GetCompositeControl("ParameterControl") as VALVARIAPropertyParameterControl, heavyStreamsViewModel);
-                IValvariaCompositeControl unitControl = GetCompositeControl("UnitControl");
-                VALVARIAUnitControl parameterUnitControl = unitControl as VALVARIAUnitControl;
+                VALVARIAUnitControl parameterUnitControl = GetCompositeControl("UnitControl") as VALVARIAUnitControl;
                 if (parameterUnitControl != null)                
                     parameterUnitControl.GroupList = heavyStreamsViewModel.GetPropertyGroup();
 
@@ -609,7 +607,6 @@ namespace BelneLia.TorroRex.BasicScreens
         private void MainGrid_GridCellValidation(object sender, CellValueValidateEventArgs e)
         {
             var heavyStreamsViewModel = ViewModel as HeavyStreamsViewModel;
-            var tag = e.Cell.Tag as VALVARIADataTag;
             if (e.Cell.ValueType.Equals(DataRow.DoubleType))
             {
                 ValidateDoubleValue(e, ((e.Cell.Row as GridControls.Bindings.BindingDataRow).DataItem as UI.Infrastructure.VALVARIADataRecord).Tag as VALVARIADataTag);
@@ -621,10 +618,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     if (VALVARIAGridCellHelp.IsCellType(e.Cell, VALVARIADataColumnType.Property))
                     {
-                        var unitSet = heavyStreamsViewModel.GetCurrentUnitSet();
-                        var row = e.Cell.Row as BindingDataRow;
-                        var record = row.DataItem as VALVARIADataRecord;
-                        VALVARIADataTag dataTag = record.Tag as VALVARIADataTag;
+                        heavyStreamsViewModel.GetCurrentUnitSet();
+                        VALVARIADataTag dataTag = dataRecord.Tag as VALVARIADataTag;
                         var dbHasSameProperty = heavyStreamsViewModel.IsDuplicateProperty(dataTag);
                             
                         if (dbHasSameProperty)
@@ -795,7 +790,6 @@ namespace BelneLia.TorroRex.BasicScreens
             GridControl grid = sender as GridControl;
             if (grid == null)
                 return;
-            var cell = grid.CurrentCell;
             if (grid.CurrentCell.Row == null || grid.CurrentCell.Data == null)
                 return;
             if (e.AdornedCell == null)
@@ -1204,7 +1198,6 @@ namespace BelneLia.TorroRex.BasicScreens
                                
 
                 //lt, ut
-                List<string> values = new List<string>();
                 foreach (var cut in heavytable.Cuts.Cuts)
                 {
                     VALVARIASerializableCut sCut = new VALVARIASerializableCut();
@@ -1237,8 +1230,7 @@ namespace BelneLia.TorroRex.BasicScreens
         public override bool HasDuplicatedCut(VALVARIADataTag tag, string lt, string ut)
         {
             HeavyStreamsViewModel viewModel = ViewModel as HeavyStreamsViewModel;
-            IValvariaPropertyList propertyList = viewModel.UnityContainer.Resolve<IValvariaPropertyList>();
-            IValvariaProperty property = propertyList.Find("Temperature");
+            viewModel.UnityContainer.Resolve<IValvariaPropertyList>().Find("Temperature");
             IValvariaUnitValue unit = null;
             if (viewModel.DistillationTable.Cuts[0].TemperatureUnit != null)
             {

@@ -810,7 +810,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         valuemass.VType = Infrastructure.ValvariaValueType.Missing;
 
                         propvol.Parameter.ValueInCurrentUnits = value1;
-                        IValvariaPropertyValue valuevol = this.DistillationTable.CreateAt(cutdes, propvol);
+                        this.DistillationTable.CreateAt(cutdes, propvol);
                     }
 
                     rowcount++;
@@ -1072,7 +1072,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             valuemass.VType = Infrastructure.ValvariaValueType.Missing;
 
                             propvol.Parameter.ValueInCurrentUnits = value1;
-                            IValvariaPropertyValue valuevol = this.DistillationTable.CreateAt(cutdes, propvol);
+                            this.DistillationTable.CreateAt(cutdes, propvol);
                         }
 
                         rowcount++;
@@ -1333,7 +1333,6 @@ namespace BelneLia.TorroRex.BasicScreens
             }
 
             List<IValvariaPropertyInstance> distPropInstList = new List<IValvariaPropertyInstance>();
-            List<string> curveTypeList = new List<string>();
             foreach (IValvariaPropertyInstance propInst in this.DistillationTable.Properties.PropertyInstances)
             {
                 if (!propInst.Description.StartsWith("Distillation Mass @ X Pct")
@@ -1344,10 +1343,6 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (propInst.Parameter != null && propInst.Parameter.VType == ValvariaValueType.Void)
                 {
                     continue;
-                }
-                if (!curveTypeList.Contains(propInst.Method))
-                {
-                    curveTypeList.Add(propInst.Method);
                 }
                 if (!distPropInstList.Contains(propInst))
                 {
@@ -1437,7 +1432,6 @@ namespace BelneLia.TorroRex.BasicScreens
             else
                 index = -1;
 
-            int len = this.DistillationTable.Properties.Length;
             IEnumerable<IValvariaPropertyInstance> props = this.DistillationTable.Properties.PropertyInstancesForProperty(tag.PropertyParameter.PropertyName);
             foreach (IValvariaPropertyInstance propInst in props)
             {

@@ -117,9 +117,8 @@ namespace BelneLia.TorroRex.BasicScreens
                     // the row tag and accepts the cell. No match rejects it. A null or empty
                     // value, a missing ViewModel or a tag without a property parameter leaves
                     // e.Result untouched.
-                    string name = e.Value as string;
                     {
-                        string value = name;
+                        string value = e.Value as string;
                         if (value != null && !string.IsNullOrEmpty(value) && ViewModel != null)
                         {
                             var parameter = new VALVARIACommandGeneralResult { Parameter = e.Value };

@@ -173,8 +173,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         var tag = r20.Parameters[0] as VALVARIADataTag;
                         var lt = r20.Parameters[1] as string;
                         var ut = r20.Parameters[2] as string;
-                        var result = HasDuplicatedCut(tag, lt, ut);
-                        r20.Results.Add(result);
+                        r20.Results.Add(HasDuplicatedCut(tag, lt, ut));
                     }
                     break;
                 case "SetColumnWidthSetting":
@@ -184,8 +183,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     break;
                 case "RemoveComponent":
-                    var r24 = args as IValvariaPropertyInstance;
-                    RemoveComponent(r24);
+                    RemoveComponent(args as IValvariaPropertyInstance);
                     break;
                 case "RemoveDistillationYield":
                     if (args is VALVARIACommandGeneralResult r26 && r26.Parameter is string)
@@ -196,8 +194,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 case "IsDuplicateComponent":
                     if (args is VALVARIACommandGeneralResult r28 && r28.Parameter is VALVARIADataRecord)
                     {
-                        var r = r28.Parameter as VALVARIADataRecord;
-                        r28.Result = IsDuplicateComponent(r);
+                        r28.Result = IsDuplicateComponent(r28.Parameter as VALVARIADataRecord);
                     }
                     break;
 
@@ -366,8 +363,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <returns></returns>
         public bool HasDuplicatedCut(VALVARIADataTag tag, string lt, string ut)
         {
-            IValvariaPropertyList plist = UnityContainer.Resolve<IValvariaPropertyList>();
-            IValvariaProperty p = plist.Find("Temperature");
+            UnityContainer.Resolve<IValvariaPropertyList>().Find("Temperature");
             IValvariaUnitValue uv = null;
             // Bounds are compared in the first heavy cut's temperature unit, or in the case's
             // temperature unit when that cut has none. At least one heavy cut must exist.
@@ -457,7 +453,6 @@ namespace BelneLia.TorroRex.BasicScreens
             // Must run before ResetBasis, because GetDefaultComponentBasis falls back to
             // DefaultComponentBasis.
             InitializeDefaultComponentBasis();
-            var WtMolBasisCut = new Dictionary<int, string>();
             ResetBasis(currentlightstreamcuts);
             var componentNames = GetGCComponentsList();
             var map = new VALVARIAComponentMap(UnityContainer);
@@ -490,7 +485,6 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <param name="cuts"></param>
         private void ResetBasis(List<IValvariaCutDescription> cuts)
         {
-            int index = 0;
             foreach (var cut in cuts)
             {
                 // The display texts from the resource file are mapped to the fixed keys "volume",
@@ -539,8 +533,6 @@ namespace BelneLia.TorroRex.BasicScreens
 
                     }
                 }
-                index++;
-                continue;
 
             }
 

@@ -49,8 +49,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     Case = Case,
                     Source = VALVARIAGridDataSource.GCUtilities
                 };
-                string compname = compMap.GetComponentDisplayNameByName(c);
-                datarecord.DataColumns.Add(compname);
+                datarecord.DataColumns.Add(compMap.GetComponentDisplayNameByName(c));
                 // A row with no cuts still gets a second, empty column, so every component row has
                 // at least two columns.
                 if (cuts.Count() == 0)
@@ -58,22 +57,17 @@ namespace BelneLia.TorroRex.BasicScreens
                     datarecord.DataColumns.Add(string.Empty);
                 }
 
-                Dictionary<int, IValvariaPropertyInstance> dictInstances = new Dictionary<int, IValvariaPropertyInstance>();
-                int i = 0;
                 foreach (IValvariaCutDescription cut in cuts)
                 {
-                    double? value = null;
-                    string myCurBasis = cut.LightBasis;
                     // Each cut can use a different basis, so the instance is looked up per cut
                     // from that cut's LightBasis converted to display text.
                     IValvariaPropertyInstance propinstance = GetExistingComponentPropertyInstance(LightStreamTable,
-                        Basis.BasisToDisplayText(myCurBasis),
+                        Basis.BasisToDisplayText(cut.LightBasis),
                         c);
                     IValvariaPropertyValue pValue = LightStreamTable[cut, propinstance];
                     // Value is a nullable double, so a cell can hold null instead of a number.
-                    value = VALVARIAUtility.GetValidateValue(pValue, propinstance, Case.CurrentUnits);
+                    double? value = VALVARIAUtility.GetValidateValue(pValue, propinstance, Case.CurrentUnits);
                     datarecord.DataColumns.Add(value);
-                    i++;
                 }
 
                 rawdata.DataRecords.Add(datarecord);
@@ -87,10 +81,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <returns></returns>
         public string GetGroupByComponentName(string compName)
         {
-            string groupname = string.Empty;
-            IValvariaComponent comp = ComponentList.FindComponent(compName);
-            groupname = comp.GroupName;
-            return groupname;
+            return ComponentList.FindComponent(compName).GroupName;
         }
 
         /// <summary>
@@ -228,25 +219,25 @@ namespace BelneLia.TorroRex.BasicScreens
                         // A basis text that matches none of the three adds nothing for the cut.
                         if (DefaultComponentBasis.Equals(VALVARIABasicScreensResource.TextMassBasis))
                         {
-                            IValvariaPropertyValue propvaluemass = LightStreamTable.CreateAt(cut, propinstancemass);
-                            IValvariaPropertyValue propvaluevol = LightStreamTable.CreateAt(cut, propinstancevol);
-                            IValvariaPropertyValue propvaluemole = LightStreamTable.CreateAt(cut, propinstancemole);
+                            LightStreamTable.CreateAt(cut, propinstancemass);
+                            LightStreamTable.CreateAt(cut, propinstancevol);
+                            LightStreamTable.CreateAt(cut, propinstancemole);
                             LightStreamTable[cut, propinstancevol] = null;
                             LightStreamTable[cut, propinstancemole] = null;
                         }
                         else if (DefaultComponentBasis.Equals(VALVARIABasicScreensResource.TextVolumeBasis))
                         {
-                            IValvariaPropertyValue propvaluevol = LightStreamTable.CreateAt(cut, propinstancevol);
-                            IValvariaPropertyValue propvaluemass = LightStreamTable.CreateAt(cut, propinstancemass);
-                            IValvariaPropertyValue propvaluemole = LightStreamTable.CreateAt(cut, propinstancemole);
+                            LightStreamTable.CreateAt(cut, propinstancevol);
+                            LightStreamTable.CreateAt(cut, propinstancemass);
+                            LightStreamTable.CreateAt(cut, propinstancemole);
                             LightStreamTable[cut, propinstancemass] = null;
                             LightStreamTable[cut, propinstancemole] = null;
                         }
                         else if (DefaultComponentBasis.Equals(VALVARIABasicScreensResource.TextMoleBasis))
                         {
-                            IValvariaPropertyValue propvaluemole = LightStreamTable.CreateAt(cut, propinstancemole);
-                            IValvariaPropertyValue propvaluemass = LightStreamTable.CreateAt(cut, propinstancemass);
-                            IValvariaPropertyValue propvaluevol = LightStreamTable.CreateAt(cut, propinstancevol);
+                            LightStreamTable.CreateAt(cut, propinstancemole);
+                            LightStreamTable.CreateAt(cut, propinstancemass);
+                            LightStreamTable.CreateAt(cut, propinstancevol);
                             LightStreamTable[cut, propinstancemass] = null;
                             LightStreamTable[cut, propinstancevol] = null;
                         }
@@ -255,25 +246,25 @@ namespace BelneLia.TorroRex.BasicScreens
                     {
                         if (basis.Equals(VALVARIABasicScreensResource.TextMassBasis))
                         {
-                            IValvariaPropertyValue propvaluemass = LightStreamTable.CreateAt(cut, propinstancemass);
-                            IValvariaPropertyValue propvaluevol = LightStreamTable.CreateAt(cut, propinstancevol);
-                            IValvariaPropertyValue propvaluemole = LightStreamTable.CreateAt(cut, propinstancemole);
+                            LightStreamTable.CreateAt(cut, propinstancemass);
+                            LightStreamTable.CreateAt(cut, propinstancevol);
+                            LightStreamTable.CreateAt(cut, propinstancemole);
                             LightStreamTable[cut, propinstancevol] = null;
                             LightStreamTable[cut, propinstancemole] = null;
                         }
                         else if (basis.Equals(VALVARIABasicScreensResource.TextVolumeBasis))
                         {
-                            IValvariaPropertyValue propvaluevol = LightStreamTable.CreateAt(cut, propinstancevol);
-                            IValvariaPropertyValue propvaluemass = LightStreamTable.CreateAt(cut, propinstancemass);
-                            IValvariaPropertyValue propvaluemole = LightStreamTable.CreateAt(cut, propinstancemole);
+                            LightStreamTable.CreateAt(cut, propinstancevol);
+                            LightStreamTable.CreateAt(cut, propinstancemass);
+                            LightStreamTable.CreateAt(cut, propinstancemole);
                             LightStreamTable[cut, propinstancemass] = null;
                             LightStreamTable[cut, propinstancemole] = null;
                         }
                         else if (basis.Equals(VALVARIABasicScreensResource.TextMoleBasis))
                         {
-                            IValvariaPropertyValue propvaluemole = LightStreamTable.CreateAt(cut, propinstancemole);
-                            IValvariaPropertyValue propvaluemass = LightStreamTable.CreateAt(cut, propinstancemass);
-                            IValvariaPropertyValue propvaluevol = LightStreamTable.CreateAt(cut, propinstancevol);
+                            LightStreamTable.CreateAt(cut, propinstancemole);
+                            LightStreamTable.CreateAt(cut, propinstancemass);
+                            LightStreamTable.CreateAt(cut, propinstancevol);
                             LightStreamTable[cut, propinstancemass] = null;
                             LightStreamTable[cut, propinstancevol] = null;
                         }
@@ -339,7 +330,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // mapped back to the identifier before the instances are looked up.
                 if (datatag != null && datatag.DataType == VALVARIADataColumnType.ComponentName)
                 {
-                    string compname = compmap.GetValvariaComponentNameByDisplayName(((object)(datarecord[0])).ToString());
+                    string compname = compmap.GetValvariaComponentNameByDisplayName(datarecord[0].ToString());
                     UpdatePropertyForComponent(propUnitVal, massProps, volumeProps, moleProps, compname, newcut);
                 }
             }
@@ -424,7 +415,7 @@ namespace BelneLia.TorroRex.BasicScreens
             }
 
             // Add new component property
-            IValvariaPropertyValue propValue = LightStreamTable.CreateAt(newcut, massprop);
+            LightStreamTable.CreateAt(newcut, massprop);
         }
 
         /// <summary>
@@ -455,11 +446,10 @@ namespace BelneLia.TorroRex.BasicScreens
                 // duplicates.
                 if (tmpTag != null && tmpTag.DataType == VALVARIADataColumnType.ComponentName)
                 {
-                    VALVARIADataTag targetTag = tmpTag;
-                    if (targetTag != null && targetTag.PropertyParameter != null)
+                    if (tmpTag.PropertyParameter != null)
                     {
-                        string name = targetTag.PropertyParameter.PropertyName;
-                        string propGroup = targetTag.PropertyParameter.Group;
+                        string name = tmpTag.PropertyParameter.PropertyName;
+                        string propGroup = tmpTag.PropertyParameter.Group;
                         // A duplicate needs both group and name to match, ignoring case. The same
                         // name in another group is not a duplicate.
                         if (propGroup.Equals(tag.PropertyParameter.Group, StringComparison.OrdinalIgnoreCase) &&

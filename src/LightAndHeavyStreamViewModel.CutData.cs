@@ -435,9 +435,7 @@ namespace BelneLia.TorroRex.BasicScreens {
                         return HeavyStreamTable.Cuts[0].TemperatureUnit;
                     else
                     {
-                        var unit = Case.CurrentUnits.GetUnitValueForDimension("Temperature");
-                        if (unit != null) return unit;
-                        else return null;
+                        return Case.CurrentUnits.GetUnitValueForDimension("Temperature");
                     }
                         
                 }
@@ -489,8 +487,7 @@ namespace BelneLia.TorroRex.BasicScreens {
                 var pv = table[cut, pi];
                 if (pv != null)
                 {
-                    double? tmp = VALVARIAGetValueUtility.GetPropertyValueFromEngineByInstanceUnit(Case, pi, pv) as double?;
-                    doubleValue = tmp;
+                    doubleValue = VALVARIAGetValueUtility.GetPropertyValueFromEngineByInstanceUnit(Case, pi, pv) as double?;
                 }
 
             }
@@ -681,9 +678,7 @@ namespace BelneLia.TorroRex.BasicScreens {
 
             bool hasVacuumCurve = false;
             // The vacuum curve flag is always false here.
-            var itemsCollection = VALVARIAUtility.ConventionalCharacterizationForAssayNodeOrItsSubNodeGroup(false, hasVacuumCurve);
-
-            return itemsCollection;
+            return VALVARIAUtility.ConventionalCharacterizationForAssayNodeOrItsSubNodeGroup(false, hasVacuumCurve);
         }
 
         public IEnumerable<object> GetPlotAttachedData()

@@ -164,7 +164,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // An empty cell removes the stored value rather than storing zero.
             if (record.DataColumns[index] == null || string.IsNullOrEmpty(record.DataColumns[index].ToString()))
             {
-                stream[cutDescription, prop] = (IValvariaPropertyValue)null;
+                stream[cutDescription, prop] = null;
                 return;
             }
 
@@ -328,7 +328,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     percent = userprop.Parameter.ValueInCurrentUnits;
                     if (HeavyStreamTable[cutDescription, userprop] != null)
                     {
-                        HeavyStreamTable[cutDescription, userprop] = (IValvariaPropertyValue)null;
+                        HeavyStreamTable[cutDescription, userprop] = null;
                     }
                 }
                 IValvariaPropertyInstance propinst = null;
@@ -492,7 +492,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     percent = userprop.Parameter.ValueInCurrentUnits;
                     if (HeavyStreamTable[cutDescription, userprop] != null)
                     {
-                        HeavyStreamTable[cutDescription, userprop] = (IValvariaPropertyValue)null;
+                        HeavyStreamTable[cutDescription, userprop] = null;
                     }
                 }
                 IValvariaPropertyInstance propinst = null;

@@ -227,8 +227,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             get
             {
-                IValvariaCase result = VALVARIAUtility.GetParentCase(this);
-                return result;
+                return VALVARIAUtility.GetParentCase(this);
             }
             // Assignments are ignored; the case is always looked up from the parent chain on read.
             set
@@ -325,8 +324,8 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 foreach (IValvariaCutDescription cut in HeavyStreamTable.Cuts.Cuts)
                 {
-                    IValvariaPropertyValue massValue = HeavyStreamTable.CreateAt(cut, massYieldInstance);
-                    IValvariaPropertyValue volValue = HeavyStreamTable.CreateAt(cut, volYieldInstance);
+                    HeavyStreamTable.CreateAt(cut, massYieldInstance);
+                    HeavyStreamTable.CreateAt(cut, volYieldInstance);
                     HeavyStreamTable[cut, volYieldInstance] = null;
                 }
             }

@@ -100,7 +100,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     {
                         if (tag.DataType == VALVARIADataColumnType.PropertyParameter)
                         {
-                            IValvariaUnitValue unitValueLU = GetLUTempUnit();
+                            GetLUTempUnit();
 
                             selectedProp.Append(string.Empty);
                         }
@@ -142,8 +142,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 LightAndHeavyStreamGridControl.FillPropertyPicker(GetCompositeControl("ParameterControl") as VALVARIAPropertyParameterControl, viewModel);
 
-                IValvariaCompositeControl compCompCtrl = GetCompositeControl("ComponentControl");
-                VALVARIAComponentControl componentControl = compCompCtrl as VALVARIAComponentControl;
+                VALVARIAComponentControl componentControl = GetCompositeControl("ComponentControl") as VALVARIAComponentControl;
                 if (componentControl != null)
                 {
                     componentControl.ComponentMap = new VALVARIAComponentMap(viewModel.UnityContainer);
@@ -152,8 +151,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     componentControl.CurrentCase = viewModel.Case;
                 }
 
-                IValvariaCompositeControl compUnitCtrl = GetCompositeControl("UnitControl");
-                VALVARIAUnitControl unitControl = compUnitCtrl as VALVARIAUnitControl;
+                VALVARIAUnitControl unitControl = GetCompositeControl("UnitControl") as VALVARIAUnitControl;
                 if (unitControl != null)
                     unitControl.GroupList = viewModel.GetPropertyGroup();
             }
@@ -674,7 +672,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 #region duplicate check
                 if (VALVARIAGridCellHelp.IsCellType(e.Cell, VALVARIADataColumnType.PropertyParameter))
                 {
-                    IValvariaUnitSet unitSet = (ViewModel as LightStreamsViewModel).GetCurrentUnitSet();
+                    (ViewModel as LightStreamsViewModel).GetCurrentUnitSet();
 
                     bool isDuplicateComponent = viewModel.IsDuplicateComponent(record);
                     if (isDuplicateComponent)

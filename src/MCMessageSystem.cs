@@ -283,8 +283,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 //Check property message
                 guideMessage += string.Format(VALVARIABasicScreensResource.MessageMCCheckOneProperty, "SulfideByWt", "\n");
 
-                var datapoints = AFAMMCDataPointsAndRegresseParameterCheck.GetSulfoxidePropertyDataPoints(assay);
-                var parameters = AFAMMCDataPointsAndRegresseParameterCheck.GetRegressedSulfoxideParametersNumber(assay);
+                AFAMMCDataPointsAndRegresseParameterCheck.GetSulfoxidePropertyDataPoints(assay);
+                AFAMMCDataPointsAndRegresseParameterCheck.GetRegressedSulfoxideParametersNumber(assay);
                 
             }
 

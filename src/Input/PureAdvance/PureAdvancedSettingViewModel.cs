@@ -502,8 +502,7 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
         private void BuildTable()
         {
             var columnList = new List<BindingDataColumn>();
-            string bindingConnect = string.Empty;
-            bindingConnect = string.Format("[{0}]", 0);
+            string bindingConnect = string.Format("[{0}]", 0);
             // Each "[n]" binding indexes column n of a VALVARIADataRecord: 0 is the name, 1 is the
             // maximum boiling point, 2 is the standard deviation.
             var nameColumn = new BindingDataColumn(bindingConnect) { CanSorting = false, DefaultDataType = DataRow.StringType, BindingMode = BindingMode.TwoWay };
