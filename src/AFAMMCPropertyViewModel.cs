@@ -243,8 +243,8 @@ namespace BelneLia.TorroRex.BasicScreens
             List<BindingDataColumn> dynamicColumns = new List<BindingDataColumn>();
 
             double columnWidth = VALVARIAPreDefineValue.DataColumnWidth;
-            if (this.ColumnWidthSetting != null && this.ColumnWidthSetting.ContainsKey(0))
-                columnWidth = this.ColumnWidthSetting[0];
+            if (this.ColumnWidthSetting != null && this.ColumnWidthSetting.ContainsKey(_isselectedindex))
+                columnWidth = this.ColumnWidthSetting[_isselectedindex];
 
             // Add the check box
             CheckBoxColumn checkboxcol = new CheckBoxColumn("[" + _isselectedindex.ToString() + "]");
@@ -474,7 +474,7 @@ namespace BelneLia.TorroRex.BasicScreens
             foreach (VALVARIADataRecord datarecord in RawData.DataRecords)
             {
                 // Index 0 is the checkbox position, the same as _isselectedindex.
-                newvalue = datarecord.DataColumns[0] as Boolean?;
+                newvalue = datarecord.DataColumns[_isselectedindex] as Boolean?;
                 if (newvalue.HasValue && newvalue.Value)
                     count++;
 

@@ -170,7 +170,7 @@ namespace BelneLia.TorroRex.BasicScreens
             VALVARIADataTag colBlankTag = new VALVARIADataTag();
             colBlankTag.DataType = VALVARIADataColumnType.String;
 
-            dataColumnWidth = 100d;
+            dataColumnWidth = VALVARIAPreDefineValue.DataColumnWidth;
             // At this point fields.Count equals colIndex, so the blank column's saved width is
             // looked up by its own position. With 3 cuts both are 4.
             if (ColumnWidthSetting != null && ColumnWidthSetting.ContainsKey(fields.Count))
@@ -502,21 +502,21 @@ namespace BelneLia.TorroRex.BasicScreens
                     continue;
                 }
 
-                table.Rows[0][table.Columns[column]].UIType = CellUIType.Combo;
-                this.UpdateFontStyleCutDataCell(table.Rows[0][table.Columns[column]]);
-                table.Rows[0][table.Columns[column]].ItemsSource = bottomCurveList;
+                table.Rows[_curveTypeRowOffset][table.Columns[column]].UIType = CellUIType.Combo;
+                this.UpdateFontStyleCutDataCell(table.Rows[_curveTypeRowOffset][table.Columns[column]]);
+                table.Rows[_curveTypeRowOffset][table.Columns[column]].ItemsSource = bottomCurveList;
                 // A D2887 column shows its basis as plain text with no combo. Picking D2887
                 // switches an empty or volume basis to mass in
                 // UpdatePropertyInstForCurveTypeChange.
-                if (string.Equals(table.Rows[0][table.Columns[column]].ValueAsString, VALVARIABasicScreensResource.TextD2887))
+                if (string.Equals(table.Rows[_curveTypeRowOffset][table.Columns[column]].ValueAsString, VALVARIABasicScreensResource.TextD2887))
                 {
-                    table.Rows[1][table.Columns[column]].UIType = CellUIType.AlwaysDisplayText;
+                    table.Rows[BasisRowIndex][table.Columns[column]].UIType = CellUIType.AlwaysDisplayText;
                 }
                 else
                 {
-                    table.Rows[1][table.Columns[column]].UIType = CellUIType.Combo;
-                    this.UpdateFontStyleCutDataCell(table.Rows[1][table.Columns[column]]);
-                    table.Rows[1][table.Columns[column]].ItemsSource = bottomBasisList;
+                    table.Rows[BasisRowIndex][table.Columns[column]].UIType = CellUIType.Combo;
+                    this.UpdateFontStyleCutDataCell(table.Rows[BasisRowIndex][table.Columns[column]]);
+                    table.Rows[BasisRowIndex][table.Columns[column]].ItemsSource = bottomBasisList;
                 }
 
                 for(int row=0;row<table.Rows.Count;row++)
@@ -1111,9 +1111,9 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 string curveType = this.Table.Rows[currentRowIndex][currentColumnIndex].ValueAsString;
 
-                // Row 1 is the basis row built by BuildBindingData; BasisRowIndex has to point at
-                // the same row for the write-back below.
-                string basisString = this.Table.Rows[1][currentColumnIndex].ValueAsString;
+                // BasisRowIndex is the basis row built by BuildBindingData; the write-back below
+                // uses the same row.
+                string basisString = this.Table.Rows[BasisRowIndex][currentColumnIndex].ValueAsString;
 
                 // D2887 turns an empty or volume basis into mass, and D86 turns an empty or mass
                 // basis into volume. Any other basis, and the other curve types, leave it as it
@@ -1239,7 +1239,7 @@ namespace BelneLia.TorroRex.BasicScreens
             else
                 this.DistillationTable.Cuts[currentColumnIndex - 1].LightBasis = "volume";
 
-            string curveType = this.Table.Rows[0][currentColumnIndex].ValueAsString;
+            string curveType = this.Table.Rows[_curveTypeRowOffset][currentColumnIndex].ValueAsString;
             IEnumerable<IValvariaPropertyInstance> massPropInstances = this.DistillationTable.Properties.PropertyInstancesForProperty("Distillation Mass @ X Pct");
             IEnumerable<IValvariaPropertyInstance> volPropInstances = this.DistillationTable.Properties.PropertyInstancesForProperty("Distillation Vol @ X Pct");
             foreach (BelneLia.TorroRex.GridControls.DataRow row in this.Table.Rows)

@@ -239,8 +239,8 @@ namespace BelneLia.TorroRex.BasicScreens
                     var unit = GetLUTempUnit();
                     {
                         double ldValue = 0;
-                        // A VType of 0 gives an empty cell instead of a converted value.
-                        if (colTag.CutDescription.LowerTemperature.VType != 0)
+                        // A VType of Invalid gives an empty cell instead of a converted value.
+                        if (colTag.CutDescription.LowerTemperature.VType != VALVARIATemperature.ValueType.Invalid)
                         {
                             // Temperatures are written in the unit from GetLUTempUnit, the same
                             // unit named in the header labels.
@@ -251,7 +251,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         {
                             buffer[1].Append(string.Empty);
                         }
-                        if (colTag.CutDescription.UpperTemperature.VType != 0)
+                        if (colTag.CutDescription.UpperTemperature.VType != VALVARIATemperature.ValueType.Invalid)
                         {
                             ldValue = colTag.CutDescription.UpperTemperature.GetValueInUnits(unit);
                             buffer[2].Append(VALVARIAUtility.ConvertSpecialValueToString(ldValue));

@@ -45,7 +45,7 @@ namespace BelneLia.TorroRex.BasicScreens.Input.PureAdvance
         /// Absolute tolerance for treating two doubles as equal. For example, 226.8500001 against
         /// 226.85 counts as unchanged.
         /// </summary>
-        private double dTolGap = 1e-6;
+        private double dTolGap = VALVARIAPreDefineValue.TOL;
         /// <summary>
         /// A component value within dTolGap of this number is treated as unspecified and shown as
         /// an empty cell.
