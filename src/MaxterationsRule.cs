@@ -40,14 +40,14 @@ namespace BelneLia.TorroRex.BasicScreens
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
             // An empty string leaves 0, which passes whenever Max is zero or more.
-            int maxValue = 0;
+            int enteredValue = 0;
 
             // A non-string value, a null, non-numeric text or a number outside the int range
             // throws here. The exception message becomes the error text.
             try
             {
                 if (((string)value).Length > 0)
-                    maxValue = int.Parse((String)value);
+                    enteredValue = int.Parse((String)value);
             }
             catch (Exception e)
             {
@@ -55,7 +55,7 @@ namespace BelneLia.TorroRex.BasicScreens
             }
 
             // The bound is inclusive. Entering exactly Max passes, and negative numbers pass too.
-            if (maxValue > this.Max)
+            if (enteredValue > this.Max)
             {
                 return new ValidationResult(false, null);
             }

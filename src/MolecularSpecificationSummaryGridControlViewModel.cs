@@ -226,11 +226,11 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 // Both defaults are the same text, so consecutive classes with no group share one
                 // "NotGrouped Class" header.
-                string tipTag = "NotGrouped Class";
-                string tipTagRowValue = "NotGrouped Class";
+                string groupName = "NotGrouped Class";
+                string previousGroupName = "NotGrouped Class";
                 if (Assay.MolChar.DicGroupName != null && Assay.MolChar.DicGroupName.ContainsKey(item.MCParamName))
                 {
-                    tipTag = Assay.MolChar.DicGroupName[item.MCParamName];
+                    groupName = Assay.MolChar.DicGroupName[item.MCParamName];
                 }
 
                 // RawData.Last() is always a class row, because a header is always followed by its
@@ -238,20 +238,20 @@ namespace BelneLia.TorroRex.BasicScreens
                 // DicGroupName.
                 if (RawData.Count > 0 && Assay.MolChar.DicGroupName != null && Assay.MolChar.DicGroupName.ContainsKey(RawData.Last().MCParamName))
                 {
-                    tipTagRowValue = Assay.MolChar.DicGroupName[RawData.Last().MCParamName];
+                    previousGroupName = Assay.MolChar.DicGroupName[RawData.Last().MCParamName];
                 }
                 if (RawData.Count == 0)
                 {
                     // The header row reuses the first class's item, but its MCParamName is
                     // overwritten with the group name, and it gets no InitializeExtraProperties.
-                    RawData.Add(new MolecularSpecificationSummaryParamBaseCellValueWrapper(item) { MCParamName = tipTag });
+                    RawData.Add(new MolecularSpecificationSummaryParamBaseCellValueWrapper(item) { MCParamName = groupName });
                     MCParamBaseCellValue vm = new MCClassWeightCellValue(item);
                     vm.InitializeExtraProperties(Assay);
                     RawData.Add(vm);
                 }
                 else
                 {
-                    if (string.Equals(tipTag, tipTagRowValue))
+                    if (string.Equals(groupName, previousGroupName))
                     {
                         MCParamBaseCellValue vm = new MCClassWeightCellValue(item);
                         vm.InitializeExtraProperties(Assay);
@@ -260,7 +260,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     else
                     {
-                        RawData.Add(new MolecularSpecificationSummaryParamBaseCellValueWrapper(item) { MCParamName = tipTag });
+                        RawData.Add(new MolecularSpecificationSummaryParamBaseCellValueWrapper(item) { MCParamName = groupName });
                         MCParamBaseCellValue vm = new MCClassWeightCellValue(item);
                         vm.InitializeExtraProperties(Assay);
                         RawData.Add(vm);

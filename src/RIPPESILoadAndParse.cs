@@ -20,7 +20,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         }
 
-        string IdentifyESIClass(ESIType _esiType, string myClass)
+        string IdentifyESIClass(ESIType esiType, string myClass)
         {
             // Isotope markers are removed first so an isotope tab maps to the same class as its
             // parent. Spaces are removed so labels match with or without them.
@@ -32,7 +32,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // Order matters: two-element labels are tested before single elements, because "N1O1"
             // also contains "N1". An empty result means the class is dropped, and '|' joins
             // several classes that receive the same data.
-            switch (_esiType)
+            switch (esiType)
             {
                 case ESIType.HCOONOH4:
                     // In this mode only HC, S1, S2 and N1 are kept, and N1 feeds both nitrogen
@@ -362,27 +362,27 @@ namespace BelneLia.TorroRex.BasicScreens
                                                     // ignore zero values.
                                                     myPercentage = myPercentage / 100;
 
-                                                    int iColRDB;
-                                                    int.TryParse(oCol.ToString(), out iColRDB);
+                                                    int iColZ;
+                                                    int.TryParse(oCol.ToString(), out iColZ);
 
                                                     // Column headers are Z values. The DBE is (2 - Z +
                                                     // N) / 2 in integer division, plus the DBE shift.
                                                     // For example, Z = -6 with N = 0 gives 4, Z = -5
                                                     // with N = 0 gives 3 because 7 / 2 truncates, and Z
                                                     // = -5 with N = 1 gives 4.
-                                                    int iElementV = (2 - iColRDB + N) / 2;
-                                                    iElementV = iElementV + iOldDBE;
+                                                    int iDBE = (2 - iColZ + N) / 2;
+                                                    iDBE = iDBE + iOldDBE;
 
                                                     if (iRowCN <= 0)
                                                         continue;
                                                     // A negative DBE can come from a large Z or a
                                                     // negative DBE shift. It has no valid formula here,
                                                     // so it is dropped.
-                                                    if (iElementV < 0)
+                                                    if (iDBE < 0)
                                                         continue;
 
-                                                    //C(iRowCN)H(iRowCN*2-iElementV*2+2+N)S(S)O(O)N(N)
-                                                    double myMass = iRowCN * 12.0107 + (iRowCN * 2 - iElementV * 2 + 2 + N) * 1.00794 + S * 32.065 + O * 15.9994 + N * 14.0067;
+                                                    //C(iRowCN)H(iRowCN*2-iDBE*2+2+N)S(S)O(O)N(N)
+                                                    double myMass = iRowCN * 12.0107 + (iRowCN * 2 - iDBE * 2 + 2 + N) * 1.00794 + S * 32.065 + O * 15.9994 + N * 14.0067;
                                                     // Mass uses average atomic masses for C(n)H(2n -
                                                     // 2*DBE + 2 + N) plus S, O and N. For example, 20
                                                     // carbons at DBE 4 with no heteroatoms gives 34
@@ -394,15 +394,15 @@ namespace BelneLia.TorroRex.BasicScreens
                                                     string[] sTypes = tabName.ToString().Split('|');
                                                     foreach (string myType in sTypes)
                                                     {
-                                                        if (iElementV >= 0)
+                                                        if (iDBE >= 0)
                                                         {
                                                            // The molar grid sums the fractions. The mass grid
                                                            // sums fraction times mass, so it becomes a weight
                                                            // distribution once normalized. The molecular-weight
                                                            // grid keeps 1/mass per cell.
-                                                           addComponentDicDicEntry(ref molClassDic, myType, iRowCN, iElementV, myPercentage);
-                                                           addComponentDicDicEntry(ref classDic, myType, iRowCN, iElementV, myPercentage * myMass);
-                                                           setComponentDicDicEntry(ref sxMWDic, myType, iRowCN, iElementV, myMassPer);
+                                                           addComponentDicDicEntry(ref molClassDic, myType, iRowCN, iDBE, myPercentage);
+                                                           addComponentDicDicEntry(ref classDic, myType, iRowCN, iDBE, myPercentage * myMass);
+                                                           setComponentDicDicEntry(ref sxMWDic, myType, iRowCN, iDBE, myMassPer);
                                                         }
                                                     }
                                                 }
@@ -835,7 +835,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private string GetCutName(string ifName)
         {
-            string sep = "";
+            string cutNumber = "";
             string pattern = @"(\\){1}[^\\]+xlsx";
             Regex rgx = new Regex(pattern, RegexOptions.IgnoreCase);
             Match mth = rgx.Match(ifName);
@@ -848,10 +848,10 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 foreach (Match match in myMatchNum)
                 {
-                    sep = match.ToString();
+                    cutNumber = match.ToString();
                     break;
                 }
-                return sep;
+                return cutNumber;
             }
             else
             {

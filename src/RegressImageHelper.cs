@@ -3,8 +3,8 @@ namespace BelneLia.TorroRex.BasicScreens
 {
 	public class RegressImageHelper
 	{
-		private static ImageSource StatusComplete = null;
-		private static ImageSource EnableDataRegression = null;
+		private static ImageSource RegressionOn = null;
+		private static ImageSource RegressionOff = null;
 		/// <summary>
 		/// Returns null when the state is unknown; each icon is loaded on first use and then reused
 		/// from its static field.
@@ -19,15 +19,15 @@ namespace BelneLia.TorroRex.BasicScreens
 			{
 				if (IsRegress == true)
 				{
-					if (StatusComplete == null)
-						StatusComplete = ImageResources.RegressionOn; 
-					return StatusComplete;
+					if (RegressionOn == null)
+						RegressionOn = ImageResources.RegressionOn; 
+					return RegressionOn;
 				}
                 else
 				{
-					if (EnableDataRegression == null)
-						EnableDataRegression = ImageResources.RegressionOff;
-					return EnableDataRegression;
+					if (RegressionOff == null)
+						RegressionOff = ImageResources.RegressionOff;
+					return RegressionOff;
 				}
 			}
 

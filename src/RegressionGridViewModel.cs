@@ -256,15 +256,15 @@ namespace BelneLia.TorroRex.BasicScreens
 		/// </summary>
 		private bool checkRegTol(string StrInput)
         {
-            double RegTol;
+            double tolerance;
             bool bConvert = false;
-            bConvert = double.TryParse(StrInput, out RegTol);
+            bConvert = double.TryParse(StrInput, out tolerance);
             if (!bConvert)
             {
                 MessageBox.Show(VALVARIABasicScreensResource.Msg_MCInvalidToleranceValue, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return false;
             }
-            if (RegTol > 0.1 || RegTol <= 0.0000001)
+            if (tolerance > 0.1 || tolerance <= 0.0000001)
             {
                 MessageBox.Show(VALVARIABasicScreensResource.Msg_MCToleranceValueOutOfRange, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return false;
@@ -787,8 +787,8 @@ namespace BelneLia.TorroRex.BasicScreens
 				    IsMCRegressionComplete = true;
 				bool isSelected = ((VALVARIADataRecord)data).DataColumns[0].ToString().Equals(Boolean.TrueString);
 				string propName = ((VALVARIADataRecord)data).DataColumns[1].ToString();
-				IValvariaPropertiesForCutsTable hasCutTable = RegressProperty.GetCutTableContainsTheProperty(Assay, propName);
-				if (hasCutTable == null)
+				IValvariaPropertiesForCutsTable cutTable = RegressProperty.GetCutTableContainsTheProperty(Assay, propName);
+				if (cutTable == null)
 					return;
 
 
@@ -797,12 +797,12 @@ namespace BelneLia.TorroRex.BasicScreens
 				if (isSelected)
 				{
 					isSelected = false;
-					IEnumerable<IValvariaPropertyInstance> props = hasCutTable.Properties.PropertyInstancesForProperty(propName);
+					IEnumerable<IValvariaPropertyInstance> props = cutTable.Properties.PropertyInstancesForProperty(propName);
 					if (props!=null&&props.Count() > 0)
 					{
 						foreach (IValvariaPropertyInstance pInstance in props)
 						{
-							IEnumerable<KeyValuePair<IValvariaCutDescription, IValvariaPropertyValue>> dictionary = hasCutTable.ValuesForProperty(pInstance);
+							IEnumerable<KeyValuePair<IValvariaCutDescription, IValvariaPropertyValue>> dictionary = cutTable.ValuesForProperty(pInstance);
 
 							foreach (KeyValuePair<IValvariaCutDescription, IValvariaPropertyValue> kvp in dictionary)
 							{
@@ -1139,20 +1139,20 @@ namespace BelneLia.TorroRex.BasicScreens
 		/// on the full cut, give 0, while a CutYieldByVol holding only the full-cut value gives
 		/// null.
 		/// </summary>
-		private int? CheckWhetherPropertyHasDataPoint(string propName, IValvariaPropertiesForCutsTable InputCutsTable)
+		private int? CheckWhetherPropertyHasDataPoint(string propName, IValvariaPropertiesForCutsTable cutsTable)
 		{
 
-			if (InputCutsTable == null)
+			if (cutsTable == null)
 				return null;
 
 			int? dataPointNumber = null;
 
-			IEnumerable<IValvariaPropertyInstance> props = InputCutsTable.Properties.PropertyInstancesForProperty(propName);
+			IEnumerable<IValvariaPropertyInstance> props = cutsTable.Properties.PropertyInstancesForProperty(propName);
 			if (props != null && props.Count() > 0)
 			{
 				foreach (IValvariaPropertyInstance pInstance in props)
 				{
-					IEnumerable<KeyValuePair<IValvariaCutDescription, IValvariaPropertyValue>> dictionary = InputCutsTable.ValuesForProperty(pInstance);
+					IEnumerable<KeyValuePair<IValvariaCutDescription, IValvariaPropertyValue>> dictionary = cutsTable.ValuesForProperty(pInstance);
 
 					foreach (KeyValuePair<IValvariaCutDescription, IValvariaPropertyValue> kvp in dictionary)
 					{

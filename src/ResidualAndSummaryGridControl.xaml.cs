@@ -55,15 +55,15 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 newValue.BuildData();
                 SetColumnsTemplate();
-                ResidualAndSummaryGridControlViewModel resIDViewModel = newValue as ResidualAndSummaryGridControlViewModel;
-                if (resIDViewModel != null)
-                    resIDViewModel.RebuildDataTableEvent += OnDataTableRebuild;
+                ResidualAndSummaryGridControlViewModel residualViewModel = newValue as ResidualAndSummaryGridControlViewModel;
+                if (residualViewModel != null)
+                    residualViewModel.RebuildDataTableEvent += OnDataTableRebuild;
             }
             if (oldValue != null)
             {
-                ResidualAndSummaryGridControlViewModel resIDViewModel1 = oldValue as ResidualAndSummaryGridControlViewModel;
-                if (resIDViewModel1 != null)
-                    resIDViewModel1.RebuildDataTableEvent -= OnDataTableRebuild;
+                ResidualAndSummaryGridControlViewModel oldViewModel = oldValue as ResidualAndSummaryGridControlViewModel;
+                if (oldViewModel != null)
+                    oldViewModel.RebuildDataTableEvent -= OnDataTableRebuild;
             }
         }
 
@@ -78,12 +78,12 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private void SetColumnsTemplate()
         {
-            ResidualAndSummaryGridControlViewModel resIDViewModel = ViewModel as ResidualAndSummaryGridControlViewModel;
-            if (resIDViewModel != null)
+            ResidualAndSummaryGridControlViewModel residualViewModel = ViewModel as ResidualAndSummaryGridControlViewModel;
+            if (residualViewModel != null)
             {
-                if(resIDViewModel.Table != null)
+                if(residualViewModel.Table != null)
                 {
-                    foreach (DataColumn column in resIDViewModel.Table.Columns)
+                    foreach (DataColumn column in residualViewModel.Table.Columns)
                     {
                         VALVARIADataTag tag = column.Tag as VALVARIADataTag;
                         if (tag == null)
@@ -105,8 +105,8 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public override IValvariaProperty GetTemperatureProperty()
         {
-            ResidualAndSummaryGridControlViewModel resIDViewModel = ViewModel as ResidualAndSummaryGridControlViewModel;
-            return resIDViewModel.GetTemperatureProperty();
+            ResidualAndSummaryGridControlViewModel residualViewModel = ViewModel as ResidualAndSummaryGridControlViewModel;
+            return residualViewModel.GetTemperatureProperty();
         }
 
         public override IValvariaUnitValue GetLUTempUnit()
@@ -122,12 +122,12 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public override string GetSelectColumnString()
         {
-            ResidualAndSummaryGridControlViewModel resIDViewModel = ViewModel as ResidualAndSummaryGridControlViewModel;
+            ResidualAndSummaryGridControlViewModel residualViewModel = ViewModel as ResidualAndSummaryGridControlViewModel;
             StringBuilder[] sbHeaders = new StringBuilder[] { new StringBuilder(), new StringBuilder(), new StringBuilder() };
             bool hasColumn = false;
 
 
-            foreach (DataColumn col in resIDViewModel.Table.Columns)
+            foreach (DataColumn col in residualViewModel.Table.Columns)
             {
                 if (col.Visibility == Visibility.Collapsed)
                     continue;
@@ -145,12 +145,12 @@ namespace BelneLia.TorroRex.BasicScreens
                         // grid's columns 0, 1 and 2.
                         if (col.HeaderColumnSpan == 2)
                         {
-                            IValvariaUnitValue lastUnitVal = GetLUTempUnit();
+                            IValvariaUnitValue luTempUnit = GetLUTempUnit();
                             sbHeaders[0].Append("");
-                            if (lastUnitVal != null)
+                            if (luTempUnit != null)
                             {
-                                sbHeaders[1].Append(VALVARIABasicScreensResource.TextLTHeader + " (" + lastUnitVal.Name + ") ");
-                                sbHeaders[2].Append(VALVARIABasicScreensResource.TextUTHeader + " (" + lastUnitVal.Name + ") ");
+                                sbHeaders[1].Append(VALVARIABasicScreensResource.TextLTHeader + " (" + luTempUnit.Name + ") ");
+                                sbHeaders[2].Append(VALVARIABasicScreensResource.TextUTHeader + " (" + luTempUnit.Name + ") ");
                             }
                             else
                             {
@@ -178,7 +178,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                        // Temperatures are converted to the same unit that appears in the LT/UT
                        // captions.
-                       IValvariaUnitValue lastUnitVal = resIDViewModel.GetLUTempUnit();
+                       IValvariaUnitValue luTempUnit = residualViewModel.GetLUTempUnit();
                         sbHeaders[0].Append(tag.CutDescription.Name);
                         hasColumn = true;
                         double temValue = 0.0;
@@ -186,7 +186,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         // same number of cells.
                         if (tag.CutDescription.LowerTemperature.VType != ValvariaNumericValueType.Unset)
                         {
-                            temValue = tag.CutDescription.LowerTemperature.GetValueInUnits(lastUnitVal);
+                            temValue = tag.CutDescription.LowerTemperature.GetValueInUnits(luTempUnit);
                             sbHeaders[1].Append(VALVARIAUtility.ConvertSpecialValueToString(temValue));
                         }
                         else
@@ -195,7 +195,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         }
                         if (tag.CutDescription.UpperTemperature.VType != ValvariaNumericValueType.Unset)
                         {
-                            temValue = tag.CutDescription.UpperTemperature.GetValueInUnits(lastUnitVal);
+                            temValue = tag.CutDescription.UpperTemperature.GetValueInUnits(luTempUnit);
                             sbHeaders[2].Append(VALVARIAUtility.ConvertSpecialValueToString(temValue));
                         }
                         else

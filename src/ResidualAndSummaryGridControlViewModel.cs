@@ -293,9 +293,9 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 // Example: rows 0–2 are white, 3–5 AliceBlue and 6–8 white, so each property's
                 // three rows share one colour.
-                int cutNumber = ((i/3)%2);
+                int band = ((i/3)%2);
                 Color c1 = Colors.White;
-                if (cutNumber != 0)
+                if (band != 0)
                     c1 = Colors.AliceBlue;
                 for (int j = 0; j < table.Columns.Count; j++)
                 {

@@ -47,10 +47,10 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <summary>
         /// Identify the esi class
         /// </summary>
-        /// <param name="_esiType">The esi type</param>
+        /// <param name="esiType">The esi type</param>
         /// <param name="myClass">the class information</param>
         /// <returns>the page value</returns>
-        private string IdentifyESIClass(ESIType _esiType, string myClass)
+        private string IdentifyESIClass(ESIType esiType, string myClass)
         {
             //removing the white space for identification
             myClass = myClass.Trim();
@@ -59,7 +59,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // longer pattern must come before any shorter one it contains ("HC Sat" before "HC",
             // "NO2" before "NO"). A result of "" means the sheet or row is ignored. A result
             // holding "|" names two classes that each receive the same values.
-            switch (_esiType)
+            switch (esiType)
             {
                 #region . appi .
 
@@ -183,7 +183,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
             // "0" when the file name lacks "sample"; "" when it has "sample" but no digits, in
             // which case nothing is imported.
-            string gcFiToFCutName = GetCutName(filePath);
+            string cutName = GetCutName(filePath);
 
             // Step 1: Identification of file-type
             // New ESI file types will be added here
@@ -192,7 +192,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // 12007 ESI pos-MS PosIon.xlsx
             // 12006 ESI neg-MS NegIon.xlsx
             int cutNumber = 0;
-            _logFile.RecordESICutRange(gcFiToFCutName);
+            _logFile.RecordESICutRange(cutName);
             // Matching runs over the upper-cased file name, and the first match wins. A name
             // containing both "POS" and "NEG" is read as positive mode. "HCOONH4" and
             // "APPI" select the same type.
@@ -208,11 +208,11 @@ namespace BelneLia.TorroRex.BasicScreens
                 return;
 
             //version 7.2 onwards preview files imply cutnumber -- do not remove this logic
-            if (!string.IsNullOrEmpty(gcFiToFCutName))
+            if (!string.IsNullOrEmpty(cutName))
             {
                 // The cut name holds only digits, so the conversion succeeds, and the number
                 // indexes ListMCAdvData directly.
-                cutNumber = Convert.ToInt32(gcFiToFCutName.ToString());
+                cutNumber = Convert.ToInt32(cutName.ToString());
                 IValvariaAssayMCAdvData valvariaAssayMCAdvData;
 
                 valvariaAssayMCAdvData = assay.MolChar.ListMCAdvData[cutNumber];
@@ -263,17 +263,17 @@ namespace BelneLia.TorroRex.BasicScreens
                 Dictionary<string, double> MCDictionary = new Dictionary<string, double>(); 
 
                 //Step 3: Identification of ANALYSIS tab
-                int sheetCount;
+                int sheetIndex;
                 // FlexCel sheet indexes start at 1.
-                sheetCount = 1;
-                for (; sheetCount <= _xls.SheetCount; sheetCount++)
+                sheetIndex = 1;
+                for (; sheetIndex <= _xls.SheetCount; sheetIndex++)
                 {
                     // Step 4 identification of worksheets with C# titles
                     // titles are added in this step
-                    Dictionary<int, List<int>> LGA = new Dictionary<int, List<int>>();
+                    Dictionary<int, List<int>> classBoundaryRows = new Dictionary<int, List<int>>();
 
                     // GetCellValue, RowCount and ColCountInRow all read the active sheet.
-                    _xls.ActiveSheet = sheetCount;
+                    _xls.ActiveSheet = sheetIndex;
                     var workSheetName = _xls.ActiveSheetByName;
                     // Sheets whose name holds the marker text, "INTENSITY" or "SIGNAL" carry class
                     // weight percentages. Every other sheet is a per-class component table named
@@ -324,39 +324,39 @@ namespace BelneLia.TorroRex.BasicScreens
 
                         bool is_wt_pc_found = false;
                         //reads row and column value from current 
-                        if (!string.IsNullOrEmpty(gcFiToFCutName))
+                        if (!string.IsNullOrEmpty(cutName))
                         {
                             // The first block of each component sheet is keyed by the cut number;
                             // the key drops to -1 once that block closes.
-                            componentinfoCmpPageNum = Convert.ToInt32(gcFiToFCutName.ToString());
+                            componentinfoCmpPageNum = Convert.ToInt32(cutName.ToString());
                         }
                         // Scanning one row past RowCount lets a table that runs to the last used
                         // row still meet an empty column 3 and close.
                         for (int rowIndex = 1; rowIndex <= _xls.RowCount + 1; rowIndex++)
                         {
-                            object valAtRowColA = _xls.GetCellValue(rowIndex, 3);
-                            object valAtThirdRow = _xls.GetCellValue(rowIndex, 8);
+                            object valAtColC = _xls.GetCellValue(rowIndex, 3);
+                            object valAtColH = _xls.GetCellValue(rowIndex, 8);
 
                             // A header row has "DBE" in column 3 and "C#" in column 8, in any case,
                             // as the parser choice accepts. Data rows
                             // below it hold the DBE in column 3 and intensity percentages from
                             // column 9 on, each column headed by its carbon number in the header
                             // row.
-                            if (valAtRowColA != null && valAtThirdRow != null &&
-                                valAtRowColA.ToString().ToUpperInvariant().Contains("DBE") &&
-                                valAtThirdRow.ToString().ToUpperInvariant().Contains("C#"))
+                            if (valAtColC != null && valAtColH != null &&
+                                valAtColC.ToString().ToUpperInvariant().Contains("DBE") &&
+                                valAtColH.ToString().ToUpperInvariant().Contains("C#"))
                             {
                                 is_wt_pc_found = true;
 
                                 startRow = rowIndex;
                             }
                             //identification of end of data row
-                            else if (valAtRowColA == null && startRow != -1)
+                            else if (valAtColC == null && startRow != -1)
                             {
                                 // The first null in column 3 ends the block, so endRow - 1 is its
                                 // last data row.
                                 endRow = rowIndex;
-                                LGA.Add(componentinfoCmpPageNum, new List<int> { startRow, endRow - 1 });
+                                classBoundaryRows.Add(componentinfoCmpPageNum, new List<int> { startRow, endRow - 1 });
                                 componentinfoCmpPageNum = -1;
                                 startRow = -1;
                                 endRow = -1;
@@ -371,15 +371,15 @@ namespace BelneLia.TorroRex.BasicScreens
 
                         if (is_wt_pc_found)
                         {
-                            foreach (var specifiedRange in LGA)
+                            foreach (var specifiedRange in classBoundaryRows)
                             {
                                 _logFile.RecordTabIdentification(_xls.ActiveSheetByName, "has been identified to contain " + workSheetName);
                                 cutNumber = specifiedRange.Key;
                                 //reads row and column value from current range
-                                int val1RowIndex = specifiedRange.Value[0];
-                                int val2RowIndex = specifiedRange.Value[1];
+                                int classStartRow = specifiedRange.Value[0];
+                                int classEndRow = specifiedRange.Value[1];
 
-                                for (int rowIndex = val1RowIndex + 1; rowIndex <= val2RowIndex; rowIndex++)
+                                for (int rowIndex = classStartRow + 1; rowIndex <= classEndRow; rowIndex++)
                                 {
                                     // Column 3 is non-null on every row of the block, since the
                                     // block ends at the first null there. DBE and carbon-number
@@ -395,7 +395,7 @@ namespace BelneLia.TorroRex.BasicScreens
                                         var colVal = _xls.GetCellValue(rowIndex, columnIndex); //Intensity%
                                         // The carbon number comes from the header row; columns
                                         // with no header or a "TOTAL" header are skipped.
-                                        var colName = _xls.GetCellValue(val1RowIndex, columnIndex);
+                                        var colName = _xls.GetCellValue(classStartRow, columnIndex);
                                         if (colName == null)
                                             continue;
                                         if (colName.ToString().ToUpperInvariant().Contains("TOTAL"))
@@ -416,7 +416,7 @@ namespace BelneLia.TorroRex.BasicScreens
                                             double MW = cn * 12.0107 + ((cn * 2) - (dbe * 2) + 2 + n) * 1.00794 + h * 32.065 + o * 15.9994 + n * 14.0067;
                                             // Reciprocal molecular weight, e.g. 1 / 304.533 is
                                             // about 0.003284.
-                                            double TG = 1.0 / MW;
+                                            double reciprocalMW = 1.0 / MW;
 
                                             // A "|" label credits the same values to both classes.
                                             string[] s = workSheetName.ToString().Split('|');
@@ -432,7 +432,7 @@ namespace BelneLia.TorroRex.BasicScreens
                                                     // but still gets 1/MW here, because only the value
                                                     // passed in is tested for zero. The cell is
                                                     // overwritten, not summed.
-                                                    setComponentDicDicEntry(ref ClassDictionary, t, cn, dbe, TG);//updated for molconcentration
+                                                    setComponentDicDicEntry(ref ClassDictionary, t, cn, dbe, reciprocalMW);//updated for molconcentration
                                                 }
                                             }
 
@@ -465,7 +465,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             else if (valAtRowColB == null && startRow != -1)
                             {
                                 endRow = rowIndex;
-                                LGA.Add(componentinfoCmpPageNum, new List<int> { startRow, endRow - 1 });
+                                classBoundaryRows.Add(componentinfoCmpPageNum, new List<int> { startRow, endRow - 1 });
                                 componentinfoCmpPageNum = -1;
                                 startRow = -1;
                                 endRow = -1;
@@ -482,15 +482,15 @@ namespace BelneLia.TorroRex.BasicScreens
 
                         if (is_wt_pc_found)
                         {
-                            foreach (var specifiedRange in LGA)
+                            foreach (var specifiedRange in classBoundaryRows)
                             {
                                 _logFile.RecordTabIdentification(_xls.ActiveSheetByName, "has been identified to contain " + workSheetName);
                                 cutNumber = specifiedRange.Key;
                                 //reads row and column value from current range
-                                int val1RowIndex = specifiedRange.Value[0];
-                                int val2RowIndex = specifiedRange.Value[1];
+                                int classStartRow = specifiedRange.Value[0];
+                                int classEndRow = specifiedRange.Value[1];
 
-                                for (int rowIndex = val1RowIndex + 1; rowIndex <= val2RowIndex; rowIndex++)
+                                for (int rowIndex = classStartRow + 1; rowIndex <= classEndRow; rowIndex++)
                                 {
                                     // "SUM" rows are totals and are not counted as a class.
                                     if (_xls.GetCellValue(rowIndex, 1).ToString().ToUpperInvariant().Contains("SUM"))
@@ -538,20 +538,20 @@ namespace BelneLia.TorroRex.BasicScreens
                         // Each grid is scaled in place so its cells sum to 1 (cells 0.2 and 0.6
                         // become 0.25 and 0.75), and that same array is stored. The mass grid
                         // holds intensity x MW, so this gives a mass-weighted distribution.
-                        double sumOfMassClass7To7 = 0.0;
+                        double sumOfMassClass = 0.0;
 
                         for (int i = 0; i < 100; i++)
                         {
                             for (int j = 0; j < 50; j++)
                             {
-                                sumOfMassClass7To7 = sumOfMassClass7To7 + item.Value[i, j];
+                                sumOfMassClass = sumOfMassClass + item.Value[i, j];
                             }
                         }
                         for (int i = 0; i < 100; i++)
                         {
                             for (int j = 0; j < 50; j++)
                             {
-                                item.Value[i, j] = item.Value[i, j] / sumOfMassClass7To7;
+                                item.Value[i, j] = item.Value[i, j] / sumOfMassClass;
                             }
                         }
                         FTICRInternal.MassClassDictionary.Add(item.Key, item.Value);
@@ -560,20 +560,20 @@ namespace BelneLia.TorroRex.BasicScreens
                     // Intensity grids, normalised the same way, are stored as MolClassDictionary.
                     foreach (var item in SignalDictionary)
                     {
-                        double sumOfMcmpClassSignal = 0.0;
+                        double sumOfClassSignal = 0.0;
 
                         for (int i = 0; i < 100; i++)
                         {
                             for (int j = 0; j < 50; j++)
                             {
-                                sumOfMcmpClassSignal = sumOfMcmpClassSignal + item.Value[i, j];
+                                sumOfClassSignal = sumOfClassSignal + item.Value[i, j];
                             }
                         }
                         for (int i = 0; i < 100; i++)
                         {
                             for (int j = 0; j < 50; j++)
                             {
-                                item.Value[i, j] = item.Value[i, j] / sumOfMcmpClassSignal;
+                                item.Value[i, j] = item.Value[i, j] / sumOfClassSignal;
                             }
                         }
 

@@ -22,14 +22,13 @@ namespace BelneLia.TorroRex.BasicScreens
 
         }
         /// <summary>
-        /// Maps a sheet or row label to one or more target class names joined by '|'. The parameter
-        /// shadows the field of the same name.
+        /// Maps a sheet or row label to one or more target class names joined by '|'.
         /// </summary>
-        private string IdentifyESIClass(ESIType _esiType,string myClass)
+        private string IdentifyESIClass(ESIType esiType,string myClass)
         {
             #region define esi class based on type
             myClass = myClass.Trim().ToUpperInvariant();
-            switch (_esiType)
+            switch (esiType)
             {
                 case ESIType.HCOONOH4:
                     // Tests run top to bottom and the first hit wins. So NO2 is tested before NO,
@@ -200,7 +199,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 idx = Convert.ToInt32(_tankNumber.ToString());
 
                 /*Verify if we are re-uploading data for the same cut*/
-                IValvariaAssayMCAdvData listMCMCelement = assay.MolChar.ListMCAdvData[idx];
+                IValvariaAssayMCAdvData cutAdvData = assay.MolChar.ListMCAdvData[idx];
                 // Earlier data of every technique for this cut is cleared before the new file is
                 // recorded.
                 ClearAssayMCAdvData(assay.MolChar.ListMCAdvData[idx], _logFile);
@@ -216,22 +215,22 @@ namespace BelneLia.TorroRex.BasicScreens
                 switch (_esiType)
                 {
                     case ESIType.HCOONOH4:
-                        _APPI_or_ESI = listMCMCelement.APPI;
+                        _APPI_or_ESI = cutAdvData.APPI;
                         assay.MolChar.ListMCAdvData[idx].DataType = "APPI-FT-ICR-MS";
                         _logFile.RecordESIType("APPI-FT-ICR-MS");
                         break;
                     case ESIType.POS:
-                        _APPI_or_ESI = listMCMCelement.ESIPos;
+                        _APPI_or_ESI = cutAdvData.ESIPos;
                         assay.MolChar.ListMCAdvData[idx].DataType = "Pos-FT-ICR-MS";
                         _logFile.RecordESIType("Pos-FT-ICR-MS");
                         break;
                     case ESIType.NEG:
-                        _APPI_or_ESI = listMCMCelement.ESINeg;
+                        _APPI_or_ESI = cutAdvData.ESINeg;
                         assay.MolChar.ListMCAdvData[idx].DataType = "Neg-FT-ICR-MS";
                         _logFile.RecordESIType("Neg-FT-ICR-MS");
                         break;
                     case ESIType.ALL:
-                        _APPI_or_ESI = listMCMCelement.APPI;
+                        _APPI_or_ESI = cutAdvData.APPI;
                         assay.MolChar.ListMCAdvData[idx].DataType = "All-FT-ICR-MS";
                         _logFile.RecordESIType("All-FT-ICR-MS");
                         break;
@@ -264,16 +263,16 @@ namespace BelneLia.TorroRex.BasicScreens
                         for (int r = 1; r <= _xls.RowCount + 1; r++)
                         {
                             object rowValue = _xls.GetCellValue(r, 1);
-                            object colOneValue = _xls.GetCellValue(r, 4);
+                            object colFourValue = _xls.GetCellValue(r, 4);
                             #region identify concantenated segments for each tank
                             // Header row of a properties block: column 1 holds "TEST" and column 4
                             // holds "VALUE", case-insensitive.
-                            if (rowValue != null && colOneValue != null && rowValue.ToString().ToUpperInvariant().Contains("TEST") && colOneValue.ToString().ToUpperInvariant().Contains("VALUE"))
+                            if (rowValue != null && colFourValue != null && rowValue.ToString().ToUpperInvariant().Contains("TEST") && colFourValue.ToString().ToUpperInvariant().Contains("VALUE"))
                             {
                                 foundc = true;
                                 _RowStart = r;
                             }
-                            else if (colOneValue == null && rowValue == null)
+                            else if (colFourValue == null && rowValue == null)
                             {
                                 if (_RowStart != -1)
                                 {
@@ -406,18 +405,18 @@ namespace BelneLia.TorroRex.BasicScreens
                         }
                         for (int r = 1; r <= _xls.RowCount + 1; r++)
                         {
-                            object colSomeValue = _xls.GetCellValue(r, 4);
-                            object colOneValue = _xls.GetCellValue(r, 5);
+                            object colFourValue = _xls.GetCellValue(r, 4);
+                            object colFiveValue = _xls.GetCellValue(r, 5);
                             #region identify concantenated segments for each tank
                             // Grid header row: column 4 contains "DBE" and column 5 contains
                             // "sum%", both in any case, as the parser choice accepts. As on
                             // properties sheets, it may be on any row.
-                            if (colSomeValue != null && colOneValue != null && colSomeValue.ToString().ToUpperInvariant().Contains("DBE") && colOneValue.ToString().ToUpperInvariant().Contains("SUM%"))
+                            if (colFourValue != null && colFiveValue != null && colFourValue.ToString().ToUpperInvariant().Contains("DBE") && colFiveValue.ToString().ToUpperInvariant().Contains("SUM%"))
                             {
                                 foundc = true;
                                 _RowStart = r;
                             }
-                            else if (colSomeValue == null)
+                            else if (colFourValue == null)
                             {
                                 if (_RowStart != -1)
                                 {

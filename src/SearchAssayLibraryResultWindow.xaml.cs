@@ -40,13 +40,13 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 builder.Append("(" + propNames + ")");
                 builder.Append(" : ");
-                string proeprties = string.Empty;
+                string propValues = string.Empty;
                 foreach (double value in result.Result.Data)
                 {
                     // Four decimals, so 0.123456 prints as "0.1235".
-                    proeprties += string.Format("{0:f4},", value);
+                    propValues += string.Format("{0:f4},", value);
                 }
-                builder.Append("(" + proeprties + ")");
+                builder.Append("(" + propValues + ")");
                 builder.AppendLine();
                 builder.Append(string.Format("{0:f4}", result.ResultDist));
                 builder.AppendLine();

@@ -41,14 +41,14 @@ namespace BelneLia.TorroRex.BasicScreens
             parserType = ParserType.Unidentified;
 
             int sheet = _xls.SheetCount;
-            bool riggedHCOSSheet = false;
+            bool rippHCOSSheet = false;
             bool CUPHCOSSheet = false;
 
             bool CUPSatArSheet = false;
-            bool RIGGEDCalibrationSheet = false;
+            bool RIPPCalibrationSheet = false;
             bool GCMSCalibrationSheet = false;
             bool NoiseSheet = false;
-            bool SARIGGEDNotationSheet = false;
+            bool SARIPPNotationSheet = false;
             bool SACUPNotationSheet = false;
 
             // FlexCel sheets are numbered from 1; setting ActiveSheet points the later name, row
@@ -73,7 +73,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 | _xls.ActiveSheetByName.ToUpperInvariant().Contains("N1")
                 | _xls.ActiveSheetByName.ToUpperInvariant().Contains("N2"))
                 {
-                    riggedHCOSSheet = true;
+                    rippHCOSSheet = true;
                 }
                 // RIPP_FT_ICR/CUP_FT_ICR Sat/Arom class sheet detect
                 if (_xls.ActiveSheetByName.ToUpperInvariant().Contains("SATURATE")
@@ -96,7 +96,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 | _xls.ActiveSheetByName.ToUpperInvariant().Equals("N")
                 | _xls.ActiveSheetByName.ToUpperInvariant().Equals("N2"))
                 {
-                    riggedHCOSSheet = true;
+                    rippHCOSSheet = true;
                 }
 
                 if (_xls.ActiveSheetByName.ToUpperInvariant().Contains("GC-MS")
@@ -104,7 +104,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     | _xls.ActiveSheetByName.ToUpperInvariant().Equals("BULK PROPERTIES")
                     | _xls.ActiveSheetByName.ToUpperInvariant().Equals("HPLC"))
                 {
-                    RIGGEDCalibrationSheet = true;
+                    RIPPCalibrationSheet = true;
                 }
 
                 // The loop runs one row past RowCount and looks ahead two more rows; the null
@@ -150,7 +150,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     // RIPP_FT_ICR/CUP_FT_ICR Sat/Arom format detect
                     if (hvalue != null && hvalue != null && hvalue.ToString().ToUpperInvariant().Contains("DBE") && hvalue2 != null && hvalue2.ToString().ToUpperInvariant().Contains("C#"))
                     {
-                        SARIGGEDNotationSheet = true;
+                        SARIPPNotationSheet = true;
                         // Break ends only this sheet's row scan; later sheets are still checked.
                         break;
                     }
@@ -165,22 +165,22 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
             }
             // Select the parser type based on the detected sheets
-            if (SARIGGEDNotationSheet)
+            if (SARIPPNotationSheet)
                 parserType = ParserType.SA_FT_ICR_Sat_Arom;
             else if (SACUPNotationSheet)
                 parserType = ParserType.SA_FT_ICR_StandardFormat;
-            else if (riggedHCOSSheet)
-                parserType = ParserType.RIPP_FT_ICR;               //  RIGGED FT-ICR Advanced file;
+            else if (rippHCOSSheet)
+                parserType = ParserType.RIPP_FT_ICR;               //  RIPP FT-ICR Advanced file;
             else if (CUPHCOSSheet)
                 parserType = ParserType.CUP_FT_ICR;                //  CUP FT-ICR Advanced file;
             else if (CUPSatArSheet)
-                parserType = ParserType.RIPP_GC_ToF_Sat_Arom;      //  RIGGED GC-ToF Advanced Sat/Arom file; 
+                parserType = ParserType.RIPP_GC_ToF_Sat_Arom;      //  RIPP GC-ToF Advanced Sat/Arom file; 
             else if (GCMSCalibrationSheet)
                 parserType = ParserType.CUP_GC_ToF;                //  CUP GC-ToF file;
             else if (NoiseSheet)
                 parserType = ParserType.NOISEData_GC_ToF;          //  Noise Data GC-ToF file;
-            else if (RIGGEDCalibrationSheet)
-                parserType = ParserType.RIPP_GC_ToF;  //  RIGGED GC-ToF file;
+            else if (RIPPCalibrationSheet)
+                parserType = ParserType.RIPP_GC_ToF;  //  RIPP GC-ToF file;
             else
                 parserType = ParserType.Unidentified;
         }

@@ -36,7 +36,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // (int)AssayLibraryType.User. Adding or removing a built-in library shifts its
             // position.
             ProfileItems.Add(new ObjectWrapper(VALVARIABasicScreensResource.ComboBoxItemUserProfile));
-            Loaded += new RoutedEventHandler(AFAMMCParametersControl_Loaded);
+            Loaded += new RoutedEventHandler(TabPartProfileControl_Loaded);
         }
 
         public static readonly DependencyProperty ProfileTypeProperty = DependencyProperty.Register(
@@ -62,7 +62,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// earlier search finds nothing. The Border named BackgroundGradient takes the Save
         /// button's brush so the two match, and the WaterMark TextBlock is made fully opaque.
         /// </summary>
-        private void AFAMMCParametersControl_Loaded(object sender, RoutedEventArgs e)
+        private void TabPartProfileControl_Loaded(object sender, RoutedEventArgs e)
         {
             DependencyObject border = GetChildByType(sender as DependencyObject, typeof(Border), "BackgroundGradient");
             if (border != null)

@@ -22,12 +22,12 @@ namespace BelneLia.TorroRex.BasicScreens {
             {
                 if (tag.DataType == VALVARIADataColumnType.Temperature && tag.UnitTable != null)
                 {
-                    IValvariaUnitDimension col = tag.UnitTable.FindDimension("Temperature");
+                    IValvariaUnitDimension unitDimension = tag.UnitTable.FindDimension("Temperature");
                     // Names are listed in the order the unit table's Temperature dimension holds
                     // them.
-                    foreach (var v in col.Values)
+                    foreach (var unitValue in unitDimension.Values)
                     {
-                        unitListTemperatures.Add(v.Name);
+                        unitListTemperatures.Add(unitValue.Name);
                     }
                 }                
             }

@@ -205,10 +205,10 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 // Assumes at least four columns. Columns 2 and 3 are the cut temperature columns
                 // and get the header with unit.
-                var column1 = this.MainGrid.DataSource.Columns[2];
-                column1.HeaderContentTemplate = FindResource("ColumnTemperatureWithUnit") as DataTemplate;
-                var column2 = this.MainGrid.DataSource.Columns[3];
-                column2.HeaderContentTemplate = FindResource("ColumnTemperatureWithUnit") as DataTemplate;
+                var ibpColumn = this.MainGrid.DataSource.Columns[2];
+                ibpColumn.HeaderContentTemplate = FindResource("ColumnTemperatureWithUnit") as DataTemplate;
+                var fbpColumn = this.MainGrid.DataSource.Columns[3];
+                fbpColumn.HeaderContentTemplate = FindResource("ColumnTemperatureWithUnit") as DataTemplate;
             }
         }
         #endregion Override Functions

@@ -34,8 +34,8 @@ namespace BelneLia.TorroRex.BasicScreens
         }
         private static void OnViewModelPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs args)
         {
-            var hexbox = (d as VALVARIAAssayInputControl);
-            hexbox.OnViewModelChanged(args.OldValue as IValvariaViewModel, args.NewValue as IValvariaViewModel);
+            var control = (d as VALVARIAAssayInputControl);
+            control.OnViewModelChanged(args.OldValue as IValvariaViewModel, args.NewValue as IValvariaViewModel);
         }
 
         /// <summary>

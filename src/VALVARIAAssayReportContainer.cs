@@ -721,14 +721,14 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (isImported) return res;
 
                 //translate cuttemp to current temp unit                                
-                string originalTempUnit = ValvariaCase.CurrentUnits.GetUnitValueForDimension("Temperature").Name;
+                string currentTempUnit = ValvariaCase.CurrentUnits.GetUnitValueForDimension("Temperature").Name;
                 // A template saved without a unit is taken to be in the current unit, so its
                 // values are not converted.
                 if (string.IsNullOrEmpty(templateContainer.CutTemperatureUnit))
                 {
-                    templateContainer.CutTemperatureUnit = originalTempUnit;
+                    templateContainer.CutTemperatureUnit = currentTempUnit;
                 }
-                string tempDumpTempUnit = templateContainer.CutTemperatureUnit;
+                string templateTempUnit = templateContainer.CutTemperatureUnit;
 
                 // Bounds that do not parse, such as IBP and FBP, are left as text.
                 foreach (CutItem item in templateContainer.CutInfo)
@@ -736,12 +736,12 @@ namespace BelneLia.TorroRex.BasicScreens
                     double inputIVT;
                     if (double.TryParse(item.IVT, out inputIVT))
                     {
-                        item.IVT = GetTempValueOfCurrentTempUnit(UnityContainer, tempDumpTempUnit, originalTempUnit, inputIVT).ToString();
+                        item.IVT = GetTempValueOfCurrentTempUnit(UnityContainer, templateTempUnit, currentTempUnit, inputIVT).ToString();
                     }
                     double inputFVT;
                     if (double.TryParse(item.FVT, out inputFVT))
                     {
-                        item.FVT = GetTempValueOfCurrentTempUnit(UnityContainer, tempDumpTempUnit, originalTempUnit, inputFVT).ToString();
+                        item.FVT = GetTempValueOfCurrentTempUnit(UnityContainer, templateTempUnit, currentTempUnit, inputFVT).ToString();
                     }
                 }
                 // Relation cuts are converted too. ModifyRelationsByCut and
@@ -752,17 +752,17 @@ namespace BelneLia.TorroRex.BasicScreens
                     double inputIVT;
                     if (double.TryParse(item.Cut.IVT, out inputIVT))
                     {
-                        item.Cut.IVT = GetTempValueOfCurrentTempUnit(UnityContainer, tempDumpTempUnit, originalTempUnit, inputIVT).ToString();
+                        item.Cut.IVT = GetTempValueOfCurrentTempUnit(UnityContainer, templateTempUnit, currentTempUnit, inputIVT).ToString();
                     }
                     double inputFVT;
                     if (double.TryParse(item.Cut.FVT, out inputFVT))
                     {
-                        item.Cut.FVT = GetTempValueOfCurrentTempUnit(UnityContainer, tempDumpTempUnit, originalTempUnit, inputFVT).ToString();
+                        item.Cut.FVT = GetTempValueOfCurrentTempUnit(UnityContainer, templateTempUnit, currentTempUnit, inputFVT).ToString();
                     }
                 }
                 // The unit is set only after both passes. A later load then sees the current unit
                 // and does not convert again.
-                templateContainer.CutTemperatureUnit = originalTempUnit;
+                templateContainer.CutTemperatureUnit = currentTempUnit;
 
                 foreach (VALVARIAPropertyParameter para in templateContainer.CutProperties)
                 {
@@ -770,13 +770,13 @@ namespace BelneLia.TorroRex.BasicScreens
                     // converted from its own unit, not from the template cut unit.
                     if (!string.IsNullOrEmpty(para.DimensionName) && !string.IsNullOrEmpty(para.UnitValue) && string.Equals(para.DimensionName, "Temperature"))
                     {
-                        para.UnitValue = originalTempUnit;
+                        para.UnitValue = currentTempUnit;
                     }
                     if (!string.IsNullOrEmpty(para.ParameterUnit) && !string.IsNullOrEmpty(para.ParameterUnitValue) && string.Equals(para.ParameterUnit, "Temperature") && para.ParameterValue.HasValue)
                     {
                         string oriTmpUnit = para.ParameterUnitValue;
-                        para.ParameterUnitValue = originalTempUnit;
-                        para.ParameterValue = GetTempValueOfCurrentTempUnit(UnityContainer, oriTmpUnit, originalTempUnit, para.ParameterValue.Value);
+                        para.ParameterUnitValue = currentTempUnit;
+                        para.ParameterValue = GetTempValueOfCurrentTempUnit(UnityContainer, oriTmpUnit, currentTempUnit, para.ParameterValue.Value);
                     }
                 }
 
@@ -784,13 +784,13 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     if (!string.IsNullOrEmpty(item.PropertyParameter.DimensionName) && !string.IsNullOrEmpty(item.PropertyParameter.UnitValue) && string.Equals(item.PropertyParameter.DimensionName, "Temperature"))
                     {
-                        item.PropertyParameter.UnitValue = originalTempUnit;
+                        item.PropertyParameter.UnitValue = currentTempUnit;
                     }
                     if (!string.IsNullOrEmpty(item.PropertyParameter.ParameterUnit) && !string.IsNullOrEmpty(item.PropertyParameter.ParameterUnitValue) && string.Equals(item.PropertyParameter.ParameterUnit, "Temperature") && item.PropertyParameter.ParameterValue.HasValue)
                     {
                         string oriTmpUnit = item.PropertyParameter.ParameterUnitValue;
-                        item.PropertyParameter.ParameterUnitValue = originalTempUnit;
-                        item.PropertyParameter.ParameterValue = GetTempValueOfCurrentTempUnit(UnityContainer, oriTmpUnit, originalTempUnit, item.PropertyParameter.ParameterValue.Value);
+                        item.PropertyParameter.ParameterUnitValue = currentTempUnit;
+                        item.PropertyParameter.ParameterValue = GetTempValueOfCurrentTempUnit(UnityContainer, oriTmpUnit, currentTempUnit, item.PropertyParameter.ParameterValue.Value);
                     }
                 }
 
@@ -798,13 +798,13 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     if (!string.IsNullOrEmpty(para.DimensionName) && !string.IsNullOrEmpty(para.UnitValue) && string.Equals(para.DimensionName, "Temperature"))
                     {
-                        para.UnitValue = originalTempUnit;
+                        para.UnitValue = currentTempUnit;
                     }
                     if (!string.IsNullOrEmpty(para.ParameterUnit) && !string.IsNullOrEmpty(para.ParameterUnitValue) && string.Equals(para.ParameterUnit, "Temperature") && para.ParameterValue.HasValue)
                     {
                         string oriTmpUnit = para.ParameterUnitValue;
-                        para.ParameterUnitValue = originalTempUnit;
-                        para.ParameterValue = GetTempValueOfCurrentTempUnit(UnityContainer, oriTmpUnit, originalTempUnit, para.ParameterValue.Value);
+                        para.ParameterUnitValue = currentTempUnit;
+                        para.ParameterValue = GetTempValueOfCurrentTempUnit(UnityContainer, oriTmpUnit, currentTempUnit, para.ParameterValue.Value);
                     }
                 }
             }
@@ -828,12 +828,12 @@ namespace BelneLia.TorroRex.BasicScreens
         private double GetTempValueOfCurrentTempUnit(IUnityContainer UnityContainer,string originalUnit, string newUnit, double input)
         {
             IValvariaUnitTable valvariaUnitTable = UnityContainer.Resolve<IValvariaUnitTable>();
-            IValvariaUnitValue fromTemDataDimension = valvariaUnitTable.FindDimension("Temperature").FindValue(originalUnit);
-            double siTemValue = fromTemDataDimension.ConvertToSI(input);
+            IValvariaUnitValue fromUnit = valvariaUnitTable.FindDimension("Temperature").FindValue(originalUnit);
+            double siTemValue = fromUnit.ConvertToSI(input);
 
             double newTempValue;
-            IValvariaUnitValue curTempDataDimension = valvariaUnitTable.FindDimension("Temperature").FindValue(newUnit);
-            newTempValue = curTempDataDimension.ConvertSIToThis(siTemValue);
+            IValvariaUnitValue toUnit = valvariaUnitTable.FindDimension("Temperature").FindValue(newUnit);
+            newTempValue = toUnit.ConvertSIToThis(siTemValue);
             return Math.Round(newTempValue);
         }
 
@@ -926,9 +926,9 @@ namespace BelneLia.TorroRex.BasicScreens
                         // °C and 212 °F count as the same value.
                         IValvariaUnitTable valvariaUnitTable = UnityContainer.Resolve<IValvariaUnitTable>();
                         IValvariaUnitDimension unitDimension = valvariaUnitTable.FindDimension(tag.PropertyParameter.ParameterUnit);
-                        IValvariaUnitValue fromDataDimension = unitDimension.FindValue(tag.PropertyParameter.ParameterUnitValue);
+                        IValvariaUnitValue parameterUnit = unitDimension.FindValue(tag.PropertyParameter.ParameterUnitValue);
                         IValvariaPropertyInstance p = VALVARIAUtility.GetPropertyInstanceFromPropertyParameter(ValvariaCase, UnityContainer.Resolve<IValvariaUnitTable>(), kp.Value);
-                        if (Math.Abs(tag.PropertyParameter.ParameterValue.Value - p.Parameter.GetValueInUnits(fromDataDimension)) < VALVARIAPreDefineValue.TOL)
+                        if (Math.Abs(tag.PropertyParameter.ParameterValue.Value - p.Parameter.GetValueInUnits(parameterUnit)) < VALVARIAPreDefineValue.TOL)
                             return true;
                     }
                 }
@@ -995,11 +995,11 @@ namespace BelneLia.TorroRex.BasicScreens
             else if (flag && (rowHeight < 1 || rowHeight > 546))
                 return false;
 
-            int rowNumber;
-            bool flag1 = int.TryParse(ColumnNumber, out rowNumber);
+            int columnNumber;
+            bool flag1 = int.TryParse(ColumnNumber, out columnNumber);
             if (!flag1)
                 return false;
-            else if (flag1 && rowNumber < 23)
+            else if (flag1 && columnNumber < 23)
                 return false;
 
             int columnWidth;
@@ -1009,12 +1009,11 @@ namespace BelneLia.TorroRex.BasicScreens
             else if (flag2 && (columnWidth < 1 || columnWidth > 1000))
                 return false;
 
-            int columnNumber;
-            // Despite the local names, this parses RowNumber and ColumnNumber was parsed above.
+            int rowNumber;
             // RowNumber must reach the larger of 19 and GetGPWNum plus a margin of 25, or plus 15
             // when GetGPWNum is 1. For example, 10 gives 35, 1 gives 19 and the cap of 40 gives
             // 65, which the default RowNumber just meets.
-            bool flag3 = int.TryParse(RowNumber, out columnNumber);
+            bool flag3 = int.TryParse(RowNumber, out rowNumber);
             if (!flag3)
                 return false;
             else if (flag3)
@@ -1034,7 +1033,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     keyNum = 19;
                 }
-                if (columnNumber < keyNum)
+                if (rowNumber < keyNum)
                 {
                     return false;
                 }

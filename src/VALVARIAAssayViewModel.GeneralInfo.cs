@@ -18,7 +18,7 @@ using Microsoft.Practices.Composite.Presentation.Commands;
 namespace BelneLia.TorroRex.BasicScreens
 {
     /// <summary>
-    /// The third piece of the assay node: its event aggregator and event handlers, the general
+    /// This piece of the assay node holds its event aggregator and event handlers, the general
     /// information it shows, its children, the detail table's columns, its commands and its plot
     /// data.
     /// </summary>

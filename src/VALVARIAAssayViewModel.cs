@@ -301,14 +301,14 @@ namespace BelneLia.TorroRex.BasicScreens
                 // the same table again skips this step.
                 if (_table != value)
                 {
-                    var x = _table as BindingDataTable;
-                    if (x != null)
+                    var oldTable = _table as BindingDataTable;
+                    if (oldTable != null)
                     {
-                        var _ic = x.ItemsSource as VALVARIADataCollection;
-                        x.ItemsSource = null;
-                        if (_ic != null)
-                            _ic.Clear();
-                        x.Reset();
+                        var oldCollection = oldTable.ItemsSource as VALVARIADataCollection;
+                        oldTable.ItemsSource = null;
+                        if (oldCollection != null)
+                            oldCollection.Clear();
+                        oldTable.Reset();
                     }
                     _table = value;
                 }

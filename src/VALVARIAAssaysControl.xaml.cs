@@ -120,10 +120,10 @@ namespace BelneLia.TorroRex.BasicScreens
 
         internal void AddExportInpItem()
         {
-            CommandableSplitItem setcutbounditem = new CommandableSplitItem();
+            CommandableSplitItem exportInpItem = new CommandableSplitItem();
 
-            setcutbounditem.Content = VALVARIABasicScreensResource.MenuItem_ExportToPlusInp;
-            setcutbounditem.ToolTip = VALVARIABasicScreensResource.MenuItem_ExportToPlusInp;
+            exportInpItem.Content = VALVARIABasicScreensResource.MenuItem_ExportToPlusInp;
+            exportInpItem.ToolTip = VALVARIABasicScreensResource.MenuItem_ExportToPlusInp;
 
             Binding binding = new Binding();
             binding.Path = new PropertyPath("ExportPropertyTableToPlusInpFileCommand");
@@ -131,9 +131,9 @@ namespace BelneLia.TorroRex.BasicScreens
             // through the split button's visual tree rather than through its DataContext.
             binding.RelativeSource = new RelativeSource { AncestorType = typeof(AssaysControl), AncestorLevel = 1, Mode = RelativeSourceMode.FindAncestor };
 
-            BindingOperations.SetBinding(setcutbounditem, CommandableSplitItem.CommandProperty, binding);
+            BindingOperations.SetBinding(exportInpItem, CommandableSplitItem.CommandProperty, binding);
 
-            this.ExportSplitButton.Items.Add(setcutbounditem);
+            this.ExportSplitButton.Items.Add(exportInpItem);
         }
         
         /// <summary>

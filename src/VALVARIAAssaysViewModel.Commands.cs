@@ -248,15 +248,15 @@ namespace BelneLia.TorroRex.BasicScreens
 				var vrResult = args as VALVARIACommandComplexResult;
 				// Parameters[0] is the property name the header's unit selector sends and
 				// Parameters[1] is the unit name. Every column of that property gets the new unit.
-				string ch = (vrResult.Parameters as List<object>)[0] as string;
+				string propertyName = (vrResult.Parameters as List<object>)[0] as string;
 				string unit = (vrResult.Parameters as List<object>)[1] as string;
 				foreach (var item in this.AddedCutProperty)
 				{
 					string pro = item.PropSelectItem;
-					if (String.Equals(pro, ch))
+					if (String.Equals(pro, propertyName))
 					{
-						IValvariaUnitValue uFeild = item.CutProperty.Property.UnitDimension.FindValue(unit);
-						item.CutProperty.Property.UnitValue = uFeild;
+						IValvariaUnitValue unitValue = item.CutProperty.Property.UnitDimension.FindValue(unit);
+						item.CutProperty.Property.UnitValue = unitValue;
 						item.PropUnitSelectItem = unit;
 					}
 				}

@@ -19,7 +19,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         private void CharacterizeAllAdjustBulkPropertyInParallel(object characterizeassays)
         {
-            var options1 = _container.Resolve<IValvariaOptions>();
+            var valvariaOptions = _container.Resolve<IValvariaOptions>();
             if (!(characterizeassays is List<IValvariaAssay> assays))
             {
                 return;
@@ -39,7 +39,7 @@ namespace BelneLia.TorroRex.BasicScreens
             VALVARIAUtility.AssignAssayToProcess(assays, totalCount, dicAssayIndexList);
 
             //// write to temp assay file
-            var folder = options1.TempPath;
+            var folder = valvariaOptions.TempPath;
             if (!Directory.Exists(folder))
             {
                 Directory.CreateDirectory(folder);
@@ -50,11 +50,11 @@ namespace BelneLia.TorroRex.BasicScreens
             Dictionary<int, bool> assayAdBulkProperty = new Dictionary<int, bool>();
             for (int index = 0; index < assays.Count; index++)
             {
-                bool addBulk = assays[index].AdjustBulk;
+                bool adjustBulk = assays[index].AdjustBulk;
                 // The exported copies must carry AdjustBulk set to true, so the flag is forced on
                 // for every assay before export and the original value is kept by list position.
                 assays[index].AdjustBulk = true;
-                assayAdBulkProperty.Add(index, addBulk);
+                assayAdBulkProperty.Add(index, adjustBulk);
             }
 
             this.ExportAssayByProcess(dicAssayIndexList, folder, assayTempFiles);
@@ -200,7 +200,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // Plain concatenation with no separator, so TempPath must end with a directory
                 // separator for the file to go inside it. The file is named after the batch's
                 // first assay, for example "<uuid>.valvaria".
-                string folder = entryFolder + refAssay.uuid.ToString() + ".valvaria";
+                string filePath = entryFolder + refAssay.uuid.ToString() + ".valvaria";
 
                 var documentInstance = _container.Resolve<IValvariaDocument>();
                 var currentCase = documentInstance.GetCurrentCase();
@@ -225,17 +225,17 @@ namespace BelneLia.TorroRex.BasicScreens
                     selectedAssayNames.Add(assay.Name);
                 }
 
-                caseManager.ExportCase(currentCase, folder, selectedAssayNames, true, "");
+                caseManager.ExportCase(currentCase, filePath, selectedAssayNames, true, "");
 
                 // Batch keys come from a dictionary, so they are unique and Add cannot hit a
                 // duplicate.
-                files.Add(item.Key, folder);
+                files.Add(item.Key, filePath);
             }
         }
 
         private void RegressAssaysInParallel()
         {
-            var options1 = _container.Resolve<IValvariaOptions>();
+            var valvariaOptions = _container.Resolve<IValvariaOptions>();
             var myChar = _container.Resolve<IValvariaCharaterization>();
             int i = 0;
 
@@ -256,7 +256,7 @@ namespace BelneLia.TorroRex.BasicScreens
             VALVARIAUtility.AssignAssayToProcess(this.SelectedAssays, totalCount, dicAssayIndexList);
 
             //// write to temp assay file
-            var folder = options1.TempPath;
+            var folder = valvariaOptions.TempPath;
             if (!Directory.Exists(folder))
             {
                 Directory.CreateDirectory(folder);
@@ -352,7 +352,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         private void CharacterizeAssaysInParallel()
         {
-            var options1 = _container.Resolve<IValvariaOptions>();
+            var valvariaOptions = _container.Resolve<IValvariaOptions>();
 
             var assays = this.SelectedAssays.ToList();
             var myChar = _container.Resolve<IValvariaCharaterization>();
@@ -369,7 +369,7 @@ namespace BelneLia.TorroRex.BasicScreens
             VALVARIAUtility.AssignAssayToProcess(assays, totalCount, dicAssayIndexList);
 
             //// write to temp assay file
-            var folder = options1.TempPath;
+            var folder = valvariaOptions.TempPath;
             if (!Directory.Exists(folder))
             {
                 Directory.CreateDirectory(folder);
@@ -503,7 +503,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // skipped.
                 foreach (var childItem in Children)
                 {
-                    if (childItem.GetDataObject() is IValvariaAssay viewModel && viewModel.uuid.Equals(assay.uuid))
+                    if (childItem.GetDataObject() is IValvariaAssay childAssay && childAssay.uuid.Equals(assay.uuid))
                     {
                         assayViewModel = childItem;
                         break;

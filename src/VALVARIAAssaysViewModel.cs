@@ -614,13 +614,13 @@ namespace BelneLia.TorroRex.BasicScreens
             List<Guid> assayIds = new List<Guid>();
             // Reads SelectedAssays, not SelectedPlotAssays, and keeps only assays whose status is
             // Succeeded.
-            List<IValvariaAssay> AssayArrayValueIncludingLabWell = SelectedAssays;
-            if (AssayArrayValueIncludingLabWell != null && AssayArrayValueIncludingLabWell.Count > 0)
+            List<IValvariaAssay> selectedAssays = SelectedAssays;
+            if (selectedAssays != null && selectedAssays.Count > 0)
             {
-                foreach (IValvariaAssay tmpassay in AssayArrayValueIncludingLabWell)
+                foreach (IValvariaAssay assay in selectedAssays)
                 {
-                    if(tmpassay.Description.Status == ValvariaAssayStatus.Succeeded)
-                        assayIds.Add(tmpassay.uuid);
+                    if(assay.Description.Status == ValvariaAssayStatus.Succeeded)
+                        assayIds.Add(assay.uuid);
                 }
             }
             // The result always has two entries in this order: the list of assay ids, then a list

@@ -208,14 +208,14 @@ namespace BelneLia.TorroRex.BasicScreens
             bool CheckYieldDataSucceed = true;
             IEnumerable<IValvariaPropertyInstance> yieldList = _InputCutsTable.Properties.PropertyInstancesForProperty("CutYieldByVol");
             IValvariaUnitValue percentUnitValue = _unitTable.FindDimension("Percent").FindValue("%");
-            IValvariaPropertyInstance CutYieldByVolProperty = null;
+            IValvariaPropertyInstance cutYieldProperty = null;
             IValvariaPropertyValue PropertyCellValue = null;
             if (yieldList != null && yieldList.Count() > 0)
             {
-                CutYieldByVolProperty = yieldList.ToList()[0];
+                cutYieldProperty = yieldList.ToList()[0];
                 if (_WholeCrudeCut != null)
                 {
-                    PropertyCellValue = _InputCutsTable[_WholeCrudeCut, CutYieldByVolProperty];
+                    PropertyCellValue = _InputCutsTable[_WholeCrudeCut, cutYieldProperty];
                     if (PropertyCellValue != null && PropertyCellValue.VType == ValvariaValueType.Value)
                     {
                         if (Math.Abs(PropertyCellValue.GetValueInUnits(percentUnitValue) - 100.0) > VALVARIAPreDefineValue.TOL)
@@ -230,24 +230,24 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     if (Math.Abs(_FullCutsWithoutDeferredCutDic.Values.ToList().Last<IValvariaCutDescription>().UpperTemperature.ValueInCurrentUnits - VALVARIAPreDefineValue.FBP) < VALVARIAPreDefineValue.TOL)
                     {
-                        double totalCrudeInCutVol = 0.0;
-                        bool CutVolNumericFlag = true;
+                        double totalCutYield = 0.0;
+                        bool allCutYieldsNumeric = true;
                         foreach (IValvariaCutDescription c in _FullCutsWithoutDeferredCutDic.Values)
                         {
-                            PropertyCellValue = _InputCutsTable[c, CutYieldByVolProperty];
+                            PropertyCellValue = _InputCutsTable[c, cutYieldProperty];
                             if (PropertyCellValue != null && PropertyCellValue.VType == ValvariaValueType.Value)
                             {
-                                totalCrudeInCutVol += PropertyCellValue.GetValueInUnits(percentUnitValue);
+                                totalCutYield += PropertyCellValue.GetValueInUnits(percentUnitValue);
                             }
                             else
                             {
-                                CutVolNumericFlag = false;
+                                allCutYieldsNumeric = false;
                                 break;
                             }
                         }
                         // The sum check is skipped when any chain cut lacks a numeric yield,
                         // because a partial sum cannot reach 100.
-                        if (CutVolNumericFlag && Math.Abs(totalCrudeInCutVol - 100.0) > VALVARIAPreDefineValue.TOL)
+                        if (allCutYieldsNumeric && Math.Abs(totalCutYield - 100.0) > VALVARIAPreDefineValue.TOL)
                         {
                             string wrongCutStr = string.Empty;
                             // Lists the chain as "Name(low to up)," and the last cut as "Name(low
@@ -264,15 +264,13 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
             }
 
-            // The weight-yield check repeats the volume logic, and the Vol-named locals are reused
-            // for the CutYieldByWt property.
             yieldList = _InputCutsTable.Properties.PropertyInstancesForProperty("CutYieldByWt");
             if (yieldList != null && yieldList.Count() > 0)
             {
-                CutYieldByVolProperty = yieldList.ToList()[0];
+                cutYieldProperty = yieldList.ToList()[0];
                 if (_WholeCrudeCut != null)
                 {
-                    PropertyCellValue = _InputCutsTable[_WholeCrudeCut, CutYieldByVolProperty];
+                    PropertyCellValue = _InputCutsTable[_WholeCrudeCut, cutYieldProperty];
                     if (PropertyCellValue != null && PropertyCellValue.VType == ValvariaValueType.Value)
                     {
                         if (Math.Abs(PropertyCellValue.GetValueInUnits(percentUnitValue) - 100.0) > VALVARIAPreDefineValue.TOL)
@@ -286,22 +284,22 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     if (Math.Abs(_FullCutsWithoutDeferredCutDic.Values.ToList().Last<IValvariaCutDescription>().UpperTemperature.ValueInCurrentUnits - VALVARIAPreDefineValue.FBP) < VALVARIAPreDefineValue.TOL)
                     {
-                        double totalCrudeInCutVol = 0.0;
-                        bool CutVolNumericFlag = true;
+                        double totalCutYield = 0.0;
+                        bool allCutYieldsNumeric = true;
                         foreach (IValvariaCutDescription c in _FullCutsWithoutDeferredCutDic.Values)
                         {
-                            PropertyCellValue = _InputCutsTable[c, CutYieldByVolProperty];
+                            PropertyCellValue = _InputCutsTable[c, cutYieldProperty];
                             if (PropertyCellValue != null && PropertyCellValue.VType == ValvariaValueType.Value)
                             {
-                                totalCrudeInCutVol += PropertyCellValue.GetValueInUnits(percentUnitValue);
+                                totalCutYield += PropertyCellValue.GetValueInUnits(percentUnitValue);
                             }
                             else
                             {
-                                CutVolNumericFlag = false;
+                                allCutYieldsNumeric = false;
                                 break;
                             }
                         }
-                        if (CutVolNumericFlag && Math.Abs(totalCrudeInCutVol - 100.0) > VALVARIAPreDefineValue.TOL)
+                        if (allCutYieldsNumeric && Math.Abs(totalCutYield - 100.0) > VALVARIAPreDefineValue.TOL)
                         {
                             string wrongCutStr = string.Empty;
                             foreach (string lowTemp in _FullCutsWithoutDeferredCutDic.Keys)
@@ -389,8 +387,8 @@ namespace BelneLia.TorroRex.BasicScreens
             if(_FullCutsWithoutDeferredCutDic.Count>=2)
             {
                 //to make sure every cuts were covered
-                double lightCut = -1000;
-                double heavyCut = -1000;
+                double previousValue = -1000;
+                double currentValue = -1000;
                 int lightCutIdx = 0;
                 for (int cIdx = 0; cIdx < _FullCutsWithoutDeferredCutDic.Count; cIdx++)
                 {
@@ -398,7 +396,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     IValvariaPropertyValue PropertyCellValue = _InputCutsTable[cut, StdLiquidDensityProperty];
                     if (PropertyCellValue != null && PropertyCellValue.VType == ValvariaValueType.Value)
                     {
-                        lightCut = PropertyCellValue.ValueInCurrentUnits;
+                        previousValue = PropertyCellValue.ValueInCurrentUnits;
                         lightCutIdx = cIdx;
                         break;
                     }
@@ -410,7 +408,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     IValvariaPropertyValue PropertyCellValue = _InputCutsTable[cut, StdLiquidDensityProperty];
                     if (PropertyCellValue != null && PropertyCellValue.VType == ValvariaValueType.Value)
                     {
-                        heavyCut = PropertyCellValue.ValueInCurrentUnits;
+                        currentValue = PropertyCellValue.ValueInCurrentUnits;
                     }
                     else
                     {
@@ -418,7 +416,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     if (isDensityAPIFlag)
                     {
-                        if (lightCut < heavyCut)
+                        if (previousValue < currentValue)
                         {
                             _option.AddMessageToProfileGenerateLogFile("StdLiquidDensity cut values are questionable because they are not decreased from light end to heavy end");
                             CheckAPIDataSucceed = false;
@@ -426,13 +424,13 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     else
                     {
-                        if (lightCut > heavyCut)
+                        if (previousValue > currentValue)
                         {
                             _option.AddMessageToProfileGenerateLogFile("StdLiquidDensity cut values are questionable because they are not increased from light end to heavy end");
                             CheckAPIDataSucceed = false;
                         }
                     }
-                    lightCut = heavyCut;
+                    previousValue = currentValue;
                 }
             }
             return CheckAPIDataSucceed;
@@ -1017,11 +1015,11 @@ namespace BelneLia.TorroRex.BasicScreens
             if (!_TANInputOK)
                 return;
             {
-                IValvariaPropertyInstance WaterContentProperty = _assay.MergedRawData.Properties.PropertyInstances.FirstOrDefault(p => p.Property.Name == "TotalAcidNumber");
-                if (WaterContentProperty != null)
+                IValvariaPropertyInstance TotalAcidNumberProperty = _assay.MergedRawData.Properties.PropertyInstances.FirstOrDefault(p => p.Property.Name == "TotalAcidNumber");
+                if (TotalAcidNumberProperty != null)
                 {
-                    VALVARIAMcProfileGeneratorHelper.CheckPropertyRegression(_assay, WaterContentProperty);
-                    VALVARIAMcProfileGeneratorHelper.CheckClassRegression(_assay, WaterContentProperty);
+                    VALVARIAMcProfileGeneratorHelper.CheckPropertyRegression(_assay, TotalAcidNumberProperty);
+                    VALVARIAMcProfileGeneratorHelper.CheckClassRegression(_assay, TotalAcidNumberProperty);
                 }
             }
         }

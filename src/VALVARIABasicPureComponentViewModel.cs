@@ -326,28 +326,28 @@ namespace BelneLia.TorroRex.BasicScreens
             var tag = (Table.Columns[index + 1].Tag as VALVARIADataTag);
             var cut = tag.CutDescription;
             IValvariaPropertyValue prop = isLowTemp ? cut.LowerTemperature : cut.UpperTemperature;
-            double i;
+            double value;
             ValvariaValueType type;
             ValvariaRelative r;
             // Values are tried in a fixed order. A plain number (current culture) is stored in
             // default units. Next, a value with a type and relationship is stored as relative in
             // current units. The last parser is a fallback. If none of them parses, the cut keeps
             // its previous value.
-            if (double.TryParse(record.DataColumns[index + 1].ToString(), out i))
+            if (double.TryParse(record.DataColumns[index + 1].ToString(), out value))
             {
                 prop.VType = ValvariaValueType.Default;
-                prop.ValueInDefaultUnits = i;
+                prop.ValueInDefaultUnits = value;
             }
-            else if (VALVARIAGetValueUtility.GetPropertyValueFromsValue(record.DataColumns[index + 1].ToString(), out type, out r, out i))
+            else if (VALVARIAGetValueUtility.GetPropertyValueFromsValue(record.DataColumns[index + 1].ToString(), out type, out r, out value))
             {
                 prop.VType = type;
                 prop.Relationship = r;
-                prop.RelativeValueInCurrentUnits = i;
+                prop.RelativeValueInCurrentUnits = value;
             }
-            else if (VALVARIAGetValueUtility.getPropertyValueFromsValue(record.DataColumns[index + 1].ToString(), out i))
+            else if (VALVARIAGetValueUtility.getPropertyValueFromsValue(record.DataColumns[index + 1].ToString(), out value))
             {
                 prop.VType = ValvariaValueType.Default;
-                prop.ValueInDefaultUnits = i;
+                prop.ValueInDefaultUnits = value;
             }
         }
 

@@ -306,12 +306,12 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 if (valvariaAssay != null && valvariaAssay.Description.Status == ValvariaAssayStatus.ValvariaAssayCharacterized)
                 {
-                    Boolean flag = true; //need to add into selectedGuidList
+                    Boolean offer = true; //need to add into selectedGuidList
                     // exclude all the assays on average info grid
                     foreach (string str in names)
                     {
                         if (valvariaAssay.Name == str)
-                            flag = false; // this assay on grid, remove from the selectedGuidList
+                            offer = false; // this assay on grid, remove from the selectedGuidList
                     }
                     //further exclude all composite assay with node assay on info grid
                     if (valvariaAssay.AssayType == ValvariaAssayType.Blend)
@@ -319,11 +319,11 @@ namespace BelneLia.TorroRex.BasicScreens
                         Boolean flag1 = this.ViewModel.CheckCrossReference(valvariaAssay);
                         if (flag1)
                         {
-                            flag = false;
+                            offer = false;
                         }
                     }
                         
-                    if (flag) selectedGuidList.Add(((IValvariaObject)valvariaAssay).uuid);
+                    if (offer) selectedGuidList.Add(((IValvariaObject)valvariaAssay).uuid);
                 }
             }
             _BlendSelectAssayVM = new VALVARIABlendSelectAssayVM(valvariaCase, false, selectedGuidList, _container.Resolve<Microsoft.Practices.Composite.Events.IEventAggregator>());
@@ -339,19 +339,19 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     if (valvariaAssay != null && valvariaAssay.Description.Status == ValvariaAssayStatus.ValvariaAssayCharacterized)
                     {
-                        Boolean flag = false;
+                        Boolean inBlend = false;
                         foreach (string str in names)
                         {
                             if (valvariaAssay.Name == str)
-                                flag = true;
+                                inBlend = true;
                         }
                         foreach (Guid guid in _BlendSelectAssayVM.SelectedAssayGuidList)
                         {
                             if (((IValvariaObject)valvariaAssay).uuid == guid)
-                                flag = true;
+                                inBlend = true;
                         }
 
-                        if (flag)
+                        if (inBlend)
                             names_new.Add(valvariaAssay.Name);
                     }
                 }

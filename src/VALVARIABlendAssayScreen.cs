@@ -51,11 +51,11 @@ namespace BelneLia.TorroRex.BasicScreens
                 ViewModel.ScreenOpened = true;
                 IValvariaBlend blendAsAssay = ViewModel.GetDataObject() as IValvariaBlend;
 
-                VALVARIABlendAssayControl _blendScreen = new VALVARIABlendAssayControl(ViewModel, container);
-                _blendScreen.ViewModel = ViewModel;
+                VALVARIABlendAssayControl blendControl = new VALVARIABlendAssayControl(ViewModel, container);
+                blendControl.ViewModel = ViewModel;
 
 
-                this.Content = _blendScreen;
+                this.Content = blendControl;
             }
             VALVARIAShellHelpers.BindScreenZoomToScaleTransform(this);
 

@@ -228,13 +228,13 @@ namespace BelneLia.TorroRex.BasicScreens
           continue;
         // True when the assay is not yet in the blend, so it may be offered. Example: the case has
         // characterized A, B and C and the blend holds A, so the dialog offers B and C.
-        bool isAssayAdded = true;
+        bool canBeOffered = true;
         foreach (IValvariaAssay AssayInBlend in AssaysInBlend)
         {
           if (assay.uuid == AssayInBlend.uuid)
-            isAssayAdded = false;
+            canBeOffered = false;
         }
-        if (isAssayAdded)
+        if (canBeOffered)
           allAssayGuidInCase.Add(assay.uuid);
       }
 
@@ -263,18 +263,18 @@ namespace BelneLia.TorroRex.BasicScreens
               continue;
             // The new list is the assays already in the blend plus those ticked in the dialog, in
             // case order. Example: blend A plus ticked C gives [A, C].
-            bool isNewAssay = false;
+            bool goesInBlend = false;
             foreach (IValvariaAssay AssayInBlend in AssaysInBlend)
             {
               if (assay.uuid == AssayInBlend.uuid)
-                isNewAssay = true;
+                goesInBlend = true;
             }
             foreach (Guid guid in _BlendSelectAssayVM.SelectedAssayGuidList)
             {
               if (assay.uuid == guid)
-                isNewAssay = true;
+                goesInBlend = true;
             }
-            if (isNewAssay)
+            if (goesInBlend)
               assayUUIDList.Add(assay.uuid);
           }
 
