@@ -502,7 +502,7 @@ namespace BelneLia.TorroRex.BasicScreens
 				}
 			}
 
-			Dictionary<int, bool> readOnlyAabledProperty = new Dictionary<int, bool>();
+			Dictionary<int, bool> readOnlyRows = new Dictionary<int, bool>();
 			foreach (string propName in propertyList)
 			{
 				// null means the property gets no row at all; 0 gives a row that is deselected and
@@ -520,7 +520,7 @@ namespace BelneLia.TorroRex.BasicScreens
 					{
 						if (Assay.MolChar.ListRegData.ContainsKey(propName))
 							Assay.MolChar.ListRegData.Remove(propName);
-						readOnlyAabledProperty.Add(tableRows.DataRecords.Count, true);
+						readOnlyRows.Add(tableRows.DataRecords.Count, true);
 					}
 					VALVARIADataRecord row = new VALVARIADataRecord();
 
@@ -572,7 +572,7 @@ namespace BelneLia.TorroRex.BasicScreens
 			if (RawData.DataRecords.Count > 0)
 				_IsMCRegressionComplete = true;
 
-			foreach(int rowIndex in readOnlyAabledProperty.Keys)
+			foreach(int rowIndex in readOnlyRows.Keys)
 			{
 				dataTable.Rows[rowIndex][0].IsReadOnly=true;
 				dataTable.Rows[rowIndex][0].Tooltip = VALVARIABasicScreensResource.TooltipPropertyHasNoDataPoint;

@@ -80,16 +80,16 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <summary>
         /// From an Original Control Get Type Control
         /// </summary>
-        public static DependencyObject GetChildByType(DependencyObject orginctrl, Type type, string name)
+        public static DependencyObject GetChildByType(DependencyObject originControl, Type type, string name)
         {
             // Depth-first, pre-order search. It returns the first element whose type is type or
             // derives from it and whose Name equals name. It returns null when nothing matches or
-            // orginctrl is null.
-            if (orginctrl == null) return null;
-            int count = VisualTreeHelper.GetChildrenCount(orginctrl);
+            // originControl is null.
+            if (originControl == null) return null;
+            int count = VisualTreeHelper.GetChildrenCount(originControl);
             for (int i = 0; i < count; i++)
             {
-                DependencyObject child = VisualTreeHelper.GetChild(orginctrl, i);
+                DependencyObject child = VisualTreeHelper.GetChild(originControl, i);
                 if (child == null) return null;
                 if ((child.GetType().IsSubclassOf(type) || child.GetType().Equals(type))
                     && child is FrameworkElement && (child as FrameworkElement).Name.Equals(name))

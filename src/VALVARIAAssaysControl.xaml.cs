@@ -503,7 +503,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// removed, so a run keeps its first one: [A, Sep, Sep, Sep, B] becomes [A, Sep, B]. A
         /// leading or trailing single separator stays.
         /// </summary>
-        private void ClearAdjacentSeperator(ContextMenu menu)
+        private void ClearAdjacentSeparators(ContextMenu menu)
         {
             List<object> removeItems = new List<object>();
             int count = menu.Items.Count;
@@ -700,7 +700,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // The fixed-position inserts above can leave two separators side by side, so runs
                 // of them are collapsed here. This runs only for the non-cell, non-row-header
                 // branch.
-                ClearAdjacentSeperator(e.DefaultContextMenu);
+                ClearAdjacentSeparators(e.DefaultContextMenu);
             }
         }
 

@@ -214,7 +214,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     else if(tag.DataType == VALVARIADataColumnType.CutProperty)
                     {
-                        bool isHasSetTemplete = false;
+                        bool isTemplateSet = false;
                         for(int i = 0; i < viewModel.AddedCutProperty.Count; i ++)
                         {
                             VALVARIACutPropertyVM propVM = viewModel.GetCutPropVM(i);
@@ -227,11 +227,11 @@ namespace BelneLia.TorroRex.BasicScreens
                             && propVM.PropUnitList.Count > 1)
                             {
                                 column.HeaderContentTemplate = this.FindResource("PropertyCutAndUnitSelectorColumnHeaderTemplate") as DataTemplate;
-                                isHasSetTemplete = true;
+                                isTemplateSet = true;
                                 break;
                             }
                         }
-                        if (!isHasSetTemplete)
+                        if (!isTemplateSet)
                             column.HeaderContentTemplate = null;
                     }
                 }

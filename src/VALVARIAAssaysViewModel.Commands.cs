@@ -293,8 +293,8 @@ namespace BelneLia.TorroRex.BasicScreens
 				// and passed a string Parameter.
 				if (vrResult.Result != null && vrResult.Parameter is string)
 				{
-					IValvariaComponentList listValvariaCompoentLists = this.UnityContainer.Resolve<IValvariaComponentList>();
-					string displayname = listValvariaCompoentLists.GetComponentNameByDisplayName(vrResult.Parameter as string);
+					IValvariaComponentList componentList = this.UnityContainer.Resolve<IValvariaComponentList>();
+					string displayname = componentList.GetComponentNameByDisplayName(vrResult.Parameter as string);
 					vrResult.Result = displayname;
 				}
 			}

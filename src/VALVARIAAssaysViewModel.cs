@@ -478,11 +478,11 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private void ExecuteAutoGenerateMCProfileCommand(object args)
         {
-            VALVARIAAutoGenerateMCProfileConfigureDlg generateMCProfileCondigureDlg = new VALVARIAAutoGenerateMCProfileConfigureDlg();
+            VALVARIAAutoGenerateMCProfileConfigureDlg generateMCProfileConfigureDlg = new VALVARIAAutoGenerateMCProfileConfigureDlg();
             IValvariaOptions dlgOptions = this.UnityContainer.Resolve<IValvariaOptions>();
-            generateMCProfileCondigureDlg.Option = dlgOptions;
-            generateMCProfileCondigureDlg.InitializeData();
-            bool? res = generateMCProfileCondigureDlg.ShowDialog();
+            generateMCProfileConfigureDlg.Option = dlgOptions;
+            generateMCProfileConfigureDlg.InitializeData();
+            bool? res = generateMCProfileConfigureDlg.ShowDialog();
             // A null dialog result is treated like acceptance. Only an explicit false cancels.
             if (res != false)
             {
@@ -526,7 +526,7 @@ namespace BelneLia.TorroRex.BasicScreens
                                         mcViewModel.InitializeControlViewModels(assay);
                                         // Whether to use the second version comes from the choice made
                                         // in the configure dialog.
-                                        mcViewModel.AutoGenerateProfile(generateMCProfileCondigureDlg.isSecondVersion());
+                                        mcViewModel.AutoGenerateProfile(generateMCProfileConfigureDlg.isSecondVersion());
                                     }
                                     catch (Exception ex)
                                     {
@@ -591,14 +591,14 @@ namespace BelneLia.TorroRex.BasicScreens
             if (plotAssays == null || plotAssays.Count == 0) return null;
             // Counts succeeded molecular-characterized assays whose MolChar has RegStatusFlag
             // equal to 1.
-            int countForCharcterMC = plotAssays.Count(assay => (assay.MolecularCharacterization && assay.Description.Status == ValvariaAssayStatus.Succeeded && assay.MolChar != null && assay.MolChar.RegStatusFlag == 1));
-            int countForCharactedAssays = plotAssays.Count(assay => ( assay.Description.Status == ValvariaAssayStatus.Succeeded));
+            int countForCharacterizedMC = plotAssays.Count(assay => (assay.MolecularCharacterization && assay.Description.Status == ValvariaAssayStatus.Succeeded && assay.MolChar != null && assay.MolChar.RegStatusFlag == 1));
+            int countForSucceededAssays = plotAssays.Count(assay => ( assay.Description.Status == ValvariaAssayStatus.Succeeded));
             // Example: three selected assays, two succeeded, one of those qualifying under the
             // count above. Then hasMoreAssays is true (2 >= 2) and hasAssaysBlend is true (1 >=
             // 1).
-            bool hasMoreAssays = countForCharactedAssays >= 2 ? true : false;
-            bool hasAssaysBlend = countForCharcterMC >= 1 ? true : false;
-            if (countForCharactedAssays == 0) return null;
+            bool hasMoreAssays = countForSucceededAssays >= 2 ? true : false;
+            bool hasAssaysBlend = countForCharacterizedMC >= 1 ? true : false;
+            if (countForSucceededAssays == 0) return null;
 
             return VALVARIAUtility.ConventionalCharacterizationForAssayNodeOrItsSubNodeGroup(hasMoreAssays, hasAssaysBlend);
 

@@ -981,23 +981,23 @@ namespace BelneLia.TorroRex.BasicScreens
             // Viscosity data points beyond two are treated as spare, and k2 then k3 each take one.
             // Example: 4 points leave 2, so both are turned on; 3 points leave 1, so only k2 is. A
             // parameter already marked does not use up a point.
-            int viscostyPropertyDataPoints = AFAMMCDataPointsAndRegresseParameterCheck.GetViscosityPropertyDataPoints(_assay, _unitTable) - 2;
-            if (viscostyPropertyDataPoints > 0 && K2K3ShouldBeRegressed())
+            int spareViscosityDataPoints = AFAMMCDataPointsAndRegresseParameterCheck.GetViscosityPropertyDataPoints(_assay, _unitTable) - 2;
+            if (spareViscosityDataPoints > 0 && K2K3ShouldBeRegressed())
             {
                 IValvariaAssayMCParamBase target = _assay.MolChar.ListViscosity.FirstOrDefault<IValvariaAssayMCParamBase>(p => p.MCParamName.Equals("k2"));
-                if(viscostyPropertyDataPoints>0)
+                if(spareViscosityDataPoints>0)
                 if (target!=null&&!target.MCToBeRegressed)
                 {
                     target.MCToBeRegressed = true;
-                    viscostyPropertyDataPoints--;
+                    spareViscosityDataPoints--;
                 }
-                if (viscostyPropertyDataPoints > 0)
+                if (spareViscosityDataPoints > 0)
                 {
                     target = _assay.MolChar.ListViscosity.FirstOrDefault<IValvariaAssayMCParamBase>(p => p.MCParamName.Equals("k3"));
                     if (target != null && !target.MCToBeRegressed)
                     {
                         target.MCToBeRegressed = true;
-                        viscostyPropertyDataPoints--;
+                        spareViscosityDataPoints--;
                     }
                 }
             }

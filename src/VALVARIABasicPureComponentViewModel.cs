@@ -417,12 +417,12 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     continue;
                 }
-                double lowTemprature = pcCut.LowerTemperature.GetValueInUnits(unit);
-                string lowTempratureString = VALVARIAUtility.ConvertSpecialValueToString(lowTemprature);
-                double upTemprature = pcCut.UpperTemperature.GetValueInUnits(unit);
-                string upTempratureString = VALVARIAUtility.ConvertSpecialValueToString(upTemprature);
-                bool l = VALVARIAUtility.EqualsCutTemp(lt, lowTemprature, lowTempratureString);
-                bool u = VALVARIAUtility.EqualsCutTemp(ut, upTemprature, upTempratureString);
+                double lowTemperature = pcCut.LowerTemperature.GetValueInUnits(unit);
+                string lowTemperatureString = VALVARIAUtility.ConvertSpecialValueToString(lowTemperature);
+                double upTemperature = pcCut.UpperTemperature.GetValueInUnits(unit);
+                string upTemperatureString = VALVARIAUtility.ConvertSpecialValueToString(upTemperature);
+                bool l = VALVARIAUtility.EqualsCutTemp(lt, lowTemperature, lowTemperatureString);
+                bool u = VALVARIAUtility.EqualsCutTemp(ut, upTemperature, upTemperatureString);
                 // A cut is the same only when both its lower and upper bounds match.
                 if (l & u)
                 {
@@ -550,10 +550,10 @@ namespace BelneLia.TorroRex.BasicScreens
             // contains more than one keyword, Mass is checked first, then Volume, then Mole.
             foreach ( IValvariaCutDescription element in ComponentsTable.Cuts.Cuts)
             {
-                IEnumerable < KeyValuePair <IValvariaPropertyInstance, IValvariaPropertyValue > > cutPropertysPair= ComponentsTable.ValuesForCut(element);
-                if (cutPropertysPair.Count()>0)
+                IEnumerable < KeyValuePair <IValvariaPropertyInstance, IValvariaPropertyValue > > cutPropertyPairs= ComponentsTable.ValuesForCut(element);
+                if (cutPropertyPairs.Count()>0)
                 {
-                    foreach (KeyValuePair<IValvariaPropertyInstance, IValvariaPropertyValue> cutPropertyPair in cutPropertysPair)
+                    foreach (KeyValuePair<IValvariaPropertyInstance, IValvariaPropertyValue> cutPropertyPair in cutPropertyPairs)
                     {
                         if (!cutPropertyPair.Key.Description.Contains("MassComposition") && !cutPropertyPair.Key.Description.Contains("VolumeComposition") && !cutPropertyPair.Key.Description.Contains("MoleComposition"))
                         {
@@ -595,20 +595,20 @@ namespace BelneLia.TorroRex.BasicScreens
             IValvariaPropertiesForCutsTable inputTable=assay.namedRawDataCuts["Input"];
             if (inputTable == null || inputTable.Properties == null)
                 return basis;
-            bool hasWeightYields = false, hasVolumnYields = false;
+            bool hasWeightYields = false, hasVolumeYields = false;
             foreach (var input in inputTable.Properties.PropertyInstances)
             {
-                if (input.Property.Name.Equals("CutYieldByVol")) hasVolumnYields = true;
+                if (input.Property.Name.Equals("CutYieldByVol")) hasVolumeYields = true;
                 if (input.Property.Name.Equals("CutYieldByWt")) hasWeightYields = true;
-                if (hasWeightYields && hasVolumnYields) break;
+                if (hasWeightYields && hasVolumeYields) break;
             }
             // Only volume yields give the volume basis, and only weight yields give the mass
             // basis. Both or neither give an empty string.
-            if (!hasWeightYields && hasVolumnYields)
+            if (!hasWeightYields && hasVolumeYields)
             {
                 basis = VALVARIABasicScreensResource.TextVolumeBasis;
             }
-            else if(hasWeightYields && !hasVolumnYields)
+            else if(hasWeightYields && !hasVolumeYields)
             {
                 basis = VALVARIABasicScreensResource.TextMassBasis;
             }
