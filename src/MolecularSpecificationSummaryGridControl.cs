@@ -96,7 +96,7 @@ namespace BelneLia.TorroRex.BasicScreens
             if (grid.CurrentCell.Data.Column == null)
                 return;
 
-            if (!(grid.CurrentCell.Data.Column as BindingDataColumn is BindingDataColumn))
+            if (!(grid.CurrentCell.Data.Column is BindingDataColumn))
                 return;
 
 
@@ -116,15 +116,13 @@ namespace BelneLia.TorroRex.BasicScreens
                 // turning it on must pass validation first.
                 if (cellvalue.MCToBeRegressed != null)
                 {
-                    bool tempvalue = (bool)cellvalue.MCToBeRegressed;
-                    if (tempvalue == true)
+                    if (cellvalue.MCToBeRegressed == true)
                     {
                         cellvalue.MCToBeRegressed = !(bool)cellvalue.MCToBeRegressed;
                     }
                     else
                     {
                         bool flag = true;
-                        string productName = VALVARIAShellResource.Shell_ProductName;
                         string detail = string.Empty;
 
                         var assay = vm.Assay;

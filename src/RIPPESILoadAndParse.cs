@@ -161,7 +161,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 // GetCutName yields only digits here. The number is used as an index into
                 // ListMCAdvData, so it must be a valid position there.
-                lvl = Convert.ToInt32(cutStr.ToString());
+                lvl = Convert.ToInt32(cutStr);
                 IValvariaAssayMCAdvData valvariaAssayMC = assay.MolChar.ListMCAdvData[lvl];
                 // This clears the NOISE and ToF data and all three FT-ICR sets of the cut, not
                 // only the mode being imported.
@@ -198,8 +198,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 Dictionary<string, double[,]> sxMWDic = new Dictionary<string, double[,]>();
                 Dictionary<string, double> classSignalDic = new Dictionary<string, double>();
 
-                int myCurrentSheetIdx = _xls.SheetCount;
-                myCurrentSheetIdx = 1;
+                int myCurrentSheetIdx = 1;
                 // FlexCel sheet indexes are 1-based, and every sheet is visited.
                 for (; myCurrentSheetIdx <= _xls.SheetCount; myCurrentSheetIdx++)
                 {
@@ -215,7 +214,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     // Every other tab is read as a carbon-number by Z grid for one class.
                     if (!tabName.Contains("类型") && !tabName.ToUpperInvariant().Contains("INTENSITY") && !tabName.ToUpperInvariant().Contains("SIGNAL"))
                     {
-                        tabName = IdentifyESIClass(_esiType, tabName.ToString());
+                        tabName = IdentifyESIClass(_esiType, tabName);
                         // An empty mapping means the class is not used in this mode, so the tab is
                         // skipped without a log entry.
                         if (tabName == "")
@@ -248,7 +247,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         bool bStart = false;
                         if (!string.IsNullOrEmpty(cutStr))
                         {
-                            cutcount = Convert.ToInt32(cutStr.ToString());
+                            cutcount = Convert.ToInt32(cutStr);
                         }
 
                         // check if this is a class-tab-type
@@ -264,7 +263,6 @@ namespace BelneLia.TorroRex.BasicScreens
                             if (o != null && o_next!=null && o.ToString().Contains("Z") && o_next.ToString().Contains("C#"))
                             {
                                 bStart = true;
-                                Regex myReScan = new Regex(@"\d+", RegexOptions.IgnoreCase);
                                 classStartRowIndex = iRow;
 
                             }
@@ -391,7 +389,7 @@ namespace BelneLia.TorroRex.BasicScreens
                                                     double myMassPer = 1.0 / myMass;
                                                     // A class name that joins several classes with '|'
                                                     // feeds identical values into each of them.
-                                                    string[] sTypes = tabName.ToString().Split('|');
+                                                    string[] sTypes = tabName.Split('|');
                                                     foreach (string myType in sTypes)
                                                     {
                                                         if (iDBE >= 0)
@@ -429,7 +427,6 @@ namespace BelneLia.TorroRex.BasicScreens
                             if (o != null && o2 != null && o.ToString().Contains("类型") && o2.ToString().Contains("%"))
                             {
                                 bStart = true;
-                                Regex myReScan = new Regex(@"\d+", RegexOptions.IgnoreCase);
                                 classStartRowIndex = iRow;
                             }
                             else if (o2 == null && classStartRowIndex != -1)
@@ -472,8 +469,8 @@ namespace BelneLia.TorroRex.BasicScreens
                                                 double.TryParse(oRow.ToString(), out myPercentage);
                                                 myPercentage = myPercentage / 100;
 
-                                                string s = IdentifyESIClass(_esiType, myClassNameType.ToString());
-                                                string[] sSub = s.ToString().Split('|');
+                                                string s = IdentifyESIClass(_esiType, myClassNameType);
+                                                string[] sSub = s.Split('|');
                                                 foreach (string myClass in sSub)
                                                 {
                                                     if (myClass == "")
@@ -540,9 +537,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 foreach (KeyValuePair<string, double> myElement in classSignalDic)
                 {
                     //Normalize
-                    double iSum = 0;
-                    iSum = classSignalDic[myElement.Key] / iTotalIntensity;
-                    myData.SignalClassDictionary.Add(myElement.Key, iSum);
+                    double share = classSignalDic[myElement.Key] / iTotalIntensity;
+                    myData.SignalClassDictionary.Add(myElement.Key, share);
                 }
 
 

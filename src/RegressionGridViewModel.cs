@@ -234,8 +234,7 @@ namespace BelneLia.TorroRex.BasicScreens
         private bool checkRegMax(string StrInput)
         {
             short iMax;
-            bool bConvert = false;
-            bConvert = short.TryParse(StrInput, out iMax);
+            bool bConvert = short.TryParse(StrInput, out iMax);
             if (!bConvert)
             {
                 MessageBox.Show(VALVARIABasicScreensResource.Msg_MCInvalidIterationNumber, VALVARIAShellResource.Shell_ProductName,MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -257,8 +256,7 @@ namespace BelneLia.TorroRex.BasicScreens
 		private bool checkRegTol(string StrInput)
         {
             double tolerance;
-            bool bConvert = false;
-            bConvert = double.TryParse(StrInput, out tolerance);
+            bool bConvert = double.TryParse(StrInput, out tolerance);
             if (!bConvert)
             {
                 MessageBox.Show(VALVARIABasicScreensResource.Msg_MCInvalidToleranceValue, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -278,8 +276,7 @@ namespace BelneLia.TorroRex.BasicScreens
 		public bool checkRegStd(string StrInput)
         {
             double RegStd;
-            bool bConvert = false;
-            bConvert = double.TryParse(StrInput, out RegStd);
+            bool bConvert = double.TryParse(StrInput, out RegStd);
             if (!bConvert)
             {
                 MessageBox.Show(VALVARIABasicScreensResource.Msg_MCInvalidStdDevValue, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -763,7 +760,7 @@ namespace BelneLia.TorroRex.BasicScreens
 			if (data == null)
 				return;
 
-			int propertyIndex = (int)VALVARIAUtility.GetDataIndexFromString(e.PropertyName);
+			int propertyIndex = VALVARIAUtility.GetDataIndexFromString(e.PropertyName);
 			if (propertyIndex < 0)
 				return;
 
@@ -775,9 +772,9 @@ namespace BelneLia.TorroRex.BasicScreens
 
 			// An invalid standard deviation is never written to the list; it only marks the fit
 			// incomplete when its row is selected.
-			if (!checkRegStd (((VALVARIADataRecord)data).DataColumns[2].ToString()))
+			if (!checkRegStd (data.DataColumns[2].ToString()))
 			{
-				Nullable<bool> optional = ((VALVARIADataRecord)data).DataColumns[0] as Nullable<bool>;
+				Nullable<bool> optional = data.DataColumns[0] as Nullable<bool>;
 				if (optional.HasValue && optional.Value)
 					IsMCRegressionComplete = false;
 			}
@@ -785,8 +782,8 @@ namespace BelneLia.TorroRex.BasicScreens
 			{
 				if (propertyIndex>0)
 				    IsMCRegressionComplete = true;
-				bool isSelected = ((VALVARIADataRecord)data).DataColumns[0].ToString().Equals(Boolean.TrueString);
-				string propName = ((VALVARIADataRecord)data).DataColumns[1].ToString();
+				bool isSelected = data.DataColumns[0].ToString().Equals(Boolean.TrueString);
+				string propName = data.DataColumns[1].ToString();
 				IValvariaPropertiesForCutsTable cutTable = RegressProperty.GetCutTableContainsTheProperty(Assay, propName);
 				if (cutTable == null)
 					return;
@@ -840,7 +837,7 @@ namespace BelneLia.TorroRex.BasicScreens
 					// selected.
 					if (Assay.MolChar.ListRegData.ContainsKey(propName))
 					{
-						Assay.MolChar.ListRegData[propName].MCRegStdDev = Convert.ToDouble(((VALVARIADataRecord)data).DataColumns[2].ToString());
+						Assay.MolChar.ListRegData[propName].MCRegStdDev = Convert.ToDouble(data.DataColumns[2].ToString());
 				}
 				}
 

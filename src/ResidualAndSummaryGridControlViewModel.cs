@@ -256,7 +256,6 @@ namespace BelneLia.TorroRex.BasicScreens
                 var propertyValue = cutsTable[cut, pi];
                 if (propertyValue != null)
                 {
-                    var iCase = this.Case;
                     value = VALVARIAGetValueUtility.GetPropertyValueFromEngineByInstanceUnit(Case, pi, propertyValue) as double?;
                 }
 
@@ -384,10 +383,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
             if (srd.Cuts[0].TemperatureUnit == null)
             {
-                var result = Case.CurrentUnits.GetUnitValueForDimension("Temperature");
-                if (result == null)
-                    return null;
-                return result;
+                return Case.CurrentUnits.GetUnitValueForDimension("Temperature");
             }
             else
                 return srd.Cuts[0].TemperatureUnit;

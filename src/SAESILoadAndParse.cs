@@ -212,10 +212,8 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 // The cut name holds only digits, so the conversion succeeds, and the number
                 // indexes ListMCAdvData directly.
-                cutNumber = Convert.ToInt32(cutName.ToString());
-                IValvariaAssayMCAdvData valvariaAssayMCAdvData;
-
-                valvariaAssayMCAdvData = assay.MolChar.ListMCAdvData[cutNumber];
+                cutNumber = Convert.ToInt32(cutName);
+                IValvariaAssayMCAdvData valvariaAssayMCAdvData = assay.MolChar.ListMCAdvData[cutNumber];
                 // Clearing runs before any sheet is read, so if parsing fails later this cut's
                 // earlier data is already gone.
                 ClearAssayMCAdvData(assay.MolChar.ListMCAdvData[cutNumber], _logFile);
@@ -263,9 +261,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 Dictionary<string, double> MCDictionary = new Dictionary<string, double>(); 
 
                 //Step 3: Identification of ANALYSIS tab
-                int sheetIndex;
                 // FlexCel sheet indexes start at 1.
-                sheetIndex = 1;
+                int sheetIndex = 1;
                 for (; sheetIndex <= _xls.SheetCount; sheetIndex++)
                 {
                     // Step 4 identification of worksheets with C# titles
@@ -282,7 +279,7 @@ namespace BelneLia.TorroRex.BasicScreens
                      workSheetName.ToUpperInvariant().Contains("INTENSITY")||
                      workSheetName.ToUpperInvariant().Contains("SIGNAL")))
                     {
-                        workSheetName = IdentifyESIClass(_esiType, workSheetName.ToString());
+                        workSheetName = IdentifyESIClass(_esiType, workSheetName);
                         // Sheets whose name maps to no class are skipped without a log entry.
                         if (workSheetName == "")
                             continue;
@@ -328,7 +325,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         {
                             // The first block of each component sheet is keyed by the cut number;
                             // the key drops to -1 once that block closes.
-                            componentinfoCmpPageNum = Convert.ToInt32(cutName.ToString());
+                            componentinfoCmpPageNum = Convert.ToInt32(cutName);
                         }
                         // Scanning one row past RowCount lets a table that runs to the last used
                         // row still meet an empty column 3 and close.
@@ -419,7 +416,7 @@ namespace BelneLia.TorroRex.BasicScreens
                                             double reciprocalMW = 1.0 / MW;
 
                                             // A "|" label credits the same values to both classes.
-                                            string[] s = workSheetName.ToString().Split('|');
+                                            string[] s = workSheetName.Split('|');
                                             foreach (var t in s)
                                             {
                                                 // Rows with negative DBE are not recorded in any
@@ -507,7 +504,7 @@ namespace BelneLia.TorroRex.BasicScreens
                                         // Row labels are mapped by the same rules as sheet names.
                                         // Unmatched labels yield "" and are skipped below.
                                         string categories = IdentifyESIClass(_esiType, colName);
-                                        string[] s = categories.ToString().Split('|');
+                                        string[] s = categories.Split('|');
                                         foreach (var t in s)
                                         {
                                             if (t == "")
@@ -592,8 +589,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     // With no weight sheet MCDictionary is empty, so nothing is divided or stored.
                     foreach (var item in MCDictionary)
                     {
-                        double wtPc = 0.0;
-                        wtPc = MCDictionary[item.Key] / sumOfMCDictionary;
+                        double wtPc = MCDictionary[item.Key] / sumOfMCDictionary;
 
                     //this will not be computed if cut number is not found
                         FTICRInternal.SignalClassDictionary.Add(item.Key, wtPc);

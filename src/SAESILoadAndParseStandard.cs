@@ -196,7 +196,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 // The cut name is used directly as the index into ListMCAdvData, so the default
                 // "0" writes to the first entry.
-                idx = Convert.ToInt32(_tankNumber.ToString());
+                idx = Convert.ToInt32(_tankNumber);
 
                 /*Verify if we are re-uploading data for the same cut*/
                 IValvariaAssayMCAdvData cutAdvData = assay.MolChar.ListMCAdvData[idx];
@@ -327,7 +327,7 @@ namespace BelneLia.TorroRex.BasicScreens
                                         temp = temp / 100;
 
                                         string MyClass = IdentifyESIClass(_esiType, currentMCElement);
-                                        string[] components = MyClass.ToString().Split('|');
+                                        string[] components = MyClass.Split('|');
                                         foreach (string comp in components)
                                         {
                                             if (comp == "") continue;
@@ -353,7 +353,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     {
                         // The sheet name itself is mapped to classes. An unmapped sheet is skipped
                         // without a log entry.
-                        string MyClass = IdentifyESIClass(_esiType, sheetName.ToString());
+                        string MyClass = IdentifyESIClass(_esiType, sheetName);
                         if (MyClass == "")
                         {
                             // The increment at the loop bottom is bypassed by continue, so it is
@@ -401,7 +401,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         bool foundc = false;
                         if (!String.IsNullOrEmpty(_tankNumber))
                         {
-                            _tankIndex= Convert.ToInt32(_tankNumber.ToString());
+                            _tankIndex= Convert.ToInt32(_tankNumber);
                         }
                         for (int r = 1; r <= _xls.RowCount + 1; r++)
                         {
@@ -495,7 +495,7 @@ namespace BelneLia.TorroRex.BasicScreens
                                             double _MW = _CN * 12.0107 + (_CN * 2 - myDBE * 2 + 2 + _sub_atoms_N) * 1.00794 + _sub_atoms_S * 32.065 + _sub_atoms_O * 15.9994 + _sub_atoms_N * 14.0067;//( 14.0067:N)
 
                                             double _molPerGram = 1 / _MW;
-                                            string[] components = MyClass.ToString().Split('|');
+                                            string[] components = MyClass.Split('|');
                                             foreach (string comp in components)
                                             {
                                                 // A single cell goes whole to every class its DBE
@@ -566,8 +566,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     #endregion
 
-                    int num = c + 1;
-                    c = num;
+                    c += 1;
                 }
                 #region add all dictionaries to IValvariaAssay data objects
 
@@ -630,8 +629,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // divide the total by individual element to adapt to aggregated 100%
                 foreach (KeyValuePair<string, double> element in dicCompClassWt)
                 {
-                    double _eachClassWt = 0;
-                    _eachClassWt = dicCompClassWt[element.Key] / _totalClassWt;
+                    double _eachClassWt = dicCompClassWt[element.Key] / _totalClassWt;
                     _APPI_or_ESI.SignalClassDictionary.Add(element.Key, _eachClassWt);
                 }
                 #endregion

@@ -40,7 +40,6 @@ namespace BelneLia.TorroRex.BasicScreens
             _xls = new XlsFile(filePath);
             parserType = ParserType.Unidentified;
 
-            int sheet = _xls.SheetCount;
             bool rippHCOSSheet = false;
             bool CUPHCOSSheet = false;
 

@@ -27,8 +27,7 @@ namespace BelneLia.TorroRex.BasicScreens
         public TabPartProfileControl()
         {
             InitializeComponent();
-            IEnumerable<string> enumerable = VALVARIALibraryConfiguration.GetBuildInLibraryNames();
-            foreach (string item in enumerable)
+            foreach (string item in VALVARIALibraryConfiguration.GetBuildInLibraryNames())
             {
                 ProfileItems.Add(new ObjectWrapper(VALVARIALibraryConfiguration.GetUITextByLibraryName(item)));
             }

@@ -225,11 +225,10 @@ namespace BelneLia.TorroRex.BasicScreens
                     continue;
                 }
                 startX += 1;
-                var x = startX;
                 if (item.Value == null)
                     continue;
                 var y = item.Value.ValueSI;
-                result.Add(new System.Windows.Point(x, y));
+                result.Add(new System.Windows.Point(startX, y));
             }
 
             return result;
@@ -304,21 +303,18 @@ namespace BelneLia.TorroRex.BasicScreens
             switch (commandname)
             {
                 case "Calculate":
-                    if (args is List<string>)
+                    if (args is List<string> selectedProperties)
                     {
-                        if (args is List<string> selectedProperties)
+                        var vector = new UI.Infrastructure.Vector();
+                        foreach (var propName in selectedProperties)
                         {
-                            var vector = new UI.Infrastructure.Vector();
-                            foreach (var propName in selectedProperties)
-                            {
-                                var points1 = GetPoints(GetSelectedAssay(NameOfAssay1), propName);
-                                var points2 = GetPoints(GetSelectedAssay(NameOfAssay2), propName);
-                                double frechetDist = FrechetDistance.Distance(points1.ToArray(), points2.ToArray());
-                                vector.Add(frechetDist);
-                            }
-
-                            FrechetDistanceResult = MinkowskiDistance.Distance(vector);
+                            var points1 = GetPoints(GetSelectedAssay(NameOfAssay1), propName);
+                            var points2 = GetPoints(GetSelectedAssay(NameOfAssay2), propName);
+                            double frechetDist = FrechetDistance.Distance(points1.ToArray(), points2.ToArray());
+                            vector.Add(frechetDist);
                         }
+
+                        FrechetDistanceResult = MinkowskiDistance.Distance(vector);
                     }
                     break;
                 default:

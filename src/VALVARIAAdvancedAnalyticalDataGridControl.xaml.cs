@@ -138,8 +138,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             if (MainGrid.SelectedCells == null || MainGrid.SelectedCells.Count() == 0)
                 return 0;
-            var cols = MainGrid.SelectedCells.ToList();
-            return cols.First().Column.DisplayIndex;
+            return MainGrid.SelectedCells.First().Column.DisplayIndex;
         }
 
         private void GetNum(string para, out double num, out bool parseResult)

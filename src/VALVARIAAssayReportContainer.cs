@@ -831,10 +831,8 @@ namespace BelneLia.TorroRex.BasicScreens
             IValvariaUnitValue fromUnit = valvariaUnitTable.FindDimension("Temperature").FindValue(originalUnit);
             double siTemValue = fromUnit.ConvertToSI(input);
 
-            double newTempValue;
             IValvariaUnitValue toUnit = valvariaUnitTable.FindDimension("Temperature").FindValue(newUnit);
-            newTempValue = toUnit.ConvertSIToThis(siTemValue);
-            return Math.Round(newTempValue);
+            return Math.Round(toUnit.ConvertSIToThis(siTemValue));
         }
 
         /// <summary>
@@ -1096,8 +1094,7 @@ namespace BelneLia.TorroRex.BasicScreens
             IValvariaPropertyInstance instance = null;
             if (ValvariaCase.Assays.Count() == 0)
             {
-                instance = ValvariaCase.CreatePropertyInstance(prop.PropertyName);
-                return instance;
+                return ValvariaCase.CreatePropertyInstance(prop.PropertyName);
             }
             
             foreach (IValvariaAssay assay in ValvariaCase.Assays)

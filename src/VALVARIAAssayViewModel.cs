@@ -254,13 +254,11 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 if (child.Type.Equals("VALVARIAInputViewModel"))
                 {
-                    string txt = VALVARIABasicScreensResource.TextInput;
-                    child.Name = Assay.Name + " - " + txt;
+                    child.Name = Assay.Name + " - " + VALVARIABasicScreensResource.TextInput;
                 }
                 else if (child.Type.Equals("ValvariaCharacterizationViewModel"))
                 {
-                    string txt = VALVARIABasicScreensResource.TextCharacterizationModelName;
-                    child.Name = Assay.Name + " - " + txt;
+                    child.Name = Assay.Name + " - " + VALVARIABasicScreensResource.TextCharacterizationModelName;
                 }
                 else if (child.Type.Equals("VALVARIAMolecularCharacterizationViewModel"))
                 {
@@ -404,8 +402,6 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             RawData.Clear();
 
-            Dictionary<int, IValvariaPropertyInstance> rowPropertys = new Dictionary<int, IValvariaPropertyInstance>();
-
             // Library properties must be merged into DetailProperties before the loop below reads
             // them.
             InitializeDetailProperties();
@@ -459,11 +455,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // the order of the "[0]", "[1]" and "[2]" fields.
                 row.DataColumns.Add(label);
 
-                rowPropertys.Add(rowPropertys.Count, propInst);
-
-                double? value = null;
-                var iAssayPropValue = Assay.Description.DetailBulkValue(propInst);
-                value = VALVARIAUtility.GetValidateValue(iAssayPropValue, propInst, CurrentUnits);
+                double? value = VALVARIAUtility.GetValidateValue(Assay.Description.DetailBulkValue(propInst), propInst, CurrentUnits);
 
                 // A count of zero or less leaves the points cell as an empty string.
                 if (Assay.Description.DetailNumberOfPoints(propInst) > 0)
@@ -754,7 +746,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (propInst == null)
                     continue;
 
-                var unitTable = _container.Resolve<IValvariaUnitTable>();
+                _container.Resolve<IValvariaUnitTable>();
                 var sameCount = RawData.DataRecords.Count(r => VALVARIAUtility.ComparePropertyInstance((r.Tag as VALVARIADataTag).PropertyInstance, propInst));
                 // The count includes the row itself, so a value above 1 means at least one other
                 // row compares equal. The instance is removed from DetailProperties by its uuid,

@@ -291,16 +291,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // model.
             if (newValue != null)
             {
-                VALVARIAAssaysViewModel assayModel = newValue as VALVARIAAssaysViewModel;
-
-                if (assayModel == null)
-                {
-                    MainGrid.ViewModel = (IValvariaViewModel)assayModel;
-                }
-                else 
-                {
-                    UpdateAssaySummaryData(assayModel);
-                }
+                UpdateAssaySummaryData(newValue);
             }
         }
 
@@ -329,7 +320,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 ? Visibility.Collapsed
                 : Visibility.Visible);
 
-            MainGrid.ViewModel = (IValvariaViewModel)input;
+            MainGrid.ViewModel = input;
             return true;
         }
         #endregion
@@ -490,7 +481,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 if (item is MenuItem && (item as MenuItem).Command == src)
                 {
-                    int index = e.DefaultContextMenu.Items.IndexOf(item);
+                    e.DefaultContextMenu.Items.IndexOf(item);
                     e.DefaultContextMenu.Items.Remove(item);
                     break;
                 }

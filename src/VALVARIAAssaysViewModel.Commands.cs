@@ -252,11 +252,9 @@ namespace BelneLia.TorroRex.BasicScreens
 				string unit = (vrResult.Parameters as List<object>)[1] as string;
 				foreach (var item in this.AddedCutProperty)
 				{
-					string pro = item.PropSelectItem;
-					if (String.Equals(pro, propertyName))
+					if (String.Equals(item.PropSelectItem, propertyName))
 					{
-						IValvariaUnitValue unitValue = item.CutProperty.Property.UnitDimension.FindValue(unit);
-						item.CutProperty.Property.UnitValue = unitValue;
+						item.CutProperty.Property.UnitValue = item.CutProperty.Property.UnitDimension.FindValue(unit);
 						item.PropUnitSelectItem = unit;
 					}
 				}
@@ -294,8 +292,7 @@ namespace BelneLia.TorroRex.BasicScreens
 				if (vrResult.Result != null && vrResult.Parameter is string)
 				{
 					IValvariaComponentList componentList = this.UnityContainer.Resolve<IValvariaComponentList>();
-					string displayname = componentList.GetComponentNameByDisplayName(vrResult.Parameter as string);
-					vrResult.Result = displayname;
+					vrResult.Result = componentList.GetComponentNameByDisplayName(vrResult.Parameter as string);
 				}
 			}
 			else if (String.Equals("SetAssayCharacterizeMethod", commandname))
@@ -341,7 +338,7 @@ namespace BelneLia.TorroRex.BasicScreens
 				}
 				else
 				{
-					desvm = DescriptionVM as VALVARIAAssayDescriptionVM;
+					desvm = DescriptionVM;
 				}
 				UncheckDescriptionVM(desvm, cp.DescriptionType);
 				InsertAssayDescription(columnindex, desvm);
@@ -405,8 +402,7 @@ namespace BelneLia.TorroRex.BasicScreens
 				var caseGuid = (Parent.GetDataObject() as IValvariaCase).uuid.ToString();
 				// Only Type and the case uuid are compared. The column settings stored in the same
 				// SID do not affect matching.
-				bool match = String.Equals(type, this.Type) && String.Equals(objid, caseGuid);
-				return match;
+				return String.Equals(type, this.Type) && String.Equals(objid, caseGuid);
 			}
 			return false;
 		}
@@ -559,7 +555,6 @@ namespace BelneLia.TorroRex.BasicScreens
 			element = doc.CreateElement("Rows");
 			root.AppendChild(element);
 
-			int rowindex = 0;
 			// Rows come from RawData rather than from the table passed in, so RawData has to be
 			// current for rows to line up with the exported columns.
 			foreach (var row in RawData.DataRecords)
@@ -578,7 +573,6 @@ namespace BelneLia.TorroRex.BasicScreens
 				XmlElement tagElement = doc.CreateElement("RowTag");
 				rowElement.AppendChild(tagElement);
 				element.AppendChild(rowElement);
-				rowindex++;
 			}
 
 			return doc.InnerXml;

@@ -60,8 +60,7 @@ namespace BelneLia.TorroRex.BasicScreens
       {
          TableModel model = new TableModel();
          ExportTableModel(table, model);
-         string json = model.ExportToJsonString();
-         return json;
+         return model.ExportToJsonString();
       }
 
       private void ExportTableModel(BindingDataTable table, TableModel model)

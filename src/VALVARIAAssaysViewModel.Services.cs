@@ -26,8 +26,6 @@ namespace BelneLia.TorroRex.BasicScreens
             }
 
             var myChar = _container.Resolve<IValvariaCharaterization>();
-            var i = 0;
-            List<IValvariaViewModel> children = new List<IValvariaViewModel>();
 
             ParallelOptions options = new ParallelOptions();
             // At most one batch per processor runs at a time.
@@ -195,8 +193,6 @@ namespace BelneLia.TorroRex.BasicScreens
                     continue;
                 }
 
-                var refName = refAssay.Name;
-
                 // Plain concatenation with no separator, so TempPath must end with a directory
                 // separator for the file to go inside it. The file is named after the batch's
                 // first assay, for example "<uuid>.valvaria".
@@ -237,7 +233,6 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             var valvariaOptions = _container.Resolve<IValvariaOptions>();
             var myChar = _container.Resolve<IValvariaCharaterization>();
-            int i = 0;
 
             ParallelOptions options = new ParallelOptions();
             options.MaxDegreeOfParallelism = Environment.ProcessorCount;
@@ -356,9 +351,6 @@ namespace BelneLia.TorroRex.BasicScreens
 
             var assays = this.SelectedAssays.ToList();
             var myChar = _container.Resolve<IValvariaCharaterization>();
-            int totalAssay = assays.Count;
-            int i = 0;
-            List<IValvariaViewModel> children = new List<IValvariaViewModel>();
 
             ParallelOptions options = new ParallelOptions();
             options.MaxDegreeOfParallelism = Environment.ProcessorCount;
@@ -494,7 +486,6 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             var assays = this.SelectedAssays.ToList();
             var myChar = _container.Resolve<IValvariaCharaterization>();
-            int totalAssay = assays.Count;
             int i = 0;
             foreach (IValvariaAssay assay in assays)
             {

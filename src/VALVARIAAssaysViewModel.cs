@@ -437,7 +437,6 @@ namespace BelneLia.TorroRex.BasicScreens
             set
             {
                 if (this._eventAggregator == value) return;
-                IEventAggregator oldAggregator = this._eventAggregator;
                 if (this._eventAggregator != null) UnregisterEvents(this._eventAggregator);
 
                 this._eventAggregator = value;
@@ -479,8 +478,7 @@ namespace BelneLia.TorroRex.BasicScreens
         private void ExecuteAutoGenerateMCProfileCommand(object args)
         {
             VALVARIAAutoGenerateMCProfileConfigureDlg generateMCProfileConfigureDlg = new VALVARIAAutoGenerateMCProfileConfigureDlg();
-            IValvariaOptions dlgOptions = this.UnityContainer.Resolve<IValvariaOptions>();
-            generateMCProfileConfigureDlg.Option = dlgOptions;
+            generateMCProfileConfigureDlg.Option = this.UnityContainer.Resolve<IValvariaOptions>();
             generateMCProfileConfigureDlg.InitializeData();
             bool? res = generateMCProfileConfigureDlg.ShowDialog();
             // A null dialog result is treated like acceptance. Only an explicit false cancels.
@@ -577,7 +575,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary> 
         public object GetPlotDataObject()
         {
-            return (object)SelectedPlotAssays;
+            return SelectedPlotAssays;
         }
 
         /// <summary>

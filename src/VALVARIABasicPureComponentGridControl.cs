@@ -457,7 +457,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 VALVARIADataTag tag = rd.Tag as VALVARIADataTag;
                 if (Utility.VALVARIAGridCellHelp.IsCellType(e.Cell, VALVARIADataColumnType.PropertyNormal))
                 {
-                    Infrastructure.IValvariaUnitSet unitSet = (this.ViewModel as VALVARIABasicPureComponentViewModel).GetCurrentUnitSet();
+                    (this.ViewModel as VALVARIABasicPureComponentViewModel).GetCurrentUnitSet();
                     bool isDuplicate = model.IsDuplicateProperty(tag, rd);
                     if (isDuplicate)
                     {

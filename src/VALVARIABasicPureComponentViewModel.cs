@@ -35,8 +35,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // Always derived from the parent, and the setter discards any assigned value.
             get
             {
-                var c = VALVARIAUtility.GetParentCase(this);
-                return c;
+                return VALVARIAUtility.GetParentCase(this);
             }
             set
             {
@@ -292,9 +291,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     if (ComponentsTable.Cuts[0].TemperatureUnit != null) return ComponentsTable.Cuts[0].TemperatureUnit;
                     else
                     {
-                        var unit = Case.CurrentUnits.GetUnitValueForDimension("Temperature");
-                        if (unit != null) return unit;
-                        else return null;
+                        return Case.CurrentUnits.GetUnitValueForDimension("Temperature");
                     }
                 }
                 else return null;
@@ -396,8 +393,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <returns></returns>
         public bool HasSameCut(VALVARIADataTag tag, string lt, string ut)
         {
-            var iPropertyList = UnityContainer.Resolve<IValvariaPropertyList>();
-            IValvariaProperty tempProp = iPropertyList.Find("Temperature");
+            UnityContainer.Resolve<IValvariaPropertyList>().Find("Temperature");
             IValvariaUnitValue unit = null;
             // Cuts[0] is read without a length check, so this needs at least one cut. All cuts are
             // compared in the first cut's unit, or the case unit if that is unset.

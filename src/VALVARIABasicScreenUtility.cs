@@ -23,8 +23,7 @@ namespace BelneLia.TorroRex.BasicScreens
             IValvariaCutDescription wholeCrude = DistillationData.Cuts.CreateCut();
             wholeCrude.Name = "Whole crude";
 
-            IValvariaUnitValue unit = null;
-            unit = valvariaUnitTable.FindDimension("Temperature").FindValue(distillationInfo.TemperatureUnits);
+            IValvariaUnitValue unit = valvariaUnitTable.FindDimension("Temperature").FindValue(distillationInfo.TemperatureUnits);
 
             // Curve type is matched case-sensitively, so "tbp" is rejected. Basis below ignores
             // case and accepts "mass".
@@ -292,7 +291,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     int iValue = Int32.MinValue;
                     if (Int32.TryParse(propInsInfo.ParameterValue, out iValue))
                     {
-                        ins.Parameter.IntegerValue = (int)iValue;
+                        ins.Parameter.IntegerValue = iValue;
                         ins.Parameter.State = ValvariaValueState.ValvariaValueStateData;
                     }
                     break;
@@ -414,8 +413,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 case ValvariaValueType.ValvariaValueNone:
                     break;
                 case ValvariaValueType.ValvariaValueInt:
-                    int iValue = insSource.Parameter.IntegerValue;
-                    insDestination.Parameter.IntegerValue = iValue;
+                    insDestination.Parameter.IntegerValue = insSource.Parameter.IntegerValue;
                     insDestination.Parameter.State = ValvariaValueState.ValvariaValueStateData;
                     break;
                 case ValvariaValueType.ValvariaValueCubic:
@@ -451,13 +449,11 @@ namespace BelneLia.TorroRex.BasicScreens
                     break;
 
                 case ValvariaValueType.ValvariaValueBoolean:
-                    bool bValue = insSource.Parameter.BooleanValue;
-                    insDestination.Parameter.BooleanValue = bValue;
+                    insDestination.Parameter.BooleanValue = insSource.Parameter.BooleanValue;
                     insDestination.Parameter.State = ValvariaValueState.ValvariaValueStateData;
                     break;
                 case ValvariaValueType.ValvariaValueDate:
-                    DateTime dtValue = insSource.Parameter.DateTimeValue;
-                    insDestination.Parameter.DateTimeValue = dtValue;
+                    insDestination.Parameter.DateTimeValue = insSource.Parameter.DateTimeValue;
                     insDestination.Parameter.State = ValvariaValueState.ValvariaValueStateData;
                     break;
                 default:

@@ -91,14 +91,10 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             if (newValue != null)
             {
-                VALVARIABlendAssayViewModel viewModel = newValue as VALVARIABlendAssayViewModel;
-                if(viewModel != null)
-                {
-                    // The update status is refreshed before either grid receives the view model.
-                    viewModel.CheckAssaysInBlendUpdateStatus();
-                    this.BlendInfoGrid.ViewModel = viewModel;
-                    this.DetailsGrid.ViewModel = viewModel;
-                }
+                // The update status is refreshed before either grid receives the view model.
+                newValue.CheckAssaysInBlendUpdateStatus();
+                this.BlendInfoGrid.ViewModel = newValue;
+                this.DetailsGrid.ViewModel = newValue;
             }
         }
         #endregion
@@ -129,7 +125,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 Command = this.AddAssayCommand,
                 CommandTarget = this
             };
-            insertItem.Header = (string)VALVARIABasicScreensResource.MenuItem_AddAssay;
+            insertItem.Header = VALVARIABasicScreensResource.MenuItem_AddAssay;
             insertItem.HorizontalAlignment = HorizontalAlignment.Left;
             insertItem.IsEnabled = true;
             e.DefaultContextMenu.Items.Insert(index, insertItem);
@@ -141,7 +137,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 Command = this.RemoveAssayCommand,
                 CommandTarget = this
             };
-            menuItem.Header = (string)VALVARIABasicScreensResource.MenuItem_RemoveAssay;
+            menuItem.Header = VALVARIABasicScreensResource.MenuItem_RemoveAssay;
             menuItem.HorizontalAlignment = HorizontalAlignment.Left;
             menuItem.IsEnabled = true;
 
@@ -171,7 +167,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 Command = this.CopyCommand,
                 CommandTarget = this
             };
-            copyItem.Header = (string)VALVARIABasicScreensResource.MenuItem_Copy;
+            copyItem.Header = VALVARIABasicScreensResource.MenuItem_Copy;
             copyItem.HorizontalAlignment = HorizontalAlignment.Left;
             copyItem.IsEnabled = false;
             e.DefaultContextMenu.Items.Insert(0, copyItem);
@@ -197,7 +193,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     MenuItem menuItem = new MenuItem()
                     {
                         Command = this.RemovePropertyCommand,
-                        Header = (string)VALVARIABasicScreensResource.MenuItem_RemoveProperty,
+                        Header = VALVARIABasicScreensResource.MenuItem_RemoveProperty,
                         CommandParameter = instance
                     };
                     menuItem.HorizontalAlignment = HorizontalAlignment.Left;
@@ -316,8 +312,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     //further exclude all composite assay with node assay on info grid
                     if (valvariaAssay.AssayType == ValvariaAssayType.Blend)
                     {
-                        Boolean flag1 = this.ViewModel.CheckCrossReference(valvariaAssay);
-                        if (flag1)
+                        if (this.ViewModel.CheckCrossReference(valvariaAssay))
                         {
                             offer = false;
                         }

@@ -88,7 +88,6 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             GridControl grid = sender as GridControl;
             if (grid == null) return;
-            var cellPosition = grid.CurrentCell;
             if (grid.CurrentCell.Row == null || grid.CurrentCell.Data == null) return;
             GridControlCell gridCell = grid.CurrentCell.Data.HostControl;
             if (!gridCell.IsInEditMode) return;

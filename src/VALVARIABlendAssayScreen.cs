@@ -49,7 +49,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 // Stays true while the screen is open; OnClosed sets it back to false.
                 ViewModel.ScreenOpened = true;
-                IValvariaBlend blendAsAssay = ViewModel.GetDataObject() as IValvariaBlend;
+                ViewModel.GetDataObject();
 
                 VALVARIABlendAssayControl blendControl = new VALVARIABlendAssayControl(ViewModel, container);
                 blendControl.ViewModel = ViewModel;

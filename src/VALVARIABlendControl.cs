@@ -60,7 +60,7 @@ namespace BelneLia.TorroRex.BasicScreens
       this.MainGrid.MainGrid.DefaultContextMenuOpening += new EventHandler<DefaultContextMenuEventArgs>(MainGrid_DefaultContextMenuOpening);
       this.MainGrid.MainGrid.SelectionChanged += new System.Windows.RoutedEventHandler(MainGrid_SelectionChanged);
 
-      this.Background = new SolidColorBrush(Color.FromRgb((byte)239, (byte)243, (byte)255));
+      this.Background = new SolidColorBrush(Color.FromRgb(239, 243, 255));
 
       // For upstream mode, the PIMS code is not available
       IValvariaOptions options = _container.Resolve<IValvariaOptions>();
