@@ -56,14 +56,14 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 // Type 1 needs no parameters. Every other type needs Parameter1, and types 0 and 4
                 // also need Parameter2.
-                if (dist.FunctionType == 1) continue; //  Lumps
+                if (dist.FunctionType == (int)ValvariaMCDistributionFunctionType.Uniform) continue; //  Lumps
                 if (dist.Parameter1 == null) return false;
                 if (Math.Abs(VALVARIAPreDefineValue.FEMPTY - dist.Parameter1.MCParamValue) < VALVARIAPreDefineValue.TOL)
                     return false;
 
                 if (dist.Parameter1.IsValueValid == false)
                     return false;
-                if (dist.FunctionType == 0 || dist.FunctionType == 4)
+                if (dist.FunctionType == (int)ValvariaMCDistributionFunctionType.Gamma || dist.FunctionType == 4)
                 {
                     if (dist.Parameter2 == null) return false;
                     if (Math.Abs(VALVARIAPreDefineValue.FEMPTY - dist.Parameter2.MCParamValue) < VALVARIAPreDefineValue.TOL)

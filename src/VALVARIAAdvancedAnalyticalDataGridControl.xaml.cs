@@ -215,7 +215,7 @@ namespace BelneLia.TorroRex.BasicScreens
         public override void UpdatePropertyData(string propName, string unitName)
         {
             // The argument order is property name, then unit name.
-            ViewModel.RunCommand("ChangeCutUnit", new List<String>() { propName, unitName });
+            ViewModel.RunCommand(VALVARIAAdvancedAnalyticalDataViewModel.ChangeCutUnitCommand, new List<String>() { propName, unitName });
         }
     }
 }

@@ -361,7 +361,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
             // Also runs after Cancel. Example: a sum of 0.9999995 is within 0.000001 of 1, so the
             // button state is left alone; a sum of 1.1 disables it.
-            if(Math.Abs(_ScreenViewModel.SumFraction - 1.0) > 0.000001)
+            if(Math.Abs(_ScreenViewModel.SumFraction - 1.0) > VALVARIAPreDefineValue.TOL)
                 UpdateBlendBtn.IsEnabled = false; // if Fraction is not 1, disabled update blend button. 
             //Blend yield parameter uses info grid, won't have the correct value.
             //need to click normalize button then click update blend to get correct values for blend yield parameters.

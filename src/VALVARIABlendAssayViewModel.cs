@@ -301,7 +301,7 @@ namespace BelneLia.TorroRex.BasicScreens
             get
             {
                 double sum = _assaysListOnInfoGrid.Values.Sum();
-                CanUpdate = Math.Abs(sum - 1.0) <= 0.000001;
+                CanUpdate = Math.Abs(sum - 1.0) <= VALVARIAPreDefineValue.TOL;
                 return sum;
             }
         }
@@ -735,7 +735,7 @@ namespace BelneLia.TorroRex.BasicScreens
         public void UpdateNormalizeFractionSummary()
         {
             double sum = SumFraction;
-            FractionTotal = Math.Abs(sum - 1.0) < 0.000001 ? "1" : sum.ToString(CultureInfo.CurrentCulture);
+            FractionTotal = Math.Abs(sum - 1.0) < VALVARIAPreDefineValue.TOL ? "1" : sum.ToString(CultureInfo.CurrentCulture);
             if (_totalRawData.DataRecords.Count > 0)
             {
                 VALVARIADataRecord record = _totalRawData.DataRecords[0];

@@ -52,7 +52,7 @@ namespace BelneLia.TorroRex.BasicScreens
       _BlendSelectAssayVM = new VALVARIABlendSelectAssayVM(_ScreenViewModel.Case, false, _ScreenViewModel.AssayGuidListInput);
       // Create is enabled only when a blend name is set and the fractions sum to one within 1e-6.
       // For example, 0.3 + 0.7 passes and 0.3 + 0.6 does not.
-      if(_ScreenViewModel.BlendName != null && System.Math.Abs(_ScreenViewModel.SumFraction - 1.0) < 1e-6)
+      if(_ScreenViewModel.BlendName != null && System.Math.Abs(_ScreenViewModel.SumFraction - 1.0) < VALVARIAPreDefineValue.TOL)
         CreateAssayBtn.IsEnabled = true;
       else
         CreateAssayBtn.IsEnabled = false;
@@ -290,7 +290,7 @@ namespace BelneLia.TorroRex.BasicScreens
         }
         // Also runs after Cancel, so a cancelled dialog can still disable Create when the sum is
         // off.
-        if (System.Math.Abs(_ScreenViewModel.SumFraction - 1.0) > 1E-6)
+        if (System.Math.Abs(_ScreenViewModel.SumFraction - 1.0) > VALVARIAPreDefineValue.TOL)
           CreateAssayBtn.IsEnabled = false;
       }
     }
@@ -319,7 +319,7 @@ namespace BelneLia.TorroRex.BasicScreens
       this.ViewModel.UpdateNormalizeFraction();
       this.ViewModel.UpdateNormalizeFractionSummary();
       // The fractions now sum to one, so Create is enabled again as in the constructor.
-      CreateAssayBtn.IsEnabled = this.ViewModel.BlendName != null && System.Math.Abs(this.ViewModel.SumFraction - 1.0) < 1e-6;
+      CreateAssayBtn.IsEnabled = this.ViewModel.BlendName != null && System.Math.Abs(this.ViewModel.SumFraction - 1.0) < VALVARIAPreDefineValue.TOL;
     }
     #endregion Event Handling
   }
