@@ -71,7 +71,6 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <param name="e">The <see cref="BelneLia.TorroRex.GridControls.EventArgs.ColumnDragCompletedEventArgs"/> instance containing the event data.</param>
         private void MainGrid_ColumnDragCompleted(object sender, ColumnDragCompletedEventArgs e)
         {
-            //"Fix IMS 88479905"
             this.MainGrid.MainGrid.UpdateLayout();
 
             // The dragged column is taken to be the first selected column. Its display index is
@@ -757,8 +756,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     ((dataColumn.Tag as VALVARIADataTag).CustomizedObject as VALVARIACutPropertyVM).BindColumnIndex, true);
                 ViewModel.BackupUserSettingOnOldColumns();
 
-                // "Fix IMS 88479905"
-                // NOTE: By fix this bug, the assay summary grid must bind to one VALVARIAAssaysViewModel, this ViewModel
+                // NOTE: the assay summary grid must bind to one VALVARIAAssaysViewModel, this ViewModel
                 // children VALVARIAAssayViewModel's index is synced with ItemSource of Assay.Collection;
                 ViewModel.BuildData();
             }
@@ -793,8 +791,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     ((dataColumn.Tag as VALVARIADataTag).CustomizedObject as VALVARIACutPropertyVM).BindColumnIndex, true);
                 ViewModel.BackupUserSettingOnOldColumns();
 
-                // "Fix IMS 88479905"
-                // NOTE: By fix this bug, the assay summary grid must bind to one VALVARIAAssaysViewModel, this ViewModel
+                // NOTE: the assay summary grid must bind to one VALVARIAAssaysViewModel, this ViewModel
                 // children VALVARIAAssayViewModel's index is synced with ItemSource of Assay.Collection;
                 ViewModel.BuildData();
             }
@@ -1286,7 +1283,6 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
             }
 
-            //This behavior is required by qc 85256708
             assayNames.Sort();
             return assayNames;
         }
