@@ -131,9 +131,9 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 foreach (DataColumn column in viewModel.Table.Columns)
                 {
-                    var AssayTag = column.Tag as VALVARIABlendsViewModel;
+                    var blendsViewModel = column.Tag as VALVARIABlendsViewModel;
 
-                    if (AssayTag != null)
+                    if (blendsViewModel != null)
                     {
                         if (column.Header.Equals(VALVARIABasicScreensResource.TextWeightFraction))
                         {

@@ -543,26 +543,26 @@ namespace BelneLia.TorroRex.BasicScreens
             #region Fill the table with data
             // Uncharacterized sources get no row but stay in BlendSourceAssays, so they still
             // count in SumFraction.
-            foreach (IValvariaAssay asset in this.BlendSourceAssays.Keys)
+            foreach (IValvariaAssay assay in this.BlendSourceAssays.Keys)
             {
-                if (asset.Description.Status != ValvariaAssayStatus.ValvariaAssayCharacterized)
+                if (assay.Description.Status != ValvariaAssayStatus.ValvariaAssayCharacterized)
                 {
                     continue;
                 }
 
                 VALVARIADataRecord record = new VALVARIADataRecord();
-                record.DataColumns.Add(asset.Name);                
-                record.Tag = asset;
+                record.DataColumns.Add(assay.Name);                
+                record.Tag = assay;
                 // Only the active basis column holds the fraction. The other is null.
                 if (this.BlendBasisIsWeight)
                 {
-                    record.DataColumns.Add(this.BlendSourceAssays[asset]);
+                    record.DataColumns.Add(this.BlendSourceAssays[assay]);
                     record.DataColumns.Add(null);
                 }
                 else
                 {
                     record.DataColumns.Add(null);
-                    record.DataColumns.Add(this.BlendSourceAssays[asset]);
+                    record.DataColumns.Add(this.BlendSourceAssays[assay]);
                 }
 
                 double? Density = null;
@@ -574,31 +574,31 @@ namespace BelneLia.TorroRex.BasicScreens
                 // The first instance of each property that yields a value wins. An instance that
                 // yields null lets a later instance with the same name try. Only the first
                 // instance seen is kept for the column mask.
-                foreach (IValvariaPropertyInstance pro in asset.Description.DetailProperties.PropertyInstances)
+                foreach (IValvariaPropertyInstance pro in assay.Description.DetailProperties.PropertyInstances)
                 {
                     if (pro.Property.Name == "StdLiquidDensity" && !Density.HasValue)
                     {
-                        Density = this.GetWholeCutPropertyValue(asset, pro);
+                        Density = this.GetWholeCutPropertyValue(assay, pro);
                         if(!PropertyInstancesForWholeCrude.ContainsKey(3)) PropertyInstancesForWholeCrude.Add(3, pro);
                     }
                     else if (pro.Property.Name == "SulfurByWt" && !Sulfur.HasValue)
                     {
-                        Sulfur = this.GetWholeCutPropertyValue(asset, pro);
+                        Sulfur = this.GetWholeCutPropertyValue(assay, pro);
                         if (!PropertyInstancesForWholeCrude.ContainsKey(4)) PropertyInstancesForWholeCrude.Add(4, pro);
                     }
                     else if (pro.Property.Name == "KinematicViscosity" && !Viscosity.HasValue)
                     {
-                        Viscosity = this.GetWholeCutPropertyValue(asset, pro);
+                        Viscosity = this.GetWholeCutPropertyValue(assay, pro);
                         if (!PropertyInstancesForWholeCrude.ContainsKey(5)) PropertyInstancesForWholeCrude.Add(5, pro);
                     }
                     else if (pro.Property.Name == "Watson K" && !WatsonK.HasValue)
                     {
-                        WatsonK = this.GetWholeCutPropertyValue(asset, pro);
+                        WatsonK = this.GetWholeCutPropertyValue(assay, pro);
                         if (!PropertyInstancesForWholeCrude.ContainsKey(6)) PropertyInstancesForWholeCrude.Add(6, pro);
                     }                    
                     else if (pro.Property.Name == "TotalAcidNumber" && !Acidity.HasValue)
                     {
-                        Acidity = this.GetWholeCutPropertyValue(asset, pro);
+                        Acidity = this.GetWholeCutPropertyValue(assay, pro);
                         if (!PropertyInstancesForWholeCrude.ContainsKey(7)) PropertyInstancesForWholeCrude.Add(7, pro);
                     }
                 }
@@ -607,27 +607,27 @@ namespace BelneLia.TorroRex.BasicScreens
                 // value.
                 if(!Density.HasValue)
                 {                    
-                    Density = this.GetWholeCutPropertyValueByRecut(asset, "StdLiquidDensity", ref PropertyInstancesForWholeCrude);
+                    Density = this.GetWholeCutPropertyValueByRecut(assay, "StdLiquidDensity", ref PropertyInstancesForWholeCrude);
                 }
 
                 if (!Sulfur.HasValue)
                 {
-                    Sulfur = GetWholeCutPropertyValueByRecut(asset, "SulfurByWt", ref PropertyInstancesForWholeCrude);
+                    Sulfur = GetWholeCutPropertyValueByRecut(assay, "SulfurByWt", ref PropertyInstancesForWholeCrude);
                 }
 
                 if (!Viscosity.HasValue)
                 {
-                    Viscosity = GetWholeCutPropertyValueByRecut(asset, "KinematicViscosity", ref PropertyInstancesForWholeCrude);
+                    Viscosity = GetWholeCutPropertyValueByRecut(assay, "KinematicViscosity", ref PropertyInstancesForWholeCrude);
                 }
 
                 if (!WatsonK.HasValue)
                 {
-                    WatsonK = GetWholeCutPropertyValueByRecut(asset, "Watson K", ref PropertyInstancesForWholeCrude);
+                    WatsonK = GetWholeCutPropertyValueByRecut(assay, "Watson K", ref PropertyInstancesForWholeCrude);
                 }
 
                 if (!Acidity.HasValue)
                 {
-                    Acidity = GetWholeCutPropertyValueByRecut(asset, "TotalAcidNumber", ref PropertyInstancesForWholeCrude);
+                    Acidity = GetWholeCutPropertyValueByRecut(assay, "TotalAcidNumber", ref PropertyInstancesForWholeCrude);
                 }
                        
                 // The order of these adds must match columns 3 to 7: density, sulfur, viscosity,
@@ -783,14 +783,14 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             double? Value = null;
             // Returns the first source with a matching name.
-            foreach (IValvariaAssay asset in this.BlendSourceAssays.Keys)
+            foreach (IValvariaAssay assay in this.BlendSourceAssays.Keys)
             {
-                if (!asset.Name.Equals(assayName))
+                if (!assay.Name.Equals(assayName))
                 {
                     continue;
                 }
 
-                Value = this.BlendSourceAssays[asset];
+                Value = this.BlendSourceAssays[assay];
                 break;
             }
 
@@ -1449,18 +1449,18 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             // The handler is detached first, so column changes made while the row is turned into a
             // source do not run this handler again.
-            VALVARIADataRecord row1 = sender as VALVARIADataRecord;
-            if (row1 != null)
+            VALVARIADataRecord blankRow = sender as VALVARIADataRecord;
+            if (blankRow != null)
             {
-                row1.PropertyChanged -= new PropertyChangedEventHandler(this.Blankrow_PropertyChanged);
+                blankRow.PropertyChanged -= new PropertyChangedEventHandler(this.Blankrow_PropertyChanged);
             }
 
-            VALVARIADataRecord row = this.AddNewSourceAssay(row1);
+            VALVARIADataRecord row = this.AddNewSourceAssay(blankRow);
             if (null == row)
             {
                 // An unknown or uncharacterized name leaves this row as the blank row, so the user
                 // can pick again.
-                row1.PropertyChanged += new PropertyChangedEventHandler(this.Blankrow_PropertyChanged);
+                blankRow.PropertyChanged += new PropertyChangedEventHandler(this.Blankrow_PropertyChanged);
                 return;
             }
 
@@ -1783,9 +1783,9 @@ namespace BelneLia.TorroRex.BasicScreens
             get
             {
                 double sum = 0;
-                foreach (double assay in this.BlendSourceAssays.Values)
+                foreach (double fraction in this.BlendSourceAssays.Values)
                 {
-                    sum += assay;
+                    sum += fraction;
                 }
 
                 if(Math.Abs(sum - 1) > 0.000001)
@@ -1990,66 +1990,66 @@ namespace BelneLia.TorroRex.BasicScreens
             // both states and any pending rename.
             if (args.ChangedType == VALVARIAAssayChangedType.Charactered)
             {
-                foreach (Guid ePropid in assaysID)
+                foreach (Guid assayId in assaysID)
                 {                    
-                    if (!this.reCharAssays.Contains(ePropid))
+                    if (!this.reCharAssays.Contains(assayId))
                     {
-                        this.reCharAssays.Add(ePropid);
+                        this.reCharAssays.Add(assayId);
                     }
 
-                    if (this.inputChangedAssays.Contains(ePropid))
+                    if (this.inputChangedAssays.Contains(assayId))
                     {
-                        this.inputChangedAssays.Remove(ePropid);
+                        this.inputChangedAssays.Remove(assayId);
                     }
                 }
             }
             else if(args.ChangedType == VALVARIAAssayChangedType.Changed)
             {
-                foreach (Guid ePropid in assaysID)
+                foreach (Guid assayId in assaysID)
                 {
-                    if (this.reCharAssays.Contains(ePropid))
+                    if (this.reCharAssays.Contains(assayId))
                     {
-                        this.reCharAssays.Remove(ePropid);
+                        this.reCharAssays.Remove(assayId);
                     }
 
-                    if (!this.inputChangedAssays.Contains(ePropid))
+                    if (!this.inputChangedAssays.Contains(assayId))
                     {
-                        this.inputChangedAssays.Add(ePropid);
+                        this.inputChangedAssays.Add(assayId);
                     }
                 }
             }
             else if (args.ChangedType == VALVARIAAssayChangedType.Delete)
             {
-                foreach (Guid ePropid in assaysID)
+                foreach (Guid assayId in assaysID)
                 {
-                    if (!this.deleteAssays.Contains(ePropid))
+                    if (!this.deleteAssays.Contains(assayId))
                     {
-                        this.deleteAssays.Add(ePropid);
+                        this.deleteAssays.Add(assayId);
                     }
 
-                    if (this.reCharAssays.Contains(ePropid))
+                    if (this.reCharAssays.Contains(assayId))
                     {
-                        this.reCharAssays.Remove(ePropid);
+                        this.reCharAssays.Remove(assayId);
                     }
 
-                    if (this.inputChangedAssays.Contains(ePropid))
+                    if (this.inputChangedAssays.Contains(assayId))
                     {
-                        this.inputChangedAssays.Remove(ePropid);
+                        this.inputChangedAssays.Remove(assayId);
                     }
 
-                    if(this.renameAssays.Contains(ePropid))
+                    if(this.renameAssays.Contains(assayId))
                     {
-                        this.renameAssays.Remove(ePropid);
+                        this.renameAssays.Remove(assayId);
                     }
                 }
             }
             else if (args.ChangedType == VALVARIAAssayChangedType.Rename)
             {
-                foreach (Guid ePropid in assaysID)
+                foreach (Guid assayId in assaysID)
                 {
-                    if (!this.renameAssays.Contains(ePropid))
+                    if (!this.renameAssays.Contains(assayId))
                     {
-                        this.renameAssays.Add(ePropid);
+                        this.renameAssays.Add(assayId);
                     }
                 }
             }
@@ -2171,9 +2171,9 @@ namespace BelneLia.TorroRex.BasicScreens
             // Each changed source is offered for removal. Yes queues it with the deleted ones.
             if (this.inputChangedAssays.Count > 0)
             {
-                foreach (Guid ePropid in this.inputChangedAssays)
+                foreach (Guid assayId in this.inputChangedAssays)
                 {
-                    IValvariaAssay delAssay = this.FindAssayInBlendSource(ePropid);
+                    IValvariaAssay delAssay = this.FindAssayInBlendSource(assayId);
                     if (null == delAssay)
                     {
                         continue;
@@ -2187,7 +2187,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                     if (result == MessageBoxResult.Yes)
                     {
-                        this.deleteAssays.Add(ePropid);
+                        this.deleteAssays.Add(assayId);
                     }
                 }
             }
@@ -2196,9 +2196,9 @@ namespace BelneLia.TorroRex.BasicScreens
             // Renames and input changes are patched in place only when neither happened.
             if (this.deleteAssays.Count > 0)
             {
-                foreach (Guid ePropid in this.deleteAssays)
+                foreach (Guid assayId in this.deleteAssays)
                 {
-                    IValvariaAssay delAssay = this.FindAssayInBlendSource(ePropid);
+                    IValvariaAssay delAssay = this.FindAssayInBlendSource(assayId);
 
                     if (null == delAssay)
                     {
@@ -2224,17 +2224,17 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 if (this.renameAssays.Count > 0)
                 {
-                    foreach (Guid ePropid in this.renameAssays)
+                    foreach (Guid assayId in this.renameAssays)
                     {
-                        this.UpdateRenameAssays(ePropid);
+                        this.UpdateRenameAssays(assayId);
                     }
                 }
 
                 if (this.inputChangedAssays.Count > 0)
                 {
-                    foreach (Guid ePropid in this.inputChangedAssays)
+                    foreach (Guid assayId in this.inputChangedAssays)
                     {
-                        this.UpdateInputChangedAssay(ePropid);
+                        this.UpdateInputChangedAssay(assayId);
                     }
                 }
             }

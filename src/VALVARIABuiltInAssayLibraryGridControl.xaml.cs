@@ -302,12 +302,12 @@ namespace BelneLia.TorroRex.BasicScreens
                         VALVARIACommandGeneralResult result = new VALVARIACommandGeneralResult();
                         result.Parameter = this._SelectedColumnIndex;
                         this.ViewModel.RunCommand("GetCutPropVM", result);
-                        VALVARIALimitedCutPropertyVM VALVARIACutPropertyVM = result.Result as VALVARIALimitedCutPropertyVM;
+                        VALVARIALimitedCutPropertyVM cutPropertyVM = result.Result as VALVARIALimitedCutPropertyVM;
 
-                        if (VALVARIACutPropertyVM != null)
+                        if (cutPropertyVM != null)
                         {
                             // Add edit property menu items.
-                            if (!VALVARIACutPropertyVM.IsAssayDescriptionProp && !VALVARIACutPropertyVM.DefaultProperty)
+                            if (!cutPropertyVM.IsAssayDescriptionProp && !cutPropertyVM.DefaultProperty)
                             {
                                 // Assay description columns and default properties cannot be
                                 // edited from here.
@@ -319,10 +319,10 @@ namespace BelneLia.TorroRex.BasicScreens
                             }
 
                             // Add remove cut property or Desc menu items Menu items.
-                            if (!string.Equals(VALVARIACutPropertyVM.PropSelectItem, VALVARIABasicScreensResource.TextAssay) &&
-                                    VALVARIACutPropertyVM.DescriptionType != ValvariaDescriptionItemType.ConversionResult &&
-                                    VALVARIACutPropertyVM.DescriptionType != ValvariaDescriptionItemType.ValueBasis &&
-                                    !VALVARIACutPropertyVM.DefaultProperty)
+                            if (!string.Equals(cutPropertyVM.PropSelectItem, VALVARIABasicScreensResource.TextAssay) &&
+                                    cutPropertyVM.DescriptionType != ValvariaDescriptionItemType.ConversionResult &&
+                                    cutPropertyVM.DescriptionType != ValvariaDescriptionItemType.ValueBasis &&
+                                    !cutPropertyVM.DefaultProperty)
                             {
                                 // The assay column, the ConversionResult and ValueBasis
                                 // descriptions, and default properties cannot be removed.
@@ -362,22 +362,22 @@ namespace BelneLia.TorroRex.BasicScreens
                         // for cut property limited workflow
                         for (int i = 0; i < vm.AddedCutProperty.Count; i++)
                         {
-                            VALVARIALimitedCutPropertyVM innerVALVARIACutPropertyVM = vm.GetCutPropVM(i);
+                            VALVARIALimitedCutPropertyVM cutPropertyVM = vm.GetCutPropVM(i);
 
                             // to fix 87077: VALVARIA: Template load, refresh or compute error
-                            if (innerVALVARIACutPropertyVM == null)
+                            if (cutPropertyVM == null)
                             {
                                 continue;
                             }
 
-                            string ColumnHeaderDisplayName = vm.GetColumnHeaderDisplayName(innerVALVARIACutPropertyVM);
+                            string ColumnHeaderDisplayName = vm.GetColumnHeaderDisplayName(cutPropertyVM);
 
                             // A cut property column gets the unit selector header only when its
                             // header matches an added cut property that is not a description and
                             // has more than one unit. Each non-matching entry sets the template to
                             // null, and the loop stops at the first match. If no cut properties
                             // were added, the existing template is left as it is.
-                            if (string.Equals(col.Header, ColumnHeaderDisplayName) && !innerVALVARIACutPropertyVM.IsAssayDescriptionProp && innerVALVARIACutPropertyVM.PropUnitList.Count > 1)
+                            if (string.Equals(col.Header, ColumnHeaderDisplayName) && !cutPropertyVM.IsAssayDescriptionProp && cutPropertyVM.PropUnitList.Count > 1)
                             {
                                 col.HeaderContentTemplate = this.FindResource("LimitedPropertyCutAndUnitSelectorColumnHeaderTemplate") as DataTemplate;
                                 break;

@@ -234,15 +234,15 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 assaysmodel = CreateAssaysViewModel();
             }
-            var case2 = Case;
+            var currentCase = Case;
             List<IValvariaViewModel> deletedMdoels = new List<IValvariaViewModel>();
             // Working copy. Each assay matched to an existing child is taken out, so what remains
             // has no view model yet.
-            List<IValvariaAssay> extassays = case2.Assays.ToList();
+            List<IValvariaAssay> extassays = currentCase.Assays.ToList();
             foreach (IValvariaViewModel child in assaysmodel.Children)
             {
                 IValvariaAssay extassay = child.GetDataObject() as IValvariaAssay;
-                IValvariaAssay match = case2.Assays.FirstOrDefault(a => a.uuid.Equals(extassay.uuid));
+                IValvariaAssay match = currentCase.Assays.FirstOrDefault(a => a.uuid.Equals(extassay.uuid));
                 if (match == null)
                 {
                     // Collected rather than removed here, because assaysmodel.Children is being

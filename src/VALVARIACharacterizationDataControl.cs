@@ -217,11 +217,11 @@ namespace BelneLia.TorroRex.BasicScreens
                 // here and the new view-model's tabs and buttons are not set up.
                 var preCharVM = oldValue as VALVARIACharacterizationViewModel;
                 if (preCharVM == null) return;
-                foreach (var newContent in preCharVM.AdditionalContents)
+                foreach (var oldContent in preCharVM.AdditionalContents)
                 {
-                    if (newContent.Index < tiAssayCharacterization.Items.Count)
+                    if (oldContent.Index < tiAssayCharacterization.Items.Count)
                     { 
-                        var tabItem = tiAssayCharacterization.Items[newContent.Index] as TabItem;
+                        var tabItem = tiAssayCharacterization.Items[oldContent.Index] as TabItem;
                         // A WPF element can have only one logical parent, so each additional
                         // content is released from its old TabItem before the new view-model wraps
                         // it in a new one.
@@ -576,12 +576,12 @@ namespace BelneLia.TorroRex.BasicScreens
             // **** show/hide top right show_input_output button according to the highlighted tab item. 
             foreach (var uiCont in tiAssayCharacterization.Items) // find the Characterziation Output tab
             {
-                var skim = uiCont as TabItem;
+                var tabItem = uiCont as TabItem;
                 // The output summary tab is found by its header text, which stays a plain string.
                 // The input/output toggle is shown only while that tab is selected.
-                if (!Equals(skim.Header, VALVARIABasicScreensResource.Text_AssayCharacterizatonCtl_OutputSummary)) continue;
+                if (!Equals(tabItem.Header, VALVARIABasicScreensResource.Text_AssayCharacterizatonCtl_OutputSummary)) continue;
 
-                if (skim.IsSelected)
+                if (tabItem.IsSelected)
                     btnShowInputOutput.Visibility = Visibility.Visible;
                 else
                     btnShowInputOutput.Visibility = Visibility.Collapsed;

@@ -67,8 +67,8 @@ namespace BelneLia.TorroRex.BasicScreens
 
             // The header suffix reflects IsMolecularMethod at open time, so the header reads as
             // the parent name, " - ", then the matching resource text.
-            string tag = (ViewModel as VALVARIACharacterizationViewModel).IsMolecularMethod.Value ? VALVARIABasicScreensResource.TextMolecularCharacterization : VALVARIABasicScreensResource.TextCharacterization;
-            Header = screenSubject.ViewModel.Parent.Name + " - " + tag;
+            string headerSuffix = (ViewModel as VALVARIACharacterizationViewModel).IsMolecularMethod.Value ? VALVARIABasicScreensResource.TextMolecularCharacterization : VALVARIABasicScreensResource.TextCharacterization;
+            Header = screenSubject.ViewModel.Parent.Name + " - " + headerSuffix;
 
             var childControl = new VALVARIACharacterizationDataControl();
 

@@ -325,12 +325,12 @@ namespace BelneLia.TorroRex.BasicScreens
 
         public override string GetSelectColumnString()
         {
-            string strTempUnit = string.Empty;
+            string strTab = string.Empty;
 
             VALVARIACommandGeneralResult tabResult = new VALVARIACommandGeneralResult();
             this.ViewModel.RunCommand("GetTab", tabResult);
             if (tabResult.Result != null && tabResult.Result is string)
-                strTempUnit = tabResult.Result as string;
+                strTab = tabResult.Result as string;
 
             VALVARIACharacterizationViewModel vmTemp = this.ViewModel as VALVARIACharacterizationViewModel;
             // Three parallel header lines: [0] cut names, [1] lower temperatures, [2] upper
@@ -406,9 +406,9 @@ namespace BelneLia.TorroRex.BasicScreens
 
                         // The same text goes on all three lines so they keep the same column
                         // layout.
-                        strlines[0].Append(strTempUnit);
-                        strlines[1].Append(strTempUnit);
-                        strlines[2].Append(strTempUnit);
+                        strlines[0].Append(strTab);
+                        strlines[1].Append(strTab);
+                        strlines[2].Append(strTab);
                     }
                     else
                     {
@@ -954,14 +954,14 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 foreach (object o in cuts)
                 {
-                    IValvariaCutDescription li = o as IValvariaCutDescription;
-                    if (li != null)
+                    IValvariaCutDescription cut = o as IValvariaCutDescription;
+                    if (cut != null)
                     {
                         this.BackupColumnWidth();
                         (this.ViewModel as VALVARIACharacterizationViewModel).ColumnWidthSetting = this.ColumnWidthSetting;
 
                         VALVARIACommandGeneralResult tResult = new VALVARIACommandGeneralResult();
-                        tResult.Parameter = li;
+                        tResult.Parameter = cut;
                         this.ViewModel.RunCommand("RemoveCutForViewModel", tResult);
                     }
                 }
@@ -981,10 +981,10 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 foreach (object o in propertyinstances)
                 {
-                    IValvariaPropertyInstance li = o as IValvariaPropertyInstance;
-                    if (li != null)
+                    IValvariaPropertyInstance instance = o as IValvariaPropertyInstance;
+                    if (instance != null)
                     {
-                        (this.ViewModel as VALVARIACharacterizationViewModel).RemoveProperty(li);
+                        (this.ViewModel as VALVARIACharacterizationViewModel).RemoveProperty(instance);
                     }
                 }
             }

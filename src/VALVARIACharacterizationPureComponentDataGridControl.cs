@@ -140,20 +140,20 @@ namespace BelneLia.TorroRex.BasicScreens
                     // export.
                     if (dataTag.PropertyInstance != null)
                     {
-                        List<XmlNode> states = helper.GetSubNodesByName(xmmonikerEle, "Cut");
+                        List<XmlNode> cuts = helper.GetSubNodesByName(xmmonikerEle, "Cut");
                         // Reuses the Cut element for this column index, so cells of one column
                         // group under a single Cut. Cuts appear in first-selected order.
-                        var attribute = states.FirstOrDefault(n => string.Equals(helper.GetAttributesValue(n, "value"), colindex.ToString()));
-                        var stateelement = attribute as XmlElement;
-                        if (stateelement == null)
+                        var cut = cuts.FirstOrDefault(n => string.Equals(helper.GetAttributesValue(n, "value"), colindex.ToString()));
+                        var xmlCutElement = cut as XmlElement;
+                        if (xmlCutElement == null)
                         {
-                            stateelement = helper.CreateElement("Cut");
-                            stateelement.SetAttribute("value", colindex.ToString());
-                            xmmonikerEle.AppendChild(stateelement);
+                            xmlCutElement = helper.CreateElement("Cut");
+                            xmlCutElement.SetAttribute("value", colindex.ToString());
+                            xmmonikerEle.AppendChild(xmlCutElement);
                         }
                         var propertyelement = helper.CreateElement("Property");
                         propertyelement.SetAttribute("value", rowIndex.ToString());
-                        stateelement.AppendChild(propertyelement);
+                        xmlCutElement.AppendChild(propertyelement);
                     }
                 }
 
@@ -274,8 +274,8 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             if (oldValue != null)
             {
-                var globalAccessor = ((VALVARIABasicPureComponentViewModel)oldValue).UnityContainer;
-                var eventAggregator = globalAccessor.Resolve<IEventAggregator>();
+                var container = ((VALVARIABasicPureComponentViewModel)oldValue).UnityContainer;
+                var eventAggregator = container.Resolve<IEventAggregator>();
                 // Without this, the replaced view model's aggregator would keep calling
                 // BackupColumnWidth on this control.
                 eventAggregator.GetEvent<VALVARIAGridBackUpColumnWidthEvent>().Unsubscribe(BackupColumnWidth);
@@ -294,10 +294,10 @@ namespace BelneLia.TorroRex.BasicScreens
                 SetColumnsTemplate();
 
                 IValvariaCompositeControl propertyControl = GetCompositeControl("ComponentControl");
-                var propertyview = propertyControl as VALVARIAComponentControl;
-                if (propertyview != null)
+                var componentControl = propertyControl as VALVARIAComponentControl;
+                if (componentControl != null)
                 {
-                    ResetComponentControl(propertyview);
+                    ResetComponentControl(componentControl);
                 }
 
             }
@@ -364,15 +364,15 @@ namespace BelneLia.TorroRex.BasicScreens
                     {
                         if (dataGrid.CurrentCell.Column.DisplayIndex == 0)
                         {
-                            IValvariaCompositeControl propertyControl = GetCompositeControl("ComponentControl");
-                            if (propertyControl != null)
+                            IValvariaCompositeControl componentControl = GetCompositeControl("ComponentControl");
+                            if (componentControl != null)
                             {
                                 // One picker is registered in the constructor, so it is reset and
                                 // re-initialized from this cell's tag each time it opens.
-                                ResetComponentControl((object)propertyControl as VALVARIAComponentControl);
-                                propertyControl.InitializeControl((object)tag);
-                                e.AdorningEditor = propertyControl as Control;
-                                propertyControl.AdorningCell = currentGridCell;
+                                ResetComponentControl((object)componentControl as VALVARIAComponentControl);
+                                componentControl.InitializeControl((object)tag);
+                                e.AdorningEditor = componentControl as Control;
+                                componentControl.AdorningCell = currentGridCell;
                             }
                             else
                             {
@@ -489,8 +489,8 @@ namespace BelneLia.TorroRex.BasicScreens
                             continue;
                         }
                     }
-                    var globalAccessor = ((VALVARIABasicPureComponentViewModel)ViewModel).UnityContainer;
-                    var eventAggregator = globalAccessor.Resolve<IEventAggregator>();
+                    var container = ((VALVARIABasicPureComponentViewModel)ViewModel).UnityContainer;
+                    var eventAggregator = container.Resolve<IEventAggregator>();
                     eventAggregator.GetEvent<VALVARIAGridBackUpColumnWidthEvent>().Unsubscribe(BackupColumnWidth);
                 }
             }

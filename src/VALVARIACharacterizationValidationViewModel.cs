@@ -156,9 +156,9 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             List<BindingDataColumn> columns = new List<BindingDataColumn>();
 
-            foreach (VALVARIADataField tar in DataFields)
+            foreach (VALVARIADataField field in DataFields)
             {
-                VALVARIADataColumnWithSetting col = new VALVARIADataColumnWithSetting(tar);
+                VALVARIADataColumnWithSetting col = new VALVARIADataColumnWithSetting(field);
                 columns.Add(col);
             }
 

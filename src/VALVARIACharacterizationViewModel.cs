@@ -339,7 +339,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // is an empty array. The folder is scanned on every call, and ListMolecularLibrary
             // calls this on every read.
             string[] files = Directory.GetFiles(path, "*.zip");
-            List<string> path_va = new List<string>();
+            List<string> libraryNames = new List<string>();
             string remove_Prefix_Path = "MolecularBased";
             string remove_Prefix_File = "MolecularBased-";
             foreach (string s in files)
@@ -349,13 +349,13 @@ namespace BelneLia.TorroRex.BasicScreens
                 // would be left behind. Example: "<dir>\MolecularBased-X.zip" gives "X", and
                 // "<dir>\MolecularBased.zip" gives "", which is listed as the default library.
                 // Each Replace acts on every occurrence in the name, not only on a prefix.
-                path_va.Add(s.Replace(path, "").Replace(remove_Prefix_File, "").Replace(remove_Prefix_Path, "").Replace(".zip", "").TrimStart('\\'));
+                libraryNames.Add(s.Replace(path, "").Replace(remove_Prefix_File, "").Replace(remove_Prefix_Path, "").Replace(".zip", "").TrimStart('\\'));
             }
-            string[] libArray = new string[path_va.Count];
-            for(int i = 0; i < path_va.Count; i++)
+            string[] libArray = new string[libraryNames.Count];
+            for(int i = 0; i < libraryNames.Count; i++)
             {
-                if (path_va[i] != "")
-                    libArray[i] = path_va[i];
+                if (libraryNames[i] != "")
+                    libArray[i] = libraryNames[i];
                 else
                     libArray[i] = VALVARIABasicScreensResource.TextDefaultLibrary;
             }
@@ -483,33 +483,33 @@ namespace BelneLia.TorroRex.BasicScreens
             Dictionary<IValvariaPropertyGroup, IList<IValvariaProperty>> attrDefs = new Dictionary<IValvariaPropertyGroup, IList<IValvariaProperty>>();
             IValvariaPropertyList propertyDefns = _container.Resolve<IValvariaPropertyList>();
             IValvariaPropertyGroupList groups = propertyDefns.GroupList;
-            foreach (IValvariaPropertyGroup definition in groups.Groups)
+            foreach (IValvariaPropertyGroup group in groups.Groups)
             {
 
                 // Groups not listed for the output view are skipped, except the "User Defined"
                 // group.
-                if (!definition.Name.Equals("User Defined") && !_AssayResultProperties.ContainsKey(definition.Name))
+                if (!group.Name.Equals("User Defined") && !_AssayResultProperties.ContainsKey(group.Name))
                 {
                     continue;
                 }
 
-                foreach (IValvariaProperty attribute in definition.Properties)
+                foreach (IValvariaProperty property in group.Properties)
                 {
                     // Within a group, formula properties are always kept; others are kept only
                     // when listed for that group, or when the group is not listed at all.
-                    if (!attribute.IsFormula && _AssayResultProperties.ContainsKey(definition.Name) && !_AssayResultProperties[definition.Name].Contains(attribute.Name))
+                    if (!property.IsFormula && _AssayResultProperties.ContainsKey(group.Name) && !_AssayResultProperties[group.Name].Contains(property.Name))
                     {
                         continue;
                     }
-                    if (attrDefs.ContainsKey(definition))
+                    if (attrDefs.ContainsKey(group))
                     {
-                        attrDefs[definition].Add(attribute);
+                        attrDefs[group].Add(property);
                     }
                     else
                     {
                         List<IValvariaProperty> itemList = new List<IValvariaProperty>();
-                        itemList.Add(attribute);
-                        attrDefs.Add(definition, itemList);
+                        itemList.Add(property);
+                        attrDefs.Add(group, itemList);
                     }
                 }
 
@@ -632,17 +632,17 @@ namespace BelneLia.TorroRex.BasicScreens
                     // Units: instances are treated as different when both have a unit and the
                     // units differ, or when only one side has a unit. Both with the same unit, or
                     // both without, go on to the next checks.
-                    string str1 = tag.PropertyParameter.UnitValue;
-                    string str2 = property.UnitValue.Name;
-                    if (!string.IsNullOrEmpty(str1) && !string.IsNullOrEmpty(str2) && str1 != str2)
+                    string tagUnit = tag.PropertyParameter.UnitValue;
+                    string instanceUnit = property.UnitValue.Name;
+                    if (!string.IsNullOrEmpty(tagUnit) && !string.IsNullOrEmpty(instanceUnit) && tagUnit != instanceUnit)
                     {
                         continue;
                     }
-                    else if (string.IsNullOrEmpty(str1) && !string.IsNullOrEmpty(str2))
+                    else if (string.IsNullOrEmpty(tagUnit) && !string.IsNullOrEmpty(instanceUnit))
                     {
                         continue;
                     }
-                    else if (!string.IsNullOrEmpty(str1) && string.IsNullOrEmpty(str2))
+                    else if (!string.IsNullOrEmpty(tagUnit) && string.IsNullOrEmpty(instanceUnit))
                     {
                         continue;
                     }
@@ -1262,14 +1262,14 @@ namespace BelneLia.TorroRex.BasicScreens
                     break;
                 case "ShowMCProperty":
                     {
-                        AFAMMCPropertyGrid componetView = new AFAMMCPropertyGrid();
-                        componetView.MaxHeight = 400;
+                        AFAMMCPropertyGrid propertyGrid = new AFAMMCPropertyGrid();
+                        propertyGrid.MaxHeight = 400;
 
                         AFAMMCPropertyViewModel ViewModel = new AFAMMCPropertyViewModel();
                         //inject data first
                         this.UnityContainer.BuildUp(ViewModel);
                         ViewModel.InitializeProperties();
-                        IValvariaUnitValue tmUnit = Case.CurrentUnits.GetUnitValueForDimension("Percent");
+                        IValvariaUnitValue percentUnit = Case.CurrentUnits.GetUnitValueForDimension("Percent");
 
                         List<string> includeNameList = new List<string>();
                         foreach (var item in CutsTable.Properties.PropertyInstances)
@@ -1281,7 +1281,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         // before BuildData, so they are dropped from the list the dialog offers.
                         ViewModel.RunCommand("RemoveProperty", includeNameList);
                         ViewModel.BuildData();
-                        componetView.ViewModel = ViewModel;
+                        propertyGrid.ViewModel = ViewModel;
 
 
                         GenericWindow window = new GenericWindow();
@@ -1289,7 +1289,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                         window.SetButtonAlignment(System.Windows.HorizontalAlignment.Right);
 
-                        window.SetContent(componetView);
+                        window.SetContent(propertyGrid);
                         window.Owner = Application.Current.MainWindow;
                         window.SetHelpId("530");
                         // ShowDialog blocks, so ViewModel.Selection is read only after the dialog
@@ -1302,10 +1302,10 @@ namespace BelneLia.TorroRex.BasicScreens
                             // with the case's current percent unit. It is written into column 0 of
                             // the last raw data record through ModifyValue, and the record count
                             // is read again for each selection.
-                            string tag = "{\"Name\":\"VALVARIAPropertyParameter\",\"PropertyName\":\"" + selection + "\",\"DimensionName\":\"Percent\",\"Group\":\"PONA and composition Property\",\"UnitValue\":\"" + tmUnit.Name + "\",\"IsCustomizedParameterUnitValue\":false,\"IsCustomizedPropertyUnitValue\":false}";
+                            string tag = "{\"Name\":\"VALVARIAPropertyParameter\",\"PropertyName\":\"" + selection + "\",\"DimensionName\":\"Percent\",\"Group\":\"PONA and composition Property\",\"UnitValue\":\"" + percentUnit.Name + "\",\"IsCustomizedParameterUnitValue\":false,\"IsCustomizedPropertyUnitValue\":false}";
                             int rows = RawData.DataRecords.Count;
                             VALVARIATableEditData editData = new VALVARIATableEditData()
-                            { ColIndex = 0, RowIndex = rows - 1, Value = selection + "(" + tmUnit.Name + ")", Tag = tag, TableName = string.Empty };
+                            { ColIndex = 0, RowIndex = rows - 1, Value = selection + "(" + percentUnit.Name + ")", Tag = tag, TableName = string.Empty };
                             RunCommand("ModifyValue", editData);
                         }
 
@@ -1637,7 +1637,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             }
 
                             // compare property values in the same units
-                            double inputvalue = val.ValueSI;
+                            double characterizedValue = val.ValueSI;
                             VALVARIACommandComplexResult args = new VALVARIACommandComplexResult();
                             args.Parameters.Add(propertyinstance);
                             args.Parameters.Add(coltag.CutDescription);
@@ -1649,20 +1649,19 @@ namespace BelneLia.TorroRex.BasicScreens
 
                             if (args.Results.Count > 0)
                             {
-                                double? Characterizedvalue = args.Results[0] as double?;
+                                double? inputValue = args.Results[0] as double?;
                                 // Both values must exceed TOL in magnitude. This keeps the
                                 // division away from a near-zero denominator and leaves the cell
                                 // unflagged when either side is essentially zero. A missing result
                                 // from the parent also leaves the cell unflagged.
-                                if (Characterizedvalue != null && (Math.Abs(inputvalue) > VALVARIAPreDefineValue.TOL && Math.Abs(Characterizedvalue.Value) > VALVARIAPreDefineValue.TOL) )
+                                if (inputValue != null && (Math.Abs(characterizedValue) > VALVARIAPreDefineValue.TOL && Math.Abs(inputValue.Value) > VALVARIAPreDefineValue.TOL) )
                                 {
                                    // The difference is taken relative to the characterized value
-                                   // (inputvalue holds the characterized cell, Characterizedvalue
-                                   // the parent's input value) and made absolute, so input above or below it counts the
+                                   // and made absolute, so input above or below it counts the
                                    // same. Example: input 0.95 and characterized 1.00 give 0.05.
                                    // With a 3 percent threshold (warn 0.03) the cell turns yellow;
                                    // with 10 percent (warn 0.10) it does not.
-                                   double delta = Math.Abs((inputvalue - Characterizedvalue.Value) / inputvalue);//change delta to positive                                    
+                                   double delta = Math.Abs((characterizedValue - inputValue.Value) / characterizedValue);//change delta to positive                                    
                                     if (delta > warn)
                                     {
                                         row[column].Background = new SolidColorBrush(Colors.Yellow);

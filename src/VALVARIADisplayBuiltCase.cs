@@ -101,7 +101,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <returns></returns>
         private DataTable getHeaderOfAssay(IValvariaPropertiesForCutsTable table)
         {
-            DataTable dtHeaderOfContent = new DataTable();
+            DataTable dtHeaderOfAssay = new DataTable();
             #region caption part
             string uiCapPointForUnit = string.Empty;
             string uiCapPointForUnitOfParameter = string.Empty;
@@ -112,28 +112,28 @@ namespace BelneLia.TorroRex.BasicScreens
             // 0" to "Column 6".
             for (int i = 0; i < 4 + table.Cuts.Length; i++)
             {
-                dtHeaderOfContent.Columns.Add(string.Format("Column {0}", i), typeof(string));
+                dtHeaderOfAssay.Columns.Add(string.Format("Column {0}", i), typeof(string));
             }
 
             // Runs once, so the header table has exactly one row.
             for (int i = 0; i < 1; i++)
             {
-                dtHeaderOfContent.Rows.Add();
+                dtHeaderOfAssay.Rows.Add();
             }
 
-            dtHeaderOfContent.Rows[0][0] = VALVARIABasicScreensResource.TextPropertyName;
-            dtHeaderOfContent.Rows[0][1] = VALVARIABasicScreensResource.TextHeaderPropertyUnit;
-            dtHeaderOfContent.Rows[0][2] = VALVARIABasicScreensResource.TextHeaderParameterValue;
-            dtHeaderOfContent.Rows[0][3] = VALVARIABasicScreensResource.TextHeaderParameterUnit;
+            dtHeaderOfAssay.Rows[0][0] = VALVARIABasicScreensResource.TextPropertyName;
+            dtHeaderOfAssay.Rows[0][1] = VALVARIABasicScreensResource.TextHeaderPropertyUnit;
+            dtHeaderOfAssay.Rows[0][2] = VALVARIABasicScreensResource.TextHeaderParameterValue;
+            dtHeaderOfAssay.Rows[0][3] = VALVARIABasicScreensResource.TextHeaderParameterUnit;
 
-            for (int j = 4; j < dtHeaderOfContent.Columns.Count; j++)
+            for (int j = 4; j < dtHeaderOfAssay.Columns.Count; j++)
             {
                 // Column j shows cut j - 4, which lines up with the cut columns of the content
                 // table.
-                dtHeaderOfContent.Rows[0][j] = table.Cuts[j - 4].Name;
+                dtHeaderOfAssay.Rows[0][j] = table.Cuts[j - 4].Name;
             }
             #endregion define the content of header part
-            return dtHeaderOfContent;
+            return dtHeaderOfAssay;
         }
 
         /// <summary>

@@ -364,10 +364,10 @@ namespace BelneLia.TorroRex.BasicScreens
             List<string> units = new List<string>();
             var unitTable = _container.Resolve<IValvariaUnitTable>();
 
-            var units_p = unitTable.FindDimension("Temperature");
-            if (units_p != null && units_p.Values != null)
+            var temperatureDimension = unitTable.FindDimension("Temperature");
+            if (temperatureDimension != null && temperatureDimension.Values != null)
             {
-                units_p.Values.ToList().ForEach(x =>
+                temperatureDimension.Values.ToList().ForEach(x =>
                     {
                         string sName = x.Name;
                         if (!units.Contains(sName)) units.Add(x.Name);
@@ -476,7 +476,7 @@ namespace BelneLia.TorroRex.BasicScreens
             int colnum = 1;
             foreach (IValvariaCutDescription cut in DistillationTable.Cuts.Cuts)
             {
-                VALVARIADataTag FirstPPTag = new VALVARIADataTag
+                VALVARIADataTag cutTag = new VALVARIADataTag
                 {
                     DataType = VALVARIADataColumnType.CutColumn,
                     CutDescription = cut,
@@ -489,18 +489,18 @@ namespace BelneLia.TorroRex.BasicScreens
                     width = ColumnWidthSetting[colnum];
                 }
 
-                var field0 = new VALVARIADataField("[" + colnum.ToString() + "]")
+                var cutField = new VALVARIADataField("[" + colnum.ToString() + "]")
                     {
                         Header = cut.Name,
                         DefaultDataType = DataRow.DoubleType,
                         Width = width,
-                        Tag = FirstPPTag,
+                        Tag = cutTag,
                         BindingMode = BindingMode.TwoWay,
                         CanSorting = false,
                         IsReadOnly = IsReadOnly
                     };
 
-                dataFields.Add(field0);
+                dataFields.Add(cutField);
 
                 colnum += 1;
 
@@ -521,7 +521,7 @@ namespace BelneLia.TorroRex.BasicScreens
             }
 
 
-            var field1 = new VALVARIADataField("[" + colnum.ToString() + "]")
+            var blankField = new VALVARIADataField("[" + colnum.ToString() + "]")
                 {
                     Header = VALVARIABasicScreensResource.TextBlankColumn,
                     DefaultDataType = DataRow.DoubleType,
@@ -532,7 +532,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     IsReadOnly = IsReadOnly
                 };
 
-            dataFields.Add(field1);
+            dataFields.Add(blankField);
 
             return dataFields;
         }
@@ -559,19 +559,19 @@ namespace BelneLia.TorroRex.BasicScreens
             List<IValvariaPropertyInstance> list = GetDistillationPropInstanceList(ref basisDic, ref curveTypeDic);
             
             #region copy curve type into grid
-            VALVARIADataRecord ppNameRow = new VALVARIADataRecord();
+            VALVARIADataRecord curveTypeRow = new VALVARIADataRecord();
 
-            ppNameRow.Tag = null;
-            ppNameRow.DataColumns.Add(VALVARIABasicScreensResource.TextCurveType);
+            curveTypeRow.Tag = null;
+            curveTypeRow.DataColumns.Add(VALVARIABasicScreensResource.TextCurveType);
 
             // The dictionaries are keyed 0, 1, 2 and so on in cut order and written in enumeration
             // order, so each value lands in its cut's column.
             foreach (string curveType in curveTypeDic.Values)
             {
-                ppNameRow.DataColumns.Add(curveType);
+                curveTypeRow.DataColumns.Add(curveType);
             }
 
-            RawData.DataRecords.Add(ppNameRow);
+            RawData.DataRecords.Add(curveTypeRow);
             #endregion
 
             #region copy basis into grid
@@ -719,7 +719,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 String parameterUnitName = this.Case.CurrentUnits.GetUnitValueForDimension(pi.Property.ParameterUnitDimensionName).Name;
 
-                Double diParameterInCurrentUnit = 0; //The value of parameter, using this value to display
+                Double parameterInPercent = 0; //The value of parameter, using this value to display
                 // The parameter is shown in percent. When the case unit for the parameter
                 // dimension is not "%", the value is converted through SI into "%".
                 if (!parameterUnitName.Equals("%"))
@@ -731,16 +731,16 @@ namespace BelneLia.TorroRex.BasicScreens
                     IValvariaUnitValue percentUnitValue = parameterUnitDimension.Values.FirstOrDefault(u => u.Name.Equals("%"));
 
                     double diParameterInSI = parameterUnitValue.ConvertToSI(pi.Parameter.ValueInCurrentUnits);
-                    diParameterInCurrentUnit = percentUnitValue.ConvertSIToThis(diParameterInSI);
+                    parameterInPercent = percentUnitValue.ConvertSIToThis(diParameterInSI);
                 }
                 else
                 {
-                    diParameterInCurrentUnit = pi.Parameter.ValueInCurrentUnits;
+                    parameterInPercent = pi.Parameter.ValueInCurrentUnits;
                 }
                 // Keys are the percent's default string, so 50.0 gets the key "50".
-                string key_p = diParameterInCurrentUnit.ToString();
+                string key_p = parameterInPercent.ToString();
 
-                bool inInYieldDic = this.FindValueInDistYield(diParameterInCurrentUnit);
+                bool inInYieldDic = this.FindValueInDistYield(parameterInPercent);
 
 
                 // New percents go in through InsertValueInAddedYieldDic once the dictionary has an
@@ -749,11 +749,11 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     if (this._AddedDistYieldDic.Count == 0)
                     {
-                        this._AddedDistYieldDic.Add(key_p, diParameterInCurrentUnit);
+                        this._AddedDistYieldDic.Add(key_p, parameterInPercent);
                     }
                     else
                     {
-                        this.InsertValueInAddedYieldDic(this._AddedDistYieldDic, diParameterInCurrentUnit);
+                        this.InsertValueInAddedYieldDic(this._AddedDistYieldDic, parameterInPercent);
                     }
 
                 }
@@ -1133,9 +1133,7 @@ namespace BelneLia.TorroRex.BasicScreens
             else if (string.Equals(lightbasis, VALVARIABasicScreensResource.TextMassBasis)) DistillationTable.Cuts[currentColumnIndex - 1].LightBasis = "mass";
             else DistillationTable.Cuts[currentColumnIndex - 1].LightBasis = "volume";
 
-            // newbasis holds the curve-type text of row 0 and is passed where a curve type is
-            // expected.
-            string newbasis = Table.Rows[0][currentColumnIndex].ValueAsString;
+            string curveType = Table.Rows[0][currentColumnIndex].ValueAsString;
 
             var massinstances = DistillationTable.Properties.PropertyInstancesForProperty("Distillation Mass @ X Pct");
             var volinstances  = DistillationTable.Properties.PropertyInstancesForProperty("Distillation Vol @ X Pct");
@@ -1157,7 +1155,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // The old instance is looked up by old basis, curve type and the percent text
                 // without "%". A label of "50 %" is compared as "50" with the instance's parameter
                 // text.
-                IValvariaPropertyInstance oldinstance = GetExistingPropertyInstance(oldbasis, newbasis, row[0].ToString().Replace("%", "").Trim());
+                IValvariaPropertyInstance oldinstance = GetExistingPropertyInstance(oldbasis, curveType, row[0].ToString().Replace("%", "").Trim());
 
                 double pct = 0;
                 if (null != oldinstance)
@@ -1175,7 +1173,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 IValvariaPropertyInstance newinstance = null;
 
-                newinstance = GetExistingPropertyInstance(lightbasis, newbasis, row[0].ToString().Replace("%", "").Trim());
+                newinstance = GetExistingPropertyInstance(lightbasis, curveType, row[0].ToString().Replace("%", "").Trim());
 
                 // With mole basis no instance is created. The old value has already been removed,
                 // and the row is skipped.
@@ -1194,7 +1192,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         continue;
                     }
 
-                    newinstance.Method = CurveType.DisplayTextToCurveType(newbasis);
+                    newinstance.Method = CurveType.DisplayTextToCurveType(curveType);
                 }
 
                 //Keep Pct for new instance.
@@ -2826,19 +2824,19 @@ namespace BelneLia.TorroRex.BasicScreens
                     continue;
                 }
 
-                foreach(IValvariaCutDescription cutddis in Assay.DistillationData.Cuts.Cuts)
+                foreach(IValvariaCutDescription distCut in Assay.DistillationData.Cuts.Cuts)
                 {
-                    if(cutddis.LowerTemperature.VType == VALVARIATemperature.ValueType.Invalid ||
-                    cutddis.UpperTemperature.VType == VALVARIATemperature.ValueType.Invalid)
+                    if(distCut.LowerTemperature.VType == VALVARIATemperature.ValueType.Invalid ||
+                    distCut.UpperTemperature.VType == VALVARIATemperature.ValueType.Invalid)
                     {
                         continue;
                     }
 
                     // A raw cut counts as present when both temperatures match a distillation cut
                     // within TOL in SI.
-                    if(Math.Abs(cutraw.LowerTemperature.ValueSI - cutddis.LowerTemperature.ValueSI)< VALVARIAPreDefineValue.TOL
+                    if(Math.Abs(cutraw.LowerTemperature.ValueSI - distCut.LowerTemperature.ValueSI)< VALVARIAPreDefineValue.TOL
                         &&
-                        Math.Abs(cutraw.UpperTemperature.ValueSI - cutddis.UpperTemperature.ValueSI)
+                        Math.Abs(cutraw.UpperTemperature.ValueSI - distCut.UpperTemperature.ValueSI)
                         < VALVARIAPreDefineValue.TOL)
                     {
                         bExisted = true;
@@ -2850,10 +2848,10 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     // Missing cuts are added with the raw cut's temperatures and name, and no
                     // curve values are created.
-                    IValvariaCutDescription newCutDdist = Assay.DistillationData.Cuts.CreateCut();
-                    newCutDdist.LowerTemperature.ValueSI = cutraw.LowerTemperature.ValueSI;
-                    newCutDdist.UpperTemperature.ValueSI = cutraw.UpperTemperature.ValueSI;
-                    newCutDdist.Name = cutraw.Name;
+                    IValvariaCutDescription newDistCut = Assay.DistillationData.Cuts.CreateCut();
+                    newDistCut.LowerTemperature.ValueSI = cutraw.LowerTemperature.ValueSI;
+                    newDistCut.UpperTemperature.ValueSI = cutraw.UpperTemperature.ValueSI;
+                    newDistCut.Name = cutraw.Name;
                 }
             }
 

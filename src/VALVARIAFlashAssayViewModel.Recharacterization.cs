@@ -138,12 +138,12 @@ namespace BelneLia.TorroRex.BasicScreens
         public void RemoveDistillationYield( string sYield)
         {
             double yield;
-            bool bVolume = false;
+            bool isNotNumber = false;
             // The percent sign is stripped before the text is parsed, so "50%" counts as 50.
             if (Double.TryParse(sYield == null ? null : sYield.Replace("%", ""), out yield))
-                bVolume = false;
+                isNotNumber = false;
             else
-                bVolume = true;
+                isNotNumber = true;
 
             if (!string.IsNullOrEmpty(sYield))
             {
@@ -160,7 +160,7 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             else
             {
-                if (!bVolume)
+                if (!isNotNumber)
                 {
                     string findkey = string.Empty;
                     // ADD keys are skipped, and the first stored yield within
@@ -191,18 +191,18 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 // Mass and volume instances at the same parameter are removed together. All
                 // matches are collected first and removed afterwards.
-                var pilist1 = Assay.FlashAssay.DistillationTable.Properties.PropertyInstancesForProperty("Distillation Mass @ X Pct");
-                var pilist2 = Assay.FlashAssay.DistillationTable.Properties.PropertyInstancesForProperty("Distillation Vol @ X Pct");
+                var massInstances = Assay.FlashAssay.DistillationTable.Properties.PropertyInstancesForProperty("Distillation Mass @ X Pct");
+                var volInstances = Assay.FlashAssay.DistillationTable.Properties.PropertyInstancesForProperty("Distillation Vol @ X Pct");
 
                 List<IValvariaPropertyInstance> foundInstanceList = new List<IValvariaPropertyInstance>();
-                foreach (IValvariaPropertyInstance pi in pilist1)
+                foreach (IValvariaPropertyInstance pi in massInstances)
                 {
                     if (Math.Abs(key - pi.Parameter.ValueInCurrentUnits) < 0.0001)
                     {
                         foundInstanceList.Add(pi);
                     }
                 }
-                foreach (IValvariaPropertyInstance pi in pilist2)
+                foreach (IValvariaPropertyInstance pi in volInstances)
                 {
                     if (Math.Abs(key - pi.Parameter.ValueInCurrentUnits) < 0.0001)
                     {
@@ -364,7 +364,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 return false;
             }
 
-            int j = 0;  //must have some measured data in bulk table
+            int countBulk = 0;  //must have some measured data in bulk table
             i = -1;
             foreach (VALVARIADataRecord r in this.BulkPropertyRawData.DataRecords)
             {
@@ -380,8 +380,8 @@ namespace BelneLia.TorroRex.BasicScreens
                     double dvalue;
                     if (Double.TryParse(r[2].ToString(), out dvalue))
                     {
-                        j++;
-                        if (j > 0)
+                        countBulk++;
+                        if (countBulk > 0)
                         {
                             break;
                         }
@@ -389,7 +389,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
             }
 
-            if (j == 0 && CountCut == 0)
+            if (countBulk == 0 && CountCut == 0)
                 return false;
 
             return true;
@@ -438,22 +438,22 @@ namespace BelneLia.TorroRex.BasicScreens
 
             int CountBulk = 0;// must have more than 0 bulk property and bulk have valid data
 
-            IValvariaCutDescription  cutMass2 = null;// mass flash bulk
+            IValvariaCutDescription  bulkCut = null;// mass flash bulk
 
             if (Assay.FlashAssay.BulkTable.Cuts.Cuts != null && Assay.FlashAssay.BulkTable.Cuts.Cuts.Count() > 0)
-                cutMass2 = Assay.FlashAssay.BulkTable.Cuts.Cuts.First();
+                bulkCut = Assay.FlashAssay.BulkTable.Cuts.Cuts.First();
 
 
-            if (cutMass2 != null)
+            if (bulkCut != null)
             {
                 foreach (IValvariaPropertyInstance propin in Assay.FlashAssay.BulkTable.Properties.PropertyInstances)
                 {
-                    if (Assay.FlashAssay.BulkTable[cutMass2, propin] == null)
+                    if (Assay.FlashAssay.BulkTable[bulkCut, propin] == null)
                         continue;
 
                     // Bulk counts any value that is not Empty. Distillation counts only Measured
                     // values.
-                    if (Assay.FlashAssay.BulkTable[cutMass2, propin].VType == ValvariaValueType.Empty)
+                    if (Assay.FlashAssay.BulkTable[bulkCut, propin].VType == ValvariaValueType.Empty)
                         continue;
                     
                     CountBulk++;

@@ -18,7 +18,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             if (tag != null)
             {
-                bool notfound = false;
+                bool refreshRecord = false;
 
                 foreach (IValvariaPropertyInstance inst in Assay.FlashAssay.BulkTable.Properties.PropertyInstances)
                 {
@@ -29,7 +29,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         IValvariaProperty mapping_prop = pList.Find(tag.PropertyParameter.PropertyName);
 
                         // If the property name no longer resolves, the instance loses its property
-                        // and parameter unit. No refresh happens because notfound is still false.
+                        // and parameter unit. No refresh happens because refreshRecord is still false.
                         if (mapping_prop == null)
                         {
                             inst.Property = null;
@@ -42,7 +42,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             // values; only a branch that converts the displayed values in place
                             // clears this flag, so that those converted values are not
                             // overwritten.
-                            notfound = true;
+                            refreshRecord = true;
                         }
 
                         if (!string.IsNullOrEmpty(mapping_prop.ParameterName))
@@ -104,12 +104,12 @@ namespace BelneLia.TorroRex.BasicScreens
                                         // Convert from the case unit (matchedUv) into the newly
                                         // chosen unit.
                                         UpdateBulkPropertyValue(tag, upv, matchedUv);
-                                        notfound = false;
+                                        refreshRecord = false;
                                     }
                                     else
                                     {
                                         UpdateBulkPropertyValue(tag, upv, OriginalPropertyUnitValue);
-                                        notfound = false;
+                                        refreshRecord = false;
                                     }
                                 }
                                 else if (tag.PropertyInstance.UnitValue != null && !upv.Name.Equals(tag.PropertyInstance.UnitValue.Name))
@@ -118,7 +118,7 @@ namespace BelneLia.TorroRex.BasicScreens
                                         tag.PropertyInstance.UnitValue = upv;//custom unit
 
                                     UpdateBulkPropertyValue(tag, upv, OriginalPropertyUnitValue);
-                                    notfound = false;
+                                    refreshRecord = false;
                                 }
                             }
                             else
@@ -128,13 +128,13 @@ namespace BelneLia.TorroRex.BasicScreens
                                 // row is reset from the backup and merged values instead of being
                                 // converted.
                                 UpdateBulkDataRecord(tag.PropertyParameter.Record, tag.PropertyInstance);
-                                notfound = false;
+                                refreshRecord = false;
                             }
                         }
                         break;
                     }
                 }
-                if (notfound)
+                if (refreshRecord)
                 {
                     UpdateBulkDataRecord(tag.PropertyParameter.Record, tag.PropertyInstance);
                 }
@@ -145,8 +145,8 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             // Column 0 holds the property label, so conversion starts at column 1. The cast throws
             // if DataColumns is not an ObservableCollection<object>.
-            int coldSet = ((ObservableCollection<object>)tag.PropertyParameter.Record.DataColumns).Count(); // one or two columns.
-            for (int c = 1; c < coldSet; c++)
+            int columnCount = ((ObservableCollection<object>)tag.PropertyParameter.Record.DataColumns).Count(); // one or two columns.
+            for (int c = 1; c < columnCount; c++)
             {
                 if (((ObservableCollection<object>)tag.PropertyParameter.Record.DataColumns)[c] == null)
                     continue;
@@ -173,9 +173,9 @@ namespace BelneLia.TorroRex.BasicScreens
             if (tag == null)
                 return;
 
-            IValvariaPropertyInstance origVal = tag.PropertyInstance;
+            IValvariaPropertyInstance instance = tag.PropertyInstance;
 
-            if (origVal == null)
+            if (instance == null)
                 return;
 
             IValvariaCutDescription cutDesc = null;
@@ -185,12 +185,12 @@ namespace BelneLia.TorroRex.BasicScreens
             if (cutDesc == null)
                 return;
 
-            IValvariaPropertyValue dataVal = Assay.FlashAssay.BulkTable[cutDesc, origVal];
+            IValvariaPropertyValue dataVal = Assay.FlashAssay.BulkTable[cutDesc, instance];
 
             // An empty cell removes the stored value.
             if (record.DataColumns[index] == null || string.IsNullOrEmpty(record.DataColumns[index].ToString()))
             {//Empty cell
-                Assay.FlashAssay.BulkTable[cutDesc, origVal] = null;
+                Assay.FlashAssay.BulkTable[cutDesc, instance] = null;
             }
             else
             {
@@ -203,23 +203,23 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (double.TryParse(record.DataColumns[index].ToString(), out sVal))
                 {
                     if (dataVal == null)
-                        dataVal = Assay.FlashAssay.BulkTable.CreateAt(cutDesc, origVal);
+                        dataVal = Assay.FlashAssay.BulkTable.CreateAt(cutDesc, instance);
 
                     dataVal.VType = ValvariaValueType.ValvariaValueType_Actual;
-                    if (origVal.UnitValue == null)
+                    if (instance.UnitValue == null)
                     {
                         // Determine Units corresponding to the current value.
                         // Scenario 3 part i: Original Unit returned is nothing, property has no units so in this case Current Case Unit to be considered if property has dimension otherwise nothing
                         IValvariaUnitValue unit = null;
                         // The unit used is the property's default unit, else the case unit for its
                         // dimension when it has units. With neither, the value is treated as SI.
-                        if (origVal.Property.DefaultUnit == null)
+                        if (instance.Property.DefaultUnit == null)
                         {
-                            if (origVal.Property.Units != null)
-                                unit = Case.CurrentUnits.GetUnitValueForDimension(origVal.Property.UnitDimensionName);
+                            if (instance.Property.Units != null)
+                                unit = Case.CurrentUnits.GetUnitValueForDimension(instance.Property.UnitDimensionName);
                         }
                         else
-                            unit = origVal.Property.DefaultUnit;
+                            unit = instance.Property.DefaultUnit;
 
                         // A value is written only when it differs from the stored one by more than
                         // TOL, so committing an unchanged cell leaves the stored value as it is.
@@ -230,9 +230,9 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     else
                     {
-                        if (Math.Abs(sVal - dataVal.GetValueInUnits(origVal.UnitValue)) > VALVARIAPreDefineValue.TOL)
+                        if (Math.Abs(sVal - dataVal.GetValueInUnits(instance.UnitValue)) > VALVARIAPreDefineValue.TOL)
                         {
-                            dataVal.SetValueInUnits(sVal, origVal.UnitValue);
+                            dataVal.SetValueInUnits(sVal, instance.UnitValue);
                         }
                     }
                 }
@@ -240,34 +240,34 @@ namespace BelneLia.TorroRex.BasicScreens
                 else if (VALVARIAGetValueUtility.GetPropertyValueFromsValue(record.DataColumns[index].ToString(), out sValueType, out sRelationship, out sVal))
                 {
                     if (dataVal == null)
-                        dataVal = Assay.FlashAssay.BulkTable.CreateAt(cutDesc, origVal);
+                        dataVal = Assay.FlashAssay.BulkTable.CreateAt(cutDesc, instance);
 
                     dataVal.VType = sValueType;
                     dataVal.Relationship = sRelationship;
                     // Without an instance unit, the relative value is stored in current units.
-                    if (origVal.UnitValue == null && Math.Abs(sVal - dataVal.RelativeValueInCurrentUnits) > VALVARIAPreDefineValue.TOL)
+                    if (instance.UnitValue == null && Math.Abs(sVal - dataVal.RelativeValueInCurrentUnits) > VALVARIAPreDefineValue.TOL)
                         dataVal.RelativeValueInCurrentUnits = sVal;
-                    else if (origVal.UnitValue != null && Math.Abs(sVal - dataVal.GetValueInUnits(origVal.UnitValue)) > VALVARIAPreDefineValue.TOL)
-                        dataVal.RelativeSetValueInUnits(sVal, origVal.UnitValue);
+                    else if (instance.UnitValue != null && Math.Abs(sVal - dataVal.GetValueInUnits(instance.UnitValue)) > VALVARIAPreDefineValue.TOL)
+                        dataVal.RelativeSetValueInUnits(sVal, instance.UnitValue);
                 }
                 else if (VALVARIAGetValueUtility.getPropertyValueFromsValue(record.DataColumns[index].ToString(), out sVal))
                 {
                     if (dataVal == null)
-                        dataVal = Assay.FlashAssay.BulkTable.CreateAt(cutDesc, origVal);
+                        dataVal = Assay.FlashAssay.BulkTable.CreateAt(cutDesc, instance);
 
                     dataVal.VType = ValvariaValueType.ValvariaValueType_Actual;
-                    if (origVal.UnitValue == null)
+                    if (instance.UnitValue == null)
                     {
                         // Determine Units corresponding to the current value.
                         // Scenario 10 part i: Original Unit returned is nothing, property has no units so in this case Current Case Unit to be considered if property has dimension otherwise nothing
                         IValvariaUnitValue unit = null;
-                        if (origVal.Property.DefaultUnit == null)
+                        if (instance.Property.DefaultUnit == null)
                         {
-                            if (origVal.Property.Units != null)
-                                unit = Case.CurrentUnits.GetUnitValueForDimension(origVal.Property.UnitDimensionName);
+                            if (instance.Property.Units != null)
+                                unit = Case.CurrentUnits.GetUnitValueForDimension(instance.Property.UnitDimensionName);
                         }
                         else
-                            unit = origVal.Property.DefaultUnit;
+                            unit = instance.Property.DefaultUnit;
 
                         if (unit != null && Math.Abs(sVal - dataVal.GetValueInUnits(unit)) > VALVARIAPreDefineValue.TOL)
                             dataVal.SetValueInUnits(sVal, unit);
@@ -276,9 +276,9 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     else
                     {
-                        if (Math.Abs(sVal - dataVal.GetValueInUnits(origVal.UnitValue)) > VALVARIAPreDefineValue.TOL)
+                        if (Math.Abs(sVal - dataVal.GetValueInUnits(instance.UnitValue)) > VALVARIAPreDefineValue.TOL)
                         {
-                            dataVal.SetValueInUnits(sVal, origVal.UnitValue);
+                            dataVal.SetValueInUnits(sVal, instance.UnitValue);
                         }
                     }
                 }

@@ -155,7 +155,7 @@ namespace BelneLia.TorroRex.BasicScreens
     /// </summary>
     private void AddWizardMapFixedPropertiesStep(VALVARIAWizardViewModel wizardVM, List<VALVARIAWizardStep> steps)
     {
-      ImageSource mapComponentImage = ImageResources.WizardTriangle;
+      ImageSource mapPropertiesImage = ImageResources.WizardTriangle;
       VALVARIAMapFixedPropertiesForPIMSControl mapPropPIMSCtrl = new VALVARIAMapFixedPropertiesForPIMSControl();
       this.UnityContainer.BuildUp(mapPropPIMSCtrl);
 
@@ -170,7 +170,7 @@ namespace BelneLia.TorroRex.BasicScreens
         UnityContainer = this.UnityContainer,
         EventAggregator = this.EventAggregator,
         StepName = this.TextMapFixedPropertiesHeader,
-        NavPaneItemImage = mapComponentImage,
+        NavPaneItemImage = mapPropertiesImage,
         NavPaneTitle = this.TextMapFixedPropertiesHeader,
         WorkspaceCtrl = mapPropPIMSCtrl,
         WorkspaceVm = mapPropPIMSVM,
@@ -370,22 +370,22 @@ namespace BelneLia.TorroRex.BasicScreens
     {
       get
       {
-        IValvariaCase clts = null;
+        IValvariaCase valvariaCase = null;
         IValvariaDocument document = this.UnityContainer.Resolve<IValvariaDocument>();
 
         if (null != document)
         {
-          clts = document.GetCurrentCase();
-          if (null == clts)
+          valvariaCase = document.GetCurrentCase();
+          if (null == valvariaCase)
           {
             if (document.CreateNewCase(string.Empty))
             {
-              clts = document.GetCurrentCase();
+              valvariaCase = document.GetCurrentCase();
             }
           }
         }
 
-        return clts;
+        return valvariaCase;
       }
     }
     #endregion

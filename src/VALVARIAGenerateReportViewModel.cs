@@ -1142,9 +1142,9 @@ namespace BelneLia.TorroRex.BasicScreens
                 int pComponTitleEndCol = 13;
                 int wCrudeTitleCol = 14;
                 int wCrudeTitleEndCol = 19;
-                int TDistributionCol = 20;
-                int TDistributionCol1 = 21;
-                int TDistributionCol2 = 22;
+                int tbpTempCol = 20;
+                int tbpMassCol = 21;
+                int tbpVolCol = 22;
 
                 //The title of common information, pure component, whole crude and Tbp distribution
                 xls.SetRowHeight(xls.RowCount + 1, RowHeightInt); 
@@ -1155,7 +1155,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 SetBorders(xls.RowCount - 2, xls.RowCount, gInfoTitleCol, gInfoTitleEndCol, TExcelColor.Automatic);
                 SetBorders(xls.RowCount - 2, xls.RowCount, pComponTitleCol, pComponTitleEndCol, TExcelColor.Automatic);
                 SetBorders(xls.RowCount - 2, xls.RowCount, wCrudeTitleCol, wCrudeTitleEndCol, TExcelColor.Automatic);
-                SetBorders(xls.RowCount - 2, xls.RowCount, TDistributionCol, xls.ColCount - 1, TExcelColor.Automatic);
+                SetBorders(xls.RowCount - 2, xls.RowCount, tbpTempCol, xls.ColCount - 1, TExcelColor.Automatic);
 
                 //Set title text
                 SetBoldTextLeft(xls.RowCount - 1, gInfoTitleCol, "General Information");
@@ -1176,7 +1176,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 SetBoldTextLeft(xls.RowCount - 1, pComponTitleCol, "Pure Components (" +unit + ")");
                 SetBoldTextLeft(xls.RowCount - 1, wCrudeTitleCol, "Whole Crude Properties");
-                SetBoldTextLeft(xls.RowCount - 1, TDistributionCol, "TBP Distillation");
+                SetBoldTextLeft(xls.RowCount - 1, tbpTempCol, "TBP Distillation");
 
 
                 xls.SetRowHeight(xls.RowCount + 1, RowHeightInt);
@@ -1191,7 +1191,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 SetBorders(xls.RowCount - 1 - GPWNum, xls.RowCount, gInfoTitleCol, gInfoTitleEndCol, TExcelColor.Automatic);
                 SetBorders(xls.RowCount - 1 - GPWNum, xls.RowCount, pComponTitleCol, pComponTitleEndCol, TExcelColor.Automatic);
                 SetBorders(xls.RowCount - 1 - GPWNum, xls.RowCount, wCrudeTitleCol, wCrudeTitleEndCol, TExcelColor.Automatic);
-                SetBorders(xls.RowCount - 1 - GPWNum, xls.RowCount, TDistributionCol, xls.ColCount - 1, TExcelColor.Automatic);
+                SetBorders(xls.RowCount - 1 - GPWNum, xls.RowCount, tbpTempCol, xls.ColCount - 1, TExcelColor.Automatic);
 
                 /////////////////////////////////////
                 //Common Information Data
@@ -1308,11 +1308,11 @@ namespace BelneLia.TorroRex.BasicScreens
                 //TBP Distillation Table
                 /////////////////////////////////////
                 
-                SetTextLeft(xls.RowCount - GPWNum, TDistributionCol, TemplateContainer.CutTemperatureUnit);
+                SetTextLeft(xls.RowCount - GPWNum, tbpTempCol, TemplateContainer.CutTemperatureUnit);
                 // These column headers share the first data row, so the values start one row
                 // lower.
-                SetTextLeft(xls.RowCount - GPWNum, TDistributionCol1, "wt%");
-                SetTextLeft(xls.RowCount - GPWNum, TDistributionCol2, "vol%");
+                SetTextLeft(xls.RowCount - GPWNum, tbpMassCol, "wt%");
+                SetTextLeft(xls.RowCount - GPWNum, tbpVolCol, "vol%");
                 /////////////////////////////////////
                 //TBP Distillation Table Data
                 /////////////////////////////////////
@@ -1340,11 +1340,11 @@ namespace BelneLia.TorroRex.BasicScreens
 
 
 
-                    SetTextLeft(i + xls.RowCount - GPWNum+1, TDistributionCol, doubletemp[i]);
+                    SetTextLeft(i + xls.RowCount - GPWNum+1, tbpTempCol, doubletemp[i]);
 
-                    SetTextLeft(i + xls.RowCount - GPWNum + 1, TDistributionCol1, mass);
+                    SetTextLeft(i + xls.RowCount - GPWNum + 1, tbpMassCol, mass);
 
-                    SetTextLeft(i + xls.RowCount - GPWNum + 1, TDistributionCol2, vol);
+                    SetTextLeft(i + xls.RowCount - GPWNum + 1, tbpVolCol, vol);
 
                     // The header takes one of the GPWNum rows, so at most GPWNum - 1 temperatures
                     // fit. Example: GPWNum 10 shows the first 9.

@@ -225,12 +225,12 @@ namespace BelneLia.TorroRex.BasicScreens
 
             // Makes the parsed name unique within the case. This read of ValvariaCase resolves the
             // document's current case again.
-            string strUnreptFeedName = VALVARIAUtility.GetUnrepeatedAssayName(this.ValvariaCase, assayName);
+            string uniqueAssayName = VALVARIAUtility.GetUnrepeatedAssayName(this.ValvariaCase, assayName);
             VALVARIAProgressWindowHelp.RefreshProgress(VALVARIABasicScreensResource.TextCreateCharacterizeCruAssay);
 
             // The assay must exist before the creator fills it from the parsed data. It is kept in
             // a field so the callback can announce it.
-            this.ValvariaAssay = VALVARIACreateAssayService.CreateAssay(this.ValvariaCase, strUnreptFeedName);
+            this.ValvariaAssay = VALVARIACreateAssayService.CreateAssay(this.ValvariaCase, uniqueAssayName);
             this.AssayCreator.BuildAssayFromCru(this.ValvariaCase, this.ValvariaAssay, cruData);
 
             // Reporting, the case refresh and the event are passed as a callback and run from the
@@ -445,7 +445,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private DataTable ViewDataInCru(VALVARIACruData cruData)
         {
-            DataTable hCassayDataTable = new DataTable();
+            DataTable table = new DataTable();
 
             #region
             string strColCode = "Code";
@@ -461,29 +461,29 @@ namespace BelneLia.TorroRex.BasicScreens
             string strColYValue = "Y.Value";
             string strColYUnit = "Y.Unit";
             string strColYValueType = "Y.ValueType";
-            string strTemp = "-";
+            string strPlaceholder = "-";
             #endregion
 
             #region
             // Every column is typed string, so numeric values such as GCYield and ParameterValue
             // are stored as text.
-            hCassayDataTable.Columns.Add(strColCode, typeof(string));
-            hCassayDataTable.Columns.Add(strColDigit, typeof(string));
-            hCassayDataTable.Columns.Add(strColGCYield, typeof(string));
-            hCassayDataTable.Columns.Add(strColDescription, typeof(string));
-            hCassayDataTable.Columns.Add(strColParaValue, typeof(string));
-            hCassayDataTable.Columns.Add(strColParaStringValue, typeof(string));
-            hCassayDataTable.Columns.Add(strColParaUnit, typeof(string));
-            hCassayDataTable.Columns.Add(strColXValue, typeof(string));
-            hCassayDataTable.Columns.Add(strColXUnit, typeof(string));
-            hCassayDataTable.Columns.Add(strColXValueType, typeof(string));
-            hCassayDataTable.Columns.Add(strColYValue, typeof(string));
-            hCassayDataTable.Columns.Add(strColYUnit, typeof(string));
-            hCassayDataTable.Columns.Add(strColYValueType, typeof(string));
+            table.Columns.Add(strColCode, typeof(string));
+            table.Columns.Add(strColDigit, typeof(string));
+            table.Columns.Add(strColGCYield, typeof(string));
+            table.Columns.Add(strColDescription, typeof(string));
+            table.Columns.Add(strColParaValue, typeof(string));
+            table.Columns.Add(strColParaStringValue, typeof(string));
+            table.Columns.Add(strColParaUnit, typeof(string));
+            table.Columns.Add(strColXValue, typeof(string));
+            table.Columns.Add(strColXUnit, typeof(string));
+            table.Columns.Add(strColXValueType, typeof(string));
+            table.Columns.Add(strColYValue, typeof(string));
+            table.Columns.Add(strColYUnit, typeof(string));
+            table.Columns.Add(strColYValueType, typeof(string));
             #endregion
 
             #region
-            DataRow dataRow = hCassayDataTable.NewRow();
+            DataRow dataRow = table.NewRow();
             // The first row repeats the column names, so the header shows as ordinary data.
             dataRow[strColCode] = strColCode;
             dataRow[strColDigit] = strColDigit;
@@ -498,32 +498,32 @@ namespace BelneLia.TorroRex.BasicScreens
             dataRow[strColYValue] = strColYValue;
             dataRow[strColYUnit] = strColYUnit;
             dataRow[strColYValueType] = strColYValueType;
-            hCassayDataTable.Rows.Add(dataRow);
+            table.Rows.Add(dataRow);
             #endregion
 
-            dataRow = hCassayDataTable.NewRow();
+            dataRow = table.NewRow();
             // Only column 0 holds the timestamp, formatted with the current culture.
             dataRow[0] = cruData.DateTime.ToString();
-            hCassayDataTable.Rows.Add(dataRow);
+            table.Rows.Add(dataRow);
 
             foreach (VALVARIACruDatum datum in cruData.Data)
             {
-                dataRow = hCassayDataTable.NewRow();
+                dataRow = table.NewRow();
                 // The "$" prefix marks the start of a datum's section.
                 dataRow[0] = "$" + datum.ValueType.ToString();
-                hCassayDataTable.Rows.Add(dataRow);
-                foreach (VALVARIACruProperty data in datum.Properties)
+                table.Rows.Add(dataRow);
+                foreach (VALVARIACruProperty property in datum.Properties)
                 {
-                    dataRow = hCassayDataTable.NewRow();
-                    dataRow[strColCode] = data.Code;
-                    dataRow[strColDigit] = data.Digit;
-                    dataRow[strColGCYield] = data.GCYield;
-                    dataRow[strColDescription] = data.Description;
-                    dataRow[strColParaValue] = data.ParameterValue;
-                    dataRow[strColParaStringValue] = data.ParameterStringValue;
-                    dataRow[strColParaUnit] = data.ParameterUnit;
-                    hCassayDataTable.Rows.Add(dataRow); 
-                    foreach (VALVARIACruPropertyValuePair pair in data.PropertyValuePairs)
+                    dataRow = table.NewRow();
+                    dataRow[strColCode] = property.Code;
+                    dataRow[strColDigit] = property.Digit;
+                    dataRow[strColGCYield] = property.GCYield;
+                    dataRow[strColDescription] = property.Description;
+                    dataRow[strColParaValue] = property.ParameterValue;
+                    dataRow[strColParaStringValue] = property.ParameterStringValue;
+                    dataRow[strColParaUnit] = property.ParameterUnit;
+                    table.Rows.Add(dataRow); 
+                    foreach (VALVARIACruPropertyValuePair pair in property.PropertyValuePairs)
                     {
                         // Null pairs get no row.
                         if (pair == null)
@@ -531,14 +531,14 @@ namespace BelneLia.TorroRex.BasicScreens
                             continue;
                         }
 
-                        dataRow = hCassayDataTable.NewRow();
+                        dataRow = table.NewRow();
                         // Property columns are filled with "-" on pair rows. Code and
                         // ParaStringValue stay empty.
-                        dataRow[strColDigit] = strTemp;
-                        dataRow[strColGCYield] = strTemp;
-                        dataRow[strColDescription] = strTemp;
-                        dataRow[strColParaValue] = strTemp;
-                        dataRow[strColParaUnit] = strTemp;
+                        dataRow[strColDigit] = strPlaceholder;
+                        dataRow[strColGCYield] = strPlaceholder;
+                        dataRow[strColDescription] = strPlaceholder;
+                        dataRow[strColParaValue] = strPlaceholder;
+                        dataRow[strColParaUnit] = strPlaceholder;
                         // A null X or Y leaves its three columns empty.
                         if (pair.X != null)
                         {
@@ -553,12 +553,12 @@ namespace BelneLia.TorroRex.BasicScreens
                             dataRow[strColYUnit] = pair.Y.Unit;
                             dataRow[strColYValueType] = pair.Y.ValueType.ToString();
                         }
-                        hCassayDataTable.Rows.Add(dataRow); 
+                        table.Rows.Add(dataRow); 
                     }
                 }
             }
 
-            return hCassayDataTable;            
+            return table;            
         }
         #endregion
     }

@@ -471,8 +471,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 #region Asaay Name Cell
                 // Values come from column B, next to the labels checked in column A. Row 9 (Page
                 // Number) is not copied.
-                object ologgingSystems = xls.GetCellValue(sheetIndex, 2, 2, ref format);
-                string loggingSystems = ologgingSystems == null ? string.Empty : ologgingSystems.ToString();
+                object oLoadingSystems = xls.GetCellValue(sheetIndex, 2, 2, ref format);
+                string loadingSystems = oLoadingSystems == null ? string.Empty : oLoadingSystems.ToString();
 
                 object oassayId = xls.GetCellValue(sheetIndex, 3, 2, ref format);
                 string assayId = oassayId == null ? string.Empty : oassayId.ToString();
@@ -515,7 +515,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                     // The table is named after the assay name in B1.
                     BelneLiaInputSummaryTable.TableName = assayValue;
-                    BelneLiaInputSummaryTable.ExtendedProperties.Add(LoadingSystems, loggingSystems);
+                    BelneLiaInputSummaryTable.ExtendedProperties.Add(LoadingSystems, loadingSystems);
                     BelneLiaInputSummaryTable.ExtendedProperties.Add(AssayId, assayId);
                     BelneLiaInputSummaryTable.ExtendedProperties.Add(PimsTag, pimaTag);
                     BelneLiaInputSummaryTable.ExtendedProperties.Add(OilField, oilField);
