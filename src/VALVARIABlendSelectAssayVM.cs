@@ -148,7 +148,7 @@ namespace BelneLia.TorroRex.BasicScreens
     /// <summary>
     /// Rebuilds the assay list from the case, keeping the previously checked assays checked
     /// </summary>
-    private void SyncWithCharactorizeChange()
+    private void SyncWithCharacterizeChange()
     {
       this.NeedToSyncSelectedAssayToPlotScreen = false;
       // The ticked assays are kept, the list is rebuilt unticked from the case, and the ticks are
@@ -195,7 +195,7 @@ namespace BelneLia.TorroRex.BasicScreens
         case VALVARIAAssayChangedType.Select:
           break;
         case VALVARIAAssayChangedType.SynCharacterize:
-          this.SyncWithCharactorizeChange();
+          this.SyncWithCharacterizeChange();
           break;
         case VALVARIAAssayChangedType.SyncBlend:
           break;

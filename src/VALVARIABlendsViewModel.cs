@@ -53,7 +53,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// the grid and total refresh once, from the setter the caller actually used. Without the
         /// flags the two setters would keep calling each other and refresh twice.
         /// </summary>
-        private bool _ChangeFromVolumnBasis = false;
+        private bool _ChangeFromVolumeBasis = false;
         private bool _ChangeFromWeightBasis = false;
 
         /// <summary>
@@ -247,7 +247,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     this.OnPropertyChanged("BlendBasisIsWeight");
                     this._ChangeFromWeightBasis = true;
 
-                    if (!this._ChangeFromVolumnBasis)
+                    if (!this._ChangeFromVolumeBasis)
                     {
                         // While _ChangeFromWeightBasis is set, this assignment only updates
                         // BlendBasisIsVolume and raises its notification. The volume setter skips
@@ -283,7 +283,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     this._BlendBasisIsVolume = value;
                     this.OnPropertyChanged("BlendBasisIsVolume");
-                    this._ChangeFromVolumnBasis = true;
+                    this._ChangeFromVolumeBasis = true;
 
                     if (!this._ChangeFromWeightBasis)
                     {
@@ -292,7 +292,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         this.RefreshSummaryGridByBlendBasisChanged();
                     }
 
-                    this._ChangeFromVolumnBasis = false;
+                    this._ChangeFromVolumeBasis = false;
                 }
             }
         }

@@ -672,8 +672,8 @@ namespace BelneLia.TorroRex.BasicScreens
 
             // The duplicate check runs even after a cancel, but it only acts when the dialog
             // changed the property.
-            bool isReeated = this.IsPropertyRepeated(vm);
-            if (isReeated && vm.Changed)
+            bool isRepeated = this.IsPropertyRepeated(vm);
+            if (isRepeated && vm.Changed)
             {
                 vm.RestoreInitialData();
                 vm.ClearTemporaryData();

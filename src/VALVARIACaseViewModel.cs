@@ -235,7 +235,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 assaysmodel = CreateAssaysViewModel();
             }
             var currentCase = Case;
-            List<IValvariaViewModel> deletedMdoels = new List<IValvariaViewModel>();
+            List<IValvariaViewModel> deletedModels = new List<IValvariaViewModel>();
             // Working copy. Each assay matched to an existing child is taken out, so what remains
             // has no view model yet.
             List<IValvariaAssay> extassays = currentCase.Assays.ToList();
@@ -247,7 +247,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     // Collected rather than removed here, because assaysmodel.Children is being
                     // enumerated.
-                    deletedMdoels.Add(child);
+                    deletedModels.Add(child);
                     continue;
                 }
                 extassays.Remove(match);
@@ -270,9 +270,9 @@ namespace BelneLia.TorroRex.BasicScreens
                 SubModels = newmodels
             });
 
-            deletedMdoels.ForEach(v => assaysmodel.Children.Remove(v));
+            deletedModels.ForEach(v => assaysmodel.Children.Remove(v));
             _eventAggregator.GetEvent<VALVARIADeleteNodeEvent>()
-                    .Publish(new VALVARIADeleteNodeEventArgs { Updatenode = assaysmodel, SubModels = deletedMdoels });
+                    .Publish(new VALVARIADeleteNodeEventArgs { Updatenode = assaysmodel, SubModels = deletedModels });
 
         }
         

@@ -512,12 +512,12 @@ namespace BelneLia.TorroRex.BasicScreens
                     if (tag != null && tag.PropertyInstance != null)
                     {
                         string s = e.Value == null ? null : e.Value.ToString();
-                        string propertyparademeter = VALVARIAUtility.GetDescriptionStringFromTag(tag, tag.PropertyInstance.Property);
+                        string propertyParameter = VALVARIAUtility.GetDescriptionStringFromTag(tag, tag.PropertyInstance.Property);
 
                         // A property cell accepts its value only when it equals the description
                         // built from the tag. Text that does not match the tag's current property
                         // or parameter is rejected.
-                        if (!string.Equals(propertyparademeter, s))
+                        if (!string.Equals(propertyParameter, s))
                         {
                             e.Result = false;
                             return;
@@ -526,9 +526,9 @@ namespace BelneLia.TorroRex.BasicScreens
                     else if (tag != null && tag.PropertyParameter != null)
                     {
                         string s = e.Value == null ? null : e.Value.ToString();
-                        string propertyparademeter = VALVARIAUtility.GetDescriptionStringFromParameter(tag.PropertyParameter, null);
+                        string propertyParameter = VALVARIAUtility.GetDescriptionStringFromParameter(tag.PropertyParameter, null);
 
-                        if (!string.Equals(propertyparademeter, s))
+                        if (!string.Equals(propertyParameter, s))
                         {
                             e.Result = false;
                             return;
@@ -1119,7 +1119,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             VALVARIACharacterizationViewModel vm = this.ViewModel as VALVARIACharacterizationViewModel;
             IValvariaPropertyList plist = vm.UnityContainer.Resolve<IValvariaPropertyList>();
-            IValvariaProperty temperatue = plist.Find("Temperature");
+            IValvariaProperty temperature = plist.Find("Temperature");
             IValvariaUnitValue storageUnitValue = null;
             // Cuts[0] must exist. All cut bounds are compared in the first cut's temperature unit,
             // or in the case's current temperature unit when the first cut has none.

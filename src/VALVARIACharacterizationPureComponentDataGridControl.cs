@@ -91,10 +91,10 @@ namespace BelneLia.TorroRex.BasicScreens
                 xmlEle.SetAttribute("value", guid.ToString());
                 dragDropPackage.AppendChild(xmlEle);
 
-                XmlElement xmmonikerEle = helper.CreateElement("Moniker");
-                xmmonikerEle.SetAttribute("value", "SimulationObject.396:ExtraData.104");
+                XmlElement xmlMonikerElement = helper.CreateElement("Moniker");
+                xmlMonikerElement.SetAttribute("value", "SimulationObject.396:ExtraData.104");
                 // The Moniker hangs under the Guid element, not directly under the package.
-                xmlEle.AppendChild(xmmonikerEle);
+                xmlEle.AppendChild(xmlMonikerElement);
 
 
                 foreach (DataCellInfo cell in MainGrid.SelectedCells)
@@ -140,7 +140,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     // export.
                     if (dataTag.PropertyInstance != null)
                     {
-                        List<XmlNode> cuts = helper.GetSubNodesByName(xmmonikerEle, "Cut");
+                        List<XmlNode> cuts = helper.GetSubNodesByName(xmlMonikerElement, "Cut");
                         // Reuses the Cut element for this column index, so cells of one column
                         // group under a single Cut. Cuts appear in first-selected order.
                         var cut = cuts.FirstOrDefault(n => string.Equals(helper.GetAttributesValue(n, "value"), colindex.ToString()));
@@ -149,7 +149,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         {
                             xmlCutElement = helper.CreateElement("Cut");
                             xmlCutElement.SetAttribute("value", colindex.ToString());
-                            xmmonikerEle.AppendChild(xmlCutElement);
+                            xmlMonikerElement.AppendChild(xmlCutElement);
                         }
                         var propertyelement = helper.CreateElement("Property");
                         propertyelement.SetAttribute("value", rowIndex.ToString());

@@ -1050,7 +1050,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         #region IValvariaViewModel Members
 
-        private bool ValidateAssayViewModelForCharacterzing()
+        private bool ValidateAssayViewModelForCharacterizing()
         {
             // Only the two listed parent types can characterize, and never for a feed assay.
             if (Parent.Type != "VALVARIAAssayViewModel" && Parent.Type != "HysysBackBlendingAssayViewModel") return false;
@@ -1107,7 +1107,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     {
                         return false;
                     }
-                    return ValidateAssayViewModelForCharacterzing();
+                    return ValidateAssayViewModelForCharacterizing();
                  case "CharacterMatchWholeCrude":
                     VALVARIACheckLicenseEventArgs checkArgs1 = new VALVARIACheckLicenseEventArgs();
 
@@ -1122,7 +1122,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     if (assay != null && assay.MolecularCharacterization) // molecular method doesn't match this feature.
                         return false;
 
-                    return ValidateAssayViewModelForCharacterzing();
+                    return ValidateAssayViewModelForCharacterizing();
             }
 
             return true;

@@ -740,12 +740,12 @@ namespace BelneLia.TorroRex.BasicScreens
                 // Keys are the percent's default string, so 50.0 gets the key "50".
                 string key_p = parameterInPercent.ToString();
 
-                bool inInYieldDic = this.FindValueInDistYield(parameterInPercent);
+                bool isInYieldDic = this.FindValueInDistYield(parameterInPercent);
 
 
                 // New percents go in through InsertValueInAddedYieldDic once the dictionary has an
                 // entry. The first one is added directly.
-                if (!this._AddedDistYieldDic.ContainsKey(key_p) && !inInYieldDic)
+                if (!this._AddedDistYieldDic.ContainsKey(key_p) && !isInYieldDic)
                 {
                     if (this._AddedDistYieldDic.Count == 0)
                     {
@@ -2795,10 +2795,10 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 if ((tag.PropertyParameter.Record.DataColumns[i]) != null)
                 {
-                    double doubleColunmValue;
-                    if (double.TryParse((tag.PropertyParameter.Record.DataColumns[i]).ToString(), out doubleColunmValue))
+                    double doubleColumnValue;
+                    if (double.TryParse((tag.PropertyParameter.Record.DataColumns[i]).ToString(), out doubleColumnValue))
                     {
-                        var value = VALVARIAUtility.ConvertValueBetweenUnits(originunit, targetunit, doubleColunmValue);
+                        var value = VALVARIAUtility.ConvertValueBetweenUnits(originunit, targetunit, doubleColumnValue);
                         //update value in grid
                         tag.PropertyParameter.Record[i] = value.ToString();
                     }

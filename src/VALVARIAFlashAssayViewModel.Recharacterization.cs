@@ -276,8 +276,8 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private void FlashAssay()
         {
-            string lableStr = VALVARIABasicScreensResource.MessageCharacterizingAssay + " " + Assay.Name + " ... ";
-            VALVARIAProgressWindowHelp.RefreshProgress(lableStr, 0);
+            string labelStr = VALVARIABasicScreensResource.MessageCharacterizingAssay + " " + Assay.Name + " ... ";
+            VALVARIAProgressWindowHelp.RefreshProgress(labelStr, 0);
             var calService = _container.Resolve<IValvariaCalculateAssay>();
             calService.FlashAssay(Assay);
            

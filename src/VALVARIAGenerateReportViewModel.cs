@@ -451,18 +451,18 @@ namespace BelneLia.TorroRex.BasicScreens
                     //1 Get Assay
                     // A missing assay is skipped, so the others are still saved and the progress
                     // window closes.
-                    IValvariaAssay asssay = ValvariaCase.FindAssay(assayName);
-                    if (asssay == null) continue;
+                    IValvariaAssay assay = ValvariaCase.FindAssay(assayName);
+                    if (assay == null) continue;
 
                     //2 New excel sheet, name as assay name                    
                     xls.AddSheet();
                     // Sheet indexes are 1-based. The new sheet is last, and activating it directs
                     // every layout helper to it.
                     xls.ActiveSheet = xls.SheetCount;
-                    xls.SheetName = asssay.Name;
+                    xls.SheetName = assay.Name;
 
                     //3 Generate report
-                    GenerateAssayReport(asssay);
+                    GenerateAssayReport(assay);
                 }
 
                 if(assayNameList.Count != 0)
@@ -1393,8 +1393,8 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             if (!isFirst)
             {
-                TXlsCellRange copyRang = new TXlsCellRange(1, 1, 7, xls.ColCount);
-                xls.InsertAndCopyRange(copyRang, xls.RowCount + 1, 1, 1, TFlxInsertMode.ShiftRowDown);
+                TXlsCellRange copyRange = new TXlsCellRange(1, 1, 7, xls.ColCount);
+                xls.InsertAndCopyRange(copyRange, xls.RowCount + 1, 1, 1, TFlxInsertMode.ShiftRowDown);
             }
             else
             {

@@ -289,7 +289,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     if (bValidTab==true)
                     {
                         AddGCDataTableToAssayTables(assayTableList, xls, sheet);
-                        AddDistllationData(assayTableList, xls, sheet);
+                        AddDistillationData(assayTableList, xls, sheet);
                         assayContentTable.Add(sheet, assayTableList);
                     }
                     // Logged as converted once the header check passes, even when the assay name
@@ -460,8 +460,8 @@ namespace BelneLia.TorroRex.BasicScreens
             object oAssayValue = xls.GetCellValue(sheetIndex, 1, 2, ref format);
             string assayValue = (oAssayValue == null) ? string.Empty : oAssayValue.ToString().Trim();
 
-            object oSouceValue = xls.GetCellValue(sheetIndex, 1, 3, ref format);
-            string sourceValue = (oSouceValue == null) ? string.Empty : oSouceValue.ToString().Trim();
+            object oSourceValue = xls.GetCellValue(sheetIndex, 1, 3, ref format);
+            string sourceValue = (oSourceValue == null) ? string.Empty : oSourceValue.ToString().Trim();
 
             if (assayName == "ASSAY NAME" &&
                 !string.IsNullOrEmpty(assayValue) && 
@@ -477,8 +477,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 object oassayId = xls.GetCellValue(sheetIndex, 3, 2, ref format);
                 string assayId = oassayId == null ? string.Empty : oassayId.ToString();
 
-                object opimaTag = xls.GetCellValue(sheetIndex, 4, 2, ref format);
-                string pimaTag = opimaTag == null ? string.Empty : opimaTag.ToString();
+                object opimsTag = xls.GetCellValue(sheetIndex, 4, 2, ref format);
+                string pimsTag = opimsTag == null ? string.Empty : opimsTag.ToString();
 
                 object oOilField = xls.GetCellValue(sheetIndex, 5, 2, ref format);
                 string oilField = oOilField == null ? string.Empty : oOilField.ToString();
@@ -517,7 +517,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     BelneLiaInputSummaryTable.TableName = assayValue;
                     BelneLiaInputSummaryTable.ExtendedProperties.Add(LoadingSystems, loadingSystems);
                     BelneLiaInputSummaryTable.ExtendedProperties.Add(AssayId, assayId);
-                    BelneLiaInputSummaryTable.ExtendedProperties.Add(PimsTag, pimaTag);
+                    BelneLiaInputSummaryTable.ExtendedProperties.Add(PimsTag, pimsTag);
                     BelneLiaInputSummaryTable.ExtendedProperties.Add(OilField, oilField);
                     BelneLiaInputSummaryTable.ExtendedProperties.Add(Country, country);
                     BelneLiaInputSummaryTable.ExtendedProperties.Add(Region, region);
@@ -582,9 +582,9 @@ namespace BelneLia.TorroRex.BasicScreens
             // throws FormatException.
             if (Value != "")
             {
-                double convertVelue = Convert.ToDouble(Value);
-                convertVelue = convertVelue / 10;
-                Value = Convert.ToString(convertVelue);
+                double convertValue = Convert.ToDouble(Value);
+                convertValue = convertValue / 10;
+                Value = Convert.ToString(convertValue);
             }
             return Value;
         }
@@ -670,7 +670,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 return this._hasImportError;
             }
         }
-        private void AddDistllationData(List<DataTable> assayTables, XlsFile xls, int sheetIndex)
+        private void AddDistillationData(List<DataTable> assayTables, XlsFile xls, int sheetIndex)
         {
             Distillation distillation = new Distillation(xls, sheetIndex);
 
