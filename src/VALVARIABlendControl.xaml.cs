@@ -38,13 +38,9 @@ namespace BelneLia.TorroRex.BasicScreens
     {
       if (newValue != null)
       {
-        VALVARIABlendsViewModel viewModel = newValue as VALVARIABlendsViewModel;
-        if (viewModel != null)
-        {
-          // The inner grid gets the same view model through IValvariaViewModel. A null value
-          // leaves the grid's view model unchanged.
-          this.MainGrid.ViewModel = viewModel as IValvariaViewModel;
-        }
+        // The inner grid gets the same view model through IValvariaViewModel. A null value
+        // leaves the grid's view model unchanged.
+        this.MainGrid.ViewModel = newValue;
       }
     }
 

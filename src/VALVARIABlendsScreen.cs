@@ -53,7 +53,7 @@ namespace BelneLia.TorroRex.BasicScreens
             this.ViewModel = screenSubject.ViewModel as VALVARIABlendsViewModel;
             // Blend data is loaded from the subject's source assays before the editor control is
             // built over this view model.
-            this.ViewModel.InitializeBlendData((screenSubjectOpaque as VALVARIABlendManagerScreenSubject).SourceAssaysID, false);
+            this.ViewModel.InitializeBlendData(screenSubject.SourceAssaysID, false);
             // Paired with OnClosing, which sets this back to false.
             this.ViewModel.ScreenOpened = true;
 

@@ -325,8 +325,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // The document is resolved on every read, so Case always follows the document's
                 // current case. The setter ignores its value.
                 IValvariaDocument doc = this.UnityContainer.Resolve<IValvariaDocument>();
-                IValvariaCase casese = doc.GetCurrentCase();
-                return casese;
+                return doc.GetCurrentCase();
             }
 
             set
@@ -993,8 +992,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             // with 0, so the existing shares are kept.
                             if (!oldBlendSourceAssays.Keys.Contains(assay))
                             {
-                                double Value = 0;
-                                this.BlendSourceAssays.Add(assay, Value);
+                                this.BlendSourceAssays.Add(assay, 0);
                             }
                         }
                     }
@@ -1344,7 +1342,7 @@ namespace BelneLia.TorroRex.BasicScreens
             }
 
             IValvariaBlend blend = this.Case.CreateBlend();
-            IValvariaAssay tempAssay = (IValvariaAssay)blend;
+            IValvariaAssay tempAssay = blend;
                         
             if (!string.IsNullOrEmpty(PimsCode))
             {
@@ -2163,7 +2161,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 return;
             }
 
-            if (!this.Equals(args.ScreenVM as VALVARIABlendsViewModel))
+            if (!this.Equals(args.ScreenVM))
             {
                 return;
             }

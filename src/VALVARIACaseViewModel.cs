@@ -84,7 +84,7 @@ namespace BelneLia.TorroRex.BasicScreens
             if (options.RunMode == VALVARIARunMode.Standalone || options.RunMode == VALVARIARunMode.AspenMode)
             {
                 var pimsviewmodel = UnityContainer.Resolve<IValvariaViewModel>("VALVARIAPimsTableViewModel");
-                pimsviewmodel.Parent = (IValvariaViewModel)this;
+                pimsviewmodel.Parent = this;
                 this.Children.Add(pimsviewmodel);
                 return pimsviewmodel;
             }
@@ -103,7 +103,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 assaysModel = _container.Resolve<IValvariaViewModel>("VALVARIAAssaysViewModel");
                 assaysModel.Name = VALVARIABasicScreensResource.TextAssaysSummary;
                 assaysModel.IsLoaded = false;
-                assaysModel.Parent = (IValvariaViewModel)this;
+                assaysModel.Parent = this;
             }
 
             this.Children.Add(assaysModel);

@@ -190,9 +190,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                 }
 
-                string s = helper.ExportFormatXmlString(root);
-
-                return s;
+                return helper.ExportFormatXmlString(root);
             }
 
             return string.Empty;
@@ -375,7 +373,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             strlines[2].Append("\t");
                         }
 
-                        IValvariaUnitValue modelTempUnit = (this.ViewModel as VALVARIACharacterizationViewModel).GetLUTempUnit();
+                        IValvariaUnitValue modelTempUnit = vmTemp.GetLUTempUnit();
 
                         strlines[0].Append(tag.CutDescription.Name);
                         hasColumn = true;
@@ -656,8 +654,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // from the old view model below.
                 vm.RebuildDataTableEvent += new EventHandler<EventArgs>(this.OnDataTableRebuild);
 
-                IValvariaCompositeControl propControl = this.GetCompositeControl("ParameterControl");
-                VALVARIAPropertyParameterControl paraControl = propControl as VALVARIAPropertyParameterControl;
+                VALVARIAPropertyParameterControl paraControl = this.GetCompositeControl("ParameterControl") as VALVARIAPropertyParameterControl;
                 if (paraControl != null)
                 {
                     paraControl.ComponentMap = new VALVARIAComponentMap(vm.UnityContainer);
@@ -669,10 +666,9 @@ namespace BelneLia.TorroRex.BasicScreens
                     paraControl.GroupNameList.Clear();
                 }
 
-                IValvariaCompositeControl unitControl = this.GetCompositeControl("UnitControl");
-                VALVARIAUnitControl uunit = unitControl as VALVARIAUnitControl;
-                if (uunit != null)
-                    uunit.GroupList = vm.GetPropertyGroup();
+                VALVARIAUnitControl unitControl = this.GetCompositeControl("UnitControl") as VALVARIAUnitControl;
+                if (unitControl != null)
+                    unitControl.GroupList = vm.GetPropertyGroup();
             }
 
             if (oldValue != null)
@@ -1226,10 +1222,8 @@ namespace BelneLia.TorroRex.BasicScreens
             List<DataRow> orderRows = GridControlCopyEventArgs.GetOrderedIncludedRows(table, selectedRows, selectedColumns, selectedCells);
 
             // genegate text to copy.
-            bool resolvedIncludeHeader = includeHeader;
-
             StringBuilder csv = new StringBuilder();
-            if (resolvedIncludeHeader)
+            if (includeHeader)
                 this.AppendColumnHeaders(csv, orderColumns, columnHeaderTextFunc, columnPrefixes);
 
             for (int i = 0; i < orderRows.Count; i++)

@@ -143,8 +143,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         List<XmlNode> cuts = helper.GetSubNodesByName(xmlMonikerElement, "Cut");
                         // Reuses the Cut element for this column index, so cells of one column
                         // group under a single Cut. Cuts appear in first-selected order.
-                        var cut = cuts.FirstOrDefault(n => string.Equals(helper.GetAttributesValue(n, "value"), colindex.ToString()));
-                        var xmlCutElement = cut as XmlElement;
+                        var xmlCutElement = cuts.FirstOrDefault(n => string.Equals(helper.GetAttributesValue(n, "value"), colindex.ToString())) as XmlElement;
                         if (xmlCutElement == null)
                         {
                             xmlCutElement = helper.CreateElement("Cut");
@@ -157,8 +156,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                 }
 
-                var data = helper.ExportFormatXmlString(dragDropPackage);
-                return data;
+                return helper.ExportFormatXmlString(dragDropPackage);
             }
             return string.Empty;
         }
@@ -293,8 +291,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // while MainGrid.DataSource is null.
                 SetColumnsTemplate();
 
-                IValvariaCompositeControl propertyControl = GetCompositeControl("ComponentControl");
-                var componentControl = propertyControl as VALVARIAComponentControl;
+                var componentControl = GetCompositeControl("ComponentControl") as VALVARIAComponentControl;
                 if (componentControl != null)
                 {
                     ResetComponentControl(componentControl);
@@ -369,7 +366,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             {
                                 // One picker is registered in the constructor, so it is reset and
                                 // re-initialized from this cell's tag each time it opens.
-                                ResetComponentControl((object)componentControl as VALVARIAComponentControl);
+                                ResetComponentControl(componentControl as VALVARIAComponentControl);
                                 componentControl.InitializeControl((object)tag);
                                 e.AdorningEditor = componentControl as Control;
                                 componentControl.AdorningCell = currentGridCell;
@@ -377,7 +374,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             else
                             {
                                 AdorningEditorManager.HideEditor();
-                                e.AdorningEditor = (Control)null;
+                                e.AdorningEditor = null;
                             }
                         }
                     }
@@ -385,7 +382,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     {
                         // A text cell without a tag gets no editor at all.
                         AdorningEditorManager.HideEditor();
-                        e.AdorningEditor = (Control)null;
+                        e.AdorningEditor = null;
                     }
                 }
             }
@@ -472,8 +469,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         var headerControl = column.GetHeaderControl();
                         if (headerControl == null)
                             continue;
-                        var item = headerControl.GetChildByType(typeof(TemperatureDataColumnHeader));
-                        var ddcHeader = item as TemperatureDataColumnHeader;
+                        var ddcHeader = headerControl.GetChildByType(typeof(TemperatureDataColumnHeader)) as TemperatureDataColumnHeader;
                         if (ddcHeader != null)
                         {
                             ddcHeader.Closing();
@@ -481,8 +477,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             // taking precedence.
                             continue;
                         }
-                        var item2 = headerControl.GetChildByType(typeof(TemperatureColumnHeader));
-                        var tcHeader = item2 as TemperatureColumnHeader;
+                        var tcHeader = headerControl.GetChildByType(typeof(TemperatureColumnHeader)) as TemperatureColumnHeader;
                         if (tcHeader != null)
                         {
                             tcHeader.Closing();

@@ -65,8 +65,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             get
             {
-                var afacase = VALVARIAUtility.GetParentCase(this);
-                return afacase;
+                return VALVARIAUtility.GetParentCase(this);
             }
             set
             {
@@ -344,8 +343,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // Column headers come from the table, while rows come from RawData.
             if (this.Table == null)
                 BuildData();
-            var tableString = ExportTableToJson(this.Table as BindingDataTable);
-            return tableString;
+            return ExportTableToJson(this.Table as BindingDataTable);
         }
         #endregion Interface Events
 

@@ -124,14 +124,13 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 // Rebuilt on every read, so the node text follows the current method. The setter
                 // ignores values.
-                VALVARIANodeConfig node = new VALVARIANodeConfig()
+                return new VALVARIANodeConfig()
                 {
                     MainFactoryKey = VALVARIAScreenFactoryKeys.CharacterizationDataScreenFactory,
                     MainSubject = new VALVARIAScreenSubject() { ViewModel = this },
                     NodeDisplayText = this.IsMolecularMethod.Value ? VALVARIABasicScreensResource.TextMolecularCharacterization : VALVARIABasicScreensResource.TextCharacterization,
                     ToolTip = this.IsMolecularMethod.Value ? VALVARIABasicScreensResource.TextMolecularCharacterization : VALVARIABasicScreensResource.TextCharacterization
                 };
-                return node;
             }
             set
             {
@@ -434,8 +433,7 @@ namespace BelneLia.TorroRex.BasicScreens
             get
             {
                 // Found by walking up the parents on every read; the setter ignores values.
-                IValvariaCase aCase = VALVARIAUtility.GetParentCase(this);
-                return aCase;
+                return VALVARIAUtility.GetParentCase(this);
             }
             set
             {
@@ -739,9 +737,8 @@ namespace BelneLia.TorroRex.BasicScreens
                     // Same lazy pattern as Validation. ScreenOpened is copied at creation and kept
                     // in step afterwards by SetScreenOpen.
                     _pureComponent = _container.Resolve<IValvariaViewModel>("VALVARIACharacterizationGCDataViewModel");
-                    (_pureComponent as VALVARIACharacterizationGCDataViewModel).ScreenOpened = ScreenOpened;
-
                     VALVARIACharacterizationGCDataViewModel theGCDataVM = _pureComponent as VALVARIACharacterizationGCDataViewModel;
+                    theGCDataVM.ScreenOpened = ScreenOpened;
 
                     theGCDataVM.Case = this.Case;
                     theGCDataVM.Assay = (Parent.GetDataObject() as IValvariaAssay);
@@ -764,13 +761,12 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     // Same lazy pattern as PureComponent.
                     _DistillationData = _container.Resolve<IValvariaViewModel>("VALVARIACharacterizationDistillationViewModel");
-                    (_DistillationData as VALVARIACharacterizationDistillationViewModel).ScreenOpened = ScreenOpened;
-
                     VALVARIACharacterizationDistillationViewModel theDistVM = _DistillationData as VALVARIACharacterizationDistillationViewModel;
+                    theDistVM.ScreenOpened = ScreenOpened;
 
                     theDistVM.Case = this.Case;
                     theDistVM.Assay = (Parent.GetDataObject() as IValvariaAssay);
-                    (_DistillationData as VALVARIACharacterizationDistillationViewModel).Parent = this.Parent;
+                    theDistVM.Parent = this.Parent;
                 }
                 return _DistillationData;
             }
@@ -1083,10 +1079,8 @@ namespace BelneLia.TorroRex.BasicScreens
 
             // Non-molecular and back-blend assays need complete cut yields and must also pass
             // IsWithValidFp.
-            bool ret = VALVARIAUtility.IsCutYieldCompleted(this.UnityContainer, assay)
+            return VALVARIAUtility.IsCutYieldCompleted(this.UnityContainer, assay)
                 && VALVARIAUtility.IsWithValidFp(this.UnityContainer, assay);
-
-            return ret;
         }
 
         public override bool CanRunCommand(string commandname, object args)
@@ -1494,8 +1488,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     VALVARIAPropertyParameter pp = null;
                     // JsonValue.Parse throws on malformed text. Valid JSON that is not an object
                     // leaves pp null, and the record's parameter is then set to null.
-                    JsonValue val = JsonValue.Parse(editdata.Tag);
-                    JsonObject jsobj = val as JsonObject;
+                    JsonObject jsobj = JsonValue.Parse(editdata.Tag) as JsonObject;
 
                     if (jsobj != null)
                     {

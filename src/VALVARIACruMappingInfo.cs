@@ -63,7 +63,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public VALVARIACruMappingInfo Copy()
         {
-            VALVARIACruMappingInfo info = new VALVARIACruMappingInfo()
+            return new VALVARIACruMappingInfo()
             {
                 DatumType = this.DatumType,
                 Code = this.Code,
@@ -74,8 +74,6 @@ namespace BelneLia.TorroRex.BasicScreens
                 ParameterUnit = this.ParameterUnit,
                 ComponentName = this.ComponentName,
             };
-
-            return info;
         }
     }
 }

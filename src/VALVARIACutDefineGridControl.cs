@@ -160,7 +160,7 @@ namespace BelneLia.TorroRex.BasicScreens
             VALVARIACommandGeneralResult parameter = new VALVARIACommandGeneralResult();
             // The name column is tagged with a plain value whose text is "CutName", not a
             // VALVARIADataTag.
-            if ((e.Cell.Column.Tag as VALVARIADataTag) == null)
+            if (colDataTag == null)
             {
                 if (e.Cell.Column.Tag.ToString().Equals("CutName"))
                 {
@@ -184,7 +184,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                 }
             }
-            else if (e.Cell.Column.Tag is VALVARIADataTag)
+            else
             {
                 if (!string.IsNullOrEmpty(e.Cell.Value as string))
                 {

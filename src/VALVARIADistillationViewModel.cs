@@ -1048,12 +1048,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     IValvariaPropertiesForCutsTable table = DistillationTable;
 
                     #region update distillation yield temperature value according to distillation curve temperature unit changed.
-                    string newUnit = string.Empty;
-                    var args_n = e as PropertyChangedWithValueEventArgs;
-                    if (args_n != null)
-                        newUnit = args_n.NewValue.ToString();
-                    else
-                        newUnit = record[1].ToString();
+                    string newUnit = args.NewValue.ToString();
                     var unittable = _container.Resolve<IValvariaUnitTable>();
 
                     var newUnitValue = unittable.FindDimension("Temperature").FindValue(newUnit);
@@ -2553,9 +2548,7 @@ namespace BelneLia.TorroRex.BasicScreens
             if (val == null || val.VType == ValvariaValueType.vaf_UNKNOWN) record[index] = string.Empty;
             else
             {
-                IValvariaCase Casein = Case;
-
-                var str = VALVARIAGetValueUtility.GetPropertyValueStringFromEngineWithFormat(Casein, instance, val).ToString();
+                var str = VALVARIAGetValueUtility.GetPropertyValueStringFromEngineWithFormat(Case, instance, val).ToString();
                 record[index] = str;
             }
         }

@@ -92,8 +92,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // model type leaves the grid and the unit popup as they were.
             flashAssayViewModel.BuildDistillationData();
 
-            IValvariaCompositeControl controlUnit = GetCompositeControl("UnitControl");
-            var unitControl = controlUnit as VALVARIAUnitControl;
+            var unitControl = GetCompositeControl("UnitControl") as VALVARIAUnitControl;
             if (unitControl != null)
                 unitControl.GroupList = flashAssayViewModel.GetPropertyGroup();
         }
@@ -307,19 +306,18 @@ namespace BelneLia.TorroRex.BasicScreens
                             controlUnit.AdorningCell = hostCell;
                             controlUnit.InitializeControl(tag);
 
-                            VALVARIAUnitControl unitUc = controlUnit as VALVARIAUnitControl;
-                            if (unitUc != null)
+                            if (unitControl != null)
                             {
-                                if (unitUc.CanShow())
+                                if (unitControl.CanShow())
                                 {
-                                    e.AdorningEditor = unitUc;
+                                    e.AdorningEditor = unitControl;
                                 }
                                 else
                                 {
                                     // Clearing the adorning cell leaves the hidden popup unbound
                                     // from this cell.
                                     e.AdorningEditor = null;
-                                    unitUc.AdorningCell = null;
+                                    unitControl.AdorningCell = null;
                                 }
                             }
                         }
@@ -348,17 +346,16 @@ namespace BelneLia.TorroRex.BasicScreens
                     controlUnit.AdorningCell = hostCell;
                     controlUnit.InitializeControl(tag);
 
-                    VALVARIAUnitControl unitUc = controlUnit as VALVARIAUnitControl;
-                    if (unitUc != null)
+                    if (unitControl != null)
                     {
-                        if (unitUc.CanShow())
+                        if (unitControl.CanShow())
                         {
-                            e.AdorningEditor = unitUc;
+                            e.AdorningEditor = unitControl;
                         }
                         else
                         {
                             e.AdorningEditor = null;
-                            unitUc.AdorningCell = null;
+                            unitControl.AdorningCell = null;
                         }
                     }
                 }
@@ -379,17 +376,16 @@ namespace BelneLia.TorroRex.BasicScreens
                     controlUnit.AdorningCell = hostCell;
                     controlUnit.InitializeControl(tag);
 
-                    VALVARIAUnitControl unitUc = controlUnit as VALVARIAUnitControl;
-                    if (unitUc != null)
+                    if (unitControl != null)
                     {
-                        if (unitUc.CanShow())
+                        if (unitControl.CanShow())
                         {
-                            e.AdorningEditor = unitUc;
+                            e.AdorningEditor = unitControl;
                         }
                         else
                         {
                             e.AdorningEditor = null;
-                            unitUc.AdorningCell = null;
+                            unitControl.AdorningCell = null;
                         }
                     }
                 }

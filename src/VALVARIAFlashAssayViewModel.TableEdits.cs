@@ -113,8 +113,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 JsonArray row_data = prop.Value["RowData"] as JsonArray;
                 // Column 2 holds the value. Text that does not parse as a double leaves the
                 // rebuilt cell as it is.
-                JsonValue value = row_data[2];
-                string str_value = (string)value;
+                string str_value = (string)row_data[2];
                 double db_value;
                 if (double.TryParse(str_value, out db_value))
                 {
@@ -129,8 +128,7 @@ namespace BelneLia.TorroRex.BasicScreens
             foreach (var dist_type in json_obj["DistillationTypeTable"]["Rows"])
             {
                 JsonArray row_data = dist_type.Value["RowData"] as JsonArray;
-                JsonValue value = row_data[1];
-                string str_value = (string)value;
+                string str_value = (string)row_data[1];
                 // The type in column 1 is copied as its text, without parsing.
                 DistillationTypeRawData.DataRecords[row_index][1] = str_value;
                 row_index += 1;
@@ -150,8 +148,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     continue;
                 }
                 JsonArray row_data = dist.Value["RowData"] as JsonArray;
-                JsonValue value = row_data[0];
-                string str_value = (string)value;
+                string str_value = (string)row_data[0];
                 double db_value;
                 if (double.TryParse(str_value, out db_value))
                 {
@@ -159,8 +156,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 // Unlike column 0, column 2 can be cleared: empty text stores null, while other
                 // non-numeric text leaves the cell unchanged.
-                value = row_data[2];
-                str_value = (string)value;
+                str_value = (string)row_data[2];
                 if (double.TryParse(str_value, out db_value))
                 {
                     DistillationRawData.DataRecords[row_index][2] = db_value;
@@ -189,8 +185,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (!string.IsNullOrEmpty(editdata.Tag))
                 {
                     VALVARIAPropertyParameter parameter = null;
-                    var root = JsonValue.Parse(editdata.Tag);
-                    JsonObject obj = root as JsonObject;
+                    JsonObject obj = JsonValue.Parse(editdata.Tag) as JsonObject;
                     // If the tag is not a JSON object, the record's parameter becomes null, but
                     // the value is still written.
                     if (obj != null)

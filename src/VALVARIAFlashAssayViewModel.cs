@@ -143,20 +143,19 @@ namespace BelneLia.TorroRex.BasicScreens
 
         private static void UpdateBulkPropertyValue(VALVARIADataTag tag, IValvariaUnitValue targetunit, IValvariaUnitValue originunit)
         {
-            // Column 0 holds the property label, so conversion starts at column 1. The cast throws
-            // if DataColumns is not an ObservableCollection<object>.
-            int columnCount = ((ObservableCollection<object>)tag.PropertyParameter.Record.DataColumns).Count(); // one or two columns.
+            // Column 0 holds the property label, so conversion starts at column 1.
+            int columnCount = tag.PropertyParameter.Record.DataColumns.Count(); // one or two columns.
             for (int c = 1; c < columnCount; c++)
             {
-                if (((ObservableCollection<object>)tag.PropertyParameter.Record.DataColumns)[c] == null)
+                if (tag.PropertyParameter.Record.DataColumns[c] == null)
                     continue;
                 double val;
                 // Null or non-numeric cells are left as they are. For example, with the cells "10"
                 // and "", only the 10 is converted.
-                if (double.TryParse(((ObservableCollection<object>)tag.PropertyParameter.Record.DataColumns)[c].ToString(), out val))
+                if (double.TryParse(tag.PropertyParameter.Record.DataColumns[c].ToString(), out val))
                 {
                     double convertedValue = VALVARIAUtility.ConvertValueBetweenUnits(originunit, targetunit, val);
-                    ((ObservableCollection<object>)tag.PropertyParameter.Record.DataColumns)[c] = convertedValue;
+                    tag.PropertyParameter.Record.DataColumns[c] = convertedValue;
                 }
             }
         }
@@ -361,9 +360,9 @@ namespace BelneLia.TorroRex.BasicScreens
                     UpdateBulkDataRecord(record, pi);
                 }
 
-                (record.Tag as VALVARIADataTag).DataType = VALVARIADataColumnType.Added_Property;
+                tag.DataType = VALVARIADataColumnType.Added_Property;
 
-                (record.Tag as VALVARIADataTag).PropertyInstance = pi;
+                tag.PropertyInstance = pi;
             }
 
 

@@ -66,7 +66,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     {
                         // isInputReadOnly is recomputed from the assay on each read, so cells and
                         // columns reflect IsEditInput at the time this runs.
-                        row[column].IsReadOnly = ((VALVARIAFromLibraryInputModel)ViewModel).isInputReadOnly;
+                        row[column].IsReadOnly = viewModel.isInputReadOnly;
                     }
                     var tag = column.Tag as VALVARIADataTag;
                     if (tag.DataType == VALVARIADataColumnType.AddNewPropertyColumn)
@@ -76,7 +76,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     else if (tag.DataType == VALVARIADataColumnType.PropertyNormal)
                         column.HeaderContentTemplate = FindResource("TemperatureColumnHeaderTemplate") as System.Windows.DataTemplate;
 
-                    column.IsReadOnly = ((VALVARIAFromLibraryInputModel)ViewModel).isInputReadOnly;
+                    column.IsReadOnly = viewModel.isInputReadOnly;
                 }
             }
         }

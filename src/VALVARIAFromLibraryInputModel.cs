@@ -81,8 +81,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (_pureComponent == null)
                 {
                     _pureComponent = _container.Resolve<IValvariaViewModel>("VALVARIAFromLibraryPureComponentViewModel");
-                    (_pureComponent as VALVARIAFromLibraryPureComponentViewModel).ScreenOpened = ScreenOpened;
-                    VALVARIAFromLibraryPureComponentViewModel vm = (_pureComponent as VALVARIAFromLibraryPureComponentViewModel);
+                    VALVARIAFromLibraryPureComponentViewModel vm = _pureComponent as VALVARIAFromLibraryPureComponentViewModel;
+                    vm.ScreenOpened = ScreenOpened;
                     vm.Case = Case;
                     vm.Assay = this.Parent.GetDataObject() as BelneLia.TorroRex.Infrastructure.IValvariaAssay;
                     vm.Parent = this.Parent;
@@ -105,8 +105,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (_DistillationData == null)
                 {
                     _DistillationData = _container.Resolve<IValvariaViewModel>("VALVARIAFromLibraryDistillationViewModel");
-                    (_DistillationData as VALVARIAFromLibraryDistillationViewModel).ScreenOpened = ScreenOpened;
-                    VALVARIAFromLibraryDistillationViewModel vm = (_DistillationData as VALVARIAFromLibraryDistillationViewModel);
+                    VALVARIAFromLibraryDistillationViewModel vm = _DistillationData as VALVARIAFromLibraryDistillationViewModel;
+                    vm.ScreenOpened = ScreenOpened;
                     vm.Case = Case;
                     vm.Assay = this.Parent.GetDataObject() as BelneLia.TorroRex.Infrastructure.IValvariaAssay;
                     vm.Parent = this.Parent;
@@ -133,8 +133,7 @@ namespace BelneLia.TorroRex.BasicScreens
         }
         public override IValvariaCommonControl GetViewModelControl()
         {
-            IValvariaCommonControl view = UnityContainer.Resolve<IValvariaCommonControl>("VALVARIAFromLibraryAssayInputControl");
-            return view;
+            return UnityContainer.Resolve<IValvariaCommonControl>("VALVARIAFromLibraryAssayInputControl");
         }
 
         /// <summary>

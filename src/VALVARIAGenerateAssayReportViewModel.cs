@@ -63,8 +63,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
                         // The named registration must resolve to a VALVARIAWizardViewModel. The
                         // "as" cast gives null otherwise, and the next line would then throw.
-                        IValvariaViewModel wizardViewModel = UnityContainer.Resolve<IValvariaViewModel>("VALVARIAWizardViewModel");
-                        VALVARIAWizardViewModel wizardVM = (wizardViewModel as VALVARIAWizardViewModel);
+                        VALVARIAWizardViewModel wizardVM = UnityContainer.Resolve<IValvariaViewModel>("VALVARIAWizardViewModel") as VALVARIAWizardViewModel;
                         wizardVM.HeaderText = this.WizardHeaderText;
                         wizardVM.HelpId = "547";
 

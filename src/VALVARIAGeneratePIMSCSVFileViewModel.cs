@@ -111,8 +111,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
           // The container must have a registration named "VALVARIAWizardViewModel" whose instance is
           // an VALVARIAWizardViewModel. Otherwise the cast yields null and the next line throws.
-          IValvariaViewModel wizardVm = this.UnityContainer.Resolve<IValvariaViewModel>("VALVARIAWizardViewModel");
-          VALVARIAWizardViewModel wizardVM = wizardVm as VALVARIAWizardViewModel;
+          VALVARIAWizardViewModel wizardVM = this.UnityContainer.Resolve<IValvariaViewModel>("VALVARIAWizardViewModel") as VALVARIAWizardViewModel;
           wizardVM.HeaderText = this.TextWizardHeader;
 
           List<VALVARIAWizardStep> steps = new List<VALVARIAWizardStep>();

@@ -625,8 +625,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             IValvariaPropertyList propList = UnityContainer.Resolve<IValvariaPropertyList>();
             IValvariaPropertyGroupList groupList = propList.GroupList;
-            List<IValvariaPropertyGroup> groups = groupList.Groups.ToList();
-            return groups;
+            return groupList.Groups.ToList();
         }
         #endregion
 
@@ -1517,7 +1516,7 @@ namespace BelneLia.TorroRex.BasicScreens
             foreach (double p in doubletemp)
             {
                 IValvariaPropertyInstance propIns = assay.CreatePropertyInstance("Distillation Mass @ Temp");
-                propIns.Parameter.SetValueInUnits((double)p, unit);
+                propIns.Parameter.SetValueInUnits(p, unit);
                 propIns.UnitValue = uTbl.FindDimension("Percent").FindValue("%");
                 propIns.Method = "TBP";
 
@@ -1526,7 +1525,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
 
                 IValvariaPropertyInstance propIns2 = assay.CreatePropertyInstance("Distillation Vol @ Temp");
-                propIns2.Parameter.SetValueInUnits((double)p, unit);
+                propIns2.Parameter.SetValueInUnits(p, unit);
                 propIns2.UnitValue = uTbl.FindDimension("Percent").FindValue("%");
                 propIns2.Method = "TBP";
 

@@ -373,38 +373,27 @@ namespace BelneLia.TorroRex.BasicScreens
 
             int format = -1;
 
-            object objassayName = xls.GetCellValue(sheetIndex, 1, 1, ref format);
-            string strassayName = objassayName as string;
+            string strassayName = xls.GetCellValue(sheetIndex, 1, 1, ref format) as string;
 
-            object objloadingSystems = xls.GetCellValue(sheetIndex, 2, 1, ref format);
-            string strloadingSystems = objloadingSystems as string;
+            string strloadingSystems = xls.GetCellValue(sheetIndex, 2, 1, ref format) as string;
 
-            object objassayId = xls.GetCellValue(sheetIndex, 3, 1, ref format);
-            string strassayId = objassayId as string;
+            string strassayId = xls.GetCellValue(sheetIndex, 3, 1, ref format) as string;
 
-            object objpimsTag = xls.GetCellValue(sheetIndex, 4, 1, ref format);
-            string strpimsTag = objpimsTag as string;
+            string strpimsTag = xls.GetCellValue(sheetIndex, 4, 1, ref format) as string;
 
-            object objoilField = xls.GetCellValue(sheetIndex, 5, 1, ref format);
-            string stroilField = objoilField as string;
+            string stroilField = xls.GetCellValue(sheetIndex, 5, 1, ref format) as string;
 
-            object objCountry = xls.GetCellValue(sheetIndex, 6, 1, ref format);
-            string strCountry = objCountry as string;
+            string strCountry = xls.GetCellValue(sheetIndex, 6, 1, ref format) as string;
 
-            object objRegion = xls.GetCellValue(sheetIndex, 7, 1, ref format);
-            string strRegion = objRegion as string;
+            string strRegion = xls.GetCellValue(sheetIndex, 7, 1, ref format) as string;
 
-            object objdataSourceName = xls.GetCellValue(sheetIndex, 8, 1, ref format);
-            string strdataSourceName = objdataSourceName as string;
+            string strdataSourceName = xls.GetCellValue(sheetIndex, 8, 1, ref format) as string;
 
-            object objPageNumber = xls.GetCellValue(sheetIndex, 9, 1, ref format);
-            string strPageNumber = objPageNumber as string;
+            string strPageNumber = xls.GetCellValue(sheetIndex, 9, 1, ref format) as string;
 
-            object objdataSourceYear = xls.GetCellValue(sheetIndex, 10, 1, ref format);
-            string strdataSourceYear = objdataSourceYear as string;
+            string strdataSourceYear = xls.GetCellValue(sheetIndex, 10, 1, ref format) as string;
 
-            object objnotes = xls.GetCellValue(sheetIndex, 11, 1, ref format);
-            string strnotes = objnotes as string;
+            string strnotes = xls.GetCellValue(sheetIndex, 11, 1, ref format) as string;
 
             return this.StringEquals(strassayName, AssayName)
                 && this.StringEquals(strloadingSystems, LoadingSystems)
