@@ -655,7 +655,6 @@ namespace BelneLia.TorroRex.BasicScreens
             }
 
             VALVARIALimitedCutPropertyVM vm = result.Result as VALVARIALimitedCutPropertyVM;
-            string storePropSelection = vm.PropSelectItem;
 
             // backup the vm
             vm.BackupInitialData();

@@ -738,7 +738,6 @@ namespace BelneLia.TorroRex.BasicScreens
             if (grid == null)
                 return;
 
-            DataCellInfo currentCell = grid.CurrentCell;
             // Returns early when the current cell exists and is not editing. A missing host
             // control does not stop it.
             if (grid.CurrentCell.Row == null || grid.CurrentCell.Data == null)

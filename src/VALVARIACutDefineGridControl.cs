@@ -142,8 +142,6 @@ namespace BelneLia.TorroRex.BasicScreens
             VALVARIADataTag colDataTag = e.Cell.Column.Tag as VALVARIADataTag;
             String curCellValue = e.Cell.Value as string;
 
-            GridControl mainGrid = sender as GridControl;
-
             VALVARIACommandGeneralResult dtResult = new VALVARIACommandGeneralResult();
             this.ViewModel.RunCommand("GetDoubleTemp", dtResult);
             int dtNum = 0;

@@ -82,7 +82,6 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             foreach (KeyValuePair<string, IValvariaPropertiesForCutsTable> namedCut in assay.namedRawDataCuts)
             {
-                string key = namedCut.Key;
                 IValvariaPropertiesForCutsTable table = namedCut.Value;
 
                 // get dataTable of header part
@@ -102,10 +101,6 @@ namespace BelneLia.TorroRex.BasicScreens
         private DataTable getHeaderOfAssay(IValvariaPropertiesForCutsTable table)
         {
             DataTable dtHeaderOfAssay = new DataTable();
-            #region caption part
-            string uiCapPointForUnit = string.Empty;
-            string uiCapPointForUnitOfParameter = string.Empty;
-            #endregion caption part
 
             #region define the content of header part
             // Four fixed columns plus one per cut. Example: 3 cuts gives 7 columns, named "Column

@@ -2380,7 +2380,6 @@ namespace BelneLia.TorroRex.BasicScreens
                 // added twice. Null only unsubscribes.
                 if (_eventAggregator != value)
                 {
-                    IEventAggregator oldValue = _eventAggregator;
                     if (_eventAggregator != null) UnregisterEvents(_eventAggregator);
                     _eventAggregator = value;
                     if (_eventAggregator != null) RegisterEvents(_eventAggregator);

@@ -246,7 +246,6 @@ namespace BelneLia.TorroRex.BasicScreens
             if (grid == null)
                 return;
 
-            var cell = grid.CurrentCell;
             if (grid.CurrentCell.Row == null || grid.CurrentCell.Data == null)
                 return;
 
