@@ -761,9 +761,9 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private void RefreshSummaryGridByBlendBasisChanged()
         {
-            // Within 1e-6 of one the text is "1". Otherwise the raw sum is shown in the current
+            // Within TOL of one the text is "1". Otherwise the raw sum is shown in the current
             // culture, for example "0.9".
-            if (Math.Abs(this.SumFraction - 1) < 0.000001)
+            if (Math.Abs(this.SumFraction - 1) < VALVARIAPreDefineValue.TOL)
             {
                 this.FractionTotal = "1";
             }
@@ -1776,7 +1776,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             // Reading this property also sets CanCreate. Every display of the total therefore
             // updates the create flag. The sum covers every source, including uncharacterized ones
-            // hidden from the grid. With a tolerance of 1e-6, three shares of 1/3 count as one,
+            // hidden from the grid. With a tolerance of TOL, three shares of 1/3 count as one,
             // while 0.5 + 0.4 = 0.9 leaves CanCreate false.
             get
             {
@@ -1786,7 +1786,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     sum += fraction;
                 }
 
-                if(Math.Abs(sum - 1) > 0.000001)
+                if(Math.Abs(sum - 1) > VALVARIAPreDefineValue.TOL)
                 {
                     this.CanCreate = false;
                 }
@@ -1933,7 +1933,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public void UpdateNormalizeFractionSummary()
         {            
-            if (Math.Abs(this.SumFraction - 1) < 0.000001)
+            if (Math.Abs(this.SumFraction - 1) < VALVARIAPreDefineValue.TOL)
             {
                 this.FractionTotal = "1";
             }
@@ -1949,7 +1949,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         public bool CanEnableCreateAssaybtn()
         {
-            if (Math.Abs(this.SumFraction - 1) < 0.000001 || this.BlendName != "")
+            if (Math.Abs(this.SumFraction - 1) < VALVARIAPreDefineValue.TOL || this.BlendName != "")
             {
                 return true;
             }

@@ -306,7 +306,7 @@ namespace BelneLia.TorroRex.BasicScreens
             int position = 0;
             foreach (VALVARIALimitedCutPropertyVM column in this._addedCutProperty.OrderBy(c => c.BindColumnIndex))
             {
-                double width = column.IsAssayName ? 150 : 100;
+                double width = column.IsAssayName ? 150 : VALVARIAPreDefineValue.DataColumnWidth;
                 if (this.ColumnWidthSetting != null && this.ColumnWidthSetting.ContainsKey(position))
                 {
                     width = this.ColumnWidthSetting[position];

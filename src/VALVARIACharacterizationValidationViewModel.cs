@@ -376,10 +376,10 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     if (tag.CutDescription != null)
                     {
-                        // A VType of 0 exports an empty string instead of a temperature converted
-                        // to the cut's unit.
-                        string upText = (int)tag.CutDescription.UpperTemperature.VType == 0 ? string.Empty : tag.CutDescription.UpperTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
-                        string loText = (int)tag.CutDescription.LowerTemperature.VType == 0 ? string.Empty : tag.CutDescription.LowerTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
+                        // A temperature with no value exports an empty string instead of a
+                        // temperature converted to the cut's unit.
+                        string upText = tag.CutDescription.UpperTemperature.VType == NumericValueType.NoValue ? string.Empty : tag.CutDescription.UpperTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
+                        string loText = tag.CutDescription.LowerTemperature.VType == NumericValueType.NoValue ? string.Empty : tag.CutDescription.LowerTemperature.GetValueInUnits(tag.CutDescription.TemperatureUnit).ToString();
 
                         System.Json.JsonObject oTags = new System.Json.JsonObject(new KeyValuePair<string, System.Json.JsonValue>("Name", new System.Json.JsonPrimitive("Tag")));
                         System.Json.JsonArray oTagDatas = new System.Json.JsonArray();

@@ -512,7 +512,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 DataType = VALVARIADataColumnType.AddNewItem
             };
 
-            width = 100;
+            width = VALVARIAPreDefineValue.DataColumnWidth;
             // The blank column comes after all cuts, so its saved-width key is the number of
             // fields so far. With 3 cuts it is column 4, named "[4]".
             if (ColumnWidthSetting != null && ColumnWidthSetting.ContainsKey(dataFields.Count))

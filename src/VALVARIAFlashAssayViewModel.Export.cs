@@ -612,7 +612,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     // Only an exact, case-sensitive "ADD" text skips the update. Rows with no
                     // VALVARIADataTag or no CustomizedObject are never passed to
                     // UpdateDistillationData.
-                    if (String.Equals("ADD", dtag.CustomizedObject.ToString()))
+                    if (String.Equals(AddRowMarker, dtag.CustomizedObject.ToString()))
                     {
                         continue;
                     }

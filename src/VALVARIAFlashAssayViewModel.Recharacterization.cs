@@ -154,7 +154,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
             // Keys starting with "ADD" are only dropped from the dictionary. The distillation
             // table and CanRunRecharacterize stay unchanged on this path.
-            if (_AddedDistYieldDic.ContainsKey(sYield) && sYield.StartsWith("ADD") )
+            if (_AddedDistYieldDic.ContainsKey(sYield) && sYield.StartsWith(AddRowMarker) )
             {
                 _AddedDistYieldDic.Remove(sYield);
             }
@@ -167,7 +167,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     // VALVARIAPreDefineValue.TOL of the given yield is taken.
                     foreach (string strkey in _AddedDistYieldDic.Keys)
                     {
-                        if (strkey.StartsWith("ADD"))
+                        if (strkey.StartsWith(AddRowMarker))
                             continue;
                         else
                         {
@@ -191,8 +191,8 @@ namespace BelneLia.TorroRex.BasicScreens
 
                 // Mass and volume instances at the same parameter are removed together. All
                 // matches are collected first and removed afterwards.
-                var massInstances = Assay.FlashAssay.DistillationTable.Properties.PropertyInstancesForProperty("Distillation Mass @ X Pct");
-                var volInstances = Assay.FlashAssay.DistillationTable.Properties.PropertyInstancesForProperty("Distillation Vol @ X Pct");
+                var massInstances = Assay.FlashAssay.DistillationTable.Properties.PropertyInstancesForProperty(MassDistillationProperty);
+                var volInstances = Assay.FlashAssay.DistillationTable.Properties.PropertyInstancesForProperty(VolumeDistillationProperty);
 
                 List<IValvariaPropertyInstance> foundInstanceList = new List<IValvariaPropertyInstance>();
                 foreach (IValvariaPropertyInstance pi in massInstances)
@@ -340,14 +340,14 @@ namespace BelneLia.TorroRex.BasicScreens
                 var tag = r.Tag as VALVARIADataTag;
                 if (tag != null && tag.CustomizedObject != null)
                 {
-                    if  (string.Equals("ADD", tag.CustomizedObject.ToString()))
+                    if  (string.Equals(AddRowMarker, tag.CustomizedObject.ToString()))
                     {
                         continue;
                     }
-                    if (r[2] != null)
+                    if (r[_newValueCol] != null)
                     {
                         double dvalue;
-                        if (Double.TryParse(r[2].ToString(), out dvalue))
+                        if (Double.TryParse(r[_newValueCol].ToString(), out dvalue))
                         {
                             CountCut++;
                             if (CountCut >= 4)
@@ -375,10 +375,10 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (tag.DataType == VALVARIADataColumnType.Calculated)
                     continue;
 
-                if (r[2] != null)
+                if (r[_newValueCol] != null)
                 {
                     double dvalue;
-                    if (Double.TryParse(r[2].ToString(), out dvalue))
+                    if (Double.TryParse(r[_newValueCol].ToString(), out dvalue))
                     {
                         countBulk++;
                         if (countBulk > 0)

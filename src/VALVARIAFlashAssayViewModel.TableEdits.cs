@@ -117,7 +117,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 double db_value;
                 if (double.TryParse(str_value, out db_value))
                 {
-                    BulkPropertyRawData.DataRecords[row_index][2] = db_value;
+                    BulkPropertyRawData.DataRecords[row_index][_newValueCol] = db_value;
                 }
                 row_index += 1;
             }
@@ -159,11 +159,11 @@ namespace BelneLia.TorroRex.BasicScreens
                 str_value = (string)row_data[2];
                 if (double.TryParse(str_value, out db_value))
                 {
-                    DistillationRawData.DataRecords[row_index][2] = db_value;
+                    DistillationRawData.DataRecords[row_index][_newValueCol] = db_value;
                 }
                 else if (string.IsNullOrEmpty(str_value))
                 {
-                    DistillationRawData.DataRecords[row_index][2] = null;
+                    DistillationRawData.DataRecords[row_index][_newValueCol] = null;
                 }
                 row_index += 1;
             }
