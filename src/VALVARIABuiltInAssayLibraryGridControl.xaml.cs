@@ -364,7 +364,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         {
                             VALVARIALimitedCutPropertyVM cutPropertyVM = vm.GetCutPropVM(i);
 
-                            // to fix 87077: VALVARIA: Template load, refresh or compute error
+                            // An entry without a cut property view model is skipped.
                             if (cutPropertyVM == null)
                             {
                                 continue;

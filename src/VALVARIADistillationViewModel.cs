@@ -2918,7 +2918,7 @@ namespace BelneLia.TorroRex.BasicScreens
             return dvalue;
         }
 
-        #region 100757_makes_distillation_on_blend_and_ops_getting_data_in_smarter_way
+        #region Data string
 
         /// <summary>
         /// Get data in current unit/si unit
@@ -2931,7 +2931,7 @@ namespace BelneLia.TorroRex.BasicScreens
             return ExportTableToJson((this.Table) as BindingDataTable);
         }
 
-        #endregion makes_distillation_on_blend_and_ops_getting_data_in_smarter_way
+        #endregion
 
         #endregion
         

@@ -208,7 +208,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     if (instance.UnitValue == null)
                     {
                         // Determine Units corresponding to the current value.
-                        // Scenario 3 part i: Original Unit returned is nothing, property has no units so in this case Current Case Unit to be considered if property has dimension otherwise nothing
+                        // Original Unit returned is nothing, property has no units so in this case Current Case Unit to be considered if property has dimension otherwise nothing
                         IValvariaUnitValue unit = null;
                         // The unit used is the property's default unit, else the case unit for its
                         // dimension when it has units. With neither, the value is treated as SI.
@@ -258,7 +258,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     if (instance.UnitValue == null)
                     {
                         // Determine Units corresponding to the current value.
-                        // Scenario 10 part i: Original Unit returned is nothing, property has no units so in this case Current Case Unit to be considered if property has dimension otherwise nothing
+                        // Original Unit returned is nothing, property has no units so in this case Current Case Unit to be considered if property has dimension otherwise nothing
                         IValvariaUnitValue unit = null;
                         if (instance.Property.DefaultUnit == null)
                         {
