@@ -194,8 +194,8 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private void CharacterizeAssay()
         {
-            var pletdown1 = VALVARIABasicScreensResource.MessageCharacterizingAssay + " " + Assay.Name + " ... ";
-            VALVARIAProgressWindowHelp.RefreshProgress(pletdown1, 0);
+            var progressText = VALVARIABasicScreensResource.MessageCharacterizingAssay + " " + Assay.Name + " ... ";
+            VALVARIAProgressWindowHelp.RefreshProgress(progressText, 0);
 
             var characterization = this._container.Resolve<IValvariaCharaterization>();
             // ----------------------------------------------------------------------------------------------
@@ -241,8 +241,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 else if (child.Type.Equals("ValvariaCharacterizationViewModel"))
                 {
-                    var unit = VALVARIABasicScreensResource.TextCharacterizationModelName;
-                    child.Name = Assay.Name + " - " + unit;
+                    var modelName = VALVARIABasicScreensResource.TextCharacterizationModelName;
+                    child.Name = Assay.Name + " - " + modelName;
                     hasCharacterization = true;
                 }
                 else if (child.Type.Equals(nameof(VALVARIAMolecularCharacterizationViewModel)))
@@ -259,8 +259,8 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 if (child.Type.Equals("ValvariaCharacterizationViewModel"))
                 {
-                    var unit = VALVARIABasicScreensResource.TextCharacterizationModelName;
-                    child.Name = Assay.Name + " - " + unit;
+                    var modelName = VALVARIABasicScreensResource.TextCharacterizationModelName;
+                    child.Name = Assay.Name + " - " + modelName;
                     hasCharacterization = true;
                 }
             }
@@ -271,11 +271,11 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 var characterizationModel = this._container.Resolve<IValvariaViewModel>("ValvariaCharacterizationViewModel");
                 characterizationModel.Parent = this;
-                var unit = VALVARIABasicScreensResource.TextCharacterizationModelName;
+                var modelName = VALVARIABasicScreensResource.TextCharacterizationModelName;
                 if (Assay != null)
-                    characterizationModel.Name = Assay.Name + " - " + unit;
+                    characterizationModel.Name = Assay.Name + " - " + modelName;
                 else
-                    characterizationModel.Name = unit;
+                    characterizationModel.Name = modelName;
                 Children.Add(characterizationModel);
             }
             // The children the assay's kind and status call for (library input, MC, characterization).
@@ -441,10 +441,10 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             var str = assayName;
             int number = 0;
-            var assayVM = this.Parent as VALVARIAAssaysViewModel;
-            for (int i = 0; i < assayVM.Children.Count; i++)
+            var assaysVM = this.Parent as VALVARIAAssaysViewModel;
+            for (int i = 0; i < assaysVM.Children.Count; i++)
             {
-                var child = assayVM.Children[i];
+                var child = assaysVM.Children[i];
                 if (child is VALVARIAAssayViewModel)
                 {
                     if (child is VALVARIAAssayViewModel assayVMChild && assayVMChild.Assay.uuid != this.Assay.uuid && assayVMChild.Name.Equals(str))

@@ -378,8 +378,8 @@ namespace BelneLia.TorroRex.BasicScreens
             control.BindingViewModelToChild();
             Content = control;
 
-            var fVM = selectedViewModel as VALVARIAInputModel;
-            fVM.UpdateAssayStatusBar(); 
+            var inputModel = selectedViewModel as VALVARIAInputModel;
+            inputModel.UpdateAssayStatusBar(); 
 
             // Keep the screen subject pointing at the editable model so the subject no longer
             // holds the library model.

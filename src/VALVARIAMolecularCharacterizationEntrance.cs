@@ -35,12 +35,12 @@ namespace BelneLia.TorroRex.BasicScreens
                 return;
             }
 
-            VALVARIAScreenSubject sbMolecularCharacterizationJ = new VALVARIAScreenSubject() { ViewModel = activeVM };
+            VALVARIAScreenSubject screenSubject = new VALVARIAScreenSubject() { ViewModel = activeVM };
 
             var showArgs = new ShowScreenEventArgs
             {
                 ScreenFactoryKey = "VALVARIAMolecularCharacterizationScreen",
-                ScreenSubject = sbMolecularCharacterizationJ
+                ScreenSubject = screenSubject
             };
             ShowScreenOptions options = new ShowScreenOptions()
             {

@@ -183,7 +183,7 @@ namespace BelneLia.TorroRex.BasicScreens
             if (assay == null) return;
             // return if the current method is not in the argument, that means it hasn't been affected, so no need to update any data
             if (!arg.AssaysID.Contains(assay.uuid)) return;
-            VALVARIAMolecularCharacterizationViewModel FpcViewModel = ViewModel as VALVARIAMolecularCharacterizationViewModel;
+            VALVARIAMolecularCharacterizationViewModel mcViewModel = ViewModel as VALVARIAMolecularCharacterizationViewModel;
             switch (arg.ChangedType)
             {
                 // Editor edits mark the data dirty with IsInputChanged false, while
@@ -192,11 +192,11 @@ namespace BelneLia.TorroRex.BasicScreens
                 case VALVARIAAssayChangedType.Editor:
                 case VALVARIAAssayChangedType.AssayEditor:
                     ViewModel.IsDirty = true;
-                    FpcViewModel.IsInputChanged = false;
+                    mcViewModel.IsInputChanged = false;
                     break;
                 case VALVARIAAssayChangedType.PropertyEditor:
                     ViewModel.IsDirty = true;
-                    FpcViewModel.IsInputChanged = true;
+                    mcViewModel.IsInputChanged = true;
                     break;
                 case VALVARIAAssayChangedType.EvaluateCalculationEnd:
                     break;
@@ -209,10 +209,10 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             // Runs for every matching change type, including calculation ends, so the regression
             // status always follows the assay model.
-            FpcViewModel.RegressStatusFlag = assay.MolChar.RegStatusFlag;
+            mcViewModel.RegressStatusFlag = assay.MolChar.RegStatusFlag;
             // ScreenOpened is cleared in OnClosed, so a closed screen no longer rebuilds on assay
             // changes.
-            if (FpcViewModel.ScreenOpened)
+            if (mcViewModel.ScreenOpened)
             UpdateViewModelData();
         }
         void UpdateViewModelData()

@@ -232,8 +232,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 case "Parse":
                     return;
                 case "RemoveFiles":
-                    var filestoDest = args as string[];
-                    foreach (var removeFile in filestoDest)
+                    var filesToRemove = args as string[];
+                    foreach (var removeFile in filesToRemove)
                     {
                         // Removal uses exact, case-sensitive string matching.
                         FileNames.Remove(removeFile);
@@ -368,7 +368,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             xls.ActiveSheet = 4;
             int startRow = 2;
-            int propRowindex = 2;
+            int propNameCol = 2;
             int datatypeCol = 3;
             int unitCol = 4;
             int parameterunitCol = 5;
@@ -384,7 +384,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // Sheet 4 holds one property per row from row 2. Column B is the name, C to G the
                 // dimension, unit and parameter, and H the value. Reading stops at the first empty
                 // name.
-                var value = xls.GetCellValue(startRow + i, propRowindex);
+                var value = xls.GetCellValue(startRow + i, propNameCol);
                 var propName = value as string;
                 if (string.IsNullOrEmpty(propName)) return;
                 var datatype = xls.GetCellValue(startRow + i, datatypeCol) as string;
@@ -455,7 +455,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             xls.ActiveSheet = 3;
             int startRow = 2;
-            int nameCol = 3;
+            int firstRow = 3;
             int columnIndex = 2;
             string value = xls.GetCellValue(startRow, columnIndex) as string;
             string datastyle = "mass";
@@ -493,10 +493,10 @@ namespace BelneLia.TorroRex.BasicScreens
             int i = 0;
             while (true)
             {
-                // Rows start at row 3, which nameCol holds. Column A is the component label and
+                // Rows start at row 3, which firstRow holds. Column A is the component label and
                 // column B the percentage. Rows with unknown components are skipped, and reading
                 // stops at the first empty label.
-                var gcdetail = xls.GetCellValue(nameCol + i, 1) as string;
+                var gcdetail = xls.GetCellValue(firstRow + i, 1) as string;
                 if (string.IsNullOrEmpty(gcdetail)) return;
                 string gcname = GetComponentName(complist, gcdetail);
                 var comp = complist.FindComponent(gcname);
@@ -525,7 +525,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     instance = VALVARIAUtility.CreatePropertyInstanceFromPropertyParameter(table.Properties, unittable, parameter);
                 }
-                double? cellvalue = xls.GetCellValue(nameCol + i, 2) as double?;
+                double? cellvalue = xls.GetCellValue(firstRow + i, 2) as double?;
                 if (cellvalue.HasValue)
                 {
                     assay.ChevronSetPureComponent(instance,comp,cellvalue.Value,true);
@@ -579,8 +579,8 @@ namespace BelneLia.TorroRex.BasicScreens
             xls.ActiveSheet = 2;
             int startRow = 5;
             int parameterRow = 6;
-            int columnIndex = 7;
-            int columnUnitIndex = 8;
+            int dimensionRow = 7;
+            int unitRow = 8;
             int parameterunitIndex = 9;
             int parameterunitvalueIndex = 10;
             int parameterValueIndex = 11;
@@ -605,8 +605,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 //Gets Property  
                 string propertyname = xls.GetCellValue(parameterRow, startWholeCutIndex + i) as string;
                 if (string.IsNullOrEmpty(propertyname)) return;
-                string tpUnitName = xls.GetCellValue(columnIndex, startWholeCutIndex + i) as string;
-                string unitstring = xls.GetCellValue(columnUnitIndex, startWholeCutIndex + i) as string;
+                string dimensionName = xls.GetCellValue(dimensionRow, startWholeCutIndex + i) as string;
+                string unitstring = xls.GetCellValue(unitRow, startWholeCutIndex + i) as string;
                 double? parameterValue = xls.GetCellValue(parameterValueIndex, startWholeCutIndex + i) as double?;
                 string parameterunit = xls.GetCellValue(parameterunitIndex, startWholeCutIndex + i) as string;
                 string parameterunitvalue = xls.GetCellValue(parameterunitvalueIndex, startWholeCutIndex + i) as string;
@@ -618,7 +618,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     ParameterUnitValue = parameterunitvalue,
                     ParameterValue = parameterValue,
                     UnitValue = unitstring,
-                    DimensionName = tpUnitName 
+                    DimensionName = dimensionName 
                 };
                 IValvariaPropertyInstance instance = null;
                 var foundPropertyList = table.Properties.PropertyInstancesForProperty(propertyname);
@@ -778,10 +778,10 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     for (int k = 0; k < 3; k++)
                     {
-                        double? tempvalue2 = xls.GetCellValue(startRow + j, 2+k) as double?;
-                        if (tempvalue2.HasValue && curInstance[k] != null)
+                        double? yieldTotal = xls.GetCellValue(startRow + j, 2+k) as double?;
+                        if (yieldTotal.HasValue && curInstance[k] != null)
                         {
-                            double fvalue = tempvalue2.Value;
+                            double fvalue = yieldTotal.Value;
                             var value = GetValue(table, cut, curInstance[k]);
                             var valueEnumerate = table.ValuesForProperty(curInstance[k]);
                             double valueSum = 0;
@@ -840,20 +840,20 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public IValvariaCutDescription SearchCutByCentralPoint(IValvariaPropertiesForCutsTable table, IValvariaUnitValue unitvalue, double cenfvt)
         {
-            IValvariaCutDescription topCut = null;
+            IValvariaCutDescription foundCut = null;
 
-            //Searching for top cut
+            //Searching for the cut that contains the point
             foreach (var cut in table.Cuts.Cuts)
             {
-                double tt = cut.LowerTemperature.GetValueInUnits(unitvalue);
-                double bt = cut.UpperTemperature.GetValueInUnits(unitvalue);
-                if (cenfvt <= bt && cenfvt >= tt)
+                double lowerT = cut.LowerTemperature.GetValueInUnits(unitvalue);
+                double upperT = cut.UpperTemperature.GetValueInUnits(unitvalue);
+                if (cenfvt <= upperT && cenfvt >= lowerT)
                 {
-                    topCut = cut;
+                    foundCut = cut;
                     break;
                 }
             }
-            return topCut;
+            return foundCut;
         }
         public IValvariaPropertiesForCutsTable GetTable(IValvariaAssay assay)
         {

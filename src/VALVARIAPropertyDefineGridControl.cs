@@ -49,8 +49,8 @@ namespace BelneLia.TorroRex.BasicScreens
             // the property can be picked at once.
             if (e.OriginalSource is DataRowHeaderControl)
             {
-                DataRowHeaderControl rehc = e.OriginalSource as DataRowHeaderControl;
-                BindingDataRow row = rehc.DataContext as BindingDataRow;
+                DataRowHeaderControl rowHeader = e.OriginalSource as DataRowHeaderControl;
+                BindingDataRow row = rowHeader.DataContext as BindingDataRow;
                 if (row != null && row.IsNewlyAdded)
                 {
                     // row[0] needs at least one column. Cells already being edited are not
@@ -82,10 +82,10 @@ namespace BelneLia.TorroRex.BasicScreens
             VALVARIACommandGeneralResult cgr = new VALVARIACommandGeneralResult();
             cgr.Parameter = tag;
             ViewModel.RunCommand("IsDuplicateProperty", cgr);
-            bool? b = cgr.Result as bool?;
+            bool? isDuplicate = cgr.Result as bool?;
             // A false answer means the property is not yet used, so the cell passes validation.
-            if (b.HasValue && b.Value == false) { e.Result = !b.Value; return; }
-            else if (b.HasValue && b.Value == true)
+            if (isDuplicate.HasValue && isDuplicate.Value == false) { e.Result = !isDuplicate.Value; return; }
+            else if (isDuplicate.HasValue && isDuplicate.Value == true)
             {
                 MessageBox.Show(VALVARIABasicScreensResource.Message_PropertyAlreadyExist,
                                 VALVARIAShellResource.Shell_ProductName,

@@ -543,19 +543,19 @@ namespace BelneLia.TorroRex.BasicScreens
 
         private void RemoveProperty(object args)
         {
-            List<int> pros = args as List<int>;
-            if (pros == null || pros.Count == 0) return;
+            List<int> rows = args as List<int>;
+            if (rows == null || rows.Count == 0) return;
             // The trailing blank row has no entry in CutProperties, so its index is dropped before
             // removal; otherwise the template list would lose one entry too many.
-            if (pros.Contains(RawData.DataRecords.Count - 1))
+            if (rows.Contains(RawData.DataRecords.Count - 1))
             {
-                pros.Remove(RawData.DataRecords.Count - 1);
+                rows.Remove(RawData.DataRecords.Count - 1);
             }
             int i = 0;
             // Indices are taken in ascending order. Each removal shifts later rows up by one, so
             // subtracting the count removed so far keeps them aligned. Selecting 2 and 5 removes
             // row 2, then the old row 5, which is now at 4.
-            foreach (int index in pros)
+            foreach (int index in rows)
             {
                 if (index - i < 0 || index - i > RawData.DataRecords.Count - 1) continue;
                 var tmp = RawData.DataRecords[index - i].DataColumns[_propertyIndex] as string;
@@ -576,12 +576,12 @@ namespace BelneLia.TorroRex.BasicScreens
         // Adds a separator below the last selected row
         private void AddSeparator(object args)
         {
-            List<int> pros = args as List<int>;
+            List<int> rows = args as List<int>;
             // Nothing is inserted when the last selection is the trailing blank row, so the blank
             // row stays last.
-            if (pros == null || pros.Count == 0 || pros.Last() == RawData.DataRecords.Count - 1) return;
+            if (rows == null || rows.Count == 0 || rows.Last() == RawData.DataRecords.Count - 1) return;
 
-            int index = pros.Last();
+            int index = rows.Last();
             var newRecord = new VALVARIADataRecord();
             newRecord.DataColumns.Add(VALVARIABasicScreensResource.TextSeparator);
             newRecord.Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.Blank, PropertyInstance = null, PropertyParameter = VALVARIAUtility.GetPropertyParameterFromInstance(null, ValvariaCase.CurrentUnits), Case = ValvariaCase };
@@ -596,26 +596,26 @@ namespace BelneLia.TorroRex.BasicScreens
         // This method sets the selected rows in the grid table to an upper row
         private void SetPropertyUp(object args)
         {
-            List<int> pros = args as List<int>;
-            if (pros == null || pros.Count == 0) return;
+            List<int> rows = args as List<int>;
+            if (rows == null || rows.Count == 0) return;
             // Row 0 has no row above it, so the whole move is refused if it is selected.
-            if (pros.Contains(0)) return;
+            if (rows.Contains(0)) return;
             // Ascending order lets a contiguous selection move as a block. Selecting 2 and 3 turns
             // rows A,B,C at 1..3 into B,C,A. The row above is moved below rather than the selected
             // row moved up.
-            for (int i = 0; i < pros.Count; i++)
+            for (int i = 0; i < rows.Count; i++)
             {
-                if (pros[i] == RawData.DataRecords.Count - 1) continue;
-                var param = this.TemplateContainer.CutProperties[pros[i]];
-                this.TemplateContainer.CutProperties[pros[i]] = this.TemplateContainer.CutProperties[pros[i] - 1];
-                this.TemplateContainer.CutProperties[pros[i] - 1] = param;
+                if (rows[i] == RawData.DataRecords.Count - 1) continue;
+                var param = this.TemplateContainer.CutProperties[rows[i]];
+                this.TemplateContainer.CutProperties[rows[i]] = this.TemplateContainer.CutProperties[rows[i] - 1];
+                this.TemplateContainer.CutProperties[rows[i] - 1] = param;
 
 
                 var newRow = new VALVARIADataRecord();
-                newRow.Tag = RawData.DataRecords[pros[i] - 1].Tag;
-                newRow.DataColumns = RawData.DataRecords[pros[i] - 1].DataColumns;
-                RawData.DataRecords.RemoveAt(pros[i] - 1);
-                RawData.DataRecords.Insert(pros[i], newRow);
+                newRow.Tag = RawData.DataRecords[rows[i] - 1].Tag;
+                newRow.DataColumns = RawData.DataRecords[rows[i] - 1].DataColumns;
+                RawData.DataRecords.RemoveAt(rows[i] - 1);
+                RawData.DataRecords.Insert(rows[i], newRow);
             }
 
             FormatTableFontStyle((BindingDataTable)this.Table);
@@ -625,26 +625,26 @@ namespace BelneLia.TorroRex.BasicScreens
         // This method sets the selected rows in the grid table to a lower row
         private void SetPropertyDown(object args)
         {
-            List<int> pros = args as List<int>;
-            if (pros == null || pros.Count == 0) return;
+            List<int> rows = args as List<int>;
+            if (rows == null || rows.Count == 0) return;
             // Count - 2 is the last real row, since Count - 1 is the blank row. Nothing can move
             // below it.
-            if (pros.Contains(RawData.DataRecords.Count - 2)) return;
+            if (rows.Contains(RawData.DataRecords.Count - 2)) return;
             // Descending order is the mirror of moving up, so a contiguous selection moves down
             // together and the row below ends up above the block.
-            for (int i = pros.Count - 1; i >= 0; i--)
+            for (int i = rows.Count - 1; i >= 0; i--)
             {
-                if (pros[i] == RawData.DataRecords.Count - 1) continue;
-                var param = this.TemplateContainer.CutProperties[pros[i]];
-                this.TemplateContainer.CutProperties[pros[i]] = this.TemplateContainer.CutProperties[pros[i] + 1];
-                this.TemplateContainer.CutProperties[pros[i] + 1] = param;
+                if (rows[i] == RawData.DataRecords.Count - 1) continue;
+                var param = this.TemplateContainer.CutProperties[rows[i]];
+                this.TemplateContainer.CutProperties[rows[i]] = this.TemplateContainer.CutProperties[rows[i] + 1];
+                this.TemplateContainer.CutProperties[rows[i] + 1] = param;
 
 
                 var newRow = new VALVARIADataRecord();
-                newRow.Tag = RawData.DataRecords[pros[i] + 1].Tag;
-                newRow.DataColumns = RawData.DataRecords[pros[i] + 1].DataColumns;
-                RawData.DataRecords.RemoveAt(pros[i] + 1);
-                RawData.DataRecords.Insert(pros[i], newRow);
+                newRow.Tag = RawData.DataRecords[rows[i] + 1].Tag;
+                newRow.DataColumns = RawData.DataRecords[rows[i] + 1].DataColumns;
+                RawData.DataRecords.RemoveAt(rows[i] + 1);
+                RawData.DataRecords.Insert(rows[i], newRow);
             }
             FormatTableFontStyle((BindingDataTable)this.Table);
             RebuildDefineCutPropertyMapVM();

@@ -68,8 +68,8 @@ namespace BelneLia.TorroRex.BasicScreens
             if (e.IsOpenFromGridCell)
             {
 
-                BindingDataRow col = e.SourceCell.DataContext as BindingDataRow;
-                VALVARIADataRecord dataRecord = col.DataItem as VALVARIADataRecord;
+                BindingDataRow row = e.SourceCell.DataContext as BindingDataRow;
+                VALVARIADataRecord dataRecord = row.DataItem as VALVARIADataRecord;
                 VALVARIAPropertyData propData = dataRecord.Tag as VALVARIAPropertyData;
                 var removeUserPropertyMenu = new MenuItem
                 {

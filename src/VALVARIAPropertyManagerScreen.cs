@@ -128,10 +128,10 @@ namespace BelneLia.TorroRex.BasicScreens
 
             // The control is looked up through Content rather than kept in a field, and the sync
             // is skipped if Content is not a property manager control.
-            var screen = this.Content as VALVARIAPropertyManagerControl;
-            if (screen != null)
+            var control = this.Content as VALVARIAPropertyManagerControl;
+            if (control != null)
             {
-                screen.MainGrid.MainGrid.SyncColumnsFilterVisibility();
+                control.MainGrid.MainGrid.SyncColumnsFilterVisibility();
             }
         }
 

@@ -420,10 +420,10 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                 case "SetControlTemplate":
                     {
-                        var result = args as ControlTemplate;
-                        if (result != null)
+                        var template = args as ControlTemplate;
+                        if (template != null)
                         {
-                            OptionColumnControlTemplate = result;
+                            OptionColumnControlTemplate = template;
                         }
                         break;
                     }

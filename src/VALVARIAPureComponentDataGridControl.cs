@@ -515,9 +515,9 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             foreach (DataCellInfo cell in this.MainGrid.SelectedCells)
             {
-                var Tag = cell.Column.Tag as VALVARIADataTag;
+                var columnTag = cell.Column.Tag as VALVARIADataTag;
                 // Cells in PropertyNormal columns are never cleared by Delete.
-                if (Tag.DataType == VALVARIADataColumnType.PropertyNormal)
+                if (columnTag.DataType == VALVARIADataColumnType.PropertyNormal)
                 {
                     continue;
                 }
@@ -530,8 +530,8 @@ namespace BelneLia.TorroRex.BasicScreens
             // or selected rows.
             foreach (DataColumn columnInfo in this.MainGrid.SelectedColumns)
             {
-                var Tag = columnInfo.Tag as VALVARIADataTag;
-                if (Tag.DataType == VALVARIADataColumnType.PropertyNormal)
+                var columnTag = columnInfo.Tag as VALVARIADataTag;
+                if (columnTag.DataType == VALVARIADataColumnType.PropertyNormal)
                 {
                     continue;
                 }
@@ -677,9 +677,9 @@ namespace BelneLia.TorroRex.BasicScreens
                     IList<object> result = column.GetInnerControlByName(typeof(TextBox));
                     if (result != null)
                     {
-                        foreach (object rltx in result)
+                        foreach (object item in result)
                         {
-                            TextBox headertb = rltx as TextBox;
+                            TextBox headertb = item as TextBox;
                             
                             // Every TextBox the column returns is made bold.
                             headertb.FontWeight = System.Windows.FontWeights.Bold;

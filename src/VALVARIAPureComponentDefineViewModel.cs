@@ -274,16 +274,16 @@ namespace BelneLia.TorroRex.BasicScreens
                 CustomizedObject = "PureComponent"
             };
 
-            VALVARIADataColumnWithSetting tempdatacol = new VALVARIADataColumnWithSetting("[" + _pureCompIndex + "]");
-            tempdatacol.Header = VALVARIABasicScreensResource.Text_ColumnHeaderPureComponents;
-            tempdatacol.DefaultDataType = DataRow.StringType;
-            tempdatacol.Width = 200;
-            tempdatacol.CanSorting = false;
-            tempdatacol.BindingMode = BindingMode.TwoWay;
-            tempdatacol.IsReadOnly = true;
-            tempdatacol.Tag = UomTag;
+            VALVARIADataColumnWithSetting componentColumn = new VALVARIADataColumnWithSetting("[" + _pureCompIndex + "]");
+            componentColumn.Header = VALVARIABasicScreensResource.Text_ColumnHeaderPureComponents;
+            componentColumn.DefaultDataType = DataRow.StringType;
+            componentColumn.Width = 200;
+            componentColumn.CanSorting = false;
+            componentColumn.BindingMode = BindingMode.TwoWay;
+            componentColumn.IsReadOnly = true;
+            componentColumn.Tag = UomTag;
 
-            VALVARIADataColumnWithSetting temcol = tempdatacol;
+            VALVARIADataColumnWithSetting temcol = componentColumn;
             lst.Add(temcol);
             return lst;
         }

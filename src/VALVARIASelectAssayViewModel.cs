@@ -258,8 +258,8 @@ namespace BelneLia.TorroRex.BasicScreens
                         if (dataItem.DataColumns.Count > 0)
                         {
                             // Add check null , because at the beginning , to load the dataviewmodel , it may have no data , will occur error , here do fake check box of header to null
-                            var dataColumn = (dataItem.DataColumns[this._isCheckedIndex] as bool?);
-                            if (!dataColumn.HasValue)
+                            var tick = (dataItem.DataColumns[this._isCheckedIndex] as bool?);
+                            if (!tick.HasValue)
                             {
                                 if (CheckCol != null)
                                 {
@@ -268,11 +268,11 @@ namespace BelneLia.TorroRex.BasicScreens
                                 hasNullTick = true;
                                 break;
                             }
-                            if (dataColumn.Value)
+                            if (tick.Value)
                             {
                                 checkedCount++;
                             }
-                            else if (!dataColumn.Value)
+                            else if (!tick.Value)
                             {
                                 unCheckedCount++;
                             }
@@ -430,10 +430,10 @@ namespace BelneLia.TorroRex.BasicScreens
                 // VALVARIACommandGeneralResult to receive them; unknown command names are ignored.
                 case "GetAssayNameList":
                     var lstAssayName = new List<string>();
-                    foreach (var i in this.RawData.DataRecords)
+                    foreach (var record in this.RawData.DataRecords)
                     {
-                        var isChecked = i[this._isCheckedIndex] as bool?;
-                        var assayName = i[this._assayNameIndex] as string;
+                        var isChecked = record[this._isCheckedIndex] as bool?;
+                        var assayName = record[this._assayNameIndex] as string;
                         if (!string.IsNullOrEmpty(assayName) && isChecked.HasValue && isChecked.Value)
                             lstAssayName.Add(assayName);
                     }

@@ -126,7 +126,7 @@ namespace BelneLia.TorroRex.BasicScreens
             };
             cols.Add(CheckCol);
 
-            VALVARIADataColumnWithSetting generalList = new VALVARIADataColumnWithSetting("[" + _generalInfoIndex + "]")
+            VALVARIADataColumnWithSetting attributeColumn = new VALVARIADataColumnWithSetting("[" + _generalInfoIndex + "]")
             {
                 Header = BelneLia.TorroRex.Localization.VALVARIABasicScreensResource.Text_ColumnHeaderAttributes,
                 DefaultDataType = BelneLia.TorroRex.GridControls.DataRow.StringType,
@@ -135,7 +135,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 BindingMode = System.Windows.Data.BindingMode.TwoWay,
                 IsReadOnly = true
             };
-            cols.Add(generalList);
+            cols.Add(attributeColumn);
             
             return cols;
         }

@@ -119,11 +119,11 @@ namespace BelneLia.TorroRex.BasicScreens
       propTableData.FindHYSYSPropertyIDAndLabelForExportingAssayToPIMSCSVFile(propIns, assay, ref aliasName);
       if (string.IsNullOrEmpty(aliasName))
       {
-        foreach (KeyValuePair<string, string> properName in HysysPropAndAAMPropMap.HysysPropAndAAMPropMapDic)
+        foreach (KeyValuePair<string, string> entry in HysysPropAndAAMPropMap.HysysPropAndAAMPropMapDic)
         {
-          if (string.Equals(propIns.Property.Name, properName.Value))
+          if (string.Equals(propIns.Property.Name, entry.Value))
           {
-            aliasName = properName.Key;
+            aliasName = entry.Key;
             break;
           }
         }
@@ -162,8 +162,8 @@ namespace BelneLia.TorroRex.BasicScreens
     /// </summary>
     public IValvariaCutDescription GetHypoCut(IValvariaAssay assay, IRefsysComponent refsysComp)
     {
-      IValvariaPropertiesForCutsTable refSYS2 = assay.RefSYSPropertyTable;
-      IValvariaCutDescription cut = refSYS2.Cuts.Cuts.FirstOrDefault(p =>
+      IValvariaPropertiesForCutsTable refSYSTable = assay.RefSYSPropertyTable;
+      IValvariaCutDescription cut = refSYSTable.Cuts.Cuts.FirstOrDefault(p =>
       {
         if (Math.Abs(refsysComp.FBP - p.UpperTemperature.ValueSI) > VALVARIAPreDefineValue.TOL)
         {
@@ -180,7 +180,7 @@ namespace BelneLia.TorroRex.BasicScreens
         // one cut, or Last() throws.
         if (refsysComp == assay.RefsysFluidPkg.LastHypo())
         {
-          IValvariaCutDescription refsysLast = refSYS2.Cuts.Cuts.Last();
+          IValvariaCutDescription refsysLast = refSYSTable.Cuts.Cuts.Last();
           if (Math.Abs(refsysComp.IBP - refsysLast.LowerTemperature.ValueSI) < 0.001)
           {
             cut = refsysLast;

@@ -241,12 +241,12 @@ namespace BelneLia.TorroRex.BasicScreens
             if (null == cutsTable)
                 return string.Empty;
             string distillationCurveType = string.Empty;
-            Dictionary<IValvariaCutDescription, double> propertyKeyValuePairs = GetCentroidPercentKeyValuePairs(assay, cutsTable);
+            Dictionary<IValvariaCutDescription, double> centroidPercents = GetCentroidPercentKeyValuePairs(assay, cutsTable);
             List<KeyValuePair<double, double>> distCurve = GetDistCurve(assay, cutsTable, ref distillationCurveType);
             List<string> propertylist = new List<string>();
             // GetPropCurves fills propertylist, so it must run before GetPropList, which builds
             // the PETRO-PROP block from that list.
-            string propCurves = GetPropCurves(assay, cutsTable, propertyKeyValuePairs, propertylist);
+            string propCurves = GetPropCurves(assay, cutsTable, centroidPercents, propertylist);
             string propList = GetPropList(assay, cutsTable, propertylist);
             
             stringBuilder.AppendLine("PETRO-PROP");
@@ -276,7 +276,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 stringBuilder.AppendLine(strBuilderDist.ToString());
             }
             stringBuilder.AppendLine("");
-            List<KeyValuePair<double, double>> gravitycurve = GetGravCurve(assay, cutsTable, propertyKeyValuePairs);
+            List<KeyValuePair<double, double>> gravitycurve = GetGravCurve(assay, cutsTable, centroidPercents);
             // The gravity curve (API against cumulative percent) is written like the distillation
             // curve, when it has at least four points.
             if (gravitycurve.Count >= 4)
@@ -285,7 +285,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 AppendCurvePoints(stringBuilder, gravitycurve);
                 stringBuilder.AppendLine("");
             }
-            string viscCurve = GetViscCurves(assay, cutsTable, propertyKeyValuePairs);
+            string viscCurve = GetViscCurves(assay, cutsTable, centroidPercents);
             // Viscosity curves come before the other property curves. KinematicViscosity is kept
             // out of GetPropCurves' output and written only here.
             stringBuilder.AppendLine(viscCurve);
@@ -368,19 +368,19 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private static void AppendCurvePoints(StringBuilder stringBuilder, List<KeyValuePair<double, double>> curve)
         {
-            int distCurveNum = 0;
+            int pointNumber = 0;
             foreach (KeyValuePair<double, double> kvp in curve)
             {
-                distCurveNum++;
-                if (distCurveNum % 3 == 0)
+                pointNumber++;
+                if (pointNumber % 3 == 0)
                 {
                     stringBuilder.Append("        ");
                 }
                 stringBuilder.Append(kvp.Value.ToString("F5",System.Globalization.CultureInfo.InvariantCulture) + " " + kvp.Key.ToString("F5",System.Globalization.CultureInfo.InvariantCulture));
-                if (distCurveNum != curve.Count)
+                if (pointNumber != curve.Count)
                 {
                     stringBuilder.Append(" / ");
-                    if (distCurveNum % 3 == 2)
+                    if (pointNumber % 3 == 2)
                     {
                         stringBuilder.Append(" &");
                         stringBuilder.AppendLine("");
@@ -403,12 +403,12 @@ namespace BelneLia.TorroRex.BasicScreens
 
         }
         string GetViscCurves(IValvariaAssay assay, IValvariaPropertiesForCutsTable cutsTable,
-            Dictionary<IValvariaCutDescription, double> propertyKeyValuePairs)
+            Dictionary<IValvariaCutDescription, double> centroidPercents)
         {
             List<KeyValuePair<double, double>> curveData = new List<KeyValuePair<double, double>>();
-            var resolver = UnityContainer.Resolve<IValvariaUnitTable>();
-            IValvariaUnitSet enduserSet = resolver.FindUnitSet("Field");
-            IValvariaUnitValue standApiValue = resolver.FindDimension("Standard Density").FindValue("API");
+            var unitTable = UnityContainer.Resolve<IValvariaUnitTable>();
+            IValvariaUnitSet enduserSet = unitTable.FindUnitSet("Field");
+            IValvariaUnitValue standApiValue = unitTable.FindDimension("Standard Density").FindValue("API");
             StringBuilder stringBuilder = new StringBuilder();
             if (null == enduserSet)//cant get by unit because pi.unit maybe is null
                 return stringBuilder.ToString();
@@ -417,7 +417,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     return stringBuilder.ToString();
             foreach (var pi in kvisPropInsts)
             {
-                List<KeyValuePair<double, double>> curveData1 = GetViscCurve(assay, cutsTable, pi, propertyKeyValuePairs);
+                List<KeyValuePair<double, double>> curveData1 = GetViscCurve(assay, cutsTable, pi, centroidPercents);
            
                 var unitPropKvp = PlusPropAndAAMPropMap.PlusPropAndAAMPropMapDic.FirstOrDefault(kvp => string.Equals(kvp.Value, pi.Property.Name));
                 // The reference temperature comes from the instance's parameter in Field units and
@@ -441,11 +441,11 @@ namespace BelneLia.TorroRex.BasicScreens
         /// viscosity and non-negative percent are kept.
         /// </summary>
         List<KeyValuePair<double, double>> GetViscCurve(IValvariaAssay assay, IValvariaPropertiesForCutsTable cutsTable, IValvariaPropertyInstance pi,
-            Dictionary<IValvariaCutDescription, double> propertyKeyValuePairs)
+            Dictionary<IValvariaCutDescription, double> centroidPercents)
         {
             List<KeyValuePair<double, double>> curveData = new List<KeyValuePair<double, double>>();
-            var resolver = UnityContainer.Resolve<IValvariaUnitTable>();
-            IValvariaUnitSet enduserSet = resolver.FindUnitSet("Field");
+            var unitTable = UnityContainer.Resolve<IValvariaUnitTable>();
+            IValvariaUnitSet enduserSet = unitTable.FindUnitSet("Field");
 
             IValvariaUnitValue tempUnitVal = pi.Property.Units.FindValue("ft2/hr");
             if (null == enduserSet)
@@ -458,16 +458,16 @@ namespace BelneLia.TorroRex.BasicScreens
             bool firstItem = true;
             double prevFeedstockApi = 0;
             
-            for (int i = 0; i < propertyKeyValuePairs.Count; i++)
+            for (int i = 0; i < centroidPercents.Count; i++)
             {
                 Point tempPoint = new Point();
                 KeyValuePair<IValvariaCutDescription, double> propkvp;
                 if (firstItem)
-                    propkvp = propertyKeyValuePairs.ElementAt(i);
+                    propkvp = centroidPercents.ElementAt(i);
                 else
                 {
                     //build kvp from data dictionary
-                    propkvp = propertyKeyValuePairs.ElementAt(propertyKeyValuePairs.Count - 1 - i);
+                    propkvp = centroidPercents.ElementAt(centroidPercents.Count - 1 - i);
                 }
                 IValvariaPropertyValue cutPropVal = cutsTable[propkvp.Key, pi];
                 if (null == cutPropVal || cutPropVal.VType == ValvariaValueType.empty)
@@ -491,8 +491,8 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         string GetPropList(IValvariaAssay assay, IValvariaPropertiesForCutsTable cutsTable, List<string> propertylist)
         {
-            var resolver = UnityContainer.Resolve<IValvariaUnitTable>();
-            IValvariaUnitSet enduserSet = resolver.FindUnitSet("Field");
+            var unitTable = UnityContainer.Resolve<IValvariaUnitTable>();
+            IValvariaUnitSet enduserSet = unitTable.FindUnitSet("Field");
 
             StringBuilder stringBuilder = new StringBuilder();
             Dictionary<string, IValvariaPropertyInstance> propListDict = new Dictionary<string, IValvariaPropertyInstance>();
@@ -543,11 +543,11 @@ namespace BelneLia.TorroRex.BasicScreens
             return stringBuilder.ToString();
         }
         string GetPropCurves(IValvariaAssay assay, IValvariaPropertiesForCutsTable cutsTable,
-                                Dictionary<IValvariaCutDescription, double> propertyKeyValuePairs,
+                                Dictionary<IValvariaCutDescription, double> centroidPercents,
             List<string> propertylist)
         {
-            var resolver = UnityContainer.Resolve<IValvariaUnitTable>();
-            IValvariaUnitSet enduserSet = resolver.FindUnitSet("Field");
+            var unitTable = UnityContainer.Resolve<IValvariaUnitTable>();
+            IValvariaUnitSet enduserSet = unitTable.FindUnitSet("Field");
 
             StringBuilder stringBuilder = new StringBuilder();
             foreach (IValvariaPropertyInstance pi in cutsTable.Properties.PropertyInstances)
@@ -559,7 +559,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 if( !PlusPropAndAAMPropMap.PlusPropAndAAMPropMapDic.ContainsValue(pi.Property.Name)) continue;//this property can not be(no data in plus)
 
-                List<KeyValuePair<double, double>> curveData = GetPropCurve(assay, cutsTable, pi, propertyKeyValuePairs);
+                List<KeyValuePair<double, double>> curveData = GetPropCurve(assay, cutsTable, pi, centroidPercents);
                 // A property with fewer than four points gets no curve and stays out of
                 // propertylist, so PETRO-PROP never names it.
                 if (curveData.Count < 4) continue;
@@ -592,8 +592,8 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         double? GetPropBulkValue(IValvariaPropertiesForCutsTable cutsTable,IValvariaPropertyInstance pi)
         {
-            var resolver = UnityContainer.Resolve<IValvariaUnitTable>();
-            IValvariaUnitSet enduserSet = resolver.FindUnitSet("Field");
+            var unitTable = UnityContainer.Resolve<IValvariaUnitTable>();
+            IValvariaUnitSet enduserSet = unitTable.FindUnitSet("Field");
             if (null == enduserSet)
                 return null;
 
@@ -626,11 +626,11 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         List<KeyValuePair<double, double>> GetPropCurve(IValvariaAssay assay, IValvariaPropertiesForCutsTable cutsTable,
-            IValvariaPropertyInstance pi, Dictionary<IValvariaCutDescription, double> propertyKeyValuePairs)
+            IValvariaPropertyInstance pi, Dictionary<IValvariaCutDescription, double> centroidPercents)
         {
             List<KeyValuePair<double, double>> curveData = new List<KeyValuePair<double, double>>();
-            var resolver = UnityContainer.Resolve<IValvariaUnitTable>();
-            IValvariaUnitSet enduserSet = resolver.FindUnitSet("Field");
+            var unitTable = UnityContainer.Resolve<IValvariaUnitTable>();
+            IValvariaUnitSet enduserSet = unitTable.FindUnitSet("Field");
             if (null == enduserSet)
                 return curveData;
             if (null == pi)
@@ -639,16 +639,16 @@ namespace BelneLia.TorroRex.BasicScreens
             bool firstItem = true;
             double prevFeedstockApi = 0;
             double prevFeedstockRefI = 0;
-            for (int i = 0; i < propertyKeyValuePairs.Count; i++)
+            for (int i = 0; i < centroidPercents.Count; i++)
             {
                 Point tempPoint = new Point();
                 KeyValuePair<IValvariaCutDescription, double> propkvp;
                 if (firstItem)
-                    propkvp = propertyKeyValuePairs.ElementAt(i);
+                    propkvp = centroidPercents.ElementAt(i);
                 else
                 {
                     //build kvp from data dictionary
-                    propkvp = propertyKeyValuePairs.ElementAt(propertyKeyValuePairs.Count - 1 - i);
+                    propkvp = centroidPercents.ElementAt(centroidPercents.Count - 1 - i);
                 }
                 prevFeedstockRefI = prevFeedstockRefI + propkvp.Value;
                 IValvariaPropertyValue cutPropVal = cutsTable[propkvp.Key, pi];
@@ -692,12 +692,12 @@ namespace BelneLia.TorroRex.BasicScreens
         /// centroid percent, as in GetPropCurve: 10, 25 and 40 give 10, 25 and 40.
         /// </summary>
         List<KeyValuePair<double, double>> GetGravCurve(IValvariaAssay assay, IValvariaPropertiesForCutsTable cutsTable,
-            Dictionary<IValvariaCutDescription, double> propertyKeyValuePairs)
+            Dictionary<IValvariaCutDescription, double> centroidPercents)
         {
             List<KeyValuePair<double, double>> curveData = new List<KeyValuePair<double, double>>();
-            var resolver = UnityContainer.Resolve<IValvariaUnitTable>();
-            IValvariaUnitSet enduserSet = resolver.FindUnitSet("Field");
-            IValvariaUnitValue standApiValue = resolver.FindDimension("Standard Density").FindValue("API");
+            var unitTable = UnityContainer.Resolve<IValvariaUnitTable>();
+            IValvariaUnitSet enduserSet = unitTable.FindUnitSet("Field");
+            IValvariaUnitValue standApiValue = unitTable.FindDimension("Standard Density").FindValue("API");
             if (null == enduserSet)
                 return curveData;
             var densityProp = cutsTable.Properties.PropertyInstances.FirstOrDefault(f => string.Equals(f.Property.Name, "StdLiquidDensity"));
@@ -711,16 +711,16 @@ namespace BelneLia.TorroRex.BasicScreens
             bool firstItem = true;
             double prevFeedstockped = 0;
             double prevFeedstockpedI = 0;
-            for (int i = 0; i < propertyKeyValuePairs.Count; i++)
+            for (int i = 0; i < centroidPercents.Count; i++)
             {
                 Point tempPoint = new Point();
                 KeyValuePair<IValvariaCutDescription, double> propkvp;
                 if (firstItem)
-                    propkvp = propertyKeyValuePairs.ElementAt(i);
+                    propkvp = centroidPercents.ElementAt(i);
                 else
                 {
                     //build kvp from data dictionary
-                    propkvp = propertyKeyValuePairs.ElementAt(propertyKeyValuePairs.Count - 1 - i);
+                    propkvp = centroidPercents.ElementAt(centroidPercents.Count - 1 - i);
                 }
                 IValvariaPropertyValue cutPropVal = cutsTable[propkvp.Key, densityProp];
                 if (null == cutPropVal || cutPropVal.VType == ValvariaValueType.empty)
@@ -760,8 +760,8 @@ namespace BelneLia.TorroRex.BasicScreens
         Dictionary<IValvariaCutDescription, double> GetCentroidPercentKeyValuePairs(IValvariaAssay assay, IValvariaPropertiesForCutsTable cutsTable)
         {
             Dictionary<IValvariaCutDescription, double> percentPropertyKeyValuePairs = new Dictionary<IValvariaCutDescription, double>();
-            var resolver = UnityContainer.Resolve<IValvariaUnitTable>();
-            IValvariaUnitSet enduserSet = resolver.FindUnitSet("Field");
+            var unitTable = UnityContainer.Resolve<IValvariaUnitTable>();
+            IValvariaUnitSet enduserSet = unitTable.FindUnitSet("Field");
             if (null == enduserSet)
                 return percentPropertyKeyValuePairs;
             IValvariaUnitValue tempUVC = enduserSet.GetUnitValueForDimension("Temperature");
@@ -811,8 +811,8 @@ namespace BelneLia.TorroRex.BasicScreens
         List<KeyValuePair<double, double>> GetDistCurve(IValvariaAssay assay, IValvariaPropertiesForCutsTable cutsTable,ref string distillationcurvetype)
         {
             List<KeyValuePair<double, double>> curveData = new List<KeyValuePair<double, double>>();
-            var resolver = UnityContainer.Resolve<IValvariaUnitTable>();
-            IValvariaUnitSet enduserSet = resolver.FindUnitSet("Field");
+            var unitTable = UnityContainer.Resolve<IValvariaUnitTable>();
+            IValvariaUnitSet enduserSet = unitTable.FindUnitSet("Field");
             if (null == enduserSet)
                 return curveData;
             IValvariaUnitValue tempUVC = enduserSet.GetUnitValueForDimension("Temperature");
@@ -947,12 +947,12 @@ namespace BelneLia.TorroRex.BasicScreens
                         {
                             continue;
                         }
-                        string uname4 = kvp.Key.Property.Name;
+                        string propName = kvp.Key.Property.Name;
 
                         try
                         {
                             bool ret = true;
-                            if (uname4.Equals(propertyname))
+                            if (propName.Equals(propertyname))
                             {
                                 ret = false;
                             }
@@ -989,8 +989,8 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private List<IValvariaCutDescription> RemoveOverLappingCuts(IValvariaAssay assay, List<IValvariaCutDescription> DesList, out bool IsIBPCutHead)
         {
-            var resolver = UnityContainer.Resolve<IValvariaUnitTable>();
-            IValvariaUnitValue tempUV = resolver.FindDimension("Temperature").FindValue("C");
+            var unitTable = UnityContainer.Resolve<IValvariaUnitTable>();
+            IValvariaUnitValue tempUV = unitTable.FindDimension("Temperature").FindValue("C");
 
 
             List<IValvariaCutDescription> IBPFBPDesList = new List<IValvariaCutDescription>();
@@ -1003,17 +1003,17 @@ namespace BelneLia.TorroRex.BasicScreens
             double FBP = assay.FinalBoilingPoint.GetValueInUnits(tempUV);
             List<IValvariaCutDescription> IBPCutHead = new List<IValvariaCutDescription>();
             List<IValvariaCutDescription> FBPCutHead = new List<IValvariaCutDescription>();
-            foreach (IValvariaCutDescription cuttable in DesList)
+            foreach (IValvariaCutDescription cut in DesList)
             {
-                double lTemp = cuttable.LowerTemperature.GetValueInUnits(tempUV);
-                double uTemp = cuttable.UpperTemperature.GetValueInUnits(tempUV);
+                double lTemp = cut.LowerTemperature.GetValueInUnits(tempUV);
+                double uTemp = cut.UpperTemperature.GetValueInUnits(tempUV);
                 if (Math.Abs(lTemp - VALVARIAPreDefineValue.IBP) < VALVARIAPreDefineValue.TOL)
                 {
-                    IBPCutHead.Add(cuttable);
+                    IBPCutHead.Add(cut);
                 }
                 if (Math.Abs(uTemp - VALVARIAPreDefineValue.FBP) < VALVARIAPreDefineValue.TOL)
                 {
-                    FBPCutHead.Add(cuttable);
+                    FBPCutHead.Add(cut);
                 }
             }
 
@@ -1078,9 +1078,9 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private void JointToIBP(ref List<List<IValvariaCutDescription>> generallist, IValvariaCutDescription CutDesc, IValvariaCutDescription IBPCutHead)
         {
-           var resolver = UnityContainer.Resolve<IValvariaUnitTable>();
+           var unitTable = UnityContainer.Resolve<IValvariaUnitTable>();
             var currentCase = UnityContainer.Resolve<IValvariaDocument>().GetCurrentCase();
-            IValvariaUnitValue tempUV=resolver.FindDimension("Temperature").FindValue("C");
+            IValvariaUnitValue tempUV=unitTable.FindDimension("Temperature").FindValue("C");
             double curLTemp = CutDesc.LowerTemperature.GetValueInUnits(tempUV);
             
             // The count is taken once, so branches added during this call are not scanned again
@@ -1136,9 +1136,9 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         private void JointToFBP(ref List<List<IValvariaCutDescription>> generallist, IValvariaCutDescription CutDesc, IValvariaCutDescription FBPCutHead)
         {
-             var resolver = UnityContainer.Resolve<IValvariaUnitTable>();
+             var unitTable = UnityContainer.Resolve<IValvariaUnitTable>();
             var currentCase = UnityContainer.Resolve<IValvariaDocument>().GetCurrentCase();
-            IValvariaUnitValue tempUV=resolver.FindDimension("Temperature").FindValue("C");
+            IValvariaUnitValue tempUV=unitTable.FindDimension("Temperature").FindValue("C");
             double curUTemp = CutDesc.UpperTemperature.GetValueInUnits(tempUV);
             int generallistCount = generallist.Count;
             for (int i = 0; i < generallistCount; i++)

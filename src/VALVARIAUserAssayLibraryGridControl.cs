@@ -109,7 +109,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // cell, no column commands are offered.
             if ((ViewModel as VALVARIAUserAssayLibraryViewModel).SelectedAssays.Count != 0 && e.SourceCell != null)
             {
-                MenuItem id = new MenuItem
+                MenuItem sendToCaseMenu = new MenuItem
                 {
                     Command = SendToCaseCommand,
                     CommandTarget = this,
@@ -119,7 +119,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 };
                 // Indexes 0, 1 and 2 put Send to case, Delete and Copy to, in that order, at the
                 // top of the default menu.
-                e.DefaultContextMenu.Items.Insert(0, id);
+                e.DefaultContextMenu.Items.Insert(0, sendToCaseMenu);
                 MenuItem deleteMenu = new MenuItem
                 {
                     Command = DeleteCommand,
@@ -475,13 +475,13 @@ namespace BelneLia.TorroRex.BasicScreens
             // Insert is cleared so that only the dialog can request a description insert. After
             // OK, a property add and a description insert can both happen.
             descVM.Insert = false;
-            var AddAssayDescVM = new VALVARIALimitedPropertyOrDescriptionDialog(vm, descVM);
+            var dialog = new VALVARIALimitedPropertyOrDescriptionDialog(vm, descVM);
             GenericWindow win = new GenericWindow();
             win.Owner = System.Windows.Application.Current.MainWindow;
             win.Title = VALVARIAShellResource.Shell_ProductName;
-            win.SetContent(AddAssayDescVM);
+            win.SetContent(dialog);
             win.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            win.SetButtonCation(0, VALVARIABasicScreensResource.btnOk, AddAssayDescVM.OKCommand);
+            win.SetButtonCation(0, VALVARIABasicScreensResource.btnOk, dialog.OKCommand);
             win.SetHelpId("561");
             var result2 = win.ShowDialog();
 

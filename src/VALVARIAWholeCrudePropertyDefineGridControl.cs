@@ -67,19 +67,19 @@ namespace BelneLia.TorroRex.BasicScreens
             VALVARIACommandGeneralResult cmd = new VALVARIACommandGeneralResult();
             ViewModel.RunCommand("GetSelectedWholeCrudeProperty", cmd);
             object value = cmd.Result;
-            // A null result leaves Index at 0, so the count limit never rejects.
-            int Index = 0;
+            // A null result leaves selectedCount at 0, so the count limit never rejects.
+            int selectedCount = 0;
             if (value != null)
             {
-                Index = (int)value;
+                selectedCount = (int)value;
             }
             if (e.Cell.ValueType == DataRow.BooleanType)
             {
                 e.Result = true; 
             }
-            else if (e.Cell.ValueType == DataRow.StringType && Index > 39)
+            else if (e.Cell.ValueType == DataRow.StringType && selectedCount > 39)
             {
-                // Indices of 40 and above are rejected before any tag or duplicate check runs.
+                // Counts of 40 and above are rejected before any tag or duplicate check runs.
                 e.Result = false;
                 System.Windows.MessageBox.Show(VALVARIABasicScreensResource.Msg_NumberOfItemsLimitedForWholeCrudeProperty, VALVARIAShellResource.Shell_MainWndTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
             }

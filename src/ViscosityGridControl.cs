@@ -106,7 +106,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             string caption = VALVARIAShellResource.Shell_ProductName;
                             string messageDetail = String.Empty;
                             IValvariaAssay assayobj = vm.Assay;
-                            string minRange = assayobj.MolChar.DicGroupName != null && assayobj.MolChar.DicGroupName.ContainsKey(item.MCParamName) ?
+                            string groupName = assayobj.MolChar.DicGroupName != null && assayobj.MolChar.DicGroupName.ContainsKey(item.MCParamName) ?
                                                               assayobj.MolChar.DicGroupName[item.MCParamName] : null;
                             IValvariaUnitTable unitTable = vm.UnityContainer.Resolve<IValvariaUnitTable>();
                             if (AFAMMCDataPointsAndRegresseParameterCheck.ValidateParametersCanbeRegressedOfViscosity(vm.Assay, unitTable, ref messageDetail, false))

@@ -344,11 +344,11 @@ namespace BelneLia.TorroRex.BasicScreens
         public int? GetInnerIndex(string bindingPath)
         {
             int? index = null;
-            int separatorIndex;
+            int parsedIndex;
             string num = bindingPath.Substring(1, bindingPath.IndexOf(".") - 2);
-            var parsed = Int32.TryParse(num, out separatorIndex);
+            var parsed = Int32.TryParse(num, out parsedIndex);
             if (parsed)
-                index = separatorIndex;
+                index = parsedIndex;
             return index;
         }
 

@@ -167,8 +167,8 @@ namespace BelneLia.TorroRex.BasicScreens
             UI.VALVARIACommandGeneralResult libInfo = new UI.VALVARIACommandGeneralResult();
             // Returns the library names ticked in the library grid, not property names.
             _assayLibraryModel.RunCommand("GetProperties", libInfo);
-            List<string> libproperties = libInfo.Result as List<string>;
-            if (libproperties == null)
+            List<string> libraryNames = libInfo.Result as List<string>;
+            if (libraryNames == null)
                 return;
 
             //获取设定比较的属性名称
@@ -189,7 +189,7 @@ namespace BelneLia.TorroRex.BasicScreens
             UI.VALVARIACommandComplexResult param = new UI.VALVARIACommandComplexResult();
             param.Parameters.Add(currentCase);
             param.Parameters.Add(alm);
-            param.Parameters.Add(libproperties);        //属性库中的属性(限定属性)
+            param.Parameters.Add(libraryNames);        //属性库中的属性(限定属性)
             param.Parameters.Add(properties);              //要比较的属性(所选属性）
             param.Parameters.Add(currentassay);
 
@@ -221,11 +221,11 @@ namespace BelneLia.TorroRex.BasicScreens
 
             Infrastructure.IValvariaCase currentCase = param.Parameters[0] as Infrastructure.IValvariaCase;
             Infrastructure.IValvariaAssayLibraryManager alm = param.Parameters[1] as Infrastructure.IValvariaAssayLibraryManager;
-            List<string> libproperties = param.Parameters[2] as List<string>;              //属性库中的属性(限定属性)
+            List<string> libraryNames = param.Parameters[2] as List<string>;              //属性库中的属性(限定属性)
             List<string> properties = param.Parameters[3] as List<string>;                     //要比较的属性(所选属性）
             Infrastructure.IValvariaAssay currentassay = param.Parameters[4] as Infrastructure.IValvariaAssay;
 
-            List<SimilarityResult> simaResults = new List<SimilarityResult>();
+            List<SimilarityResult> similarityResults = new List<SimilarityResult>();
 
             CancellationTokenSource source = Utility.VALVARIAProgressWindowHelp.GetStopSource();
 
@@ -233,7 +233,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // progress text. Missing libraries are skipped here as in the main loop, so the two
             // counts agree.
             int assayCount = 0;
-            foreach(string libName in libproperties)
+            foreach(string libName in libraryNames)
             {
                 Infrastructure.IValvariaAssayLibrary library = Utility.VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(alm, libName);
                 if(library == null) { continue; }
@@ -241,7 +241,7 @@ namespace BelneLia.TorroRex.BasicScreens
             }
 
             int currentAssayCount = 0;
-            foreach (string libStr in libproperties)
+            foreach (string libStr in libraryNames)
             {
                 // Cancellation is checked before each library and each assay. The inner break
                 // leaves only the assay loop, and this check then ends the outer one.
@@ -296,7 +296,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         ResultDist = UI.MinkowskiDistance.Distance(resultValues)         //计算闵可夫斯基距离
                     };
 
-                    simaResults.Add(sr);
+                    similarityResults.Add(sr);
 
                     currentCase.RemoveAssay(assay);
 
@@ -307,7 +307,7 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             // Added even after cancellation, because the button handler reads Results[0]
             // unconditionally.
-            param.Results.Add(simaResults);
+            param.Results.Add(similarityResults);
             Utility.VALVARIAProgressWindowHelp.RefreshProgress("Search finished ...", 1);
 
             Utility.VALVARIAProgressWindowHelp.CloseProgressWindow();

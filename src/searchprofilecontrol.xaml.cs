@@ -342,19 +342,19 @@ namespace BelneLia.TorroRex.BasicScreens
         public void GetSelectedItem()
         {
             SelectedProfile = null;
-            List<BindingDataRow> sendItems = new List<BindingDataRow>();
+            List<BindingDataRow> visitedRows = new List<BindingDataRow>();
             foreach (DataRow item in this.ProfileResultGrid.MainGrid.SelectedRows)
             {
                 BindingDataRow row = item as BindingDataRow;
-                sendItems.Add(row);
+                visitedRows.Add(row);
                 GetProfile(row);
             }
             foreach (IDataCell cell in this.ProfileResultGrid.MainGrid.SelectedCells)
             {
                 BindingDataRow row = cell.Row as BindingDataRow;
-                if (!sendItems.Contains(row))
+                if (!visitedRows.Contains(row))
                 {
-                    sendItems.Add(row);
+                    visitedRows.Add(row);
                     GetProfile(row);
                 }
             }
