@@ -21,7 +21,7 @@ namespace BelneLia.TorroRex.BasicScreens
     /// </summary>
     internal class VALVARIAMolecularCharacterizationScreen : VALVARIABasicScreen
     {
-        private VALVARIAMolecularCharacterizationControl SceenContentControl = new VALVARIAMolecularCharacterizationControl();
+        private VALVARIAMolecularCharacterizationControl _screenContentControl = new VALVARIAMolecularCharacterizationControl();
         
         public VALVARIAMolecularCharacterizationScreen()
         {
@@ -64,8 +64,8 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 characterizeViewModel.SetAssayToChildren();
                 characterizeViewModel.BuildData();
-                this.Content = this.SceenContentControl;
-                this.SceenContentControl.DataContext = ViewModel;
+                this.Content = this._screenContentControl;
+                this._screenContentControl.DataContext = ViewModel;
             }
             else
             {
@@ -275,14 +275,14 @@ namespace BelneLia.TorroRex.BasicScreens
                 
                 //work item 110297: feature definition -Select focus on a current control when data is changed
                 //work item 128478
-                if (!(this.Content as VALVARIAMolecularCharacterizationControl == SceenContentControl))
+                if (!(this.Content as VALVARIAMolecularCharacterizationControl == _screenContentControl))
                 {
                     // The notice was showing, for example when the method was turned on after
                     // opening. Child view models must be initialized before the control gets its
                     // DataContext and becomes the content, and only then is the data built.
                     viewModel.InitializeControlViewModels(viewModel.Assay);
-                    this.SceenContentControl.DataContext = viewModel;
-                    this.Content = this.SceenContentControl;
+                    this._screenContentControl.DataContext = viewModel;
+                    this.Content = this._screenContentControl;
                     viewModel.BuildData();
                 }
                 else
@@ -301,7 +301,7 @@ namespace BelneLia.TorroRex.BasicScreens
             {
                 // Clears the control's bindings before it is replaced by the notice, so the
                 // detached control no longer tracks the view model.
-                BindingOperations.ClearAllBindings(SceenContentControl);
+                BindingOperations.ClearAllBindings(_screenContentControl);
                 Grid container1 = new Grid();
                 container1.HorizontalAlignment = HorizontalAlignment.Stretch;
                 container1.VerticalAlignment = VerticalAlignment.Stretch;

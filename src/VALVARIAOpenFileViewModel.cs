@@ -262,14 +262,14 @@ namespace BelneLia.TorroRex.BasicScreens
             else return;
             IValvariaUnitTable unittable = UnityContainer.Resolve<IValvariaUnitTable>();
             
-            List<string> fainfiles = new List<string>();
+            List<string> failedFiles = new List<string>();
             foreach (string filepath in FileNames)
             {
                 XlsFile xlsfile = new XlsFile(filepath);
                 IValvariaAssay assay = ParseDistillationSheet(cm, unittable, xlsfile);
                 if(assay==null)
                 {
-                    fainfiles.Add(filepath);
+                    failedFiles.Add(filepath);
                     continue;
                 }
 
@@ -334,16 +334,16 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             // Failed workbooks are reported together in one comma-separated message. The other
             // workbooks are still converted and the library is still finalized.
-            if(fainfiles.Count>0)
+            if(failedFiles.Count>0)
             {
                 StringBuilder stringsb = new StringBuilder();
-                foreach (var fail in fainfiles)
+                foreach (var fail in failedFiles)
                 {
                     stringsb.Append(fail);
                     stringsb.Append(",");
                 }
-                var fainstring = stringsb.ToString().TrimEnd(',');
-                VALVARIAMessageService.HandleMessage(fainstring + " fail to convert.");
+                var failedList = stringsb.ToString().TrimEnd(',');
+                VALVARIAMessageService.HandleMessage(failedList + " fail to convert.");
             }
             //finishing set privilege
             string privilegestring = PrivilegeStringHelper.CreateCommoncialLibraryPrivilegeInformation(this.Source, this.Seller);

@@ -341,7 +341,7 @@ namespace BelneLia.TorroRex.BasicScreens
                               DataType = VALVARIADataColumnType.Text,
                               UnitTable = UnitTable, Case = ValvariaCase
                           };
-            List<BindingDataColumn> fileds = new List<BindingDataColumn>();
+            List<BindingDataColumn> fields = new List<BindingDataColumn>();
             
             // The column binds to the record indexer at _propertyIndex, 0 here, which is the same
             // slot RemoveProperty reads.
@@ -356,9 +356,9 @@ namespace BelneLia.TorroRex.BasicScreens
                 BindingMode = System.Windows.Data.BindingMode.TwoWay,
                 IsReadOnly = false
             };
-            fileds.Add(CutPropertiesColumn);
+            fields.Add(CutPropertiesColumn);
 
-            return fileds;
+            return fields;
         }
 
         public BelneLia.TorroRex.Infrastructure.IValvariaUnitTable UnitTable

@@ -55,7 +55,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         private void InitializeCommands()
         {
-            this.RemovePropertyCommand = new DelegateCommand<object>(ExecutRemovePropertyCommand, CanExecuteRemovePropertyCommand);
+            this.RemovePropertyCommand = new DelegateCommand<object>(ExecuteRemovePropertyCommand, CanExecuteRemovePropertyCommand);
 
             this.AddMethodCommand = new DelegateCommand<object>(ExecuteAddMethodCommand, CanExecuteAddMethodCommand);
             this.EditMethodCommand = new DelegateCommand<object>(ExecuteEditMethodCommand, CanExecuteEditMethodCommand);
@@ -172,7 +172,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         #region Remove Property Command
 
-        private void ExecutRemovePropertyCommand(object args)
+        private void ExecuteRemovePropertyCommand(object args)
         {
             VALVARIAPropertyData p = args as VALVARIAPropertyData;
             if (p != null)

@@ -205,7 +205,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <returns></returns>
         private IEnumerable<BindingDataColumn> CreateBindingFields()
         {
-            var dataColums = new List<BindingDataColumn>();
+            var dataColumns = new List<BindingDataColumn>();
 
             // Create assay checked field
             var assayChecked = new VALVARIADataColumnWithSetting("[" + _isCheckedIndex.ToString() + "]")
@@ -221,7 +221,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // Assigning through CheckCol moves the IsChecked handler from the previous tick column
             // to this one.
             CheckCol = assayChecked;
-            dataColums.Add(assayChecked);
+            dataColumns.Add(assayChecked);
             //Create name field
             var assayName = new VALVARIADataColumnWithSetting("[" + _assayNameIndex.ToString() + "]")
             {
@@ -233,8 +233,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 CellContentHorizontalAlignment = HorizontalAlignment.Left,
                 IsReadOnly = true
             };
-            dataColums.Add(assayName);
-            return dataColums;
+            dataColumns.Add(assayName);
+            return dataColumns;
         }
 
         private void RawData_PropertyChanged(object sender, PropertyChangedEventArgs e)

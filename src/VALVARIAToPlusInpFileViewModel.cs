@@ -72,9 +72,9 @@ namespace BelneLia.TorroRex.BasicScreens
                         return;
                     }
                     string folderName = dialog.SelectedPath.Trim();
-                    ExportInpParameter paramater = new ExportInpParameter();
-                    paramater._assays = exportAssayList;
-                    paramater._folder = folderName;
+                    ExportInpParameter parameter = new ExportInpParameter();
+                    parameter._assays = exportAssayList;
+                    parameter._folder = folderName;
                     
                     //begin progress window
                     string message = VALVARIABasicScreensResource.MessageExportAssayToInp;
@@ -82,7 +82,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     VALVARIAProgressWindowHelp.InitializeProgressWindow(message);
                     
                     //thread work
-                    VALVARIAProgressWindowHelp.StartWorkThread(ExportAssay,paramater);
+                    VALVARIAProgressWindowHelp.StartWorkThread(ExportAssay,parameter);
                     VALVARIAProgressWindowHelp.ShowStopButton(false);
                     VALVARIAProgressWindowHelp.ShowProgressWindow();
                     break;
@@ -1095,8 +1095,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 for (int index = 0; index < oldlist.Count; index++)
                 {
-                    IValvariaCutDescription OLdCutDesc = oldlist[index];
-                    double oldUTemp = OLdCutDesc.UpperTemperature.GetValueInUnits(tempUV);
+                    IValvariaCutDescription oldCutDesc = oldlist[index];
+                    double oldUTemp = oldCutDesc.UpperTemperature.GetValueInUnits(tempUV);
                     if (Math.Abs(oldUTemp - curLTemp) <= VALVARIAPreDefineValue.TOL)
                     {
                         if (index == oldlist.Count - 1)
@@ -1106,7 +1106,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             // just appended.
                             break;
                         }
-                        List<IValvariaCutDescription> subCutList = CloneCutListIBP(oldlist, OLdCutDesc);
+                        List<IValvariaCutDescription> subCutList = CloneCutListIBP(oldlist, oldCutDesc);
                         subCutList.Add(CutDesc);
                         generallist.Add(subCutList);
                     }
@@ -1147,8 +1147,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (!oldlist.Last().Equals(FBPCutHead)) continue;
                 for (int index = oldlist.Count - 1; index >= 0; index--)
                 {
-                    IValvariaCutDescription OLdCutDesc = oldlist[index];
-                    double oldLTemp = OLdCutDesc.LowerTemperature.GetValueInUnits(tempUV);
+                    IValvariaCutDescription oldCutDesc = oldlist[index];
+                    double oldLTemp = oldCutDesc.LowerTemperature.GetValueInUnits(tempUV);
                     if (Math.Abs(oldLTemp - curUTemp) <= VALVARIAPreDefineValue.TOL)
                     {
                         if (index == 0)
@@ -1156,7 +1156,7 @@ namespace BelneLia.TorroRex.BasicScreens
                             oldlist.Insert(0, CutDesc);
                             break;
                         }
-                        List<IValvariaCutDescription> subCutList = CloneCutListFBP(oldlist, OLdCutDesc);
+                        List<IValvariaCutDescription> subCutList = CloneCutListFBP(oldlist, oldCutDesc);
                         subCutList.Insert(0, CutDesc);
                         generallist.Add(subCutList);
                     }

@@ -157,15 +157,15 @@ namespace BelneLia.TorroRex.BasicScreens
                 BindingDataColumn bindingDataColumn = e.SourceColumnHeader.Column.Header as BelneLia.TorroRex.GridControls.Bindings.BindingDataColumn;
                 if (bindingDataColumn != null)
                 {
-                    string cindingPath = bindingDataColumn.BindingPath;
-                    if (!string.IsNullOrEmpty(cindingPath))
+                    string bindingPath = bindingDataColumn.BindingPath;
+                    if (!string.IsNullOrEmpty(bindingPath))
                     {
                         // This strips the first and last character of the binding path and parses
                         // the rest as the column index. For example, a path "[12]" gives 12.
-                        cindingPath = cindingPath.Remove(0, 1);
-                        cindingPath = cindingPath.Remove(cindingPath.Count() - 1, 1);
+                        bindingPath = bindingPath.Remove(0, 1);
+                        bindingPath = bindingPath.Remove(bindingPath.Count() - 1, 1);
                     }
-                    if (!string.IsNullOrEmpty(cindingPath) && !int.TryParse(cindingPath, out index))
+                    if (!string.IsNullOrEmpty(bindingPath) && !int.TryParse(bindingPath, out index))
                         index = -1;
                     if (index != -1)
                         _SelectedColumnIndex = index;
@@ -354,7 +354,7 @@ namespace BelneLia.TorroRex.BasicScreens
             DeleteCommand = new DelegateCommand<object>(ExecuteDeleteCommand, CanExecuteDeleteCommand);
             SendToCaseCommand = new DelegateCommand<object>(ExecuteSendToCaseCommand, CanExecuteSendToCaseCommand);
             CopyToCommand = new DelegateCommand<object>(ExecuteCopyToCommand, CanExecuteCopyToCommand);
-            AddNewColumnCommand = new DelegateCommand<object>(ExecutAddCutPropertyCommand, CanExecuteAddCutPropertyCommand);
+            AddNewColumnCommand = new DelegateCommand<object>(ExecuteAddCutPropertyCommand, CanExecuteAddCutPropertyCommand);
             RemoveCutPropertyOrDescriptionCommand = new DelegateCommand<object>(ExecuteRemoveCutPropertyOrDescriptionCommand, CanExecuteRemoveCutPropertyOrDescriptionCommand);
             EditCutPropertyCommand = new DelegateCommand<object>(ExecuteEditCutPropertyCommand, CanExecuteEditCutPropertyCommand);
         }
@@ -460,7 +460,7 @@ namespace BelneLia.TorroRex.BasicScreens
             }
         }
 
-        private void ExecutAddCutPropertyCommand(object obj)
+        private void ExecuteAddCutPropertyCommand(object obj)
         {
             VALVARIACommandGeneralResult result = new VALVARIACommandGeneralResult();
 
