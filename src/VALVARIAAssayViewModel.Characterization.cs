@@ -294,8 +294,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             get
             {
-                var result = VALVARIAUtility.GetParentCase(this);
-                return result;
+                return VALVARIAUtility.GetParentCase(this);
             }
             set
             {

@@ -47,7 +47,7 @@ namespace BelneLia.TorroRex.BasicScreens {
         /// </summary>
         public override VALVARIANodeConfig NodeConfig {
             get {
-                VALVARIANodeConfig config = new VALVARIANodeConfig() {
+                return new VALVARIANodeConfig() {
                     MainFactoryKey = VALVARIALibraryScreen.FactoryKey,
                     MainSubject = new VALVARIAScreenSubject
                     {
@@ -55,7 +55,6 @@ namespace BelneLia.TorroRex.BasicScreens {
                     },
                     NodeDisplayText = "Library"
                 };
-                return config;
             }
             set { }
         }

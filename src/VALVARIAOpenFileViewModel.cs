@@ -254,8 +254,8 @@ namespace BelneLia.TorroRex.BasicScreens
             // Assays are created in the current case while they are parsed, so one must exist.
             if (cm.CurrentCase == null) cm.CurrentCase = cm.NewCase();
             IValvariaAssayLibraryManager libmanager = UnityContainer.Resolve<IValvariaAssayLibraryManager>();
-            bool bLibLoaded = libmanager.CreateUserLibrary(Path.GetDirectoryName(filefullpath), Path.GetFileNameWithoutExtension(filefullpath));
-            bLibLoaded = libmanager.LoadUserLibrary(Path.GetDirectoryName(filefullpath), Path.GetFileNameWithoutExtension(filefullpath));
+            libmanager.CreateUserLibrary(Path.GetDirectoryName(filefullpath), Path.GetFileNameWithoutExtension(filefullpath));
+            libmanager.LoadUserLibrary(Path.GetDirectoryName(filefullpath), Path.GetFileNameWithoutExtension(filefullpath));
             IValvariaAssayLibrary assaylib = null;
             if (libmanager.UserLibraries.Keys.Contains(filefullpath))
                 assaylib = libmanager.UserLibraries[filefullpath];
@@ -384,8 +384,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // Sheet 4 holds one property per row from row 2. Column B is the name, C to G the
                 // dimension, unit and parameter, and H the value. Reading stops at the first empty
                 // name.
-                var value = xls.GetCellValue(startRow + i, propNameCol);
-                var propName = value as string;
+                var propName = xls.GetCellValue(startRow + i, propNameCol) as string;
                 if (string.IsNullOrEmpty(propName)) return;
                 var datatype = xls.GetCellValue(startRow + i, datatypeCol) as string;
                 var unitstring = xls.GetCellValue(startRow + i, unitCol) as string;
@@ -739,16 +738,14 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 else
                 {
-                    IValvariaPropertyInstance newinstance = table.Properties.CreatePropertyInstance(propertyName);
-                    curInstance.Add(newinstance);
+                    curInstance.Add(table.Properties.CreatePropertyInstance(propertyName));
                 }
 
                 //Gets Unit Name
                 string unitstring = xls.GetCellValue(12, 2 + i) as string;
 
                 //Associated with Unit Dimension
-                var temUintValue = percentageUnitDimension.FindValue(unitstring);
-                curUnitValues.Add(temUintValue);
+                curUnitValues.Add(percentageUnitDimension.FindValue(unitstring));
             }
 
             int j = 1;

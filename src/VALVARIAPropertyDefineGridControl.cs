@@ -94,11 +94,10 @@ namespace BelneLia.TorroRex.BasicScreens
                 // A duplicate fails validation, unless the row has no property instance yet. Then
                 // the cell passes and the row's parameter is cleared instead.
                 e.Result = false;
-                VALVARIADataTag rowTag = record.Tag as VALVARIADataTag;
-                if (rowTag.PropertyInstance == null)
+                if (tag.PropertyInstance == null)
                 {
                     e.Result = true;
-                    rowTag.PropertyParameter = null;
+                    tag.PropertyParameter = null;
                 }
                 return;
             }
@@ -130,7 +129,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 if (parameter != null)
                 {
                     IValvariaAssay assay = ViewModel.Parent.GetDataObject() as IValvariaAssay;
-                    IValvariaCompositeControl parameterControl = GetCompositeControl("ParameterControl") as IValvariaCompositeControl;
+                    IValvariaCompositeControl parameterControl = GetCompositeControl("ParameterControl");
                     if (parameterControl != null)
                     {
                         parameterControl.InitializeControl(parameter);
@@ -159,21 +158,19 @@ namespace BelneLia.TorroRex.BasicScreens
                 // The data is built before the parameter and unit controls are configured by view
                 // model commands.
                 newValue.BuildData();
-                IValvariaCompositeControl parameterControl = GetCompositeControl("ParameterControl");
-                VALVARIAPropertyParameterControl pparameterControl = parameterControl as VALVARIAPropertyParameterControl;
-                if (pparameterControl != null)
+                VALVARIAPropertyParameterControl parameterControl = GetCompositeControl("ParameterControl") as VALVARIAPropertyParameterControl;
+                if (parameterControl != null)
                 {
                     VALVARIACommandGeneralResult cgr = new VALVARIACommandGeneralResult();
-                    cgr.Parameter = pparameterControl;
+                    cgr.Parameter = parameterControl;
                     ViewModel.RunCommand("Configuration ParameterControl", cgr);
                 }
 
-                IValvariaCompositeControl unitControl = GetCompositeControl("UnitControl");
-                VALVARIAUnitControl uunitControl = unitControl as VALVARIAUnitControl;
-                if (uunitControl != null)
+                VALVARIAUnitControl unitControl = GetCompositeControl("UnitControl") as VALVARIAUnitControl;
+                if (unitControl != null)
                 {
                     VALVARIACommandGeneralResult cgr = new VALVARIACommandGeneralResult();
-                    cgr.Parameter = uunitControl;
+                    cgr.Parameter = unitControl;
                     ViewModel.RunCommand("GetPropertyGroup", cgr);
                 }
             }

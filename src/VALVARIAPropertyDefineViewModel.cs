@@ -83,8 +83,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     pair.PropertyUnit = tag.PropertyParameter.UnitValue;
                     pair.ParameterUnit = tag.PropertyParameter.ParameterUnit;
                     pair.ParameterValue = tag.PropertyParameter.ParameterObjectValue as string;
-                    IValvariaPropertyInstance ins = VALVARIABasicScreenUtility.GetGCPropertyInstance(ValvariaCase, UnitTable, pair, component);
-                    tag.PropertyInstance = ins;
+                    tag.PropertyInstance = VALVARIABasicScreenUtility.GetGCPropertyInstance(ValvariaCase, UnitTable, pair, component);
                 }
                 else
                 {
@@ -108,8 +107,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // re-resolved below, so it describes the row's previous state. UpdateProperty
                 // receives that previous state and the edited copy in param, so the re-resolve
                 // must stay after this call.
-                var pa = new VALVARIAPropertyParameter();
-                pa = VALVARIAUtility.GetPropertyParameterFromInstance(tag.PropertyInstance, ValvariaCase.CurrentUnits);
+                var pa = VALVARIAUtility.GetPropertyParameterFromInstance(tag.PropertyInstance, ValvariaCase.CurrentUnits);
 
                 if (string.Equals(tag.PropertyInstance.Property.GroupName, "GC Properties"))
                 {
@@ -119,7 +117,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     // per record except the trailing blank row.
                     tmp.Copy(TemplateContainer.CutProperties[rowIndex]);
                     pa.ParameterObjectValue = tmp.ParameterObjectValue as string;
-                    pa.ParameterName = (string)null;
+                    pa.ParameterName = null;
 
                     
 
@@ -142,8 +140,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     pair.PropertyUnit = tag.PropertyParameter.UnitValue;
                     pair.ParameterUnit = tag.PropertyParameter.ParameterUnit;
                     pair.ParameterValue = tag.PropertyParameter.ParameterObjectValue as string;
-                    IValvariaPropertyInstance ins = VALVARIABasicScreenUtility.GetGCPropertyInstance(ValvariaCase, UnitTable, pair, component);
-                    tag.PropertyInstance = ins;
+                    tag.PropertyInstance = VALVARIABasicScreenUtility.GetGCPropertyInstance(ValvariaCase, UnitTable, pair, component);
                 }
                 else
                 {
@@ -317,10 +314,9 @@ namespace BelneLia.TorroRex.BasicScreens
 
         private DataTable BuildBindingData()
         {
-            BindingDataTable retVal = null;
             // CreateBindingFields runs before BuildTable because it sets UnitTable, which
             // BuildTable uses to resolve property instances.
-            retVal = new BindingDataTable(CreateBindingFields());
+            BindingDataTable retVal = new BindingDataTable(CreateBindingFields());
             BuildTable(retVal);
             if (retVal != null)
             {
@@ -333,8 +329,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         private IEnumerable<BindingDataColumn> CreateBindingFields()
         {
-            IValvariaUnitTable unittable = _container.Resolve<IValvariaUnitTable>();
-            UnitTable = unittable;
+            UnitTable = _container.Resolve<IValvariaUnitTable>();
 
             var tag = new VALVARIADataTag
                           {
@@ -494,10 +489,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     VALVARIADataTag tag = (tmpArgs.Parameter) as VALVARIADataTag;
                     if (tag != null)
                     {
-                        bool b = TemplateContainer.IsDuplicateProperty(tag, ValvariaCase,
-                                                                                   UnityContainer,
-                                                                                   TemplateContainer.CutProperties);
-                        tmpArgs.Result = b;
+                        tmpArgs.Result = TemplateContainer.IsDuplicateProperty(tag, ValvariaCase, UnityContainer, TemplateContainer.CutProperties);
                     }
                     break;
                 case "AddSeparator":

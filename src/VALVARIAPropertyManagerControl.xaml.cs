@@ -68,12 +68,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             if (newValue != null)
             {
-                VALVARIAPropertyManagerViewModel vm = newValue;
-                if (vm != null)
-                {
-                    MainGrid.ViewModel = vm;
-                   
-                }
+                MainGrid.ViewModel = newValue;
             }
 
         }

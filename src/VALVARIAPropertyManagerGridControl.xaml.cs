@@ -150,8 +150,8 @@ namespace BelneLia.TorroRex.BasicScreens
                 // Each new view model builds its data, and the grid subscribes so column filters
                 // are set up again after every table rebuild.
                 VALVARIAPropertyManagerViewModel vm = newValue as VALVARIAPropertyManagerViewModel;
-                ((VALVARIAPropertyManagerViewModel)vm).BuildData();
-                ((VALVARIAPropertyManagerViewModel)vm).ResynchronizeGridFilterEvent += OnDataTableRebuild;
+                vm.BuildData();
+                vm.ResynchronizeGridFilterEvent += OnDataTableRebuild;
                
             }
         }

@@ -53,9 +53,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     // default header.
                     VALVARIACommandGeneralResult cmdResult = new VALVARIACommandGeneralResult() { Parameter = column };
                     this.ViewModel.RunCommand("IsOptionColumn", cmdResult);
-                    bool isOptionColumn;
-                    var result = cmdResult.Result;
-                    if (result is bool && (isOptionColumn = (bool)result))
+                    if (cmdResult.Result is bool && (bool)cmdResult.Result)
                     {
                         column.HeaderContentTemplate = this.FindResource("TextBlockRadioButtonColumnHeaderTemplate") as DataTemplate;
                     }

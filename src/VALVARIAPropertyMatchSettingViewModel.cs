@@ -201,7 +201,7 @@ namespace BelneLia.TorroRex.BasicScreens
             };
 
             // build column.
-            var column = new VALVARIADataColumnWithSetting(string.Format("[{0}]", _propertyColumnIndex))
+            return new VALVARIADataColumnWithSetting(string.Format("[{0}]", _propertyColumnIndex))
             {
                 Header = VALVARIABasicScreensResource.PropertyMatchSettingGridColumnHeaderProperty,
                 DefaultDataType = DataRow.StringType,
@@ -210,8 +210,6 @@ namespace BelneLia.TorroRex.BasicScreens
                 BindingMode = BindingMode.TwoWay,
                 IsReadOnly = true,
             };
-
-            return column;
         }
 
         private List<VALVARIADataColumnWithSetting> BuildOptionsColumns()
@@ -510,15 +508,13 @@ namespace BelneLia.TorroRex.BasicScreens
             var values = new List<bool?>();
             if (IsOptionColumn(column))
             {
-                bool cellValue;
                 foreach (DataRow row in Table.Rows)
                 {
                      // A missing or non-boolean cell counts as null, which makes the column
                      // neither all checked nor all unchecked.
                      if (row[column] != null && row[column].Value is bool)
                     {
-                        cellValue = (bool)row[column].Value;
-                        values.Add(cellValue);
+                        values.Add((bool)row[column].Value);
                     }
                      else
                     {

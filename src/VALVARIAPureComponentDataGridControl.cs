@@ -162,7 +162,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         // Cut elements are reused by index, so several selected cells in the same
                         // column are grouped under one Cut. A Cut is only created when the row
                         // carries a PropertyInstance.
-                        XmlNode filterNode = cutNodes.FirstOrDefault(n => string.Equals(xmlDataHelper.GetAttributesValue(n as XmlNode, "value"), colindex.ToString()));
+                        XmlNode filterNode = cutNodes.FirstOrDefault(n => string.Equals(xmlDataHelper.GetAttributesValue(n, "value"), colindex.ToString()));
                         XmlElement cutelement = filterNode as XmlElement;
                         if (cutelement == null)
                         {
@@ -176,8 +176,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     }
                     
                 }
-                string strxml = xmlDataHelper.ExportFormatXmlString(packageElement);
-                return strxml;
+                return xmlDataHelper.ExportFormatXmlString(packageElement);
             }
             else
             {
@@ -305,15 +304,13 @@ namespace BelneLia.TorroRex.BasicScreens
                 // SetColumnsTemplate only walks the columns already present in
                 // MainGrid.DataSource, so it is called after BuildData.
                 this.SetColumnsTemplate();
-                IValvariaCompositeControl comCompositeControl = this.GetCompositeControl("ComponentControl");
-                VALVARIAComponentControl comComponentControl = comCompositeControl as VALVARIAComponentControl;
+                VALVARIAComponentControl comComponentControl = this.GetCompositeControl("ComponentControl") as VALVARIAComponentControl;
                 if (comComponentControl != null)
                 {
                     this.ResetComponentControl(comComponentControl);
                 }
 
-                IValvariaCompositeControl unitCompositeControl = this.GetCompositeControl("UnitControl");
-                VALVARIAUnitControl unitControl = unitCompositeControl as VALVARIAUnitControl;
+                VALVARIAUnitControl unitControl = this.GetCompositeControl("UnitControl") as VALVARIAUnitControl;
                 if (unitControl != null)
                     unitControl.GroupList = bpViewModel.GetPropertyGroup();
             }
@@ -692,14 +689,8 @@ namespace BelneLia.TorroRex.BasicScreens
 
         private static IValvariaUnitValue GetPropInstanceUnitValue(VALVARIADataTag tag)
         {
-            IValvariaUnitValue unitValue = null;
             // Returns the unit set on the property instance, or null when none is set.
-            if (tag.PropertyInstance.UnitValue != null)
-            {
-                unitValue = tag.PropertyInstance.UnitValue;
-
-            }
-            return unitValue;
+            return tag.PropertyInstance.UnitValue;
         }
         #endregion
 
@@ -721,8 +712,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 foreach(var cut in compData.Cuts.Cuts)
                 {
                     string CompositionKind = string.Empty;
-                    var propValues1 = compData.ValuesForCut(cut);
-                    foreach(var valPair in propValues1 )
+                    foreach(var valPair in compData.ValuesForCut(cut))
                     {
                         if(!valPair.Key.Description.Contains("MassComposition") && !valPair.Key.Description.Contains("VolumeComposition"))
                         {

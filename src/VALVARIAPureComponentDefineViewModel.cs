@@ -283,8 +283,7 @@ namespace BelneLia.TorroRex.BasicScreens
             componentColumn.IsReadOnly = true;
             componentColumn.Tag = UomTag;
 
-            VALVARIADataColumnWithSetting temcol = componentColumn;
-            lst.Add(temcol);
+            lst.Add(componentColumn);
             return lst;
         }
 
@@ -384,8 +383,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 TemplateContainer.PureComponent[RowsIndexes[i] + 1] = currentPure;
                 TemplateContainer.PureComponentSelected[RowsIndexes[i] + 1] = currentSelect;
 
-                VALVARIADataRecord temp = new VALVARIADataRecord();
-                temp = RawData.DataRecords[RowsIndexes[i] + 1];
+                VALVARIADataRecord temp = RawData.DataRecords[RowsIndexes[i] + 1];
                 RawData.DataRecords.RemoveAt(RowsIndexes[i] + 1);
                 // Taking the row below out and reinserting it at the selected index swaps the two.
                 // For example, [A,B,C] with index 0 becomes [B,A,C]. The template lists are
@@ -412,8 +410,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 TemplateContainer.PureComponent[RowsIndexes[i] - 1] = currentPure;
                 TemplateContainer.PureComponentSelected[RowsIndexes[i] - 1] = currentSelect;
 
-                VALVARIADataRecord temp = new VALVARIADataRecord();
-                temp = RawData.DataRecords[RowsIndexes[i] - 1];
+                VALVARIADataRecord temp = RawData.DataRecords[RowsIndexes[i] - 1];
                 RawData.DataRecords.RemoveAt(RowsIndexes[i] - 1);
                 // After RemoveAt(index - 1), the selected row sits at index - 1, so inserting at
                 // index puts the row above after it. For example, [A,B,C] with index 2 becomes

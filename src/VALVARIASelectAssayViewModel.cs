@@ -179,7 +179,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     if (assay.Description.Status == ValvariaAssayStatus.Normal && assay.OverWriteType == -1)
                     {
-                        _assayNameList.Add((assay as IValvariaAssay).Name);
+                        _assayNameList.Add(assay.Name);
                     }
                 }
                 _assayNameList.Sort();

@@ -40,8 +40,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             get
             {
-                List<Button> parentcollection=new List<Button>();
-               return parentcollection;
+                return new List<Button>();
             }
             set { }
         }
@@ -105,8 +104,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         void proUp_Click(object sender, RoutedEventArgs e)
         {
-            List<int> RowsIndexes = new List<int>();
-            RowsIndexes = GetSelectedPropRowsIndexes();
+            List<int> RowsIndexes = GetSelectedPropRowsIndexes();
             if (RowsIndexes.Count == 0)
                 return;
             VALVARIAWholeCrudePropertyDefineGridControl.ViewModel.RunCommand("PropUp", RowsIndexes);
@@ -117,8 +115,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         void proDown_Click(object sender, RoutedEventArgs e)
         {
-            List<int> RowsIndexes = new List<int>();
-            RowsIndexes = GetSelectedPropRowsIndexes();
+            List<int> RowsIndexes = GetSelectedPropRowsIndexes();
             if (RowsIndexes.Count == 0)
                 return;
             VALVARIAWholeCrudePropertyDefineGridControl.ViewModel.RunCommand("PropDown", RowsIndexes);
@@ -136,8 +133,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         void pureUp_Click(object sender, RoutedEventArgs e)
         {
-            List<int> RowsIndexes = new List<int>();
-            RowsIndexes = GetSelectedPureRowsIndexes();
+            List<int> RowsIndexes = GetSelectedPureRowsIndexes();
             if (RowsIndexes.Count == 0)
                 return;
             VALVARIAPureComponentDefineGridControl.ViewModel.RunCommand("PureUp", RowsIndexes);
@@ -148,8 +144,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         void pureDown_Click(object sender, RoutedEventArgs e)
         {
-            List<int> RowsIndexes = new List<int>();
-            RowsIndexes = GetSelectedPureRowsIndexes();
+            List<int> RowsIndexes = GetSelectedPureRowsIndexes();
             if (RowsIndexes.Count == 0)
                 return;
             VALVARIAPureComponentDefineGridControl.ViewModel.RunCommand("PureDown", RowsIndexes);

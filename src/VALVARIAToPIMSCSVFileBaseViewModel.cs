@@ -103,8 +103,7 @@ namespace BelneLia.TorroRex.BasicScreens
     {
       get
       {
-        IValvariaComponentList refsysCompList = this.UnityContainer.Resolve<IValvariaComponentList>();
-        return refsysCompList;
+        return this.UnityContainer.Resolve<IValvariaComponentList>();
       }
     }
 

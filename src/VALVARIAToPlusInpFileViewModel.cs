@@ -319,7 +319,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     // Created only for its effect on the table. With no yield property, both the
                     // centroid percents and the distillation curve would come back empty.
-                    var cutbyvProp = cutsTable.Properties.CreatePropertyInstance("CutYieldByVol");
+                    cutsTable.Properties.CreatePropertyInstance("CutYieldByVol");
                 }
             }
             else

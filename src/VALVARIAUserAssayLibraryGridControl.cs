@@ -499,11 +499,9 @@ namespace BelneLia.TorroRex.BasicScreens
                         }
                     }
 
-                    bool isProp = IsPropertyRepeated(vm);
-
                     // Returning here also skips the description insert below and the reset of
                     // _SelectedColumnIndex at the end.
-                    if (isProp)
+                    if (IsPropertyRepeated(vm))
                     {
                         System.Windows.MessageBox.Show(VALVARIABasicScreensResource.MessageShouSelectPropertyExist, VALVARIAShellResource.Shell_ProductName);
                         return;

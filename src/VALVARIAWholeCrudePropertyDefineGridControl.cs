@@ -111,10 +111,10 @@ namespace BelneLia.TorroRex.BasicScreens
 
                     // A duplicate on a row without a property instance is accepted, but its
                     // parameter is cleared. Rows that have an instance stay rejected.
-                    if ((data.Tag as VALVARIADataTag).PropertyInstance == null)
+                    if (tag.PropertyInstance == null)
                     {
                         e.Result = true;
-                        (data.Tag as VALVARIADataTag).PropertyParameter = null;
+                        tag.PropertyParameter = null;
                     }
                 }
                 else
@@ -203,8 +203,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // Data is built before the composite controls are configured from the new view
                 // model.
                 newValue.BuildData();
-                IValvariaCompositeControl propertyParamControl = GetCompositeControl("ParameterControl");
-                VALVARIAPropertyParameterControl propParamControl = propertyParamControl as VALVARIAPropertyParameterControl;
+                VALVARIAPropertyParameterControl propParamControl = GetCompositeControl("ParameterControl") as VALVARIAPropertyParameterControl;
                 if (propParamControl != null)
                 {
                     VALVARIACommandGeneralResult cmdResult = new VALVARIACommandGeneralResult();
@@ -214,8 +213,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     ViewModel.RunCommand("Configuration ParameterControl", cmdResult);
                 }
 
-                IValvariaCompositeControl unitControl = GetCompositeControl("UnitControl");
-                VALVARIAUnitControl uControl = unitControl as VALVARIAUnitControl;
+                VALVARIAUnitControl uControl = GetCompositeControl("UnitControl") as VALVARIAUnitControl;
                 if (uControl != null)
                 {
                     VALVARIACommandGeneralResult cmdResult = new VALVARIACommandGeneralResult();

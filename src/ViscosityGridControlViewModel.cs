@@ -346,8 +346,7 @@ namespace BelneLia.TorroRex.BasicScreens
             int? index = null;
             int parsedIndex;
             string num = bindingPath.Substring(1, bindingPath.IndexOf(".") - 2);
-            var parsed = Int32.TryParse(num, out parsedIndex);
-            if (parsed)
+            if (Int32.TryParse(num, out parsedIndex))
                 index = parsedIndex;
             return index;
         }

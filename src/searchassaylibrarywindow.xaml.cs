@@ -74,8 +74,8 @@ namespace BelneLia.TorroRex.BasicScreens
             if (assaynames.Count() > 0)
                 assaycomboBox.SelectedIndex = 0;
 
-            PropertySelectGrid.ViewModel = (UI.IValvariaViewModel)_gridviewModel;
-            LibrarySelectGrid.ViewModel = (UI.IValvariaViewModel)_assayLibraryModel;
+            PropertySelectGrid.ViewModel = _gridviewModel;
+            LibrarySelectGrid.ViewModel = _assayLibraryModel;
 
             List<string> libnames = new List<string>();
             foreach (UI.LibraryConfig config in Utility.VALVARIALibraryConfiguration.Libraries)
@@ -103,8 +103,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 // empty.
                 Infrastructure.IValvariaAssay assay = valvariaCase.Assays.FirstOrDefault(a => String.Equals(a.Name, assayname));
 
-                List<string> proper = GetPropertyNames(assay);
-                _gridviewModel.OrderedProperties = proper;
+                _gridviewModel.OrderedProperties = GetPropertyNames(assay);
                 _gridviewModel.BuildData();
 
             }
