@@ -85,7 +85,6 @@ namespace BelneLia.TorroRex.BasicScreens
             this.Focusable = false;
             EventAggregator.GetEvent<VALVARIAAssayChangeEvent>().Subscribe(this.OnHandleAssayChangedEvent);
             EventAggregator.GetEvent<VALVARIAGlobalUnitSetChangedEvent>().Subscribe(this.OnHandleGlobalUnitSetChangedEvent);
-            //work item 108948
             EventAggregator.GetEvent<VALVARIAFocusTabEvent>().Subscribe(this.OnFocusTab);
             EventAggregator.GetEvent<VALVARIAFocusTabEventParameterTab>().Subscribe(this.OnFocusTab);
             EventAggregator.GetEvent<AFAMHYSYSFluidPackageEvent>().Subscribe(this.OnHandleHYSYSFluidPackageChangedEvent);
@@ -132,7 +131,6 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             EventAggregator.GetEvent<VALVARIAAssayChangeEvent>().Unsubscribe(this.OnHandleAssayChangedEvent);
             EventAggregator.GetEvent<VALVARIAGlobalUnitSetChangedEvent>().Unsubscribe(this.OnHandleGlobalUnitSetChangedEvent);
-            //work item 108948
             EventAggregator.GetEvent<VALVARIAFocusTabEvent>().Unsubscribe(this.OnFocusTab);
             EventAggregator.GetEvent<VALVARIAFocusTabEventParameterTab>().Unsubscribe(this.OnFocusTab);
             EventAggregator.GetEvent<AFAMHYSYSFluidPackageEvent>().Unsubscribe(this.OnHandleHYSYSFluidPackageChangedEvent);
@@ -142,7 +140,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             UpdateViewModelData();
         }
-        //work item 108948(for jump tab)
+        // Brings the residual and summary tab forward for the assays named in the event.
         void OnFocusTab(VALVARIAFocusTabEventArgs arg)
         {
              if (ViewModel == null || arg.ViewModel == null)
@@ -273,8 +271,7 @@ namespace BelneLia.TorroRex.BasicScreens
                     AFAMMCDataPointsAndRegresseParameterCheck.CheckRegressedParametersAfterAssayInputChanged(viewModel.Assay, unitTable);
                 }
                 
-                //work item 110297: feature definition -Select focus on a current control when data is changed
-                //work item 128478
+                // Data changed: show the control again and focus its input tab.
                 if (!(this.Content as VALVARIAMolecularCharacterizationControl == _screenContentControl))
                 {
                     // The notice was showing, for example when the method was turned on after
