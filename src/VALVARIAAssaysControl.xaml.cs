@@ -96,17 +96,17 @@ namespace BelneLia.TorroRex.BasicScreens
         private void InitializeCommand()
         {
             //sub menu
-            AddCutPropertyCommand = new DelegateCommand<object>(ExecutAddNewColumnCommand, CanExecuteAddCutPropertyCommand);
+            AddCutPropertyCommand = new DelegateCommand<object>(ExecuteAddNewColumnCommand, CanExecuteAddCutPropertyCommand);
             EditCutPropertyCommand = new DelegateCommand<object>(ExecuteEditCutPropertyCommand, CanExecuteEditCutPropertyCommand);
             RemoveCutPropertyOrDescriptionCommand = new DelegateCommand<object>(ExecuteRemoveCutPropertyOrDescriptionCommand, CanExecuteRemoveCutPropertyOrDescriptionCommand);
             SaveToLibraryCommand = new DelegateCommand<object>(ExecuteSaveToLibraryCommand, CanExecuteSaveToLibraryCommand);
             DeleteAssayCommand = new DelegateCommand<object>(ExecuteDeleteAssayCommand, CanExecuteDeleteAssayCommand);
             CopyAssayCommand = new DelegateCommand<object>(ExecuteCopyAssayCommand, CanExecuteCopyAssayCommand);
             ExportAssayCommand = new DelegateCommand<object>(ExecuteExportAssayCommand, CanExecuteExportAssayCommand);
-            DisplayColumnChooserCommand = new DelegateCommand<object>(ExecutDisplayColumnChooserCommand, CanExecuteDisplayColumnChooserCommand);
-            FreezeColumnCommand = new DelegateCommand<object>(ExecutFreezeColumnCommand, CanExecuteFreezeColumnCommand);
-            UnfreezeColumnCommand = new DelegateCommand<object>(ExecutUnfreezeColumnCommand, CanExecuteUnfreezeColumnCommand);
-            SelectedChangedCommand = new DelegateCommand<object>(ExecutSelectedChangedCommand, CanExecuteSelectedChangedCommand);
+            DisplayColumnChooserCommand = new DelegateCommand<object>(ExecuteDisplayColumnChooserCommand, CanExecuteDisplayColumnChooserCommand);
+            FreezeColumnCommand = new DelegateCommand<object>(ExecuteFreezeColumnCommand, CanExecuteFreezeColumnCommand);
+            UnfreezeColumnCommand = new DelegateCommand<object>(ExecuteUnfreezeColumnCommand, CanExecuteUnfreezeColumnCommand);
+            SelectedChangedCommand = new DelegateCommand<object>(ExecuteSelectedChangedCommand, CanExecuteSelectedChangedCommand);
             ExportPropertyTableToCSVCommand = new DelegateCommand<object>(ExecuteExportPropertyTableToCSVCommand, CanExecuteExportPropertyTableToCSVCommand);
 
             //tool bar menu
@@ -710,7 +710,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// User settings are backed up after the chooser runs, so column visibility changes survive
         /// the next column add.
         /// </summary>
-        private void ExecutDisplayColumnChooserCommand(object args)
+        private void ExecuteDisplayColumnChooserCommand(object args)
         {
             GridControl.DisplayColumnChooserCommand.Execute(args, MainGrid.MainGrid);
             if(ViewModel!=null)
@@ -739,7 +739,7 @@ namespace BelneLia.TorroRex.BasicScreens
         /// must be the BindingDataColumn with the tagged cut property, or nothing past the grid
         /// call runs.
         /// </summary>
-        private void ExecutFreezeColumnCommand(object args)
+        private void ExecuteFreezeColumnCommand(object args)
         {
             (FreezeColumnCommand as DelegateCommand<object>).RaiseCanExecuteChanged();
             GridControl.FreezeColumnCommand.Execute(args, MainGrid.MainGrid);
@@ -776,7 +776,7 @@ namespace BelneLia.TorroRex.BasicScreens
             private set;
         }
 
-        private void ExecutUnfreezeColumnCommand(object args)
+        private void ExecuteUnfreezeColumnCommand(object args)
         {
             // Unfreeze follows the same sequence as freeze, but without the initial can-execute
             // refresh.
@@ -810,7 +810,7 @@ namespace BelneLia.TorroRex.BasicScreens
             private set;
         }
 
-        private void ExecutAddCutPropertyCommand(object args)
+        private void ExecuteAddCutPropertyCommand(object args)
         {
             // The new property is inserted right after the column whose menu was opened. A header
             // at display index 4 gives index 5. With no header used yet, -1 gives index 0.
@@ -970,7 +970,7 @@ namespace BelneLia.TorroRex.BasicScreens
             private set;
         }
 
-        private void ExecutSelectedChangedCommand(object args)
+        private void ExecuteSelectedChangedCommand(object args)
         {
         }
 
@@ -1207,9 +1207,9 @@ namespace BelneLia.TorroRex.BasicScreens
             return result;
         }
 
-        private void ExecutAddNewColumnCommand(object args)
+        private void ExecuteAddNewColumnCommand(object args)
         {
-            MainGrid.ExecutAddNewColumnCommand(args);
+            MainGrid.ExecuteAddNewColumnCommand(args);
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
         public void InitializeCommand()
         {
-            this.AddNewColumnCommand = new DelegateCommand<object>(ExecutAddNewColumnCommand,
+            this.AddNewColumnCommand = new DelegateCommand<object>(ExecuteAddNewColumnCommand,
                 CanExecuteAddNewColumnCommand);
         }
 
@@ -243,7 +243,7 @@ namespace BelneLia.TorroRex.BasicScreens
             return true;
         }
 
-        public void ExecutAddNewColumnCommand(object args)
+        public void ExecuteAddNewColumnCommand(object args)
         {
             VALVARIAAssaysViewModel summaryView = this.ViewModel as VALVARIAAssaysViewModel;
             summaryView.InitializeProperties();

@@ -240,8 +240,8 @@ namespace BelneLia.TorroRex.BasicScreens
             cmBuilder.RemoveEntireRowHeader = Localization.VALVARIABasicScreensResource.MenuItem_RemoveComponent;
             cmBuilder.RemoveEntireColumnCommand = this.RemoveCutCommand;
             cmBuilder.RemoveEntireColumnHeader = Localization.VALVARIABasicScreensResource.MenuItem_RemoveCut;
-            // These produce the List<object> arguments that ExecutRemoveCutCommand and
-            // ExecutRemoveComponentCommand expect.
+            // These produce the List<object> arguments that ExecuteRemoveCutCommand and
+            // ExecuteRemoveComponentCommand expect.
             cmBuilder.GetCmdParamForRemoveEntireRow = Utility.VALVARIAUtility.GetCmdParamForRemoveEntireRowFunc;
             cmBuilder.GetCmdParamForRemoveEntireClm = Utility.VALVARIAUtility.GetCmdParamForRemoveEntireClmFunc;
             cmBuilder.BuildMainGridDefaultContextMenu(sender, e);
@@ -574,7 +574,7 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
 
-        protected void ExecutAddNewColumnCommand(object args)
+        protected void ExecuteAddNewColumnCommand(object args)
         {
             if (this.MainGrid.DataSource == null)
                 return;
@@ -605,7 +605,7 @@ namespace BelneLia.TorroRex.BasicScreens
             return true;
         }
 
-        protected void ExecutRemoveCutCommand(object args)
+        protected void ExecuteRemoveCutCommand(object args)
         {
             List<object> lst = args as List<object>;
             if (lst != null && lst.Count > 0)
@@ -641,7 +641,7 @@ namespace BelneLia.TorroRex.BasicScreens
             return true;
         }
 
-        protected void ExecutRemoveComponentCommand(object args)
+        protected void ExecuteRemoveComponentCommand(object args)
         {
             List<object> lst = args as List<object>;
             if (lst != null && lst.Count > 0)

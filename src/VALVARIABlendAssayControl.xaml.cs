@@ -65,7 +65,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             this.AddAssayCommand = new DelegateCommand<object>(ExecuteAddAssayCommand, CanExecuteAddAssayCommand);
             this.RemoveAssayCommand = new DelegateCommand<object>(ExecuteRemoveAssayCommand, CanExecuteRemoveAssayCommand);
-            this.RemovePropertyCommand = new DelegateCommand<object>(ExecutRemovePropertyCommand, CanExecuteRemovePropertyCommand);
+            this.RemovePropertyCommand = new DelegateCommand<object>(ExecuteRemovePropertyCommand, CanExecuteRemovePropertyCommand);
             this.CopyCommand = new DelegateCommand<object>(ExecuteCopyCommand, CanExecuteCopyCommand);
         }
 
@@ -271,7 +271,7 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         public ICommand RemovePropertyCommand { get; set; }
-        private void ExecutRemovePropertyCommand(object args)
+        private void ExecuteRemovePropertyCommand(object args)
         {
             // Any parameter that is not a property instance is ignored.
             IValvariaPropertyInstance instance = args as IValvariaPropertyInstance;

@@ -79,7 +79,7 @@ namespace BelneLia.TorroRex.BasicScreens
             // create command for copying assays to another library
             this.CopyToCommand = new DelegateCommand<object>(this.ExecuteCopyToCommand, this.CanExecuteCopyToCommand);
 
-            this.AddNewColumnCommand = new DelegateCommand<object>(this.ExecutAddCutPropertyCommand, this.CanExecuteAddCutPropertyCommand);
+            this.AddNewColumnCommand = new DelegateCommand<object>(this.ExecuteAddCutPropertyCommand, this.CanExecuteAddCutPropertyCommand);
 
             this.RemoveCutPropertyOrDescriptionCommand = new DelegateCommand<object>(this.ExecuteRemoveCutPropertyOrDescriptionCommand, this.CanExecuteRemoveCutPropertyOrDescriptionCommand);
 
@@ -444,7 +444,7 @@ namespace BelneLia.TorroRex.BasicScreens
             return (this.ViewModel as VALVARIABuiltInAssayLibraryViewModel).enableSendAssayToCase();
         }
 
-        private void ExecutAddCutPropertyCommand(object args)
+        private void ExecuteAddCutPropertyCommand(object args)
         {
             VALVARIACommandGeneralResult result = new VALVARIACommandGeneralResult();
             this.ViewModel.RunCommand("CreateNewCutPropertyVM", result);

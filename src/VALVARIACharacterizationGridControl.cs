@@ -877,12 +877,12 @@ namespace BelneLia.TorroRex.BasicScreens
 
         public void InitializeCommand()
         {
-            this.AddNewColumnCommand = new Microsoft.Practices.Composite.Presentation.Commands.DelegateCommand<object>(ExecutAddNewColumnCommand, CanExecuteAddNewColumnCommand);
-            this.RemoveCutCommand = new Microsoft.Practices.Composite.Presentation.Commands.DelegateCommand<object>(ExecutRemoveCutCommand, CanExecuteRemoveCutCommand);
-            this.RemovePropertyCommand = new Microsoft.Practices.Composite.Presentation.Commands.DelegateCommand<object>(ExecutRemovePropertyCommand, CanExecuteRemovePropertyCommand);
+            this.AddNewColumnCommand = new Microsoft.Practices.Composite.Presentation.Commands.DelegateCommand<object>(ExecuteAddNewColumnCommand, CanExecuteAddNewColumnCommand);
+            this.RemoveCutCommand = new Microsoft.Practices.Composite.Presentation.Commands.DelegateCommand<object>(ExecuteRemoveCutCommand, CanExecuteRemoveCutCommand);
+            this.RemovePropertyCommand = new Microsoft.Practices.Composite.Presentation.Commands.DelegateCommand<object>(ExecuteRemovePropertyCommand, CanExecuteRemovePropertyCommand);
         }
 
-        private void ExecutAddNewColumnCommand(object args)
+        private void ExecuteAddNewColumnCommand(object args)
         {
             // The editor is hidden first, and a focused temperature header leaves edit mode,
             // before the cut is added.
@@ -940,7 +940,7 @@ namespace BelneLia.TorroRex.BasicScreens
             return true;
         }
 
-        private void ExecutRemoveCutCommand(object args)
+        private void ExecuteRemoveCutCommand(object args)
         {
             // Expects the List<object> built by the context menu's column function. Entries that
             // are not cut descriptions are skipped. Widths are saved again before each removal.
@@ -968,7 +968,7 @@ namespace BelneLia.TorroRex.BasicScreens
             return true;
         }
 
-        private void ExecutRemovePropertyCommand(object args)
+        private void ExecuteRemovePropertyCommand(object args)
         {
             // Entries that are not property instances are ignored.
             List<object> propertyinstances = args as List<object>;

@@ -403,10 +403,10 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             AddNewColumnCommand =
                     new DelegateCommand<object>(
-                            ExecutAddNewColumnCommand, CanExecuteAddNewColumnCommand);
+                            ExecuteAddNewColumnCommand, CanExecuteAddNewColumnCommand);
 
-            RemoveCutCommand = new DelegateCommand<object>(ExecutRemoveCutCommand, CanExecuteRemoveCutCommand);
-            RemoveComponentCommand = new DelegateCommand<object>(ExecutRemoveComponentCommand, CanExecuteRemoveComponentCommand);
+            RemoveCutCommand = new DelegateCommand<object>(ExecuteRemoveCutCommand, CanExecuteRemoveCutCommand);
+            RemoveComponentCommand = new DelegateCommand<object>(ExecuteRemoveComponentCommand, CanExecuteRemoveComponentCommand);
         }
 
 

@@ -28,7 +28,7 @@ namespace BelneLia.TorroRex.BasicScreens
         {
             // Created here so that each new context-menu builder can pick it up. CanExecute
             // returns true, so the menu item is never disabled.
-            this.RemovePropertyCommand = new DelegateCommand<object>(this.ExecutRemovePropertyCommand, this.CanExecuteRemovePropertyCommand);
+            this.RemovePropertyCommand = new DelegateCommand<object>(this.ExecuteRemovePropertyCommand, this.CanExecuteRemovePropertyCommand);
 
             MainGrid.HeadersVisibility = DataGridHeadersVisibility.Row;
 
@@ -392,10 +392,10 @@ namespace BelneLia.TorroRex.BasicScreens
         }
 
         /// <summary>
-        /// The ExecutRemovePropertyCommand
+        /// The ExecuteRemovePropertyCommand
         /// </summary>
         /// <param name="args">The args<see cref="object"/></param>
-        private void ExecutRemovePropertyCommand(object args)
+        private void ExecuteRemovePropertyCommand(object args)
         {
             // Arguments come as a list built by
             // GetCmdParamForRemoveEntireRowFuncInDistillationGrid. A property instance is removed

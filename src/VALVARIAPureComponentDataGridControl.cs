@@ -502,9 +502,9 @@ namespace BelneLia.TorroRex.BasicScreens
         /// </summary>
         public void InitializeCommand()
         {
-            this.AddNewColumnCommand = new DelegateCommand<object>(this.ExecutAddNewColumnCommand, this.CanExecuteAddNewColumnCommand);
-            this.RemoveCutCommand = new DelegateCommand<object>(this.ExecutRemoveCutCommand, this.CanExecuteRemoveCutCommand);
-            this.RemoveComponentCommand = new DelegateCommand<object>(this.ExecutRemoveComponentCommand, this.CanExecuteRemoveComponentCommand);
+            this.AddNewColumnCommand = new DelegateCommand<object>(this.ExecuteAddNewColumnCommand, this.CanExecuteAddNewColumnCommand);
+            this.RemoveCutCommand = new DelegateCommand<object>(this.ExecuteRemoveCutCommand, this.CanExecuteRemoveCutCommand);
+            this.RemoveComponentCommand = new DelegateCommand<object>(this.ExecuteRemoveComponentCommand, this.CanExecuteRemoveComponentCommand);
             this.CommandBindings.Add(new CommandBinding(ApplicationCommands.Delete, this.ExecuteDeleteCommand, this.CanExecuteDeleteCommand));
         }
 
