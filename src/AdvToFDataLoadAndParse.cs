@@ -89,10 +89,10 @@ namespace BelneLia.TorroRex.BasicScreens {
                         log.RecordTabIdentification(_xls.ActiveSheetByName, "holds a Sample block at rows " + iStart + " to " + (iEnd - 1) + " with no cut number. This block has been skipped.");
                     cutNumber = -1; iStart = -1; iEnd = -1; //reset
                 }
-                // Validity is checked on every row, including row 1. A sheet whose first row does
-                // not start a Sample/Z/C# header is logged as skipped before any assay data is
+                // Validity is checked once the last row has been scanned. A sheet with no
+                // Sample/Z/C# header on any row is logged as skipped before any assay data is
                 // cleared.
-                if (!isValid) {//if not valid file detected
+                if (!isValid && row > _xls.RowCount) {//if not valid file detected
                     log.RecordTabIdentification(_xls.ActiveSheetByName, "is not in the correct CUP GC ToF format. This file has been skipped.");
                     return; //just return from this file and go to the next
                 }

@@ -272,6 +272,18 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
+        public void AGcFiToFBlockIsReadBelowATitleLine()
+        {
+            string path = Workbook("Sample7.xlsx", null,
+                ("GC", new[] { Row("GC-FI-ToF results"), Row("Sample 7"), Row("Z", 2), Row("C#"), Row(10, 40) }));
+            VALVARIAAssay assay = new VALVARIAAssay("A");
+
+            ViewModelFor(assay).ImportFiles(new[] { path });
+
+            Assert.Equal(0.4, assay.MolChar.ListMCAdvData[7].AdvToFData["Paraffins [HC]"][10, 0], 12);
+        }
+
+        [Fact]
         public void ImportingAFileAgainReplacesWhatTheCutHeld()
         {
             string first = Workbook("Sample3_NEG.xlsx", null,
