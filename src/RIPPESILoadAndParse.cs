@@ -274,9 +274,9 @@ namespace BelneLia.TorroRex.BasicScreens
                                 classStartRowIndex = -1;
                                 classEndRowIndex = -1;
                             }
-                            // The Z/C# header must be on row 1. If the first scanned row does not
-                            // start a block, the whole tab is logged as skipped.
-                            if (!bStart)
+                            // If no Z/C# header has been found by the last row, the whole tab is
+                            // logged as skipped.
+                            if (!bStart && iRow > _xls.RowCount)
                             {
                                 _logFile.RecordTabIdentification(_xls.ActiveSheetByName, "could not be matched with a class and has been skipped.");
                                 break;// not a class-tab
@@ -422,8 +422,8 @@ namespace BelneLia.TorroRex.BasicScreens
                             // empty cell closes the block.
                             object o = _xls.GetCellValue(iRow, 1);
                             object o2 = _xls.GetCellValue(iRow, 2);
-                            // A signal tab needs column A holding 类型 and column B holding % on row
-                            // 1. Its block ends at the first empty column-B cell.
+                            // A signal tab needs a row with column A holding 类型 and column B
+                            // holding %. Its block ends at the first empty column-B cell.
                             if (o != null && o2 != null && o.ToString().Contains("类型") && o2.ToString().Contains("%"))
                             {
                                 bStart = true;
@@ -437,7 +437,7 @@ namespace BelneLia.TorroRex.BasicScreens
                                 classStartRowIndex = -1;
                                 classEndRowIndex = -1;
                             }
-                            if (!bStart)
+                            if (!bStart && iRow > _xls.RowCount)
                             {
                                 _logFile.RecordTabIdentification(_xls.ActiveSheetByName, "could not be matched with a class and has been skipped.");
                                 break;// not a class-tab

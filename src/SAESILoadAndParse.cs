@@ -467,10 +467,9 @@ namespace BelneLia.TorroRex.BasicScreens
                                 startRow = -1;
                                 endRow = -1;
                             }
-                            // This check runs on every row, so the header must sit in row 1.
-                            // Otherwise the sheet is logged as skipped after the first row and
-                            // scanning stops.
-                            if (!is_wt_pc_found)
+                            // If no header row has been found by the last row, the sheet is
+                            // logged as skipped.
+                            if (!is_wt_pc_found && rowIndex > _xls.RowCount)
                             {
                                 _logFile.RecordTabIdentification(_xls.ActiveSheetByName, "could not be matched with a class and has been skipped.");
                                 break;

@@ -160,6 +160,19 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
+        public void ASatAromFtIcrSignalSheetIsReadBelowATitleLine()
+        {
+            string path = Workbook("APPI Sample4.xlsx", null,
+                ("HC Arom", new[] { Row(null, null, "DBE", null, null, null, null, "C#", 20), Row(null, null, 4, null, null, null, null, null, 30) }),
+                ("Signal", new[] { Row("Class weights"), Row("类型", "%"), Row("HC Arom", 35), Row("S1", 15) }));
+            VALVARIAAssay assay = new VALVARIAAssay("A");
+
+            ViewModelFor(assay).ImportFiles(new[] { path });
+
+            Assert.Equal(0.3, assay.MolChar.ListMCAdvData[4].APPI.SignalClassDictionary["Thiophene/Sulfide [S1]"], 12);
+        }
+
+        [Fact]
         public void ImportsARippFtIcrWorkbookTurningZIntoDbe()
         {
             // N1 class, Z = -5 and -7: DBE = (2 - Z + 1) / 2 = 4 and 5.
@@ -176,6 +189,21 @@ namespace VALVARIA.BasicScreens.Tests
             Assert.Equal(0.1, cut.ESINeg.MolClassDictionary["Neutral Nitrogen [N1]"][20, 5], 12);
             Assert.Equal(0.6, cut.ESINeg.SignalClassDictionary["Neutral Nitrogen [N1]"], 12);
             Assert.Equal(0.2, cut.ESINeg.SignalClassDictionary["Aromatic Acids [O2]"], 12);
+        }
+
+        [Fact]
+        public void ARippClassAndIntensitySheetAreReadBelowATitleLine()
+        {
+            string path = Workbook("Sample6_NEG.xlsx", null,
+                ("N1", new[] { Row("Neutral nitrogen"), Row("Z", -5), Row("C#"), Row(20, 30) }),
+                ("Intensity", new[] { Row("Signal shares"), Row("类型", "%"), Row("N1", 30), Row("O2", 10) }));
+            VALVARIAAssay assay = new VALVARIAAssay("A");
+
+            ViewModelFor(assay).ImportFiles(new[] { path });
+
+            IValvariaAssayMCAdvData cut = assay.MolChar.ListMCAdvData[6];
+            Assert.Equal(1.0, cut.ESINeg.MolClassDictionary["Neutral Nitrogen [N1]"][20, 4], 12);
+            Assert.Equal(0.6, cut.ESINeg.SignalClassDictionary["Neutral Nitrogen [N1]"], 12);
         }
 
         [Fact]
