@@ -103,8 +103,11 @@ namespace BelneLia.TorroRex.BasicScreens
                 case ESIType.POS:
                     // Mixed heteroatom classes are tested first, because a name such as "N1O1"
                     // would otherwise fall into the N1 branch below. "NO" does not match "N1O1",
-                    // so both spellings are tested.
-                    if (myClass.Contains("NO") || myClass.Contains("N1O1"))
+                    // so both spellings are tested. "NaOS" is tested before them all, as it holds
+                    // "OS".
+                    if (myClass.Contains("NaOS")) //spotted issue in raw files comes out as O1N1S1 here forcing to empty 
+                        myClass = "";
+                    else if (myClass.Contains("NO") || myClass.Contains("N1O1"))
                         myClass = "Basic Nitrogen-Oxygen [N1O1]";
                     else if (myClass.Contains("ON") || myClass.Contains("O1N1"))
                         myClass = "Basic Nitrogen-Oxygen [N1O1]";
@@ -116,8 +119,6 @@ namespace BelneLia.TorroRex.BasicScreens
                         myClass = "Basic Nitrogen-Sulfur [N1S1]";
                     else if (myClass.Contains("SN") || myClass.Contains("S1N1"))
                         myClass = "Basic Nitrogen-Sulfur [N1S1]";
-                    else if (myClass.Contains("NaOS")) //spotted issue in raw files comes out as O1N1S1 here forcing to empty 
-                        myClass = "";
                     else if (myClass.Contains("N2"))
                         myClass = "Basic Nitrogen [N2]";
                     else if (myClass.Equals("N") || myClass.Contains("N1")) //forcing everything to N1 and not capturing N2 or N3 or higher. keeping them as such shows up as error in dbproduct.

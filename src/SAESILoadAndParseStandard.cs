@@ -66,14 +66,15 @@ namespace BelneLia.TorroRex.BasicScreens
                     break;
                 case ESIType.POS:
                     // Composite tags are tested before the single-atom ones because Contains would
-                    // otherwise match "N1" inside "N1S1".
-                    if (myClass.Contains("NO") || myClass.Contains("N1O1")) myClass = "Basic Nitrogen-Oxygen [N1O1]";
+                    // otherwise match "N1" inside "N1S1". "NAOS" is tested before them all, as it
+                    // holds "OS".
+                    if (myClass.Contains("NAOS")) myClass = "";
+                    else if (myClass.Contains("NO") || myClass.Contains("N1O1")) myClass = "Basic Nitrogen-Oxygen [N1O1]";
                     else if (myClass.Contains("ON") || myClass.Contains("O1N1")) myClass = "Basic Nitrogen-Oxygen [N1O1]";
                     else if (myClass.Contains("SO") || myClass.Contains("S1O1")) myClass = "Sulfoxides [S1O1]";
                     else if (myClass.Contains("OS") || myClass.Contains("O1S1")) myClass = "Sulfoxides [S1O1]";
                     else if (myClass.Contains("NS") || myClass.Contains("N1S1")) myClass = "Basic Nitrogen-Sulfur [N1S1]";
                     else if (myClass.Contains("SN") || myClass.Contains("S1N1")) myClass = "Basic Nitrogen-Sulfur [N1S1]";
-                    else if (myClass.Contains("NAOS")) myClass = "";
                     else if (myClass.Contains("N2")) myClass = "Basic Nitrogen [N2]";
                     else if (myClass.Equals("N") || myClass.Contains("N1")) myClass = "Basic Nitrogen [N1]";
                     else if (myClass.Equals("S") || myClass.Contains("S1")) myClass = "Mercaptans [S1]";

@@ -173,6 +173,21 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
+        public void APositiveFtIcrSodiumOxygenSulfurSheetIsIgnoredNotReadAsSulfoxides()
+        {
+            string satArom = Workbook("Sample4_POS.xlsx", null,
+                ("NaOS", new[] { Row(null, null, "DBE", null, null, null, null, "C#", 20), Row(null, null, 4, null, null, null, null, null, 30) }));
+            string standard = Workbook("Sample5_POS.xlsx", null,
+                ("NaOS", new[] { Row(null, null, null, "DBE", "Sum%", 20), Row(null, null, null, 4, 100, 30) }));
+            VALVARIAAssay assay = new VALVARIAAssay("A");
+
+            ViewModelFor(assay).ImportFiles(new[] { satArom, standard });
+
+            Assert.False(assay.MolChar.ListMCAdvData[4].ESIPos.MolClassDictionary.ContainsKey("Sulfoxides [S1O1]"));
+            Assert.False(assay.MolChar.ListMCAdvData[5].ESIPos.MolClassDictionary.ContainsKey("Sulfoxides [S1O1]"));
+        }
+
+        [Fact]
         public void ImportsARippFtIcrWorkbookTurningZIntoDbe()
         {
             // N1 class, Z = -5 and -7: DBE = (2 - Z + 1) / 2 = 4 and 5.
