@@ -334,8 +334,9 @@ namespace BelneLia.TorroRex.BasicScreens
                 IValvariaPropertyInstance propinst = null;
                 IEnumerable<IValvariaPropertyInstance> proplist = null;
 
-                // An empty basis cell selects the mass distillation property.
-                if (string.IsNullOrEmpty(basisText) || basisText.Equals(VALVARIABasicScreensResource.TextMassBasis))
+                // An empty or mole basis cell selects the mass distillation property, whose
+                // points the grid shows for a mole basis column.
+                if (string.IsNullOrEmpty(basisText) || basisText.Equals(VALVARIABasicScreensResource.TextMassBasis) || basisText.Equals(VALVARIABasicScreensResource.TextMoleBasis))
                 {
                     proplist = massproplist;
                 }
@@ -358,7 +359,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 if (propinst == null)
                 {
-                    if (string.IsNullOrEmpty(basisText) || basisText.Equals(VALVARIABasicScreensResource.TextMassBasis))
+                    if (string.IsNullOrEmpty(basisText) || basisText.Equals(VALVARIABasicScreensResource.TextMassBasis) || basisText.Equals(VALVARIABasicScreensResource.TextMoleBasis))
                     {
                         propinst = HeavyStreamTable.Properties.CreatePropertyInstance("Distillation Mass @ X Pct");
                     }
@@ -498,7 +499,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 IValvariaPropertyInstance propinst = null;
                 IEnumerable<IValvariaPropertyInstance> proplist = null;
 
-                if (string.IsNullOrEmpty(basisText) || basisText.Equals(VALVARIABasicScreensResource.TextMassBasis))
+                if (string.IsNullOrEmpty(basisText) || basisText.Equals(VALVARIABasicScreensResource.TextMassBasis) || basisText.Equals(VALVARIABasicScreensResource.TextMoleBasis))
                 {
                     proplist = massproplist;
                 }
@@ -518,7 +519,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 }
                 if (propinst == null)
                 {
-                    if (string.IsNullOrEmpty(basisText) || basisText.Equals(VALVARIABasicScreensResource.TextMassBasis))
+                    if (string.IsNullOrEmpty(basisText) || basisText.Equals(VALVARIABasicScreensResource.TextMassBasis) || basisText.Equals(VALVARIABasicScreensResource.TextMoleBasis))
                     {
                         propinst = HeavyStreamTable.Properties.CreatePropertyInstance("Distillation Mass @ X Pct");
                     }
