@@ -842,19 +842,16 @@ namespace BelneLia.TorroRex.BasicScreens
                 List<object> selectedComponents = param as List<object>;
                 if (selectedComponents != null && selectedComponents.Count > 0)
                 {
-                    foreach (object obj in selectedComponents)
+                    foreach (object obj in selectedComponents.ToList())
                     {
                         if (obj is IValvariaPropertyInstance)
                         {
                             IValvariaPropertyInstance propertyInstance = obj as IValvariaPropertyInstance;
                             if (propertyInstance.Property.Name == "CutYieldByVol" || propertyInstance.Property.Name == "CutYieldByMol" || propertyInstance.Property.Name == "CutYieldByWt")
                             {
-                                // Removing from the list inside the foreach is only allowed
-                                // because the loop breaks right after; another pass would throw on
-                                // the changed collection. So at most one cut-yield row is dropped
-                                // per call.
+                                // The loop walks a copy of the list, so every cut-yield row is
+                                // dropped from it.
                                 selectedComponents.Remove(obj);
-                                break;
                             }
                         }
                     }
