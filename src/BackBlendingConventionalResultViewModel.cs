@@ -129,10 +129,10 @@ namespace BelneLia.TorroRex.BasicScreens
             get
             {		
 						// Status is read from the parent's assay, not from the Assay set on this
-						// view model. The view is enabled unless the calculation failed or has not
-						// run yet.
+						// view model. The view is enabled unless there is no assay yet or the
+						// calculation failed or has not run yet.
 						var assay = this.Parent.GetDataObject() as IValvariaAssay;
-						if (assay.Description.Status == ValvariaAssayStatus.CalculateFailed || assay.Description.Status == ValvariaAssayStatus.CalculateNotYet)
+						if (assay == null || assay.Description.Status == ValvariaAssayStatus.CalculateFailed || assay.Description.Status == ValvariaAssayStatus.CalculateNotYet)
 							return false;
 						else
 							return true;		    }

@@ -46,7 +46,7 @@ namespace BelneLia.TorroRex.BasicScreens
                 IValvariaAssay parentAssay = Parent.Parent.GetDataObject() as IValvariaAssay;
                 // Only an UPDATECUTS change naming this assay triggers a rebuild. The cache is
                 // dropped first so that BuildData fetches the heavy-stream table again.
-                if (args.AssaysID.Contains(parentAssay.uuid) && args.ChangedType == VALVARIAAssayChangedType.UPDATECUTS)
+                if (parentAssay != null && args.AssaysID.Contains(parentAssay.uuid) && args.ChangedType == VALVARIAAssayChangedType.UPDATECUTS)
                 {
                     this._DistillationTable = null;
                     this.BuildData();

@@ -146,6 +146,17 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
+        public void Result_WithNoAssayAboveIt_IsDisabledAndLetsAssayChangesPass()
+        {
+            IValvariaViewModel result = _container.Resolve<IValvariaViewModel>("BackBlendingConventionalResultViewModel");
+            result.Parent = new VALVARIABasicViewModel();
+
+            Assert.False(result.IsEnable);
+            _events.GetEvent<VALVARIAAssayChangeEvent>().Publish(new VALVARIAAssayChangeEventArgs(VALVARIAAssayChangedType.UPDATECUTS, new List<Guid>(), Guid.Empty));
+            Assert.Single(_changes);
+        }
+
+        [Fact]
         public void AddAndRemoveCut_LandInTheStreamsOfTheirKind()
         {
             IValvariaAssay assay = BackBlendAssay();
