@@ -32,7 +32,6 @@ namespace BelneLia.TorroRex.BasicScreens
                 foreach (IValvariaPropertyInstance instance in Assay.FlashAssay.DistillationTable.Properties.PropertyInstances)
                 {
                     
-                    IValvariaProperty originProp = instance.Property;
                     if (tag.PropertyInstance != null && instance.uuid.Equals(tag.PropertyInstance.uuid))
                     {
                         var proList = _container.Resolve<IValvariaPropertyList>();
@@ -73,11 +72,11 @@ namespace BelneLia.TorroRex.BasicScreens
                                     instance.ParameterUnitValue = null;
                                 }
                             }
-                            if (originProp.Units != null)
+                            if (property.Units != null)
                             {
-                                // The target unit is matched by name. When nothing matches, the
-                                // unit and the data stay unchanged.
-                                var targetunit = originProp.Units.Values.FirstOrDefault(uv => uv.Name.Equals(tag.PropertyParameter.UnitValue));
+                                // The target unit is matched by name among the new property's
+                                // units. When nothing matches, the unit and the data stay unchanged.
+                                var targetunit = property.Units.Values.FirstOrDefault(uv => uv.Name.Equals(tag.PropertyParameter.UnitValue));
                                 var curunit = VALVARIAUtility.GetCurrentUnitFromCase(Case, tag.PropertyParameter.DimensionName);
                                 if (targetunit != null)
                                 {

@@ -149,6 +149,33 @@ namespace VALVARIA.BasicScreens.Tests
 
             Assert.Equal(300.0, bulk[bulk.Cuts[0], api].ValueSI, 6);
         }
+
+        [Fact]
+        public void EditingAPointWhosePropertyWasClearedTakesTheNewPropertyAndItsUnits()
+        {
+            VALVARIAAssay assay = new VALVARIAAssay("A");
+            VALVARIAFlashAssayViewModel vm = FlashViewModel(assay, 4);
+            VALVARIAProperty mass = new VALVARIAProperty(Mass);
+            mass.UnitDimension = Units().FindDimension("Temperature");
+            vm.UnityContainer.RegisterInstance<IValvariaPropertyList>(new VALVARIAPropertyList(mass));
+            IValvariaPropertyInstance point = assay.FlashAssay.DistillationTable.Properties.PropertyInstances.First();
+            VALVARIADataRecord record = new VALVARIADataRecord();
+            record.DataColumns.Add("10");
+            record.DataColumns.Add("400");
+            VALVARIADataTag tag = new VALVARIADataTag() { PropertyInstance = point, PropertyParameter = new VALVARIAPropertyParameter() { PropertyName = "Unknown", Record = record } };
+            vm.UpdateDistillationPropertyInstance(tag);
+            Assert.Null(point.Property);
+
+            tag.PropertyParameter.PropertyName = Mass;
+            tag.PropertyParameter.UnitValue = "K";
+            tag.PropertyParameter.DimensionName = "Temperature";
+            vm.UpdateDistillationPropertyInstance(tag);
+
+            // The case shows temperatures in C, so the row's 400 C is written as 673.15 K.
+            Assert.Same(mass, point.Property);
+            Assert.Equal("K", point.UnitValue.Name);
+            Assert.Equal(400.0 + 273.15, double.Parse((string)record[1]), 6);
+        }
     }
 
     /// <summary>
