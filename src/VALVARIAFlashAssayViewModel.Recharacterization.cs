@@ -487,16 +487,16 @@ namespace BelneLia.TorroRex.BasicScreens
 
         /// <summary>
         /// Values are saved in the instance's own unit, or in SI when it has none. Null stands for
-        /// a missing or Empty value. With no bulk instances the previous backup is left as it was.
+        /// a missing or Empty value. With no bulk instances the backup is left empty.
         /// </summary>
         private void BackupBulkTable()
         {
+            _backupFlashBulkTableData.Clear();
             if (Assay.FlashAssay.BulkTable.Properties == null
             || Assay.FlashAssay.BulkTable.Properties.PropertyInstances == null
             || Assay.FlashAssay.BulkTable.Properties.PropertyInstances.Count() == 0)
                 return;
 
-            _backupFlashBulkTableData.Clear();
             foreach (IValvariaPropertyInstance pi in Assay.FlashAssay.BulkTable.Properties.PropertyInstances)
             {
                 IValvariaPropertyInstance tmp = Case.CreatePropertyInstance(pi.Property.Name);
@@ -529,12 +529,12 @@ namespace BelneLia.TorroRex.BasicScreens
 
         private void BackupDistillationTable()
         {
+            _backupFlashDistillationTableData.Clear();
             if (Assay.FlashAssay.DistillationTable.Properties == null
             || Assay.FlashAssay.DistillationTable.Properties.PropertyInstances == null
             || Assay.FlashAssay.DistillationTable.Properties.PropertyInstances.Count() == 0)
                 return;
 
-            _backupFlashDistillationTableData.Clear();
             foreach (IValvariaPropertyInstance pi in Assay.FlashAssay.DistillationTable.Properties.PropertyInstances)
             {
                 IValvariaPropertyInstance tmp = Case.CreatePropertyInstance(pi.Property.Name);

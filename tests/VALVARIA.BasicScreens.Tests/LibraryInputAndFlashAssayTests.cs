@@ -176,6 +176,22 @@ namespace VALVARIA.BasicScreens.Tests
             Assert.Equal("K", point.UnitValue.Name);
             Assert.Equal(400.0 + 273.15, double.Parse((string)record[1]), 6);
         }
+
+        [Fact]
+        public void ASecondBackupOfAnEmptiedDistillationTableRestoresItEmpty()
+        {
+            VALVARIAAssay assay = new VALVARIAAssay("A");
+            VALVARIAFlashAssayViewModel vm = FlashViewModel(assay, 4);
+            vm.BuildBindingData_Distillation();
+            foreach (string yield in new[] { "10", "30", "50", "70" })
+                vm.RemoveDistillationYield(yield);
+
+            // "DoFlashAssay" backs up the flash data before its WPF steps.
+            typeof(VALVARIAFlashAssayViewModel).GetMethod("BackupFlashAssayData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, null);
+            vm.RestoreFlashData();
+
+            Assert.Empty(assay.FlashAssay.DistillationTable.Properties.PropertyInstances);
+        }
     }
 
     /// <summary>
