@@ -1003,9 +1003,9 @@ namespace BelneLia.TorroRex.BasicScreens
                 VALVARIAAssayChangeEventArgs eventArgs = new VALVARIAAssayChangeEventArgs(VALVARIAAssayChangedType.CutPointAssayChanged, assaysID, aCase.uuid);
                 EventAggregator.GetEvent<VALVARIAAssayChangeEvent>().Publish(eventArgs);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                VALVARIAMessageService.HandleMessage(ex.Message);
             }
             finally
             {
