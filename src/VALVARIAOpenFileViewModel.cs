@@ -310,6 +310,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         count++;
                     }
                     assay.Name= unDuplicateName;
+                    assay.Description.Name = unDuplicateName;
                     // The chosen name is written back to B2 of sheet 1 and the source workbook is
                     // overwritten, so converting it again reads the new name. Any failure to
                     // delete or save is ignored and conversion continues.

@@ -195,5 +195,21 @@ namespace VALVARIA.BasicScreens.Tests
             Assert.Equal(new[] { "Crude", "Crude 2" }, library.AssayNames);
             Assert.Equal("Crude", library["Crude 2"].Description.Name);
         }
+
+        [Fact]
+        public void Parser_KeepsTheSuffixedNameOfAnAssayTheLibraryHoldsAlready()
+        {
+            string libraryPath = Path.Combine(_folder, "Out.aal");
+            VALVARIACaseManager caseManager = new VALVARIACaseManager();
+            VALVARIAAssayLibrary library;
+            IUnityContainer container = Container(caseManager, libraryPath, out library);
+            library.AddToLibrary(new VALVARIAAssay("Crude"));
+
+            Convert(container, libraryPath, WriteWorkbook("Crude"));
+
+            // The entry is not renamed back to the sheet name the library holds.
+            Assert.Equal(new[] { "Crude", "Crude - 1" }, library.AssayNames);
+            Assert.Equal("Crude - 1", library["Crude - 1"].Description.Name);
+        }
     }
 }
