@@ -141,6 +141,9 @@ namespace BelneLia.TorroRex.BasicScreens
                 new Action(
                 delegate
                 {
+                    // Cleared first, which the view model takes silently, so choosing the same
+                    // entry again still changes ProfileType and opens the picker again.
+                    ProfileType = string.Empty;
                     if (profileComboBox.SelectedIndex == 0)
                     {
                         // Index 0 maps its UI text back to a library name. The user entry sends
