@@ -531,8 +531,11 @@ namespace BelneLia.TorroRex.BasicScreens
                     control.PureComponent.OnZoomChanged(oldValue, newValue);
             }
             else {
-                // Assumes the read-only library control when the editable one is not shown.
+                // Otherwise the read-only library control, if shown; the deferred edit path of
+                // InitializeScreen has no control until the edit switch supplies one.
                 VALVARIAFromLibraryAssayInputControl libControl = Content as VALVARIAFromLibraryAssayInputControl;
+                if (libControl == null)
+                    return;
                 if (libControl.InputSummary != null)
                     libControl.InputSummary.OnZoomChanged(oldValue, newValue);
                 if (libControl.DistillationData != null)
