@@ -1012,12 +1012,16 @@ namespace BelneLia.TorroRex.BasicScreens
 			}
 			else
 			{
-				newRow.DataColumns.Add(false);
+				// A row is checked, and its property regressed, when it has data, as an existing
+				// row is above.
+				newRow.DataColumns.Add(hasValue);
 				newRow.DataColumns.Add(pi.Property.Name);
 				newRow.DataColumns.Add(defaultvar);
 
 				if(!_HidePropertiesFromUIInRelease.ContainsKey(pi.Property.Name))
 				RawData.DataRecords.Add(newRow);
+				if (!hasValue)
+					return;
 			}
 			UpdatePropertyListForRegression(true, pi.Property.Name);
 		}
