@@ -607,9 +607,10 @@ namespace BelneLia.TorroRex.BasicScreens
                         break;
                     }
 
-                    // With the same unit name the current-unit value is used directly. Otherwise
-                    // it is converted to the instance's unit.
-                    if (string.Equals(instC.UnitValue.Name, inst.UnitValue.Name))
+                    // With the same unit name the current-unit value is used directly. Otherwise,
+                    // or when the merged instance has no unit of its own, it is converted to the
+                    // instance's unit.
+                    if (instC.UnitValue != null && string.Equals(instC.UnitValue.Name, inst.UnitValue.Name))
                     {
                         val = v.ValueInCurrentUnits;
                     }

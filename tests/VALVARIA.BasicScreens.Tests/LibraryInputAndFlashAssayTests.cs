@@ -151,6 +151,25 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
+        public void AnOldBulkValueIsReadFromMergedDataWhoseInstanceHasNoUnitOfItsOwn()
+        {
+            VALVARIAAssay assay = new VALVARIAAssay("A");
+            VALVARIAFlashAssayViewModel vm = FlashViewModel(assay, 4);
+            // A property added after the view model's backup takes its old value from the merged
+            // data.
+            IValvariaPropertyInstance sulfur = assay.FlashAssay.BulkTable.Properties.CreatePropertyInstance("Sulfur");
+            ((VALVARIAProperty)sulfur.Property).UnitDimension = Units().FindDimension("Temperature");
+            sulfur.UnitValue = sulfur.Property.UnitDimension.FindValue("C");
+            IValvariaPropertiesForCutsTable merged = assay.MergedRawData;
+            merged.CreateAt(WholeCrude(merged), merged.Properties.CreatePropertyInstance("Sulfur")).ValueSI = 310.0;
+
+            vm.BuildBindingData_BulkProperty();
+
+            VALVARIADataRecord shown = vm.BulkPropertyRawData.DataRecords.Single(r => (string)r[0] == "Sulfur");
+            Assert.Equal(310.0 - 273.15, (double)shown[1], 6);
+        }
+
+        [Fact]
         public void EditingAPointWhosePropertyWasClearedTakesTheNewPropertyAndItsUnits()
         {
             VALVARIAAssay assay = new VALVARIAAssay("A");
