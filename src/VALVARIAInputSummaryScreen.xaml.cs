@@ -112,12 +112,12 @@ namespace BelneLia.TorroRex.BasicScreens
             EventAggregator.GetEvent<VALVARIAAssayCharacterizationMethodChangedEvent>().Unsubscribe(OnCharacterizationMethodChange);
 
             // Let each section control run its own closing step before the view models are cleared
-            // below.
+            // below. A library screen whose deferred edit built no control has none to close.
             if (this.ViewModel is VALVARIAFromLibraryInputModel && this.ViewModel != null)
             {
-                (this.Content as VALVARIAFromLibraryAssayInputControl).InputSummary.Closing();
-                (this.Content as VALVARIAFromLibraryAssayInputControl).PureComponent.Closing();
-                (this.Content as VALVARIAFromLibraryAssayInputControl).DistillationData.Closing();
+                (this.Content as VALVARIAFromLibraryAssayInputControl)?.InputSummary.Closing();
+                (this.Content as VALVARIAFromLibraryAssayInputControl)?.PureComponent.Closing();
+                (this.Content as VALVARIAFromLibraryAssayInputControl)?.DistillationData.Closing();
             }
             else if (this.ViewModel != null)
             {
@@ -146,7 +146,7 @@ namespace BelneLia.TorroRex.BasicScreens
 
             if (this.ViewModel is VALVARIAFromLibraryInputModel && this.ViewModel != null)
             {
-                (this.Content as VALVARIAFromLibraryAssayInputControl).RemoveBindingViewModelFromChild();
+                (this.Content as VALVARIAFromLibraryAssayInputControl)?.RemoveBindingViewModelFromChild();
             }
             else if (this.ViewModel != null)
                 (this.Content as VALVARIAAssayInputControl).RemoveBindingViewModelFromChild();
@@ -157,7 +157,8 @@ namespace BelneLia.TorroRex.BasicScreens
 
         /// <summary>
         /// Reacts only when the changed assay ids include this screen's assay. Only Edit and Rename
-        /// changes are handled.
+        /// changes are handled; a Rename refreshes the editable control's options, and the
+        /// read-only library control has none.
         /// </summary>
         public void OnAssayChanged(VALVARIAAssayChangeEventArgs arg)
         {
@@ -183,7 +184,7 @@ namespace BelneLia.TorroRex.BasicScreens
             }
             else if (arg.ChangedType.Equals(VALVARIAAssayChangedType.Rename))
             {
-                (this.Content as VALVARIAAssayInputControl).OptionControl.InitializeLightGC();
+                (this.Content as VALVARIAAssayInputControl)?.OptionControl.InitializeLightGC();
             }
         }
 
