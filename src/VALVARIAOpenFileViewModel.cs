@@ -265,73 +265,84 @@ namespace BelneLia.TorroRex.BasicScreens
             List<string> failedFiles = new List<string>();
             foreach (string filepath in FileNames)
             {
-                XlsFile xlsfile = new XlsFile(filepath);
-                IValvariaAssay assay = ParseDistillationSheet(cm, unittable, xlsfile);
-                if(assay==null)
+                IValvariaAssay assay = null;
+                try
                 {
-                    failedFiles.Add(filepath);
-                    continue;
-                }
-
-                // Sheet order matters. Sheet 2 places values only into cuts that sheet 1 already
-                // created, and sheet 2 also declares its properties in MergedRawData before sheet
-                // 4 fills the whole-crude cut there.
-                ParsePropertiesSheet(assay, unittable, xlsfile);
-                
-                var table = GetTable(assay);
-
-                ParseCrudeGCSheet(assay, table, unittable, xlsfile);
-                ParseCrudeCrudePropsSheet(assay, unittable, xlsfile);
-                // Runs only after all four sheets have been read.
-                assay.PrepareChevronAssay();
-
-                assay.IsEditInput = false;
-                // Library names must be unique. A trailing " - n" is stripped to get the base,
-                // then " - 1", " - 2" and so on are tried. Example: with "Foo" and "Foo - 1"
-                // present, "Foo" becomes "Foo - 2". Only the first " - " is considered, so "A - B
-                // - 2" keeps the whole name as its base.
-                if (assaylib.ContainsAssayName(assay.Name))
-                {
-                    string unDuplicateName = assay.Name;
-                    string useName = assay.Name;
-                    int count = 1;
-                    if(useName.Contains(" - "))
+                    XlsFile xlsfile = new XlsFile(filepath);
+                    assay = ParseDistillationSheet(cm, unittable, xlsfile);
+                    if(assay==null)
                     {
-                        string numberString = useName.Substring(useName.IndexOf(" - ") + 2).Trim();
-                        int tmpValue = 0;
-                        if(int.TryParse(numberString,out tmpValue))
+                        failedFiles.Add(filepath);
+                        continue;
+                    }
+
+                    // Sheet order matters. Sheet 2 places values only into cuts that sheet 1 already
+                    // created, and sheet 2 also declares its properties in MergedRawData before sheet
+                    // 4 fills the whole-crude cut there.
+                    ParsePropertiesSheet(assay, unittable, xlsfile);
+                
+                    var table = GetTable(assay);
+
+                    ParseCrudeGCSheet(assay, table, unittable, xlsfile);
+                    ParseCrudeCrudePropsSheet(assay, unittable, xlsfile);
+                    // Runs only after all four sheets have been read.
+                    assay.PrepareChevronAssay();
+
+                    assay.IsEditInput = false;
+                    // Library names must be unique. A trailing " - n" is stripped to get the base,
+                    // then " - 1", " - 2" and so on are tried. Example: with "Foo" and "Foo - 1"
+                    // present, "Foo" becomes "Foo - 2". Only the first " - " is considered, so "A - B
+                    // - 2" keeps the whole name as its base.
+                    if (assaylib.ContainsAssayName(assay.Name))
+                    {
+                        string unDuplicateName = assay.Name;
+                        string useName = assay.Name;
+                        int count = 1;
+                        if(useName.Contains(" - "))
                         {
-                            useName = useName.Substring(0, useName.IndexOf(" - ")).Trim();
+                            string numberString = useName.Substring(useName.IndexOf(" - ") + 2).Trim();
+                            int tmpValue = 0;
+                            if(int.TryParse(numberString,out tmpValue))
+                            {
+                                useName = useName.Substring(0, useName.IndexOf(" - ")).Trim();
+                            }
+                        }
+                        while (assaylib.ContainsAssayName(unDuplicateName))
+                        {
+                            unDuplicateName = useName + " - " +count.ToString();
+                            count++;
+                        }
+                        assay.Name= unDuplicateName;
+                        assay.Description.Name = unDuplicateName;
+                        // The chosen name is written back to B2 of sheet 1 and the source workbook is
+                        // overwritten, so converting it again reads the new name. Any failure to
+                        // delete or save is ignored and conversion continues.
+                        xlsfile.ActiveSheet = 1;
+                        xlsfile.SetCellValue(2, 2, unDuplicateName);
+                        try
+                        {
+                            System.IO.File.Delete(filepath);
+                            xlsfile.Save(filepath);
+                        }
+                        catch (Exception exbug)
+                        {
                         }
                     }
-                    while (assaylib.ContainsAssayName(unDuplicateName))
-                    {
-                        unDuplicateName = useName + " - " +count.ToString();
-                        count++;
-                    }
-                    assay.Name= unDuplicateName;
-                    assay.Description.Name = unDuplicateName;
-                    // The chosen name is written back to B2 of sheet 1 and the source workbook is
-                    // overwritten, so converting it again reads the new name. Any failure to
-                    // delete or save is ignored and conversion continues.
-                    xlsfile.ActiveSheet = 1;
-                    xlsfile.SetCellValue(2, 2, unDuplicateName);
-                    try
-                    {
-                        System.IO.File.Delete(filepath);
-                        xlsfile.Save(filepath);
-                    }
-                    catch (Exception exbug)
-                    {
-                    }
+                    assaylib.AddToLibrary(assay);
+                    // Renames the library entry whenever the in-case name differs from the sheet name.
+                    if (!string.Equals(assay.Name, assay.Description.Name))
+                        assaylib.RenameAssayInLibrary(assay.Name, assay.Description.Name);
+                    // The assay lives in the current case only while it is parsed. Removing it stops
+                    // the case from accumulating converted assays.
+                    cm.CurrentCase.RemoveAssay(assay);
                 }
-                assaylib.AddToLibrary(assay);
-                // Renames the library entry whenever the in-case name differs from the sheet name.
-                if (!string.Equals(assay.Name, assay.Description.Name))
-                    assaylib.RenameAssayInLibrary(assay.Name, assay.Description.Name);
-                // The assay lives in the current case only while it is parsed. Removing it stops
-                // the case from accumulating converted assays.
-                cm.CurrentCase.RemoveAssay(assay);
+                catch (Exception)
+                {
+                    // A workbook that throws counts as failed, as one without a distillation
+                    // sheet does, and its part-parsed assay leaves the current case.
+                    failedFiles.Add(filepath);
+                    if (assay != null) cm.CurrentCase.RemoveAssay(assay);
+                }
             }
             // Failed workbooks are reported together in one comma-separated message. The other
             // workbooks are still converted and the library is still finalized.

@@ -178,6 +178,28 @@ namespace VALVARIA.BasicScreens.Tests
         }
 
         [Fact]
+        public void Parser_CountsAWorkbookThatThrowsAsFailedAndStillFinishesTheLibrary()
+        {
+            string libraryPath = Path.Combine(_folder, "Out.aal");
+            VALVARIACaseManager caseManager = new VALVARIACaseManager();
+            VALVARIAAssayLibrary library;
+            IUnityContainer container = Container(caseManager, libraryPath, out library);
+            string broken = WriteWorkbook("Broken");
+            using (XLWorkbook workbook = new XLWorkbook(broken))
+            {
+                workbook.Worksheet("GC").Delete();
+                workbook.Worksheet("Crude").Delete();
+                workbook.Save();
+            }
+
+            Convert(container, libraryPath, broken, WriteWorkbook("Crude"));
+
+            Assert.Equal(new[] { "Crude" }, library.AssayNames);
+            Assert.True(library.IsClosed);
+            Assert.Empty(caseManager.CurrentCase.Assays);
+        }
+
+        [Fact]
         public void Parser_NamesAnAssayAfterTheSheetWhenTheCaseHoldsItsNameAndASuffixedOne()
         {
             string libraryPath = Path.Combine(_folder, "Out.aal");
