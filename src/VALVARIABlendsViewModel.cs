@@ -1303,8 +1303,8 @@ namespace BelneLia.TorroRex.BasicScreens
         /// <returns>Whether the blend is created</returns>
         public Guid CreateBlendAssay()
         {
-            // Guid.Empty is returned on every failure path. Failures that show a message also
-            // leave it in the message buffer.
+            // Guid.Empty is returned on every failure path, and each failure leaves a message in
+            // the message buffer.
             Guid EntityID = Guid.Empty;
 
             if (!this.ValidateBlendName(false))
@@ -1385,11 +1385,18 @@ namespace BelneLia.TorroRex.BasicScreens
                 {
                     IndexBlend = 0;
                 }
+                else
+                {
+                    MessageBufferService.InsertMessage(this.DataId, "Blend Failed");
+                }
 
                 IValvariaDocument document = this.UnityContainer.Resolve<IValvariaDocument>();
                 
                 if (document == null)
+                {
+                    MessageBufferService.InsertMessage(this.DataId, "No Document");
                     return Guid.Empty;
+                }
 
                 // The order is save, register in the document, publish, then navigate. Navigation
                 // needs the view model that the document provides for the new uuid.
