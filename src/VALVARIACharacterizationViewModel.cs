@@ -1251,7 +1251,7 @@ namespace BelneLia.TorroRex.BasicScreens
                         break;
                     }
                 case "ResetFlashVM":
-                    FlashAssayVm.Clear();
+                    FlashAssayVm?.Clear();
                     FlashAssayVm = null;
                     break;
                 case "ShowMCProperty":
